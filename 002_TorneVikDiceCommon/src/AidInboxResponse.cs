@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using ProtoBuf;
+using TorneVik.Common;
+
+namespace TorneVik.Dice.Common
+{
+    /// <summary>
+    /// Response body listing help entries received and requested; wrapped in the generic Response
+    /// type for serialization.
+    /// </summary>
+    [ProtoContract]
+    [ProtobufGenericType(typeof (Response<>))]
+    public class AidInboxResponse
+    {
+        [ProtoMember(1)]
+        public List<AidInboxEntry> AidReceived { get; set; }
+
+        [ProtoMember(2)]
+        public List<AidInboxEntry> AidRequested { get; set; }
+
+        [ProtoMember(3)]
+        public List<InvitableAidInboxEntry> InvitableAidRequested { get; set; }
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using ProtoBuf;
+using TorneVik.Common;
+
+namespace TorneVik.Dice.Common.TreeClimb
+{
+    /// <summary>
+    /// One timed climb event; game results add WinScore, LossScore or TieScore to CurrentScore
+    /// toward Goal.
+    /// </summary>
+    [ProtoContract]
+    public class TreeClimbDto
+    {
+        [ProtoMember(1)]
+        public string Key { get; set; }
+
+        [ProtoMember(2)]
+        public DateTime StartDate { get; set; }
+
+        [ProtoMember(3)]
+        public DateTime EndDate { get; set; }
+
+        /// <summary>
+        /// Nullable dates are left unset on the wire when null, so clients must handle their
+        /// absence.
+        /// </summary>
+        [ProtoMember(4)]
+        public DateTime? WarningDate { get; set; }
+
+        [ProtoMember(5)]
+        public DateTime? GracePeriodEndDate { get; set; }
+
+        [ProtoMember(6)]
+        public DateTime? NextEntryDate { get; set; }
+
+        [ProtoMember(7)]
+        public LineItemAdjustmentDto EntryCost { get; set; }
+
+        [ProtoMember(8)]
+        public int CurrentScore { get; set; }
+
+        /// <summary>
+        /// Score the client last acknowledged; CurrentScore minus this is the unacknowledged gain,
+        /// e.g. 40 - 25 = 15.
+        /// </summary>
+        [ProtoMember(9)]
+        public int AcknowledgedScore { get; set; }
+
+        [ProtoMember(10)]
+        public int Goal { get; set; }
+
+        [ProtoMember(11)]
+        public List<LineItemAdjustmentDto> CompletionRewards { get; set; }
+
+        [ProtoMember(12)]
+        public bool Complete { get; set; }
+
+        [ProtoMember(13)]
+        public List<TreeClimbFixedRewardDto> FixedRewards { get; set; }
+
+        [ProtoMember(14)]
+        public List<TreeClimbTimedRewardDto> TimedRewards { get; set; }
+
+        [ProtoMember(15)]
+        public int WinScore { get; set; }
+
+        [ProtoMember(16)]
+        public int LossScore { get; set; }
+
+        [ProtoMember(17)]
+        public int TieScore { get; set; }
+
+        [ProtoMember(18)]
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Deserialized from achievement Metadata JSON by property name.
+/// </summary>
+public class AchievementGroupMetadata
+{
+    public TorneVik.Common.AchievementGroup AchievementGroup { get; set; }
+    public int GroupSortOrder { get; set; }
+}

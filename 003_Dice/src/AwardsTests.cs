@@ -1,0 +1,143 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+using Dice.Net.Test;
+using TorneVik.Client.Services;
+using TorneVik.Common;
+
+/// <summary>
+/// TEST THE AWARDS PAGE UI OBJECTS
+/// </summary>
+public class AwardsTests : MonoBehaviour
+{
+    /// <summary>
+    /// MAIN TEST METHOD
+    /// </summary>
+    IEnumerator Start()
+    {
+        // Services need a frame to start up before login.
+        yield return null;   // Wait a frame.
+
+        yield return StartCoroutine(TestAuthentication.LoginAsUnitTester());
+
+        // Steps run in order: player info must be loaded before the awards view models and manager
+        // are tested.
+        yield return StartCoroutine(TestPlayerInfoManager());
+
+        yield return StartCoroutine(TestAwardsHeaderViewModel());
+
+        yield return StartCoroutine(TestAwardsCellViewModel());
+
+        yield return StartCoroutine(TestAwardsManager());
+
+        IntegrationTest.Pass();
+    }
+
+
+
+
+    //TEST THE PLAYERINFO MANAGER
+    private IEnumerator TestPlayerInfoManager()
+    {
+		//Get our PlayerInfoManager
+        PlayerInfoManager playerInfoManager = CommonServiceFactory.GetService<PlayerInfoManager>();
+
+        if (playerInfoManager == null)
+            IntegrationTest.Fail("Failed to find the PlayerInfoManager service");
+
+		//Set dummy userInfo
+        UserGetResponse userInfo = new UserGetResponse
+		{
+			DisplayName = "FancyTestName"			
+		};
+        // Sets a stub user and then waits for IsPlayerLoaded; the loop never times out.
+        playerInfoManager.UserInfo = userInfo;
+
+		//Wait until we are caught up with our PlayerInfo loading
+		while( !playerInfoManager.IsPlayerLoaded )
+		{
+			yield return null;
+		}
+    }
+
+
+    //TEST THE AWARDSHEADERVIEWMODEL
+    private IEnumerator TestAwardsHeaderViewModel()
+    {
+        GameObject go = new GameObject("TestAwardsHeaderObject");
+		AwardsHeaderViewModel awardsHeader = go.AddComponent<AwardsHeaderViewModel>();
+
+		UserAchievementsV4Dto userProgress = new UserAchievementsV4Dto
+		{
+			Stars = 12345,
+			StarsInInventory = 1234
+		};
+		
+		awardsHeader.UserProgress = userProgress;
+
+		// The header is expected not to take its name from the stub user, and not to map Stars
+		// directly to CurrentXPToNextLevel.
+		IntegrationTest.Assert( awardsHeader.PlayerName != "FancyTestName" );
+		IntegrationTest.Assert( awardsHeader.CurrentXPToNextLevel != 12345 );
+		// StarsInInventory (1234) is expected to come through as the XP earned this level.
+		IntegrationTest.Assert( awardsHeader.TotalXPEarnedThisLevel == 1234 );
+
+		yield return null;
+    }
+
+
+    //TEST THE AWARDSCELLVIEWMODEL
+    private IEnumerator TestAwardsCellViewModel()
+    {
+        GameObject go = new GameObject("TestAwardsCellObject");
+        AwardsCellViewModel awardsCell = go.AddComponent<AwardsCellViewModel>();
+
+        AchievementWithProgress achievement = new AchievementWithProgress
+        {
+            Description = "A fake achievement being made for tests",
+            Status = AchievementStatus.Earned
+        };
+        awardsCell.Achievement = achievement;
+
+        IntegrationTest.Assert(awardsCell.AchievementDescription == "A fake achievement being made for tests");
+        IntegrationTest.Assert(awardsCell.Status == AchievementStatus.Earned);
+
+        yield return null;
+    }
+
+
+    //TEST THE AWARDSMANAGER
+    private IEnumerator TestAwardsManager()
+    {
+        AwardsManager achievementsManager = CommonServiceFactory.GetService<AwardsManager>();
+
+        if (achievementsManager == null)
+            IntegrationTest.Fail("Failed to find the AwardsManager service");
+
+        // The manager fills its lists in the background; PopulateInProgress is polled until it
+        // finishes.
+        achievementsManager.UpdateAwards();
+
+        //Wait until we are not populating anymore
+        while (achievementsManager.PopulateInProgress)
+        {
+            yield return null;
+        }
+
+        // The minimum counts depend on the award data on the test server.
+        IntegrationTest.Assert(achievementsManager.Awards.Count >= 11);
+        IntegrationTest.Assert(achievementsManager.MetaAwards.Count >= 4);
+        // The test account is expected to have no completed piece awards.
+        IntegrationTest.Assert(achievementsManager.PieceAwardsCompleted.Count <= 0);
+
+        List<AchievementWithProgress> metaAwards = achievementsManager.MetaAwards;
+        if (metaAwards.Count > 0)
+        {
+            foreach (AchievementWithProgress meta in metaAwards)
+            {
+                IntegrationTest.Assert(meta.Type == AchievementType.MetaAchievement);
+            }
+        }
+    }
+}

@@ -1,0 +1,102 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using TorneVik.Client.Services;
+using Dice.Client.Modules.Economy;
+using TorneVik.Common;
+
+/// <summary>
+/// Loads the community events, fetches the images for one named event, and checks that a fresh
+/// event view model starts empty.
+/// </summary>
+public class CommunityEventManagerTests: MonoBehaviour
+{
+	// Use this for initialization
+	IEnumerator Start()
+	{
+        yield return null;
+
+        yield return StartCoroutine(TestAuthentication.LoginAsUnitTester());
+
+        bool updated = false;
+		var ceManager = CommonServiceFactory.GetService<CommunityEventManager>();
+		// The handler is never removed, so it lives as long as the manager.
+		ceManager.OnPropertyChanged += (name) =>
+        {
+            if (name == "CommunityEvents")
+            {
+                updated = true;
+            }
+        };
+		ceManager.UpdateCommunityEvents();
+
+        // Polled with no timeout until the manager raises CommunityEvents.
+        while (!updated)
+        {
+            yield return null;
+        }
+
+        string message = string.Empty;
+        foreach (var commEvent in ceManager.CommunityEvents)
+        {
+            message += "Got community event: " + commEvent.ToString() + "\n";
+        }
+        Debug.Log(message);
+
+        // Started without waiting, so its asserts may run after Pass or never run at all. A null
+        // result is ignored.
+        StartCoroutine(CommonServiceFactory.GetService<CommodityAssetManager>().GetCommunityImages("Clue2016",
+            (textures) =>
+            {
+                if (textures == null)
+                {
+                    return;
+                }
+
+                CommunityEventContent eventContent = new CommunityEventContent();
+                for (int i = 0; i < textures.Length; i++)
+                {
+                    // Images are keyed by position, so textures must not outnumber ImageStrings,
+                    // or indexing throws.
+                    eventContent.Content.Add(CommunityEventContentStrings.ImageStrings[i], textures[i]);
+                    IntegrationTest.Assert(eventContent.Content[CommunityEventContentStrings.ImageStrings[i]] != null);
+                }
+            }
+        ));
+
+        // A view model with no data must report null for every image and text field and 0 for
+        // every currency value.
+        CommunityEventViewModel vm = new GameObject().AddComponent<CommunityEventViewModel>();
+        IntegrationTest.Assert(vm.Name == null);
+        IntegrationTest.Assert(vm.CountdownText == null);
+        IntegrationTest.Assert(vm.TopBannerTextImage == null);
+        IntegrationTest.Assert(vm.TopBannerBackgroundImage == null);
+        IntegrationTest.Assert(vm.CommunityEnabledImage == null);
+        IntegrationTest.Assert(vm.CommunityDisabledImage == null);
+        IntegrationTest.Assert(vm.HeaderBackgroundTitleImage == null);
+        IntegrationTest.Assert(vm.SectionHeaderBackgroundImage == null);
+        IntegrationTest.Assert(vm.EventLobbyIcon == null);
+        IntegrationTest.Assert(vm.CommunityEventBubble == null);
+        IntegrationTest.Assert(vm.CommunityEventHollowBubble == null);
+        IntegrationTest.Assert(vm.CommodityKey == null);
+        IntegrationTest.Assert(vm.EventCurrencySprite == null);
+        IntegrationTest.Assert(vm.PlayerEventCurrency == 0);
+        IntegrationTest.Assert(vm.CommunityEventCurrency == 0);
+        IntegrationTest.Assert(vm.PlayerCurrencyUntilNextReward == 0);
+        IntegrationTest.Assert(vm.CommunityTierOneReward == null);
+        IntegrationTest.Assert(vm.CommunityTierTwoReward == null);
+        IntegrationTest.Assert(vm.CommunityTierThreeReward == null);
+        IntegrationTest.Assert(vm.CommunityTierOneCurrency == 0);
+        IntegrationTest.Assert(vm.CommunityTierTwoCurrency == 0);
+        IntegrationTest.Assert(vm.CommunityTierThreeCurrency == 0);
+        IntegrationTest.Assert(vm.CommunityGoalText == null);
+        IntegrationTest.Assert(vm.OneDiceImage == null);
+        IntegrationTest.Assert(vm.TwoDiceImage == null);
+        IntegrationTest.Assert(vm.ThreeDiceImage == null);
+        IntegrationTest.Assert(vm.FourDiceImage == null);
+        IntegrationTest.Assert(vm.FiveDiceImage == null);
+        IntegrationTest.Assert(vm.SixDiceImage == null);
+
+        IntegrationTest.Pass();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Cymetec {
+	/// <summary>
+	/// Uses the shared file-based storage under the app's persistent data path.
+	/// </summary>
+	public class iOSEventBatchRepository : FileBasedEventBatchRepository {
+		public iOSEventBatchRepository() : base() {
+		}
+	}
+}

@@ -1,0 +1,53 @@
+using Dice.Client.Modules.DownloadableContent;
+using UnityEngine;
+using System.Collections;
+using TorneVik.Client.Services;
+using TorneVik.Common;
+
+public class DLContentTests : MonoBehaviour
+{
+	private IEnumerator Start()
+	{
+		// Need to let RentaFen take care of destroying its views and view models (Should they be instanced) from previous tests.
+		yield return null;
+
+		// Need to let DownloadableContent download its data
+		yield return StartCoroutine(TestAuthentication.LoginAsUnitTester());
+
+		var dlcManager = CommonServiceFactory.GetService<DownloadableContentManager>();
+		// Reset before UpdateContent, so IsContentReady reflects a fresh fetch rather than an
+		// earlier test's state.
+		dlcManager.Reset();
+		dlcManager.UpdateContent();
+		while (!dlcManager.IsContentReady)
+		{
+			yield return null;
+		}
+
+		var item = dlcManager.GetContentManifestItem("Permanent-UnitTest-Bundle");
+		if (item == null)
+		{
+			IntegrationTest.Fail("Should have found Permanent-UnitTest-Bundle from server.");
+		}
+		else
+		{
+			// The callback is not awaited; a missing image only fails if it arrives within the
+			// three-second wait below.
+			dlcManager.GetContentData(item, "flat_icon_xl.png", bytes =>
+			{
+				if (bytes == null)
+				{
+					IntegrationTest.Fail("Should have retrieved an image's bytes from the content");
+				}
+				else
+				{
+					Debug.Log("Got " + bytes.Length + " bytes of data!");
+				}
+			});
+		}
+
+		yield return new WaitForSeconds(3.0f);
+
+		IntegrationTest.Pass();
+	}
+}

@@ -1,0 +1,14 @@
+namespace Dice.Client
+{
+    using Opencoding.CommandHandlerSystem;
+    using UnityEngine;
+
+    public class DebugBuildsOnly : MonoBehaviour
+    {
+
+        void Awake()
+        {
+            Destroy(gameObject);
+        }
+    }
+}

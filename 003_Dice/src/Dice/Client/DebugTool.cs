@@ -1,0 +1,12 @@
+using UnityEngine;
+
+
+namespace Dice.Client
+{
+  public class DebugTool : MonoBehaviour
+  {
+    public static void DropBreadcrumb(string msg)
+    {
+    }
+  }
+}

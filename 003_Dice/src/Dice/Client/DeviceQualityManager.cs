@@ -1,0 +1,21 @@
+namespace Dice.Client
+{
+    using TorneVik.Common;
+    using UnityEngine;
+
+    public class DeviceQualityManager
+    {
+        public static bool IsCrippledDevice
+        {
+            get { return false; }
+        }
+        public static bool IsIPad
+        {
+            get
+            {
+                bool isNintendo = false;
+                return isNintendo;
+            }
+        }
+	}
+}

@@ -1,0 +1,64 @@
+using System.Collections;
+using Dice.Client.Modules.Game;
+using UnityEngine;
+using TorneVik.Client.Common;
+using TorneVik.Client.Services;
+using TorneVik.Common;
+using TorneVik.Dice.Common;
+
+namespace Dice.Client.Modules.DiceMasters
+{
+    /// <summary>
+    /// Developer-only test: pressing T once logs in as the unit tester, asks for towers and logs
+    /// every tower it gets back.
+    /// </summary>
+    public class TowerTestsX : MonoBehaviour
+    {
+        bool used = false;
+
+        void Update()
+        {
+            if (Input.GetKeyDown(KeyCode.T))
+            {
+                // Guard so repeated key presses start the test coroutine at most once per
+                // component lifetime.
+                if (!used)
+                {
+                    used = true;
+                    StartCoroutine(StartX());
+                }
+            }
+        }
+
+        IEnumerator StartX()
+        {
+            yield return null;
+
+            yield return new WaitWhile(() => !AppConfig.IsTorneVikServicesInitialized);
+
+            yield return StartCoroutine(TestAuthentication.LoginAsUnitTester());
+
+            var q = false;
+
+            var gigi =  CommonServiceFactory.GetService<TowersManager>();
+            // The handler is attached before UpdateTowers so a change raised during that call is
+            // not missed.
+            gigi.OnPropertyChanged += (name) =>
+            {
+                if ("Towers" == name)
+                    q = true;
+            };
+            gigi.UpdateTowers(null);
+            // Spins one frame at a time until a "Towers" change arrives; if it never comes, this
+            // loops forever.
+            while (!q)
+                yield return null;
+            var msg=string.Empty;
+            foreach (var tt in gigi.Towers)
+                msg += "Got tower: " + tt + "\n";
+            Debug.Log(msg);
+          
+        }
+
+    }
+}

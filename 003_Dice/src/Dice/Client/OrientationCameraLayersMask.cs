@@ -1,0 +1,46 @@
+using TorneVik.Client;
+using TorneVik.Client.Services;
+using UnityEngine;
+using TorneVik.Common;
+
+namespace Dice.Client
+{
+    /// <summary>
+    /// GetComponent in Start depends on a Camera sitting on the same object.
+    /// </summary>
+    [RequireComponent(typeof(Camera))]
+    public class OrientationCameraLayersMask : MonoBehaviour
+    {
+        [SerializeField]
+        private LayerMask _portraitMask;
+        [SerializeField]
+        private LayerMask _landscapeMask;
+
+        private Camera _camera;
+
+        // Set component variables.
+        void Start()
+        {
+            _camera = GetComponent<Camera>();
+            // Applied once at start so the correct mask shows before any layout change event
+            // fires.
+            UpdateMask();
+            // The handler is never unregistered, so it can still fire after this object is
+            // destroyed.
+            DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => UpdateMask());
+        }
+
+        // Update the camera's culling mask according to the screen orientation.
+        private void UpdateMask()
+        {
+            if (CommonServiceFactory.GetService<ScreenManager>().IsLandscape)
+            {
+                _camera.cullingMask = _landscapeMask;
+            }
+            else
+            {
+                _camera.cullingMask = _portraitMask;
+            }
+        }
+    }
+}

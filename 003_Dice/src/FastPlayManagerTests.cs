@@ -1,0 +1,54 @@
+using Dice.Client;
+using System.Collections;
+using UnityEngine;
+using TorneVik.Client.Services;
+using TorneVik.Common;
+using TorneVik.Common.Presence;
+using TorneVik.Dice.Common;
+
+public class FastPlayManagerTests : MonoBehaviour
+{
+	IEnumerator Start ()
+	{
+		yield return null;
+
+		// wait till CommonService is registered 
+		yield return new WaitWhile (() => !AppConfig.IsTorneVikServicesInitialized);
+
+		if (!CommonServiceFactory.GetService<UserService>().IsLoggedIn) {
+			yield return StartCoroutine (TestAuthentication.LoginAsUnitTester ());
+		}
+
+		bool updated = false;
+		FastPlayManager em = CommonServiceFactory.GetService<FastPlayManager> ();
+
+        Dice.Client.AuthenticationManager authManager = CommonServiceFactory.GetService<Dice.Client.AuthenticationManager> ();
+
+		// if feature is not registered yet then wait
+		yield return new WaitWhile (() => !AppConfig.IsTorneVikServicesInitialized || !authManager.IsReadyToPlay);
+
+		// Set before UpdateFastPlay so the "FastPlayTiers" change cannot be missed.
+		em.OnPropertyChanged += (name) =>
+		{
+			if (name == "FastPlayTiers")
+				updated = true;
+		};
+
+		// Waits with no timeout.
+		updated = false;
+		em.UpdateFastPlay (null);
+
+		yield return new WaitUntil(() => updated);
+        
+        string output = string.Empty;
+        foreach (var tier in em.FastPlayTiers)
+        {
+            output += "Got fast play tier: " + tier.TierMetadata.TierName + "\n";
+        }
+        // Only checks that GetLobbyEntryTier runs without throwing; its result is not used.
+        em.GetLobbyEntryTier();
+        Debug.Log(output);
+
+        IntegrationTest.Pass ();
+	}
+}

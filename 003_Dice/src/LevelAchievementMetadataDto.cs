@@ -1,0 +1,7 @@
+/// <summary>
+/// Read from the same achievement Metadata JSON to get its level.
+/// </summary>
+public class LevelAchievementMetadataDto
+{
+    public int Level { get; set; }
+}

@@ -1,0 +1,161 @@
+using Dice.Client.LocalDtos;
+using Dice.Client.Modules.Game;
+using TorneVik.Common;
+using TorneVik.Client.Services;
+using TorneVik.Dice.Common;
+
+/// <summary>
+/// Builds LocalGameData records and summaries for games played locally on one device, where player
+/// 1 is always the signed-in user.
+/// </summary>
+public static class LocalGameDataExtensions
+{
+    public static LocalGameData Create(string gameId, int[] player1Gameboard, int[] player2Gameboard,
+        LastRollDto player1LastRoll, LastRollDto player2LastRoll, bool isGameOver, string lastMove, int player1TotalScore, int player2TotalScore)
+    {
+        var localGame = new LocalGameData()
+        {
+            gameIdString = gameId,
+            player1LastRoll = player1LastRoll,
+            player2LastRoll = player2LastRoll,
+            isGameOver = isGameOver,
+            lastMove = lastMove,
+            player1Score = player1TotalScore,
+            player2Score = player2TotalScore,
+        };
+
+        localGame.SetPlayer1Gameboard(player1Gameboard);
+        localGame.SetPlayer2Gameboard(player2Gameboard);
+
+        return localGame;
+    }
+
+    /// <summary>
+    /// Local games have no second account, so a resignation is attributed to player 1 only when the
+    /// resigning id matches the signed-in user.
+    /// </summary>
+    public static LocalGameData Create(Game game)
+    {
+        var localGame = new LocalGameData()
+        {
+            gameIdString = game.GameId,
+            player1LastRoll = game.Player1.LastRoll,
+            player2LastRoll = game.Player2.LastRoll,
+            isGameOver = game.IsGameOver,
+            lastMove = game.LastMove,
+            player1Score = game.Player1.Score,
+            player2Score = game.Player2.Score,
+            wasForfiet = game.Status == GameStatus.Resigned,
+            player1Forfiet = game.ResigningPlayerId == CommonServiceFactory.GetService<UserService>().User.Id
+        };
+
+        localGame.SetPlayer1Gameboard(game.Player1.State.GameBoard);
+        localGame.SetPlayer2Gameboard(game.Player2.State.GameBoard);
+
+        return localGame;
+    }
+
+    /// <summary>
+    /// The summary presents a local game like an online one: the opponent shows as "Local Match"
+    /// with user id -1, and -1 also stands for player 2 in winner and resigner fields.
+    /// </summary>
+    public static GameInfoDto GenerateGameSummary(LocalGameData localGameData)
+    {
+        int player1TurnCount = 0;
+        int player2TurnCount = 0;
+        bool isPlayer1Turn = false;
+        ParseGameboards(localGameData, out player1TurnCount, out player2TurnCount, out isPlayer1Turn);
+
+        GameInfoDto gameSummary = new GameInfoDto();
+        gameSummary.GameId = localGameData.gameIdString;
+        // The roll shown is the one belonging to whoever moves next, not whoever moved last.
+        gameSummary.LastRoll = isPlayer1Turn ? localGameData.player1LastRoll : localGameData.player2LastRoll;
+        gameSummary.LastMove = localGameData.lastMove;
+        gameSummary.IsYourTurn = isPlayer1Turn;
+        gameSummary.OpponentDisplayName = "Local Match";
+        gameSummary.OpponentName = "Local Match";
+        gameSummary.OpponentUserId = -1;
+
+        if (localGameData.isGameOver)
+        {
+            // A forfeit takes precedence over the scores, so a resigned game is never reported as
+            // tied or completed on points.
+            if (localGameData.wasForfiet)
+            {
+                gameSummary.Status = GameStatus.Resigned;
+                gameSummary.ResigningPlayerId = localGameData.player1Forfiet ?
+                    CommonServiceFactory.GetService<UserService>().User.Id :
+                    -1;
+
+                gameSummary.WinningPlayerId = localGameData.player1Forfiet ?
+                    -1 :
+                    CommonServiceFactory.GetService<UserService>().User.Id;
+            }
+            else if (localGameData.player1Score == localGameData.player2Score)
+            {
+                gameSummary.Status = GameStatus.Tied;
+            }
+            else
+            {
+                gameSummary.Status = GameStatus.Completed;
+                if (localGameData.player1Score > localGameData.player2Score)
+                {
+                    // Only this branch guards against a missing user service or user; the forfeit
+                    // branches above read User.Id directly.
+                    var userService = CommonServiceFactory.GetService<UserService>();
+                    if (userService != null && userService.User != null)
+                    {
+                        gameSummary.WinningPlayerId = userService.User.Id;
+                    }
+                }
+                else
+                {
+                    gameSummary.WinningPlayerId = -1;
+                }
+            }
+        }
+        else
+        {
+            gameSummary.Status = GameStatus.Active;
+        }
+
+        return gameSummary;
+    }
+
+    /// <summary>
+    /// A board cell counts as a taken turn when it is zero or more, so empty cells must hold a
+    /// negative value. Both boards must be non-null.
+    /// </summary>
+    private static void ParseGameboards(LocalGameData localGameData, out int player1TurnCount, out int player2TurnCount, out bool isPlayer1Turn)
+    {
+        player1TurnCount = 0;
+        player2TurnCount = 0;
+        isPlayer1Turn = false;
+        for (int i = 0; i < localGameData.player1Gameboard.Length; ++i)
+        {
+            if (localGameData.player1Gameboard[i] >= 0)
+            {
+                player1TurnCount++;
+            }
+        }
+
+        for (int i = 0; i < localGameData.player2Gameboard.Length; ++i)
+        {
+            if (localGameData.player2Gameboard[i] >= 0)
+            {
+                player2TurnCount++;
+            }
+        }
+        // Player 1 moves first, so a tie in turn counts means it is player 1's turn again. For
+        // example, with 3 cells filled on each board it is player 1's turn; with 4 against 3 it is
+        // player 2's.
+        if (player2TurnCount >= player1TurnCount)
+        {
+            isPlayer1Turn = true;
+        }
+        else
+        {
+            isPlayer1Turn = false;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using Dice.Client;
+using Dice.Client.Modules.Game;
+using Dice.Client.Modules.Localization;
+using Facebook.Unity;
+using RentaFen;
+using Opencoding.CommandHandlerSystem;
+using Opencoding.Shared;
+using UnityEngine;
+using TorneVik.Client.Services;
+using TorneVik.Common;
+using TorneVik.Common.Services;
+using TorneVik.Dice.Client.Modules.Friends.Views;
+using EventGameStarted = TorneVik.Client.Services.EventGameStarted;
+
+/// <summary>
+/// Registers itself with the service factory when loaded, so other code can look up the lobby view
+/// model as a service.
+/// </summary>
+public class MainLobbyViewModel : ViewModel
+{
+	protected virtual void OnLoaded()
+	{
+		CommonServiceFactory.Register(this);
+	}
+}

@@ -1,0 +1,11 @@
+using TorneVik.Common;
+
+/// <summary>
+/// Domain event carrying no data; subscribers react only to its type.
+/// </summary>
+public class PlayerEntriesChangedEvent : IDomainEvent
+{
+    public PlayerEntriesChangedEvent()
+    {
+    }
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+namespace RentaFen
+{
+	/// <summary>
+	/// A one-way binding that sets the slider's minimum value from the bound property.
+	/// </summary>
+	[RequireComponent(typeof(UnityEngine.UI.Slider))]
+	public class SliderMinBinding : PropertyBinding
+	{
+		private Slider slider;
+		/// <summary>
+		/// scaleFactor is not applied to the value.
+		/// </summary>
+		public float scaleFactor = 1.0f;
+		
+		protected override void Start()
+		{
+			slider = GetComponent<Slider>();
+			base.Start();
+		}
+
+		protected override void ReceiveValue (object val)
+		{
+			// Null converts to 0, so a null value sets the minimum to 0.
+			float value = System.Convert.ToSingle(val);
+			slider.minValue = value;
+
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace RentaFen
+{
+	/// <summary>
+	/// Empty marker component.
+	/// </summary>
+	public class StateActivation : MonoBehaviour
+	{
+	}
+}

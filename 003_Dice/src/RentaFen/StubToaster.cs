@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace RentaFen
+{
+	public class StubToaster : IToaster
+	{
+		public void ShowToast(string text)
+		{
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using TorneVik.Common;
+using TorneVik.Dice.Common.Models;
+using TorneVik.DigitalCurrency;
+
+public class ScratcherToast : Toast
+{
+    /// <summary>
+    /// Sets only the prize count, so any picture comes from elsewhere.
+    /// </summary>
+    public ScratcherToast(int earned)
+        : base(ToastType.Scratcher)
+    {
+        PrizeCount = earned;
+    }
+}

@@ -1,0 +1,51 @@
+using UnityEngine;
+using RentaFen;
+using TorneVik.Common;
+using Dice.Client.Modules.Localization;
+
+/// <summary>
+/// Main menu cell showing the active season's name and subtitle, or lobby defaults when there is no
+/// season.
+/// </summary>
+public class TournamentLobbyMainMenuCellViewModel : ViewModel
+{
+	TournamentManager _tournamentManager;
+
+	protected override void Start ()
+	{
+		_tournamentManager = CommonServiceFactory.GetService<TournamentManager> ();
+		// The handler is never removed, so the manager keeps this cell referenced after it is
+		// destroyed.
+		_tournamentManager.OnPropertyChanged+= delegate(string propertyName) {
+			if(propertyName == "Seasons")
+			{
+				this.RaisePropertyChanged("SeasonsTournamentName", SeasonsTournamentName);
+				this.RaisePropertyChanged("SeasonsTournamentSubtitle", SeasonsTournamentSubtitle);
+			}
+		};
+	}
+
+	//Publicly visible data
+	public string SeasonsTournamentName
+	{
+		get
+		{
+			// Until Start runs the manager is null and the default text is shown.
+			if(_tournamentManager != null && _tournamentManager.ActiveSeason != null && _tournamentManager.ActiveSeason.Season != null)
+				return _tournamentManager.ActiveSeason.Season.Name;
+
+			return LocalizationManager.GetString("MainMenuTournamentLobbyCellTitle", "Tournament Lobby", "The title of the main menu tournament lobby cell");
+		}
+	}
+
+	public string SeasonsTournamentSubtitle
+	{
+		get
+		{
+			if(_tournamentManager != null && _tournamentManager.ActiveSeason != null && _tournamentManager.ActiveSeason.Season != null)
+				return _tournamentManager.ActiveSeason.Season.Subtitle;
+
+			return LocalizationManager.GetString("MainMenuTournamentLobbyCellSubtitle", "Play Now!", "The subtitle of the main menu tournament lobby cell");
+		}
+	}
+}

@@ -1,0 +1,30 @@
+using System.Collections;
+using TorneVik.Common;
+
+/// <summary>
+/// Tournament manager tests.
+/// </summary>
+public class TournamentManagerTests : UnityEngine.MonoBehaviour
+{
+    /// <summary>
+    /// Starts this instance.
+    /// </summary>
+    /// <returns>The start.</returns>
+    private IEnumerator Start()
+    {
+        yield return null;
+        // The manager needs a logged-in session, so login finishes before the service is fetched.
+        yield return StartCoroutine(TestAuthentication.LoginAsUnitTester());
+        TournamentManager tm = CommonServiceFactory.GetService<TournamentManager>();
+        
+        // Polls once per frame until the manager's update ends, so a stuck update shows up as a
+        // test timeout.
+        while (tm.isUpdating)
+        {
+            yield return null;
+        }
+        
+        IntegrationTest.Pass();
+        yield return null;
+    }
+}

@@ -1,0 +1,16 @@
+using ProtoBuf;
+
+namespace TorneVik.Common
+{
+    /// <summary>
+    /// Protobuf message for an item category; tags 1 to 4 are the wire format.
+    /// </summary>
+    [ProtoContract]
+    public class CommodityCategory
+    {
+        [ProtoMember(1)] public virtual int Id { get; set; }
+        [ProtoMember(2)] public virtual string Name { get; set; }
+        [ProtoMember(3)] public virtual string Key { get; set; }
+        [ProtoMember(4)] public virtual bool System { get; set; }
+    }
+}
