@@ -7,10 +7,8 @@ using TorneVik.Client.Services;
 using Dice.Client.Modules.Localization;
 using Dice.Client.Modules.Networking;
 using TorneVik.Dice.Common;
-using Dice.Graphics;
 using Dice.Client;
 using RentaFen;
-using Dice.Client.Controllers;
 using Dice.Client.Modules.UI;
 
 public abstract class Toast

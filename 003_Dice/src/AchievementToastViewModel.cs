@@ -9,9 +9,7 @@ using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Localization;
 using Dice.Client.Modules.UI;
 
-using Dice.Client.Controllers;
 using Dice.Client;
-using Dice.Graphics;
 
 public class AchievementToastViewModel : ViewModel
 {

@@ -1,9 +1,7 @@
 using Dice.Client.Modules.Localization;
 using RentaFen;
 using TorneVik.Common;
-using TorneVik.Dice.Commands;
 using TorneVik.Dice.Common;
-using TorneVik.Dice.Common.Commands;
 
 /// <summary>
 /// Sets the name of a player to block and hands it to BlockedManager; registers itself in Views

@@ -3,8 +3,6 @@ using System.Collections;
 
 using Dice.Client;
 using Dice.Client.Modules.Networking;
-using Dice.Common.Lang;
-using Dice.Common.Authentication;
 using TorneVik.Common;
 using TMPro;
 using TorneVik.Client.Services;

@@ -6,7 +6,6 @@ using System.Linq;
 using UnityEngine.UI;
 using TorneVik.Common;
 using TorneVik.Client.Services;
-using Opencoding.Shared;
 using Opencoding.CommandHandlerSystem;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Achievements;

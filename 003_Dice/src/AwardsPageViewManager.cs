@@ -5,9 +5,7 @@ using RentaFen;
 using TorneVik.Dice.Common;
 using System;
 using TorneVik.Common;
-using TorneVik.Core.Model.V6;
 using Dice.Client.Modules.Achievements;
-using TorneVik.Client.Services.Achievements;
 
 /// <summary>
 /// Groups every showable award, including unknown and vanity groups, so callers can fetch one

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Dice.Net.Test;
 using TorneVik.Client.Services;
 using TorneVik.Common;
 

@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using RentaFen;
 using TorneVik.Dice.Common;
-using TorneVik.Dice.Common.CommandModel;
 using TorneVik.Common;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Economy;

@@ -3,9 +3,7 @@ using RentaFen;
 using System;
 using System.Collections.Generic;
 using TorneVik.Common;
-using TorneVik.Dice.Commands;
 using TorneVik.Dice.Common;
-using TorneVik.Dice.Common.Commands;
 
 /// <summary>
 /// Shows the blocked players with a one-letter header string before each run of names sharing an

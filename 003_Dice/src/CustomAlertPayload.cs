@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using RentaFen;
 using System;
-using TorneVik.Common.Match;
 
 public class CustomAlertPayload
 {

@@ -13,14 +13,12 @@ using Dice.Client.Modules.UI;
 using RentaFen;
 
 using Opencoding.CommandHandlerSystem;
-using Opencoding.Shared;
 
 using UnityEngine;
 
 using TorneVik.Client;
 using TorneVik.Client.Services;
 using TorneVik.Common;
-using TorneVik.Common.Client.iOS;
 using TorneVik.Dice.Common;
 
 public class DMSGameBoardViewModel : BaseGameBoardViewModel

@@ -1,7 +1,5 @@
 using Dice.Client;
 using Dice.Client.Modules.DiceMasters;
-using Dice.Client.Modules.DiceMasters.MainScreenBackgroundAnimatorStates;
-using Dice.Client.Modules.Tutorial;
 using UnityEngine;
 using RentaFen;
 using Dice.Client.Modules.Game;

@@ -9,12 +9,10 @@ using TorneVik;
 using TorneVik.Common;
 using TorneVik.Client.Services;
 using TorneVik.Dice.Common;
-using TorneVik.ThirdParty.SimpleJson;
 using Dice.Client;
 using Dice.Client.DiceMasters;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Localization;
-using Dice.Client.Modules.Tutorial;
 using Dice.Common;
 using Dice.Client.Modules.UI;
 

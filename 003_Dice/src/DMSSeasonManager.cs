@@ -3,17 +3,12 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Linq;
-using Dice.Client.MenusUi;
 using System.Collections.Generic;
-using Dice.Client.Modes;
-using TorneVik.AssetBundles;
 using Dice.Client.Modules;
 using TorneVik.Client.Services;
 using TorneVik.Common;
 using Dice.Client.Modules.Networking;
-using Dice.Client.Modules.Networking.Responses;
 using Dice.Client.Modules.Economy;
-using TorneVik.ClassExtensions;
 using TorneVik.Dice.Common;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Linq;
 using Dice.Client;
 using Dice.Client.DiceMasters;
-using Dice.Client.DiceMasters.Modals;
 using RentaFen;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -4,7 +4,6 @@ using TorneVik.Client.Services;
 using TorneVik.Common;
 using TorneVik.Dice.Common;
 using Dice.Client;
-using Dice.Client.DomainEvents;
 using Dice.Client.Modules.Localization;
 using System;
 using System.Collections.Generic;

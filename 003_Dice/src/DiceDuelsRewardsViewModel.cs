@@ -1,7 +1,5 @@
 using System;
-using Common.Rules;
 using Dice.Client;
-using Dice.Client.Modules.Audio;
 using Dice.Client.Modules.Localization;
 using RentaFen;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Dice.Client.Platform;
 using TorneVik.Client.Services;
 using System.IO;
 using Dice.Client.Infrastructure;

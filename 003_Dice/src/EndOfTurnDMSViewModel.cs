@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Dice.Client;
 using Dice.Client.DiceMasters;
 using Dice.Client.Modules.EndOfTurnPromo;
-using Dice.Client.Modules.Facebook;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.DiceMasters;
 using Dice.Client.Modules.Localization;

@@ -2,15 +2,12 @@ using UnityEngine;
 using TorneVik.Client.Services;
 using TorneVik.Common;
 using TorneVik.Dice.Common;
-using Dice.Client.Modules.Shop;
 using Dice.Client.Modules.Localization;
 using Dice.Client;
 using Dice.Client.Modules.EndOfTurnPromo;
-using Dice.Client.Modules.Analytics;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Session;
 using Dice.Client.Modules.UI;
-using Opencoding.CommandHandlers;
 using Opencoding.CommandHandlerSystem;
 /// <summary>
 /// End-of-turn panel whose only action opens the tournament lobby on top of the current view.

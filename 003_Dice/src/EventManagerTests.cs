@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using TorneVik.Common;
 using TorneVik.Common.Presence;
 using Dice.Client;
-using Dice.Client.Modules.Ad;
 using TorneVik.Dice.Common;
-using Dice.Common.Model;
 
 /// <summary>
 /// Logs in, then asks EventManager for rewards and then for events, waiting on each property-change

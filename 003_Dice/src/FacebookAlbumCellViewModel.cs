@@ -3,7 +3,6 @@ using System.Linq;
 using Dice.Client;
 using RentaFen;
 using UnityEngine;
-using TorneVik.Client.Facebook;
 using TorneVik.Common;
 
 /// <summary>

@@ -3,7 +3,6 @@ using UnityEngine;
 using TorneVik.Client.Services;
 using TorneVik.Common;
 using Dice.Client;
-using Dice.Client.Modules.Home;
 using Dice.Client.Modules.Localization;
 using RentaFen;
 

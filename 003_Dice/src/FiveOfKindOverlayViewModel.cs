@@ -5,7 +5,6 @@ using Dice.Client.Modules.Localization;
 using Helpshift;
 using TorneVik.Common;
 
-using Dice.Client.Modules.Analytics;
 using Dice.Client.Modules.Game;
 using Opencoding.CommandHandlerSystem;
 

@@ -8,7 +8,6 @@ using Dice.Client.Modules.UI;
 using TorneVik.Client.Services;
 using TorneVik.Common;
 using TorneVik.Dice.Common;
-using Opencoding.CommandHandlers;
 using Dice.Client.Modules.Localization;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Dice.Client;
 using RentaFen;
-using RentaFen.Traits;
 using UnityEngine;
 using TorneVik.Client.Services;
 using TorneVik.Common;

@@ -1,4 +1,3 @@
-using Common.Fsm;
 using UnityEngine;
 
 /// <summary>

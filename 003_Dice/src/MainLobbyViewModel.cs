@@ -4,12 +4,9 @@ using Dice.Client.Modules.Localization;
 using Facebook.Unity;
 using RentaFen;
 using Opencoding.CommandHandlerSystem;
-using Opencoding.Shared;
 using UnityEngine;
 using TorneVik.Client.Services;
 using TorneVik.Common;
-using TorneVik.Common.Services;
-using TorneVik.Dice.Client.Modules.Friends.Views;
 using EventGameStarted = TorneVik.Client.Services.EventGameStarted;
 
 /// <summary>

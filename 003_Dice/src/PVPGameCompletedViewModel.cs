@@ -8,7 +8,6 @@ using Dice.Client.Modules.Localization;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Networking;
 using Dice.Client.Modules.UI;
-using Dice.Client.Modules.Broadcast;
 using TorneVik.Client.Services;
 
 /// <summary>

@@ -6,7 +6,6 @@ using TorneVik.Client.Services;
 using TorneVik.Dice.Common;
 using Dice.Client;
 using Dice.Client.Modules.Game;
-using Dice.Client.Modules.Debugging;
 using Dice.Client.Modules.Economy;
 using Dice.Client.Modules.Localization;
 using Dice.Client.Modules.UI;

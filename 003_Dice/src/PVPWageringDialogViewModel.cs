@@ -4,9 +4,6 @@ using System;
 using Dice.Common;
 using Dice.Client;
 using Dice.Client.Modules.Localization;
-using TorneVik.Client.RPC.Response;
-using TorneVik.Client.RPC;
-using TorneVik.Client.Modules;
 using TorneVik.Common;
 using TorneVik.Dice.Common;
 

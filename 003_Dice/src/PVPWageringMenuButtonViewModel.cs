@@ -1,7 +1,4 @@
 using UnityEngine;
-using TorneVik.Client.RPC.Response;
-using wb.GameFramework;
-using TorneVik.Client.Modules;
 using Dice.Common;
 using Dice.Client;
 using Dice.Client.Modules.Localization;

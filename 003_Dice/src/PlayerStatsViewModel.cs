@@ -11,16 +11,12 @@ using System;
 using Dice.Client.Modules.Localization;
 using Dice.Client.LocalDtos;
 using Dice.Client.StatsResponseExtensions;
-using TorneVik.Client.Modules;
-using Dice.Client.Modules.Common;
 using Dice.Client.Modules.Game;
 using TorneVik.Common;
-using TorneVik.Common.Messaging;
 
 using RentaFen;
 using UnityEngine;
 using Dice.Client.Modules.Economy;
-using Dice.Client.Modules.Pvp.Wagers;
 using System.Linq.Expressions;
 using TorneVik.Dice.Common;
 

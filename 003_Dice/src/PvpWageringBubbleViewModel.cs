@@ -1,11 +1,6 @@
 using System.Collections;
 using RentaFen;
 using UnityEngine;
-using TorneVik.Core.Environments;
-using TorneVik.Core.ViewModels.Dice;
-using TorneVik.Core.WagerMultiplayer;
-using TorneVik.Framework.Application;
-using TorneVik.Service;
 
 /// <summary>
 /// Chat bubble that hides itself after chatBubbleTime seconds, or sooner on a quick upward swipe.

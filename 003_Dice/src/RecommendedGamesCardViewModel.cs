@@ -6,7 +6,6 @@ using Dice.Client.Modules.Localization;
 using RentaFen;
 using UnityEngine;
 using TorneVik.Common;
-using TorneVik.Common.Services;
 using TorneVik.Dice.Common;
 using DomainEvents = TorneVik.Client.Services.DomainEvents;
 

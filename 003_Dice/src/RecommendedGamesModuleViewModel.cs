@@ -9,11 +9,8 @@ using System.Linq;
 using UnityEngine;
 using TorneVik.Client.Services;
 using TorneVik.Common;
-using TorneVik.Dice.Client.Common;
 using TorneVik.Dice.Common;
-using TorneVik.Common.Services;
 using System.IO;
-using TorneVik.Dice.Client.Modules.Friends.Views;
 using EventGameStarted = TorneVik.Client.Services.EventGameStarted;
 using DomainEvents = TorneVik.Client.Services.DomainEvents;
 

@@ -11,7 +11,6 @@ using TorneVik.Client.Services;
 using TorneVik.Common;
 using TorneVik.Common.PrizeBoxes;
 using TorneVik.Dice.Common;
-using XmasChallenge;
 
 
 public class RecurringChallengeGiftCompleteViewModel : PVPGameCompletedViewModel

@@ -1,15 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Dice.Client.Modules;
-using Dice.Client.Modules.Audio;
-using Dice.Client.Modules.Challenge;
-using Dice.Client.Modules.Challenge.MobileOnly;
 using Dice.Client.Modules.Economy;
 using Dice.Client.Modules.Game;
-using Dice.Client.Modules.Leanplum;
 using Dice.Client.Modules.Localization;
-using Dice.Client.Modules.Persistence;
-using Dice.Client.Modules.Timer;
 using Dice.Client.Modules.UI;
 using RentaFen;
 using Opencoding.CommandHandlerSystem;

@@ -1,9 +1,7 @@
 using UnityEngine;
 using RentaFen;
-using Dice.Client.Modules.Audio;
 using TorneVik.Common;
 using Dice.Client.Modules;
-using Dice.Client.Modules.Challenge.MobileOnly;
 using TorneVik.Client.Services;
 
 /// <summary>

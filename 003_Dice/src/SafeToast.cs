@@ -1,5 +1,4 @@
 using Dice.Client.Modules.Localization;
-using Dice.Common.Reporting;
 using TorneVik.Common;
 using TorneVik.Dice.Common;
 

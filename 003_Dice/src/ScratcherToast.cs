@@ -1,6 +1,4 @@
 using TorneVik.Common;
-using TorneVik.Dice.Common.Models;
-using TorneVik.DigitalCurrency;
 
 public class ScratcherToast : Toast
 {

@@ -5,7 +5,6 @@ using TorneVik.Common;
 using System.Collections;
 using System.Collections.Generic;
 using RentaFen;
-using Mojo.Utilities;
 using System.Linq;
 using TorneVik.Client.Services;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Dice.Client.Modules.Analytics;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Localization;
 using Dice.Client.Modules.UI;

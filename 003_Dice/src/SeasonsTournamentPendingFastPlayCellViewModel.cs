@@ -3,7 +3,6 @@ using RentaFen;
 using Dice.Client.Modules.Localization;
 using UnityEngine;
 using Dice.Client;
-using MojoExtensions;
 
 /// <summary>
 /// Pending fast play cell

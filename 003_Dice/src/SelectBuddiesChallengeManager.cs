@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Dice.Client;
-using Dice.Client.Modules.Commodities;
 using Dice.Client.Modules.Networking;
 using RentaFen;
 using Opencoding.CommandHandlerSystem;

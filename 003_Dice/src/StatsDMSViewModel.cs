@@ -2,7 +2,6 @@ using Dice.Client;
 using RentaFen;
 using Dice.Client.Modules.Localization;
 using TorneVik.Client.Services;
-using Dice.Common.Evtetor;
 using Dice.Client.Modules.Assets;
 using Opencoding.CommandHandlerSystem;
 using Dice.Client.LocalDtos;

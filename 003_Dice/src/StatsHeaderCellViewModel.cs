@@ -1,7 +1,6 @@
 using System;
 using Dice.Client;
 using RentaFen;
-using Dice.Common.Evtetor;
 using Dice.Client.Modules.Assets;
 using Opencoding.CommandHandlerSystem;
 using Dice.Client.LocalDtos;

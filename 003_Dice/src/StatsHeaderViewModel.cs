@@ -7,7 +7,6 @@ using Dice.Client.Modules.Localization;
 using System.Collections;
 using RentaFen;
 using TorneVik.Client.Services;
-using TorneVik.Client.Services.Networking;
 using Dice.Client.Modules.Networking;
 
 /// <summary>

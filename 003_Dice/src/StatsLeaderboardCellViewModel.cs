@@ -5,7 +5,6 @@ using TorneVik.Common;
 using RentaFen;
 using Dice.Client;
 using Dice.Client.Modules.Localization;
-using TorneVik.Common.Network.DataTransfer;
 using Dice.Client.Modules.Game;
 
 /// <summary>

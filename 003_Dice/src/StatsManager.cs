@@ -5,7 +5,6 @@ using Dice.Client;
 using Dice.Client.LocalDtos;
 using UnityEngine;
 using UnityEngine.UI;
-using TorneVik.Client.Navigation;
 using TorneVik.Client.Services;
 using TorneVik.Common;
 using Dice.Client.Modules.Networking;

@@ -2,7 +2,6 @@ using System;
 using Dice.Client;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Localization;
-using Dice.Client.Modules.Profile;
 using RentaFen;
 using UnityEngine;
 using TorneVik.Client.Services;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using Dice.Client.Data;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -8,7 +8,6 @@ using Dice.Client;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Localization;
 using Dice.Client.Modules.Networking;
-using Dice.Common.Modules.Serialization;
 using Dice.Client.Modules.UI;
 
 public class Tournament

@@ -3,7 +3,6 @@ using Dice.Client.Modules;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Localization;
 using Dice.Client.Modules.UI;
-using Dice.Client.Modules.UI.Popups;
 using System;
 using UnityEngine;
 using TorneVik.Client.Services;

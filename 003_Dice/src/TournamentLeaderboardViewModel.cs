@@ -1,4 +1,3 @@
-using Dice.Client.Entity;
 using Dice.Client.Modules.UI;
 using Dice.Client.Modules.Localization;
 using TorneVik.Common;
@@ -6,7 +5,6 @@ using Dice.Client.Modules.Networking;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Dice.Client.Utils;
 using RentaFen;
 using TorneVik.Client.Services;
 using UnityEngine;

@@ -9,7 +9,6 @@ using TorneVik.Dice.Common.TreeClimb;
 
 using Dice.Client;
 using Dice.Client.Modules.DownloadableContent;
-using Dice.Client.Modules.Store;
 using Dice.Client.Modules.Localization;
 
 /// <summary>

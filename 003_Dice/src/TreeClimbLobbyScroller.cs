@@ -3,12 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Dice.Client;
-using Dice.Client.Event_Arguments;
 using Dice.Client.Modules.DownloadableContent;
 using UnityEngine;
 using TorneVik.Client.Services;
 using TorneVik.Common;
-using TorneVik.Common.Logging;
 
 public class TreeClimbLobbyScroller : LobbyScroller<TreeClimbLobbyViewModel, TreeClimbLobbyCellViewModel, TreeClimbLobbyCellModel>
 {

@@ -1,7 +1,5 @@
 using Dice.Client;
-using Dice.Client.Modules.Dailies;
 using Dice.Client.Modules.Localization;
-using Dice.Common.Util;
 using RentaFen;
 using System;
 using System.Collections;

@@ -4,18 +4,14 @@ using System.IO;
 using System;
 using Dice.Client;
 using Dice.Client.Modules.Networking;
-using Dice.Client.Modules.TextContent;
 using Dice.Client.Modules.Localization;
 using TorneVik.Client.Services;
 using TorneVik.Common;
-using Dice.Types.MessageObjects.Facebook;
 using System.Linq;
 using TorneVik.Dice.Common;
-using Opencoding.CommandHandlers;
 using UnityEngine;
 using Dice.Client.Modules.DownloadableContent;
 using Dice.Client.Modules.Economy;
-using TorneVik.Client.Services.Localization;
 
 [RegisteredSingleton]
 public partial class VanityItemManager : PropertyNotifyingMonoBehaviour

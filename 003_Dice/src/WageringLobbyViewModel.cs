@@ -1,4 +1,3 @@
-using Dice.Client.Modules.Ftue;
 using Dice.Client.Modules.Game;
 using RentaFen;
 using Opencoding.CommandHandlerSystem;

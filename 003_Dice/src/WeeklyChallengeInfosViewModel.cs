@@ -1,17 +1,11 @@
 using System;
 using Opencoding.CommandHandlerSystem;
-using Opencoding.EventHandlerSystem;
-using Dice.Fields;
 using UnityEngine;
 using UnityEngine.UI;
 using Dice.Client;
 using TorneVik.Common;
-using TorneVik.Common.Services;
-using TorneVik.Common.Requests;
-using Dice.Client.Networking;
 using TorneVik.Client.Services;
 using RentaFen;
-using Dice.Client.Images;
 using Dice.Client.Modules.Economy;
 using Dice.Client.Modules.Localization;
 using TorneVik.Common.RecurringChallenges;

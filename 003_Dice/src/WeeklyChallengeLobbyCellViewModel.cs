@@ -1,14 +1,9 @@
 using System;
 using Opencoding.CommandHandlerSystem;
-using Opencoding.EventHandlerSystem;
-using Dice.Fields;
 using UnityEngine;
 using UnityEngine.UI;
 using Dice.Client;
 using TorneVik.Common;
-using TorneVik.Common.Services;
-using TorneVik.Common.Requests;
-using Dice.Client.Networking;
 using TorneVik.Client.Services;
 using RentaFen;
 using TorneVik.Dice.Common;

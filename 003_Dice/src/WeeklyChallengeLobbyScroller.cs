@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TorneVik.Client.MojoScript;
 using TorneVik.Common;
-using TorneVik.Common.Logging;
 using UnityEngine;
 
 public class WeeklyChallengeLobbyScroller : LobbyScroller<WeeklyChallengeLobbyViewModel, WeeklyChallengeLobbyCellViewModel, WeeklyChallengeLobbyCellModel>

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Dice.Client;
-using Dice.Client.Device;
 using Dice.Client.Modules;
 using Dice.Client.Modules.Localization;
 using RentaFen;
@@ -12,9 +11,7 @@ using UnityEngine;
 using TorneVik.Client.Services;
 using TorneVik.Common;
 using TorneVik.Common.RecurringChallenges;
-using TorneVik.Common.RecurringChallenges.Dto;
 using TorneVik.Dice.Common;
-using TorneVik.Shared.Event;
 
 public class WeeklyChallengeLobbyViewModel : ScrollableLobbyViewModel<WeeklyChallengeLobbyCellModel>
 {

@@ -3,7 +3,6 @@ using RentaFen;
 using UnityEngine;
 using TorneVik.Common;
 using TorneVik.Common.RecurringChallenges;
-using TorneVik.Common.RecurringChallenges.Dto;
 using TorneVik.Dice.Common;
 
 public class WeeklyChallengeMilestonePrizeContentModel

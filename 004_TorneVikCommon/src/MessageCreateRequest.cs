@@ -1,5 +1,4 @@
 using ProtoBuf;
-using TorneVik.Common.Friends;
 
 namespace TorneVik.Common
 {

@@ -1,6 +1,5 @@
 using System;
 using ProtoBuf;
-using TorneVik.Server.Domain;
 
 namespace TorneVik.Common
 {

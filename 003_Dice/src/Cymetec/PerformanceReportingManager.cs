@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using TorneVik.Tracking;
 
 namespace Cymetec
 {

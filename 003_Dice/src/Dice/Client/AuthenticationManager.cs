@@ -9,7 +9,6 @@ using Cymetec;
 using TorneVik.Common;
 
 using TorneVik.Client.Services;
-using TorneVik.Client.Services.Paths;
 using Dice.Client.Modules.Networking;
 
 namespace Dice.Client

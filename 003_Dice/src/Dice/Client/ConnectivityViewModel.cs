@@ -1,6 +1,5 @@
 using System;
 using TorneVik.Client.Services;
-using TorneVik.Client.Services.Requests;
 using RentaFen;
 
 namespace Dice.Client

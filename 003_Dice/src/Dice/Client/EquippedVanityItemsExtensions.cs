@@ -1,6 +1,4 @@
 using TorneVik.Common;
-using Dice.Client.Modules.Inventory;
-using Dice.Client.Modules.VanityItem;
 
 namespace Dice.Client
 {

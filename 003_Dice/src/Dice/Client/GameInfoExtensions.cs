@@ -1,14 +1,9 @@
 using System;
 using TorneVik.Common;
-using TorneVik.Common.Extensions;
-using TorneVik.Common.Transfer;
 using TorneVik.Dice.Common;
 using Dice.Client.Modules.Localization;
-using Dice.Client.Modules.PvP.Game;
 using TorneVik.Common.Presence;
 using TorneVik.Client.Services;
-using TorneVik.Client.Services.Interface;
-using TorneVik.Dice.Client.Services;
 
 namespace Dice.Client
 {

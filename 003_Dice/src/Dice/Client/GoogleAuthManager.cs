@@ -7,8 +7,6 @@ using TorneVik.Client.Services;
 using TorneVik.Client.Services.Utility;
 using TorneVik.Common;
 
-using TorneVik.Common.CommandHandlers;
-using TorneVik.Common.Networking;
 
 namespace Dice.Client
 {

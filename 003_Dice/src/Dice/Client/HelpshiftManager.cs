@@ -7,7 +7,6 @@ using Helpshift;
 using Cymetec;
 using Dice.Client.Modules.UI;
 using Dice.Client.Modules.Localization;
-using WorkflowEngine;
 
 namespace Dice.Client {
     public static class HelpshiftManager {

@@ -4,7 +4,6 @@ using System.IO;
 using Dice.Client.Modules.Localization;
 using Dice.Client.Modules.Networking;
 using Dice.Client.Modules.UI;
-using Dice.Client.Storefront;
 using Opencoding.CommandHandlerSystem;
 using ProtoBuf;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Common.Rules;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Localization;
 using Dice.Client.Modules.Networking;

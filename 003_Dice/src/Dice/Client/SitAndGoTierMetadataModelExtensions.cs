@@ -1,4 +1,3 @@
-using Dice.Client.Shared.Modules.Commodities.Components;
 using TorneVik.Common;
 
 namespace Dice.Client {

@@ -1,6 +1,5 @@
 using Dice.Client.DiceMasters;
 using Dice.Client.Services;
-using Dice.Client.Views.DiceMasters.Main;
 using UnityEngine;
 using TorneVik.Common;
 using TorneVik.Dice.Common;

@@ -1,7 +1,6 @@
 using System.Collections;
 using Dice.Client.Modules.Game;
 using UnityEngine;
-using TorneVik.Client.Common;
 using TorneVik.Client.Services;
 using TorneVik.Common;
 using TorneVik.Dice.Common;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using TorneVik.Client.Common;
 using TorneVik.Client.Services;
 using TorneVik.Common;
 

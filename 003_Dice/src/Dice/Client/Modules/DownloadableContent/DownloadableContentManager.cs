@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using TorneVik.Client.Common;
 using TorneVik.Client.Services;
 using TorneVik.Common;
 

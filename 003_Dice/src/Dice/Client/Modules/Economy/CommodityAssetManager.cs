@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Dice.Client.Modules.DownloadableContent;
 using UnityEngine;
 using TorneVik.Common;
-using TorneVik.Common.Utils;
 
 namespace Dice.Client.Modules.Economy
 {

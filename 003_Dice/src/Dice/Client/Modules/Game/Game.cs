@@ -4,18 +4,11 @@ namespace Dice.Client.Modules.Game
     using System.ComponentModel;
     using System.Text;
     using Dice.Client.Modules.Localization;
-    using Dice.Client.Modules.Game.PopupManagement;
     using TorneVik.Common;
-    using TorneVik.Common.Services.Leanplum;
-    using TorneVik.Dice.Client.Services;
     using TorneVik.Dice.Common;
     using Dice.Client;
     using TorneVik.Client.Services;
-    using TorneVik.Client.Services.Interface;
-    using TorneVik.Common.CSharpExtensions;
-    using TorneVik.Common.Extensions;
     using UnityEngine;
-    using TorneVik.Common.PlayerItems.VanityItems;
 
     /// <summary>
     /// Represents everything the client needs to know about a dice game

@@ -8,7 +8,6 @@ using TorneVik.Common;
 using TorneVik.Client.Services;
 using TorneVik.Dice.Common;
 using Dice.Client.Modules.Localization;
-using Dice.Client.Modules.IAP;
 using Dice.Client.Modules.Networking;
 using Dice.Client.Modules.UI;
 using TorneVik.Client;
