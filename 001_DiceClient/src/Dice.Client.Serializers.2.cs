@@ -565,22 +565,22 @@ namespace Dice.Client {
             global::ProtoBuf.ProtoWriter.WriteInt32(value3, dest);
             global::TorneVik.Common.AggregationMethod aggregationMethod = value.AggregationMethod;
             global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, dest);
-            // AggregationMethod is mapped to fixed wire numbers: Sum 0, Average 1, Minimum 2,
-            // Maximum 3. The read switch must use the same numbers.
+            // AggregationMethod is mapped to fixed wire numbers: Add 0, Min 1, Max 2,
+            // Set 3. The read switch must use the same numbers.
             switch (aggregationMethod) {
-                case global::TorneVik.Common.AggregationMethod.Sum: {
+                case global::TorneVik.Common.AggregationMethod.Add: {
                     global::ProtoBuf.ProtoWriter.WriteInt32(0, dest);
                     break;
                 }
-                case global::TorneVik.Common.AggregationMethod.Average: {
+                case global::TorneVik.Common.AggregationMethod.Min: {
                     global::ProtoBuf.ProtoWriter.WriteInt32(1, dest);
                     break;
                 }
-                case global::TorneVik.Common.AggregationMethod.Minimum: {
+                case global::TorneVik.Common.AggregationMethod.Max: {
                     global::ProtoBuf.ProtoWriter.WriteInt32(2, dest);
                     break;
                 }
-                case global::TorneVik.Common.AggregationMethod.Maximum: {
+                case global::TorneVik.Common.AggregationMethod.Set: {
                     global::ProtoBuf.ProtoWriter.WriteInt32(3, dest);
                     break;
                 }
@@ -591,23 +591,23 @@ namespace Dice.Client {
             }
             global::TorneVik.Common.Condition condition = value.Condition;
             global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.Variant, dest);
-            // Condition is mapped to fixed wire numbers: None 0, OnlyWins 1, OnlyDraws 2,
-            // OnlyLoses 3. This same table appears in the standalone Condition Write and Read, so
+            // Condition is mapped to fixed wire numbers: GameOver 0, GameComplete 1, Win 2,
+            // TurnOver 3. This same table appears in the standalone Condition Write and Read, so
             // all four places have to change together.
             switch (condition) {
-                case global::TorneVik.Common.Condition.None: {
+                case global::TorneVik.Common.Condition.GameOver: {
                     global::ProtoBuf.ProtoWriter.WriteInt32(0, dest);
                     break;
                 }
-                case global::TorneVik.Common.Condition.OnlyWins: {
+                case global::TorneVik.Common.Condition.GameComplete: {
                     global::ProtoBuf.ProtoWriter.WriteInt32(1, dest);
                     break;
                 }
-                case global::TorneVik.Common.Condition.OnlyDraws: {
+                case global::TorneVik.Common.Condition.Win: {
                     global::ProtoBuf.ProtoWriter.WriteInt32(2, dest);
                     break;
                 }
-                case global::TorneVik.Common.Condition.OnlyLoses: {
+                case global::TorneVik.Common.Condition.TurnOver: {
                     global::ProtoBuf.ProtoWriter.WriteInt32(3, dest);
                     break;
                 }
@@ -652,19 +652,19 @@ namespace Dice.Client {
                     // An unknown aggregation number throws instead of quietly falling back to Sum.
                     switch (value2) {
                         case 0: {
-                            aggregationMethod = global::TorneVik.Common.AggregationMethod.Sum;
+                            aggregationMethod = global::TorneVik.Common.AggregationMethod.Add;
                             break;
                         }
                         case 1: {
-                            aggregationMethod = global::TorneVik.Common.AggregationMethod.Average;
+                            aggregationMethod = global::TorneVik.Common.AggregationMethod.Min;
                             break;
                         }
                         case 2: {
-                            aggregationMethod = global::TorneVik.Common.AggregationMethod.Minimum;
+                            aggregationMethod = global::TorneVik.Common.AggregationMethod.Max;
                             break;
                         }
                         case 3: {
-                            aggregationMethod = global::TorneVik.Common.AggregationMethod.Maximum;
+                            aggregationMethod = global::TorneVik.Common.AggregationMethod.Set;
                             break;
                         }
                         default: {
@@ -681,19 +681,19 @@ namespace Dice.Client {
                     value2 = reader.ReadInt32();
                     switch (value2) {
                         case 0: {
-                            condition = global::TorneVik.Common.Condition.None;
+                            condition = global::TorneVik.Common.Condition.GameOver;
                             break;
                         }
                         case 1: {
-                            condition = global::TorneVik.Common.Condition.OnlyWins;
+                            condition = global::TorneVik.Common.Condition.GameComplete;
                             break;
                         }
                         case 2: {
-                            condition = global::TorneVik.Common.Condition.OnlyDraws;
+                            condition = global::TorneVik.Common.Condition.Win;
                             break;
                         }
                         case 3: {
-                            condition = global::TorneVik.Common.Condition.OnlyLoses;
+                            condition = global::TorneVik.Common.Condition.TurnOver;
                             break;
                         }
                         default: {
@@ -723,19 +723,19 @@ namespace Dice.Client {
         private static void Write(global::TorneVik.Common.Condition value, global::ProtoBuf.ProtoWriter dest) {
             global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
             switch (value) {
-                case global::TorneVik.Common.Condition.None: {
+                case global::TorneVik.Common.Condition.GameOver: {
                     global::ProtoBuf.ProtoWriter.WriteInt32(0, dest);
                     break;
                 }
-                case global::TorneVik.Common.Condition.OnlyWins: {
+                case global::TorneVik.Common.Condition.GameComplete: {
                     global::ProtoBuf.ProtoWriter.WriteInt32(1, dest);
                     break;
                 }
-                case global::TorneVik.Common.Condition.OnlyDraws: {
+                case global::TorneVik.Common.Condition.Win: {
                     global::ProtoBuf.ProtoWriter.WriteInt32(2, dest);
                     break;
                 }
-                case global::TorneVik.Common.Condition.OnlyLoses: {
+                case global::TorneVik.Common.Condition.TurnOver: {
                     global::ProtoBuf.ProtoWriter.WriteInt32(3, dest);
                     break;
                 }
@@ -754,19 +754,19 @@ namespace Dice.Client {
             int num = source.ReadInt32();
             switch (num) {
                 case 0: {
-                    result = global::TorneVik.Common.Condition.None;
+                    result = global::TorneVik.Common.Condition.GameOver;
                     break;
                 }
                 case 1: {
-                    result = global::TorneVik.Common.Condition.OnlyWins;
+                    result = global::TorneVik.Common.Condition.GameComplete;
                     break;
                 }
                 case 2: {
-                    result = global::TorneVik.Common.Condition.OnlyDraws;
+                    result = global::TorneVik.Common.Condition.Win;
                     break;
                 }
                 case 3: {
-                    result = global::TorneVik.Common.Condition.OnlyLoses;
+                    result = global::TorneVik.Common.Condition.TurnOver;
                     break;
                 }
                 default: {

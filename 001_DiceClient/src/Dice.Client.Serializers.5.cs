@@ -1,45 +1,45 @@
 namespace Dice.Client {
   public sealed partial class Serializers : ProtoBuf.Meta.TypeModel {
     /// <summary>
-    /// No types are registered, so GetKeyImpl below always returns -1 for every type.
+    /// Filled by the static constructor with every type that has a Write and Read pair here.
     /// </summary>
     static readonly global::System.Collections.Generic.Dictionary<global::System.Type, int> knownTypes = new global::System.Collections.Generic.Dictionary<global::System.Type, int> {
     };
     /// <summary>
-    /// The key is always written, even Score (wire 0), because a map entry must carry both key and
+    /// The key is always written, even FirstTurnPlayed (wire 0), because a map entry must carry both key and
     /// value; the count is always written too, including zero.
     /// </summary>
-    static void Write(global::System.Collections.Generic.KeyValuePair<global::PushPromptTrigger, int> input, ProtoBuf.ProtoWriter dest) {
-      global::PushPromptTrigger value0=input.Key;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, dest);
+    static void Write(global::System.Collections.Generic.KeyValuePair<global::Dice.Client.PushPromptTrigger, int> input, ProtoBuf.ProtoWriter dest) {
+      global::Dice.Client.PushPromptTrigger value0=input.Key;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
       // Enum members are mapped to fixed wire numbers rather than cast, so reordering or
       // renumbering PushPromptTrigger in code does not change the format; an unmapped value throws
       // instead of writing a number the reader would reject.
       switch(value0) {
-        case global::PushPromptTrigger.Score: ProtoBuf.ProtoWriter.WriteInt32(0, dest); break;
-        case global::PushPromptTrigger.Win: ProtoBuf.ProtoWriter.WriteInt32(1, dest); break;
-        case global::PushPromptTrigger.Theming: ProtoBuf.ProtoWriter.WriteInt32(2, dest); break;
+        case global::Dice.Client.PushPromptTrigger.FirstTurnPlayed: ProtoBuf.ProtoWriter.WriteInt32(0, dest); break;
+        case global::Dice.Client.PushPromptTrigger.FirstGameCompleted: ProtoBuf.ProtoWriter.WriteInt32(1, dest); break;
+        case global::Dice.Client.PushPromptTrigger.AfterPurchase: ProtoBuf.ProtoWriter.WriteInt32(2, dest); break;
         default: ProtoBuf.ProtoWriter.ThrowEnumException(dest, value0); break;
       }
       int value=input.Value;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, dest);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest);
       ProtoBuf.ProtoWriter.WriteInt32(value, dest);
     }
-    static global::System.Collections.Generic.KeyValuePair<global::PushPromptTrigger, int> Read(global::System.Collections.Generic.KeyValuePair<global::PushPromptTrigger, int> input, ProtoBuf.ProtoReader source) {
-      global::PushPromptTrigger value0=input.Key;
+    static global::System.Collections.Generic.KeyValuePair<global::Dice.Client.PushPromptTrigger, int> Read(global::System.Collections.Generic.KeyValuePair<global::Dice.Client.PushPromptTrigger, int> input, ProtoBuf.ProtoReader source) {
+      global::Dice.Client.PushPromptTrigger value0=input.Key;
       int value=input.Value;
       // The reverse map accepts only 0, 1 and 2; any other number throws, so a newer sender adding
       // a trigger breaks reading of that pair instead of producing an undefined enum value.
       int fieldNumber;while((fieldNumber=source.ReadFieldHeader())>0) switch(fieldNumber) { case 1: { int wireValue=source.ReadInt32(); switch(wireValue) {
-        case 0: value0=global::PushPromptTrigger.Score; break;
-        case 1: value0=global::PushPromptTrigger.Win; break;
-        case 2: value0=global::PushPromptTrigger.Theming; break;
-        default: source.ThrowEnumException(typeof(global::PushPromptTrigger), wireValue); break;
+        case 0: value0=global::Dice.Client.PushPromptTrigger.FirstTurnPlayed; break;
+        case 1: value0=global::Dice.Client.PushPromptTrigger.FirstGameCompleted; break;
+        case 2: value0=global::Dice.Client.PushPromptTrigger.AfterPurchase; break;
+        default: source.ThrowEnumException(typeof(global::Dice.Client.PushPromptTrigger), wireValue); break;
       } break; }
         case 2: { value=source.ReadInt32(); break; }
         // Unknown field numbers are skipped so pairs from a sender with extra fields still read.
         default: source.SkipField(); break; }
-      input=new global::System.Collections.Generic.KeyValuePair<global::PushPromptTrigger, int>(value0, value);
+      input=new global::System.Collections.Generic.KeyValuePair<global::Dice.Client.PushPromptTrigger, int>(value0, value);
       return input;
     }
     static void Write(global::System.Collections.Generic.KeyValuePair<string, global::TorneVik.Dice.Common.DiceCommodityDto> input, ProtoBuf.ProtoWriter dest) {
@@ -94,7 +94,7 @@ namespace Dice.Client {
     }
     static void Write(global::System.Collections.Generic.KeyValuePair<int, global::System.Collections.Generic.List<global::TorneVik.Dice.Common.Roll>> input, ProtoBuf.ProtoWriter dest) {
       int value0=input.Key;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, dest);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
       ProtoBuf.ProtoWriter.WriteInt32(value0, dest);
       global::System.Collections.Generic.List<global::TorneVik.Dice.Common.Roll> list1=input.Value;
       // A null list writes no field 2 at all, and an empty list writes the same nothing, so the
@@ -121,15 +121,15 @@ namespace Dice.Client {
       int value0=input.UserId;
       // Zero user id, rank and score are left off the wire, so the reader sees a missing field and
       // keeps whatever the target instance already held (zero for a fresh one).
-      if(value0!=0) { ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, dest); ProtoBuf.ProtoWriter.WriteInt32(value0, dest); }
+      if(value0!=0) { ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest); ProtoBuf.ProtoWriter.WriteInt32(value0, dest); }
       long value1=input.Rank;
-      if(value1!=(long)0) { ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, dest); ProtoBuf.ProtoWriter.WriteInt64(value1, dest); }
+      if(value1!=(long)0) { ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest); ProtoBuf.ProtoWriter.WriteInt64(value1, dest); }
       // DisplayRank is nullable, so it is written whenever it has a value, including zero; only
       // null is omitted, which lets the reader tell "no display rank" apart from zero.
       long? value2=input.DisplayRank;
-      if(value2!=null) { long value=value2.GetValueOrDefault(); ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Varint, dest); ProtoBuf.ProtoWriter.WriteInt64(value, dest); }
+      if(value2!=null) { long value=value2.GetValueOrDefault(); ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Variant, dest); ProtoBuf.ProtoWriter.WriteInt64(value, dest); }
       long value3=input.Score;
-      if(value3!=(long)0) { ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Varint, dest); ProtoBuf.ProtoWriter.WriteInt64(value3, dest); }
+      if(value3!=(long)0) { ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Variant, dest); ProtoBuf.ProtoWriter.WriteInt64(value3, dest); }
       global::TorneVik.Dice.Common.DiceUserInfo value4=input.Player;
       if(value4!=null){
         ProtoBuf.ProtoWriter.WriteFieldHeader( 5, ProtoBuf.WireType.String, dest);{
@@ -206,7 +206,7 @@ namespace Dice.Client {
     }
     static void Write(global::System.Collections.Generic.KeyValuePair<global::TorneVik.Common.AchievementType, global::System.Collections.Generic.List<global::TorneVik.Common.AchievementWithProgress>> input, ProtoBuf.ProtoWriter dest) {
       global::TorneVik.Common.AchievementType value0=input.Key;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, dest);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
       // Unlike PushPromptTrigger, AchievementType goes out as its raw underlying integer, so its
       // numeric values are part of the wire format and must stay stable.
       ProtoBuf.ProtoWriter.WriteInt32((int)value0, dest);
@@ -226,13 +226,13 @@ namespace Dice.Client {
       return input;
     }
     protected override int GetKeyImpl(global::System.Type type) {
-      // -1 signals to the type model that the type has no key here.
+      // Other contract types are keyed on the runtime route; -1 signals a type with no key here.
       int key; if(knownTypes.TryGetValue(type, out key)) return key;
-      return -1;
+      return RuntimeKey(type);
     }
     /// <summary>
     /// DateTime kind is not written, so a DateTime read back does not keep its Local or Utc kind.
     /// </summary>
-    protected internal override bool SerializeDateTimeKind() => false;
+    protected override bool SerializeDateTimeKind() => false;
   }
 }

@@ -95,29 +95,29 @@ namespace Dice.Client
             if (obj.GetType() != typeof(AchievementProgressDto))
                 TypeModel.ThrowUnexpectedSubtype(typeof(AchievementProgressDto), obj.GetType());
             int id1 = obj.Id;
-            ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+            ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
             ProtoWriter.WriteInt32(id1, writer);
             long metricProgress = obj.MetricProgress;
-            ProtoWriter.WriteFieldHeader(2, WireType.Varint, writer);
+            ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);
             ProtoWriter.WriteInt64(metricProgress, writer);
             AchievementStatus status1 = obj.Status;
-            ProtoWriter.WriteFieldHeader(3, WireType.Varint, writer);
+            ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);
             // Only the four listed statuses can be written; any other value throws, so a new
             // AchievementStatus member needs a case here and in every matching Read.
             switch (status1)
             {
-                case AchievementStatus.NotStarted:
+                case AchievementStatus.Incomplete:
                     ProtoWriter.WriteInt32(0, writer);
                     break;
-                case AchievementStatus.InProgress:
+                case AchievementStatus.ReadyForCompletion:
                     ProtoWriter.WriteInt32(1, writer);
                     break;
-                case AchievementStatus.Unlocked:
+                case AchievementStatus.Complete:
                     ProtoWriter.WriteInt32(2, writer);
                     break;
-                case AchievementStatus.Claimed:
-                    // Claimed is sent as 15, not 3, so the wire numbers are not the enum's
-                    // declaration order. Read maps 15 back to Claimed, and both sides must keep
+                case AchievementStatus.ClientMarkedReadyForCompletion:
+                    // ClientMarkedReadyForCompletion is sent as 15, not 3, so the wire numbers are not the enum's
+                    // declaration order. Read maps 15 back to it, and both sides must keep
                     // the same table or stored data will not round-trip.
                     ProtoWriter.WriteInt32(15, writer);
                     break;
@@ -166,16 +166,16 @@ namespace Dice.Client
                         switch (statusValue)
                         {
                             case 0:
-                                status = AchievementStatus.NotStarted;
+                                status = AchievementStatus.Incomplete;
                                 break;
                             case 1:
-                                status = AchievementStatus.InProgress;
+                                status = AchievementStatus.ReadyForCompletion;
                                 break;
                             case 2:
-                                status = AchievementStatus.Unlocked;
+                                status = AchievementStatus.Complete;
                                 break;
                             case 15:
-                                status = AchievementStatus.Claimed;
+                                status = AchievementStatus.ClientMarkedReadyForCompletion;
                                 break;
                             default:
                                 reader.ThrowEnumException(typeof(AchievementStatus), statusValue);
@@ -327,7 +327,7 @@ namespace Dice.Client
                 ProtoWriter.EndSubItem(token, writer);
             }
             bool isSuccess = obj.IsSuccess;
-            ProtoWriter.WriteFieldHeader(2, WireType.Varint, writer);
+            ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);
             ProtoWriter.WriteBoolean(isSuccess, writer);
             string trace = obj.Trace;
             if (trace != null)
@@ -478,21 +478,21 @@ namespace Dice.Client
             if (quantity.HasValue)
             {
                 int num = quantity.GetValueOrDefault();
-                ProtoWriter.WriteFieldHeader(2, WireType.Varint, writer);
+                ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);
                 ProtoWriter.WriteInt32(num, writer);
             }
             // ItemType is always written, even when it is the default, so the receiver never falls
             // back to its own default for field 4.
             CommodityItemType itemType = obj.ItemType;
-            ProtoWriter.WriteFieldHeader(4, WireType.Varint, writer);
-            // Only HighDieIndexer (0) and Theme (2) are accepted; wire value 1 is not mapped and
+            ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);
+            // Only Inventory (0) and Giftable (2) are accepted; wire value 1 is not mapped and
             // throws on read, as does any other CommodityItemType on write.
             switch (itemType)
             {
-                case CommodityItemType.HighDieIndexer:
+                case CommodityItemType.Inventory:
                     ProtoWriter.WriteInt32(0, writer);
                     break;
-                case CommodityItemType.Theme:
+                case CommodityItemType.Giftable:
                     ProtoWriter.WriteInt32(2, writer);
                     break;
                 default:
@@ -534,10 +534,10 @@ namespace Dice.Client
                         switch (itemTypeValue)
                         {
                             case 0:
-                                itemType = CommodityItemType.HighDieIndexer;
+                                itemType = CommodityItemType.Inventory;
                                 break;
                             case 2:
-                                itemType = CommodityItemType.Theme;
+                                itemType = CommodityItemType.Giftable;
                                 break;
                             default:
                                 reader.ThrowEnumException(typeof(CommodityItemType), itemTypeValue);
@@ -559,17 +559,17 @@ namespace Dice.Client
 
         /// <summary>
         /// Reward types start at 1, so the enum default value has no wire mapping and throws here
-        /// if it is not COMMODITY or THEME.
+        /// if it is not Star or Commodity.
         /// </summary>
         private static void Write(AchievementRewardType obj, ProtoWriter writer)
         {
-            ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+            ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
             switch (obj)
             {
-                case AchievementRewardType.COMMODITY:
+                case AchievementRewardType.Star:
                     ProtoWriter.WriteInt32(1, writer);
                     break;
-                case AchievementRewardType.THEME:
+                case AchievementRewardType.Commodity:
                     ProtoWriter.WriteInt32(2, writer);
                     break;
                 default:
@@ -587,10 +587,10 @@ namespace Dice.Client
             switch (number)
             {
                 case 1:
-                    result = AchievementRewardType.COMMODITY;
+                    result = AchievementRewardType.Star;
                     break;
                 case 2:
-                    result = AchievementRewardType.THEME;
+                    result = AchievementRewardType.Commodity;
                     break;
                 default:
                     source.ThrowEnumException(typeof(AchievementRewardType), number);
@@ -605,7 +605,7 @@ namespace Dice.Client
         /// </summary>
         private static void Write(AchievementScope obj, ProtoWriter writer)
         {
-            ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+            ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
             ProtoWriter.WriteInt32((int)obj, writer);
         }
 
@@ -617,19 +617,19 @@ namespace Dice.Client
 
         private static void Write(AchievementStatus obj, ProtoWriter writer)
         {
-            ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+            ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
             switch (obj)
             {
-                case AchievementStatus.NotStarted:
+                case AchievementStatus.Incomplete:
                     ProtoWriter.WriteInt32(0, writer);
                     break;
-                case AchievementStatus.InProgress:
+                case AchievementStatus.ReadyForCompletion:
                     ProtoWriter.WriteInt32(1, writer);
                     break;
-                case AchievementStatus.Unlocked:
+                case AchievementStatus.Complete:
                     ProtoWriter.WriteInt32(2, writer);
                     break;
-                case AchievementStatus.Claimed:
+                case AchievementStatus.ClientMarkedReadyForCompletion:
                     ProtoWriter.WriteInt32(15, writer);
                     break;
                 default:
@@ -645,16 +645,16 @@ namespace Dice.Client
             switch (number)
             {
                 case 0:
-                    result = AchievementStatus.NotStarted;
+                    result = AchievementStatus.Incomplete;
                     break;
                 case 1:
-                    result = AchievementStatus.InProgress;
+                    result = AchievementStatus.ReadyForCompletion;
                     break;
                 case 2:
-                    result = AchievementStatus.Unlocked;
+                    result = AchievementStatus.Complete;
                     break;
                 case 15:
-                    result = AchievementStatus.Claimed;
+                    result = AchievementStatus.ClientMarkedReadyForCompletion;
                     break;
                 default:
                     source.ThrowEnumException(typeof(AchievementStatus), number);
@@ -665,7 +665,7 @@ namespace Dice.Client
 
         private static void Write(AchievementTrackingMethod obj, ProtoWriter writer)
         {
-            ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+            ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
             ProtoWriter.WriteInt32((int)obj, writer);
         }
 
@@ -680,7 +680,7 @@ namespace Dice.Client
 
         private static void Write(AchievementType obj, ProtoWriter writer)
         {
-            ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+            ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
             ProtoWriter.WriteInt32((int)obj, writer);
         }
 

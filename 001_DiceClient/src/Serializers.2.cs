@@ -74,10 +74,10 @@ namespace Dice.Client
                         switch (tmp29)
                         {
                             case (int)0:
-                                tmp30 = global::TorneVik.Common.AchievementIncrementMode.Single;
+                                tmp30 = global::TorneVik.Common.AchievementIncrementMode.Increment;
                                 break;
                             case (int)1:
-                                tmp30 = global::TorneVik.Common.AchievementIncrementMode.Bulk;
+                                tmp30 = global::TorneVik.Common.AchievementIncrementMode.Set;
                                 break;
                             default:
                                 source.ThrowEnumException(typeof(global::TorneVik.Common.AchievementIncrementMode), tmp29);
@@ -194,7 +194,7 @@ namespace Dice.Client
                 {
                     // For field 1 as a varint, the header is (1 << 3) | 0 = 0x08. Id 5 is sent as
                     // 08 05, and a negative id takes 10 bytes for its value.
-                    ProtoWriter.WriteFieldHeader(1, WireType.Varint, ser);
+                    ProtoWriter.WriteFieldHeader(1, WireType.Variant, ser);
                     ProtoWriter.WriteInt32((int)tmp, ser);
                 }
             }
@@ -223,7 +223,7 @@ namespace Dice.Client
                             SubItemToken token1 = ProtoReader.StartSubItem(source);
                             // HasSubValue stops at the end of the packed block's length, so the
                             // read never runs into the next field.
-                            while (ProtoReader.HasSubValue(WireType.Varint, source))
+                            while (ProtoReader.HasSubValue(WireType.Variant, source))
                                 tmp0.Add(source.ReadInt32());
                             ProtoReader.EndSubItem(token1, source);
                         }
@@ -262,7 +262,7 @@ namespace Dice.Client
         {
             if (obj.GetType() != typeof(global::TorneVik.Common.AchievementDto)) ThrowUnexpectedSubtype(typeof(global::TorneVik.Common.AchievementDto), obj.GetType());
             // Id is written even when it is 0. Id 0 costs 2 bytes: header 0x08, then value 0x00.
-            ProtoWriter.WriteFieldHeader(1, WireType.Varint, ser);
+            ProtoWriter.WriteFieldHeader(1, WireType.Variant, ser);
             ProtoWriter.WriteInt32(obj.Id, ser);
             // A null Title is omitted, so on read the property keeps whatever the new instance
             // defaults to. An empty string is still written, as a header plus a zero length.
@@ -276,22 +276,22 @@ namespace Dice.Client
                 ProtoWriter.WriteFieldHeader(3, WireType.String, ser);
                 ProtoWriter.WriteString(obj.Description, ser);
             }
-            ProtoWriter.WriteFieldHeader(4, WireType.Varint, ser);
+            ProtoWriter.WriteFieldHeader(4, WireType.Variant, ser);
             ProtoWriter.WriteInt32((int)obj.Type, ser);
-            ProtoWriter.WriteFieldHeader(5, WireType.Varint, ser);
+            ProtoWriter.WriteFieldHeader(5, WireType.Variant, ser);
             ProtoWriter.WriteInt32((int)obj.Scope, ser);
-            ProtoWriter.WriteFieldHeader(6, WireType.Varint, ser);
+            ProtoWriter.WriteFieldHeader(6, WireType.Variant, ser);
             ProtoWriter.WriteInt32((int)obj.TrackingMethod, ser);
             // The header is written before the switch, so an undefined IncrementMode throws after
             // the header is already in the buffer. The caller should discard the output on that
             // exception.
-            ProtoWriter.WriteFieldHeader(7, WireType.Varint, ser);
+            ProtoWriter.WriteFieldHeader(7, WireType.Variant, ser);
             switch (obj.IncrementMode)
             {
-                case global::TorneVik.Common.AchievementIncrementMode.Single:
+                case global::TorneVik.Common.AchievementIncrementMode.Increment:
                     ProtoWriter.WriteInt32((int)0, ser);
                     break;
-                case global::TorneVik.Common.AchievementIncrementMode.Bulk:
+                case global::TorneVik.Common.AchievementIncrementMode.Set:
                     ProtoWriter.WriteInt32((int)1, ser);
                     break;
                 default:
@@ -303,12 +303,12 @@ namespace Dice.Client
                 ProtoWriter.WriteFieldHeader(8, WireType.String, ser);
                 ProtoWriter.WriteString(obj.Metric, ser);
             }
-            ProtoWriter.WriteFieldHeader(9, WireType.Varint, ser);
+            ProtoWriter.WriteFieldHeader(9, WireType.Variant, ser);
             ProtoWriter.WriteInt32(obj.MetricQuantity, ser);
-            ProtoWriter.WriteFieldHeader(10, WireType.Varint, ser);
+            ProtoWriter.WriteFieldHeader(10, WireType.Variant, ser);
             // A bool is a varint of 0 or 1.
             ProtoWriter.WriteBoolean(obj.ShowProgress, ser);
-            ProtoWriter.WriteFieldHeader(11, WireType.Varint, ser);
+            ProtoWriter.WriteFieldHeader(11, WireType.Variant, ser);
             ProtoWriter.WriteInt32(obj.Order, ser);
             // This is written only when the nullable holds a value. The cast unwraps it for the
             // DateTime helper, which writes a length-delimited sub-message, hence WireType.String.
@@ -321,7 +321,7 @@ namespace Dice.Client
             // null.
             if (obj.DailyAchievementSequence != null)
             {
-                ProtoWriter.WriteFieldHeader(13, WireType.Varint, ser);
+                ProtoWriter.WriteFieldHeader(13, WireType.Variant, ser);
                 ProtoWriter.WriteInt32((int)obj.DailyAchievementSequence, ser);
             }
             if (obj.AchievementRewards != null)
@@ -352,11 +352,11 @@ namespace Dice.Client
                 ProtoWriter.WriteFieldHeader(17, WireType.String, ser);
                 ProtoBuf.BclHelpers.WriteDateTime((System.DateTime)obj.EndDate, ser);
             }
-            ProtoWriter.WriteFieldHeader(18, WireType.Varint, ser);
+            ProtoWriter.WriteFieldHeader(18, WireType.Variant, ser);
             ProtoWriter.WriteInt32(obj.TimeStamp, ser);
             // The header for field 19 is (19 << 3) | 0 = 152. That is above 127, so the header
             // takes two bytes: 98 01.
-            ProtoWriter.WriteFieldHeader(19, WireType.Varint, ser);
+            ProtoWriter.WriteFieldHeader(19, WireType.Variant, ser);
             ProtoWriter.WriteBoolean(obj.IsShowable, ser);
         }
 
@@ -413,10 +413,10 @@ namespace Dice.Client
                         switch (tmp29)
                         {
                             case (int)0:
-                                tmp30 = global::TorneVik.Common.AchievementIncrementMode.Single;
+                                tmp30 = global::TorneVik.Common.AchievementIncrementMode.Increment;
                                 break;
                             case (int)1:
-                                tmp30 = global::TorneVik.Common.AchievementIncrementMode.Bulk;
+                                tmp30 = global::TorneVik.Common.AchievementIncrementMode.Set;
                                 break;
                             default:
                                 source.ThrowEnumException(typeof(global::TorneVik.Common.AchievementIncrementMode), tmp29);

@@ -184,14 +184,14 @@ namespace Dice.Client {
       return value;
     }
     /// <summary>
-    /// Writes the enum under field 1 with explicit wire values: Absolute=0, Delta=1. Any other
+    /// Writes the enum under field 1 with explicit wire values: Increment=0, Set=1. Any other
     /// value, such as a cast integer, throws instead of being sent.
     /// </summary>
     private static void Write(TorneVik.Common.AchievementIncrementMode value, ProtoBuf.ProtoWriter writer) {
       ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
       switch (value) {
-        case TorneVik.Common.AchievementIncrementMode.Absolute: ProtoBuf.ProtoWriter.WriteInt32((int)0, writer); break;
-        case TorneVik.Common.AchievementIncrementMode.Delta: ProtoBuf.ProtoWriter.WriteInt32((int)1, writer); break;
+        case TorneVik.Common.AchievementIncrementMode.Increment: ProtoBuf.ProtoWriter.WriteInt32((int)0, writer); break;
+        case TorneVik.Common.AchievementIncrementMode.Set: ProtoBuf.ProtoWriter.WriteInt32((int)1, writer); break;
         default: ProtoBuf.ProtoWriter.ThrowEnumException(writer, (object)value); break;
       }
     }
@@ -206,8 +206,8 @@ namespace Dice.Client {
       TorneVik.Common.AchievementIncrementMode result = default(TorneVik.Common.AchievementIncrementMode);
       int wireValue = reader.ReadInt32();
       switch (wireValue) {
-        case (int)0: result = TorneVik.Common.AchievementIncrementMode.Absolute; break;
-        case (int)1: result = TorneVik.Common.AchievementIncrementMode.Delta; break;
+        case (int)0: result = TorneVik.Common.AchievementIncrementMode.Increment; break;
+        case (int)1: result = TorneVik.Common.AchievementIncrementMode.Set; break;
         default: reader.ThrowEnumException(typeof(TorneVik.Common.AchievementIncrementMode), wireValue); break;
       }
       return result;

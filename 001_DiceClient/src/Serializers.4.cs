@@ -22,7 +22,7 @@ namespace Dice.Client
         private static void Write(global::TorneVik.Common.AggregationMethod value, ProtoWriter writer)
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
-            if (value == global::TorneVik.Common.AggregationMethod.Unknown)
+            if (value == global::TorneVik.Common.AggregationMethod.Add)
             {
                 ProtoBuf.ProtoWriter.WriteInt32(0, writer);
             }
@@ -34,7 +34,7 @@ namespace Dice.Client
             {
                 ProtoBuf.ProtoWriter.WriteInt32(2, writer);
             }
-            else if (value == global::TorneVik.Common.AggregationMethod.Sum)
+            else if (value == global::TorneVik.Common.AggregationMethod.Set)
             {
                 ProtoBuf.ProtoWriter.WriteInt32(3, writer);
             }
@@ -46,10 +46,10 @@ namespace Dice.Client
             int number = reader.ReadInt32();
             switch (number)
             {
-                case 0: val = global::TorneVik.Common.AggregationMethod.Unknown; break;
+                case 0: val = global::TorneVik.Common.AggregationMethod.Add; break;
                 case 1: val = global::TorneVik.Common.AggregationMethod.Min; break;
                 case 2: val = global::TorneVik.Common.AggregationMethod.Max; break;
-                case 3: val = global::TorneVik.Common.AggregationMethod.Sum; break;
+                case 3: val = global::TorneVik.Common.AggregationMethod.Set; break;
                 // ThrowEnumException throws, so val is only returned for numbers 0 to 3. A newer
                 // sender's unknown number fails the whole read rather than falling back to
                 // Unknown.
@@ -225,20 +225,20 @@ namespace Dice.Client
                 ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.Variant, writer);
                 ProtoBuf.ProtoWriter.WriteInt32((int)Level, writer);
             }
-            // PlayerType is always written, even for the default Human, which goes out as 0. Every
-            // serialized UserInfo therefore carries field 7. A value outside Human, AI and Cora
+            // PlayerType is always written, even for the default Player, which goes out as 0. Every
+            // serialized UserInfo therefore carries field 7. A value outside Player, Bot and Whiztleberry
             // aborts the whole UserInfo write.
             global::TorneVik.Common.PlayerType PlayerType = (global::TorneVik.Common.PlayerType)value.PlayerType;
             ProtoBuf.ProtoWriter.WriteFieldHeader(7, ProtoBuf.WireType.Variant, writer);
-            if (PlayerType == global::TorneVik.Common.PlayerType.Human)
+            if (PlayerType == global::TorneVik.Common.PlayerType.Player)
             {
                 ProtoBuf.ProtoWriter.WriteInt32(0, writer);
             }
-            else if (PlayerType == global::TorneVik.Common.PlayerType.AI)
+            else if (PlayerType == global::TorneVik.Common.PlayerType.Bot)
             {
                 ProtoBuf.ProtoWriter.WriteInt32(1, writer);
             }
-            else if (PlayerType == global::TorneVik.Common.PlayerType.Cora)
+            else if (PlayerType == global::TorneVik.Common.PlayerType.Whiztleberry)
             {
                 ProtoBuf.ProtoWriter.WriteInt32(2, writer);
             }
@@ -337,9 +337,9 @@ namespace Dice.Client
                         int number = reader.ReadInt32();
                         switch (number)
                         {
-                            case 0: PlayerType = global::TorneVik.Common.PlayerType.Human; break;
-                            case 1: PlayerType = global::TorneVik.Common.PlayerType.AI; break;
-                            case 2: PlayerType = global::TorneVik.Common.PlayerType.Cora; break;
+                            case 0: PlayerType = global::TorneVik.Common.PlayerType.Player; break;
+                            case 1: PlayerType = global::TorneVik.Common.PlayerType.Bot; break;
+                            case 2: PlayerType = global::TorneVik.Common.PlayerType.Whiztleberry; break;
                             default: reader.ThrowEnumException(typeof(global::TorneVik.Common.PlayerType), number); break;
                         }
                         value.PlayerType = PlayerType;

@@ -47,13 +47,13 @@ namespace Dice.Client
           case 1:
             // The object is created lazily on its first field, and NoteObject registers it with
             // the reader at once so reference tracking sees it before it is filled.
-            if(instance == null) { instance = new global::TorneVik.Common.ServerDataChanged(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if(instance == null) { instance = global::System.Activator.CreateInstance<global::TorneVik.Common.ServerDataChanged>(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             var __ru_UserId = reader.ReadInt32();
             instance.UserId = __ru_UserId;
 
             break;
           case 2:
-            if(instance == null) { instance = new global::TorneVik.Common.ServerDataChanged(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if(instance == null) { instance = global::System.Activator.CreateInstance<global::TorneVik.Common.ServerDataChanged>(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             var __ru_Type = reader.ReadString();
             // A missing or null string never overwrites a value the object already holds, such as
             // a constructor default.
@@ -61,13 +61,13 @@ namespace Dice.Client
 
             break;
           default:
-            if(instance == null) { instance = new global::TorneVik.Common.ServerDataChanged(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if(instance == null) { instance = global::System.Activator.CreateInstance<global::TorneVik.Common.ServerDataChanged>(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             reader.SkipField();
             break;
         }
       // An empty message with no fields still yields a new default object, so callers never get
       // null back.
-      if(instance == null) { instance = new global::TorneVik.Common.ServerDataChanged(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+      if(instance == null) { instance = global::System.Activator.CreateInstance<global::TorneVik.Common.ServerDataChanged>(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
       return instance;
     }
     /// <summary>
@@ -106,29 +106,29 @@ namespace Dice.Client
         switch (num)
         {
           case 1:
-            if(instance == null) { instance = new global::TorneVik.Common.ServerEvent(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if(instance == null) { instance = global::System.Activator.CreateInstance<global::TorneVik.Common.ServerEvent>(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             var __ru_UserId = reader.ReadInt32();
             instance.UserId = __ru_UserId;
 
             break;
           case 2:
-            if(instance == null) { instance = new global::TorneVik.Common.ServerEvent(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if(instance == null) { instance = global::System.Activator.CreateInstance<global::TorneVik.Common.ServerEvent>(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             var __ru_Type = reader.ReadString();
             if(__ru_Type != null) instance.Type = __ru_Type;
 
             break;
           case 3:
-            if(instance == null) { instance = new global::TorneVik.Common.ServerEvent(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if(instance == null) { instance = global::System.Activator.CreateInstance<global::TorneVik.Common.ServerEvent>(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             var __ru_Base64Data = reader.ReadString();
             if(__ru_Base64Data != null) instance.Base64Data = __ru_Base64Data;
 
             break;
           default:
-            if(instance == null) { instance = new global::TorneVik.Common.ServerEvent(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if(instance == null) { instance = global::System.Activator.CreateInstance<global::TorneVik.Common.ServerEvent>(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             reader.SkipField();
             break;
         }
-      if(instance == null) { instance = new global::TorneVik.Common.ServerEvent(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+      if(instance == null) { instance = global::System.Activator.CreateInstance<global::TorneVik.Common.ServerEvent>(); global::ProtoBuf.ProtoReader.NoteObject(instance, reader); }
       return instance;
     }
     /// <summary>
@@ -511,12 +511,12 @@ namespace Dice.Client
 
       var _IncrementMode = values.IncrementMode;
       global::ProtoBuf.ProtoWriter.WriteFieldHeader(7, global::ProtoBuf.WireType.Variant, writer);
-      // IncrementMode is mapped to fixed wire values, Replace to 0 and Add to 1, so renumbering
+      // IncrementMode is mapped to fixed wire values, Increment to 0 and Set to 1, so renumbering
       // the enum does not change the format; any other value throws.
       switch (_IncrementMode)
       {
-        case AchievementIncrementMode.Replace: global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer); break;
-        case AchievementIncrementMode.Add: global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer); break;
+        case AchievementIncrementMode.Increment: global::ProtoBuf.ProtoWriter.WriteInt32((int)0, writer); break;
+        case AchievementIncrementMode.Set: global::ProtoBuf.ProtoWriter.WriteInt32((int)1, writer); break;
         default: global::ProtoBuf.ProtoWriter.ThrowEnumException(writer, _IncrementMode); break;
       }
 

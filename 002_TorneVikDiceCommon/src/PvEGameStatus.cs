@@ -18,6 +18,8 @@ namespace TorneVik.Dice.Common
         [ProtoBuf.ProtoEnum]
         Tied = 5,
         [ProtoBuf.ProtoEnum]
+        Resigned = 6,
+        [ProtoBuf.ProtoEnum]
         Lost = 9
     }
 }

@@ -6,13 +6,12 @@ namespace TorneVik.Dice.Common
     /// <summary>
     /// A named step inside a tier with its prize.
     /// </summary>
-    [ProtoContract]
-	public class RankedPlayLevelModel
+	public partial class RankedPlayLevelModel
 	{
-        [ProtoMember(1)]
+        [ProtoMember(2)]
         public string Name { get; set; }
 
-        [ProtoMember(2)]
+        [ProtoMember(3)]
         public CommodityAndQuantityModel Prize { get; set; }
     }
 }

@@ -6,7 +6,7 @@ namespace TorneVik.Dice.Common {
     /// Holds only the threshold reward, a single protobuf field.
     /// </summary>
     [ProtoContract]
-    public class RankedPlayLevelModel {
+    public partial class RankedPlayLevelModel {
         [ProtoMember(1)]
         public TorneVik.Dice.Common.RankedPlayThresholdReward ThresholdRewards {
             get;

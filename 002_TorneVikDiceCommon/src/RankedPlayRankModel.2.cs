@@ -6,16 +6,15 @@ namespace TorneVik.Dice.Common
     /// <summary>
     /// Position is tier, then level within that tier, then points.
     /// </summary>
-    [ProtoContract]
-    public class RankedPlayRankModel
+    public partial class RankedPlayRankModel
     {
-        [ProtoMember(1)]
+        [ProtoMember(3)]
         public int TierNumber { get; set; }
 
-        [ProtoMember(2)]
+        [ProtoMember(4)]
         public int LevelNumber { get; set; }
 
-        [ProtoMember(3)]
+        [ProtoMember(5)]
         public int Points { get; set; }
     }
 }

@@ -3,7 +3,7 @@ using System;
 
 namespace TorneVik.Dice.Common {
     [ProtoContract]
-    public class RankedPlayRankModel {
+    public partial class RankedPlayRankModel {
         [ProtoMember(1)]
         public Int32 Wins {
             get;

@@ -5,13 +5,12 @@ namespace TorneVik.Dice.Common
     /// <summary>
     /// Season-wide aggregates shown alongside a player's own stats.
     /// </summary>
-    [ProtoContract]
-	public class RankedPlaySeasonCommunityStatsModel
+	public partial class RankedPlaySeasonCommunityStatsModel
 	{
-        [ProtoMember(1)]
+        [ProtoMember(3)]
         public int WinLossRatio { get; set; }
 
-        [ProtoMember(2)]
+        [ProtoMember(4)]
         public int AverageScore { get; set; }
     }
 }

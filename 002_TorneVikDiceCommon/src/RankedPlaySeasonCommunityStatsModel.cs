@@ -6,7 +6,7 @@ namespace TorneVik.Dice.Common {
     /// Season-wide aggregate counts, held in Int32.
     /// </summary>
     [ProtoContract]
-    public class RankedPlaySeasonCommunityStatsModel {
+    public partial class RankedPlaySeasonCommunityStatsModel {
         [ProtoMember(1)]
         public Int32 TotalMatchesPlayed {
             get;

@@ -4,34 +4,27 @@ using TorneVik.Common;
 
 namespace TorneVik.Dice.Common
 {
-    [ProtoContract]
-	public class RankedPlaySeasonMetadataModel
+	public partial class RankedPlaySeasonMetadataModel
     {
-        [ProtoMember(1)]
-        public string Name { get; set; }
-
-        [ProtoMember(2)]
-        public RankedPlayTierModel[] Tiers { get; set; }
-
-        [ProtoMember(3)]
+        [ProtoMember(11)]
         public RankedPlayThresholdReward[] ThresholdRewards { get; set; }
 
         /// <summary>
         /// Stored as UTC as the names say; compare against UTC times only.
         /// </summary>
-        [ProtoMember(4)]
+        [ProtoMember(12)]
         public DateTime StartDateUtc { get; set; }
 
-        [ProtoMember(5)]
+        [ProtoMember(13)]
         public DateTime EndDateUtc { get; set; }
 
         /// <summary>
         /// Arrays indexed by player count; both must cover every count a game allows.
         /// </summary>
-        [ProtoMember(6)]
+        [ProtoMember(14)]
         public int[] HandicapPointsPerPlayerCount { get; set; }
 
-        [ProtoMember(7)]
+        [ProtoMember(15)]
         public int[] ScorePointsPerPlayerCount { get; set; }
     }
 }

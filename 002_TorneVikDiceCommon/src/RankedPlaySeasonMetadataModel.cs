@@ -9,7 +9,7 @@ namespace TorneVik.Dice.Common {
     /// key.
     /// </summary>
     [ProtoContract]
-    public class RankedPlaySeasonMetadataModel : IPublishable {
+    public partial class RankedPlaySeasonMetadataModel : IPublishable {
         [ProtoMember(1)]
         public String Name {
             get;

@@ -3,6 +3,6 @@
 /// </summary>
 public class AchievementGroupMetadata
 {
-    public TorneVik.Common.AchievementGroup AchievementGroup { get; set; }
+    public global::AchievementGroup AchievementGroup { get; set; }
     public int GroupSortOrder { get; set; }
 }

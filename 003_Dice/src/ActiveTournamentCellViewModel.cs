@@ -1,5 +1,4 @@
 using RentaFen;
-using Dice.Client.Services;
 using TorneVik.Common;
 using Dice.Client.Modules.Localization;
 

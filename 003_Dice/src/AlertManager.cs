@@ -152,7 +152,7 @@ public class AlertManager : PropertyNotifyingMonoBehaviour
         evt.Message = "message3";
 
         //Force Invite Alert Dialog
-        evt.CustomData = new CustomAlertPayload(CustomAlertPayload.AlertType.FORCE_INVITE, new Dictionary<string, object>
+        evt.CustomData = new CustomAlertPayload(CustomAlertPayload.AlertType.GiftForfeit, new Dictionary<string, object>
         {
             { "IsGiftGameForfeit", true },
             { "IsGiftGameRecipientPlayer", true }

@@ -56,7 +56,7 @@ public class AlertViewModel : RentaFen.ViewModel
     
     protected virtual bool EventIsForMe(AlertForVMEvent evt)
     {
-        return (evt.CustomData == null || evt.CustomData.Type == CustomAlertType.Default) &&
+        return (evt.CustomData == null || evt.CustomData.Type == CustomAlertPayload.AlertType.Default) &&
             evt.UseBigDialog == _isBigDialog;
     }
 

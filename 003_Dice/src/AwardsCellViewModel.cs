@@ -93,7 +93,7 @@ public class AwardsCellViewModel : ViewModel
     public bool Claimable
     {
         // NotStarted counts as claimable, as well as Ready.
-        get { return Achievement != null && (Achievement.Status == AchievementStatus.Ready || Achievement.Status == AchievementStatus.NotStarted) && !_hasClaimed; }
+        get { return Achievement != null && (Achievement.Status == AchievementStatus.ReadyForCompletion || Achievement.Status == AchievementStatus.Incomplete) && !_hasClaimed; }
     }
 
     public Sprite AchievementImage
@@ -104,7 +104,7 @@ public class AwardsCellViewModel : ViewModel
             {
                 // Recomputed on every read while a group exists; otherwise the last image is kept
                 // unless Achievement is null.
-                _achievementImage = CommonServiceFactory.GetService<StaticImages>().AchievementImageSprite(_group, Achievement.Status == AchievementStatus.Claimed, Achievement.Scope);
+                _achievementImage = CommonServiceFactory.GetService<StaticImages>().AchievementImageSprite(_group, Achievement.Status == AchievementStatus.ClientMarkedReadyForCompletion, Achievement.Scope);
             }
             else if (Achievement == null)
             {
@@ -120,7 +120,7 @@ public class AwardsCellViewModel : ViewModel
         {
             if (Achievement != null)
             {
-                if (ShowProgress && Achievement.Status != AchievementStatus.Claimed)
+                if (ShowProgress && Achievement.Status != AchievementStatus.ClientMarkedReadyForCompletion)
                 {
                     string progressString = string.Format("({0}/{1})", Achievement.MetricProgress, Achievement.MetricQuantity);
                     // Used only when the colour database has no entry for this key.
@@ -159,13 +159,13 @@ public class AwardsCellViewModel : ViewModel
         get { return Achievement != null ? Achievement.MetricQuantity : 0; }
     }
 
-    public bool ShowProgress { get { return Achievement != null && Achievement.Status != AchievementStatus.Claimed && Achievement.ShowProgress; } }
+    public bool ShowProgress { get { return Achievement != null && Achievement.Status != AchievementStatus.ClientMarkedReadyForCompletion && Achievement.ShowProgress; } }
     public float AchievementProgress
     {
         get
         {
             // A MetricQuantity of 0 gives Infinity or NaN from float division, not an exception.
-            return Achievement != null && Achievement.ShowProgress && Achievement.Status != AchievementStatus.Claimed ?
+            return Achievement != null && Achievement.ShowProgress && Achievement.Status != AchievementStatus.ClientMarkedReadyForCompletion ?
                 (float)Achievement.MetricProgress / Achievement.MetricQuantity :
                 0;
         }

@@ -153,7 +153,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
         {
             foreach (AchievementWithProgress achievement in LevelAwards)
             {
-                if (achievement.Status == AchievementStatus.Available)
+                if (achievement.Status == AchievementStatus.Incomplete)
                 {
                     return achievement;
                 }
@@ -185,7 +185,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
         get
         {
             AwardsFilterBuilder filter = new AwardsFilterBuilder();
-            return filter.SetType(AchievementType.Meta).Filter(_cache);
+            return filter.SetType(AchievementType.MetaAchievement).Filter(_cache);
         }
     }
     /// <summary>
@@ -302,7 +302,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
             AchievementWithProgress current = null;
             foreach (AchievementWithProgress achievement in LevelAwards)
             {
-                if (achievement.Status != AchievementStatus.Available)
+                if (achievement.Status != AchievementStatus.Incomplete)
                 {
                     current = achievement;
                 }
@@ -334,7 +334,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
         List<AchievementWithProgress> activeGoals = null;
         Dictionary<string, AchievementWithProgress> achievementLookupTable = null;
 
-        CommonServiceFactory.GetService<BackgroundWork>().ScheduleBackgroundWork(() =>
+        CommonServiceFactory.GetService<Cymetec.BackgroundWork>().ScheduleBackgroundWork(() =>
         {
             achievementLookupTable = new Dictionary<string, AchievementWithProgress>();
             var allAwardsInProgress = AllAwardsInProgress;
@@ -350,7 +350,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
                 // levels are shown elsewhere.
                 switch (award.Type)
                 {
-                    case AchievementType.Goals:
+                    case AchievementType.Goal:
                         break;
                     case AchievementType.Level:
                         break;
@@ -427,7 +427,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
         {
             // Keyed by metric without prefix, so at most one goal per metric is shown.
             Dictionary<string, AchievementWithProgress> goalTable = new Dictionary<string, AchievementWithProgress>();
-            AwardsFilterBuilder goalExistence = new AwardsFilterBuilder().SetType(AchievementType.Goals).SetAchievement(new AchievementWithProgress());
+            AwardsFilterBuilder goalExistence = new AwardsFilterBuilder().SetType(AchievementType.Goal).SetAchievement(new AchievementWithProgress());
 
             //If there are no goals, return an empty list
             if (goalExistence.Filter(_cache).Count == 0)
@@ -435,21 +435,21 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
                 return new List<AchievementWithProgress>();
             }
 
-            AwardsFilterBuilder filter = new AwardsFilterBuilder().SetScope(AchievementScope.Daily).SetStatus(AchievementStatus.Available).SetType(AchievementType.Goals);
+            AwardsFilterBuilder filter = new AwardsFilterBuilder().SetScope(AchievementScope.Daily).SetStatus(AchievementStatus.Incomplete).SetType(AchievementType.Goal);
             var goals = filter.Filter(_cache);
             goals.Sort(CompareTo);
 
             //Check if any Daily Goals are active.
             foreach (AchievementWithProgress goal in goals)
             {
-                if (goal.Status == AchievementStatus.Available && (!goal.ValidTo.HasValue || goal.ValidTo < TorneVik.Client.Services.NetworkService.ApproximateServerTime))
+                if (goal.Status == AchievementStatus.Incomplete && (!goal.ValidTo.HasValue || goal.ValidTo < TorneVik.Client.Services.NetworkService.ApproximateServerTime))
                 {
                     goalTable.Add(GetMetricWithoutPrefix(goal.Metric), goal);
                 }
             }
 
             //Get Career Goals
-            var careerGoalsFilter = goalExistence.SetScope(AchievementScope.Career).SetStatus(AchievementStatus.Available);
+            var careerGoalsFilter = goalExistence.SetScope(AchievementScope.Default).SetStatus(AchievementStatus.Incomplete);
             var careerGoals = careerGoalsFilter.Filter(_cache);
             careerGoals.Sort(CompareTo);
 
@@ -528,12 +528,12 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
             return 0;
         }
 
-        if (x.Type == AchievementType.Goals)
+        if (x.Type == AchievementType.Goal)
         {
             return -1;
         }
 
-        if (y.Type == AchievementType.Goals)
+        if (y.Type == AchievementType.Goal)
         {
             return 1;
         }
@@ -575,17 +575,17 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
             return 0;
         }
 
-        if (x.Status == AchievementStatus.Claimed)
+        if (x.Status == AchievementStatus.ClientMarkedReadyForCompletion)
         {
             return -1;
         }
         
-        if(x.Status == AchievementStatus.Completed && y.Status != AchievementStatus.Claimed)
+        if(x.Status == AchievementStatus.Complete && y.Status != AchievementStatus.ClientMarkedReadyForCompletion)
         {
             return -1;
         }
 
-        if (x.Status == AchievementStatus.Available && y.Status != AchievementStatus.Claimed && y.Status != AchievementStatus.Completed)
+        if (x.Status == AchievementStatus.Incomplete && y.Status != AchievementStatus.ClientMarkedReadyForCompletion && y.Status != AchievementStatus.Complete)
         {
             return -1;
         }
@@ -733,7 +733,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
         int count = 0;
         foreach(AchievementWithProgress achievement in this.ShowableAwards)
         {
-            if(achievement.Status == AchievementStatus.Completed)
+            if(achievement.Status == AchievementStatus.Complete)
             {
                 count++;
             }
@@ -754,7 +754,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
         achievement.MetricProgress = progressQuantity;
         bool complete = achievement.MetricProgress >= achievement.MetricQuantity;
         if (complete)
-            achievement.Status = achievement.Type != AchievementType.Goals ? AchievementStatus.Completed : AchievementStatus.Completed;
+            achievement.Status = achievement.Type != AchievementType.Goal ? AchievementStatus.Complete : AchievementStatus.Complete;
         return complete;
     }
 
@@ -785,9 +785,9 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
                 // keep stars in sync until we refactor how these items are displayed
                 CommonServiceFactory.GetService<Dice.Client.Modules.Economy.InventoryManager>().ForceUpdate();
 
-                AwardsFilterBuilder filter = new AwardsFilterBuilder().SetType(AchievementType.Goals);
+                AwardsFilterBuilder filter = new AwardsFilterBuilder().SetType(AchievementType.Goal);
 
-                List<AchievementWithProgress> completedGoals = filter.SetStatus(AchievementStatus.Completed).Filter(_cache);
+                List<AchievementWithProgress> completedGoals = filter.SetStatus(AchievementStatus.Complete).Filter(_cache);
 
                 // The goals that were Completed are read from the old cache before it is replaced,
                 // so they can be matched against the fresh reply below.
@@ -808,9 +808,9 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
                                 ? currentAchievementWithProgress
                                 : null;
 
-                        if (completedAchievementWithProgress != null && completedAchievementWithProgress.Status == AchievementStatus.Available)
+                        if (completedAchievementWithProgress != null && completedAchievementWithProgress.Status == AchievementStatus.Incomplete)
                         {
-                            completedAchievementWithProgress.Status = AchievementStatus.Claimed;
+                            completedAchievementWithProgress.Status = AchievementStatus.ClientMarkedReadyForCompletion;
                         }
                     }
 
@@ -820,7 +820,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
                 // list itself; on a level-up the follow-up recording does that work instead.
                 bool containsGoalsAlreadyRewarded = true;
                 filter = new AwardsFilterBuilder();
-                completedLevels = filter.SetStatus(AchievementStatus.Completed).SetType(AchievementType.Level).Filter(_cache);
+                completedLevels = filter.SetStatus(AchievementStatus.Complete).SetType(AchievementType.Level).Filter(_cache);
                 if (!completedLevels.IsNullOrEmpty())
                 {
                     levelUp = true;
@@ -830,7 +830,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
                 // Show Taunts
                 filter = new AwardsFilterBuilder();
 
-                List<AchievementWithProgress> completedAchievementsToSend = filter.SetStatus(AchievementStatus.Completed).Filter(_cache);
+                List<AchievementWithProgress> completedAchievementsToSend = filter.SetStatus(AchievementStatus.Complete).Filter(_cache);
                 for (int i = 0; i < completedAchievementsToSend.Count; i++)
                 {
                     if (CommonServiceFactory.GetService<VanityItemManager>().IsVanityItemAwardingAchievement(completedAchievementsToSend[i]))
@@ -942,7 +942,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
     /// </summary>
     private void ComputeLevelAsync(Action onComplete)
     {
-        CommonServiceFactory.GetService<BackgroundWork>().ScheduleBackgroundWork(() => { ComputeLevel(); }, () =>
+        CommonServiceFactory.GetService<Cymetec.BackgroundWork>().ScheduleBackgroundWork(() => { ComputeLevel(); }, () =>
         {
             if (onComplete != null)
             {
@@ -977,7 +977,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
                         AwardsFilterBuilder builder = new AwardsFilterBuilder();
                         // Levels already Completed in the loaded data are announced and recorded
                         // the same way as a fresh level-up.
-                        var awardsReady = builder.SetStatus(AchievementStatus.Completed).SetType(AchievementType.Level).Filter(_cache);
+                        var awardsReady = builder.SetStatus(AchievementStatus.Complete).SetType(AchievementType.Level).Filter(_cache);
                         if (!awardsReady.IsNullOrEmpty())
                         {
                             LeveledUpProcess(awardsReady);
@@ -997,7 +997,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
             if (response.Error == null && response.Data.Achievements != null)
             {
                 var allAwards = response.Data.Achievements;
-                CommonServiceFactory.GetService<BackgroundWork>().ScheduleBackgroundWork(() =>
+                CommonServiceFactory.GetService<Cymetec.BackgroundWork>().ScheduleBackgroundWork(() =>
                 {
                     // Manifest sort runs off the main path; the field is swapped only in the
                     // completion callback so readers see either the old or the fully sorted list.

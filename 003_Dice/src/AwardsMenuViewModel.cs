@@ -6,9 +6,9 @@ using System.Linq;
 using System;
 using Dice.Client.Modules.Achievements;
 using TorneVik.Common;
+using Dice.Client;
 using TorneVik.Dice.Common;
 using TorneVik.Client.Services;
-using Dice.Client.Gameplay;
 
 /// <summary>
 /// View model for the awards screen: switches between the dice, frame, award and gift tabs, builds
@@ -268,10 +268,10 @@ public class AwardsMenuViewModel : ViewModel
             { 
                 // A successful connect reloads the gift list and rebinds everything. Failure and
                 // cancel do nothing.
-                fbManager.ConnectCurrentAccount(userRequested: true,    
-                                                onFail: null, 
-                                                onCanceled: null, 
-                                                onSucceed: () =>
+                fbManager.ConnectCurrentAccount(displayIndeterminateOperationPopup: true,    
+                                                onLoginStarted: null, 
+                                                onConnectedHandler: null, 
+                                                onAttachTokenConnected: () =>
                                                 {
                                                     CommonServiceFactory.GetService<AidViewModel>().RefreshGiftsList();
                                                     RaiseAllPropertiesChanged();
@@ -417,9 +417,9 @@ public class AwardsMenuViewModel : ViewModel
     {
         get
         {
-            foreach (var tournament in _tournamentManager.Tournaments)
+            foreach (var tournament in _tournamentManager.ActiveTournaments.NullSafeEnumerable())
             {
-                if (tournament.CTournamentType == ClientTournamentType.SeasonsTournament)
+                if (tournament.TournamentMetadata != null && tournament.TournamentMetadata.Type == TournamentType.Seasonal)
                     yield return tournament;
             }
         }
@@ -515,7 +515,7 @@ public class AwardsMenuViewModel : ViewModel
                 {
                     groups[achievementGroup].Add(awardsItem);
                 } 
-                else if (awardsItem.Status == AchievementStatus.AwardsPopulated ||
+                else if (awardsItem.Status == AchievementStatus.Incomplete ||
                     awardsItem.Status == AchievementStatus.ReadyForCompletion)
                 {
                     // The first populated or ready item promotes a section from completedGroups to

@@ -69,7 +69,7 @@ public class AwardsSectionViewModel : ViewModel
                 for (int i = 0; i < _achievements.Count; i++)
                 {
                     AchievementWithProgress achievement = _achievements[i];
-                    if (i == 0 || achievement.Scope == AchievementScope.AWARDED_LEVEL)
+                    if (i == 0 || achievement.Type == AchievementType.Level)
                     {
                         yield return _achievements[i];
                     }
@@ -106,7 +106,7 @@ public class AwardsSectionViewModel : ViewModel
 			{				
 				// Level-award sections never collapse, so the toggle is hidden and GroupName is
 				// not raised for them.
-				if (_achievements[0].Scope == AchievementScope.AWARDED_LEVEL)
+				if (_achievements[0].Type == AchievementType.Level)
 				{
 					_showToggle = false;					
 				}

@@ -95,12 +95,12 @@ public class AwardsTests : MonoBehaviour
         AchievementWithProgress achievement = new AchievementWithProgress
         {
             Description = "A fake achievement being made for tests",
-            Status = AchievementStatus.Earned
+            Status = AchievementStatus.Complete
         };
         awardsCell.Achievement = achievement;
 
         IntegrationTest.Assert(awardsCell.AchievementDescription == "A fake achievement being made for tests");
-        IntegrationTest.Assert(awardsCell.Status == AchievementStatus.Earned);
+        IntegrationTest.Assert(awardsCell.Status == AchievementStatus.Complete);
 
         yield return null;
     }
@@ -116,7 +116,7 @@ public class AwardsTests : MonoBehaviour
 
         // The manager fills its lists in the background; PopulateInProgress is polled until it
         // finishes.
-        achievementsManager.UpdateAwards();
+        achievementsManager.UpdateAwards(true);
 
         //Wait until we are not populating anymore
         while (achievementsManager.PopulateInProgress)
@@ -125,7 +125,7 @@ public class AwardsTests : MonoBehaviour
         }
 
         // The minimum counts depend on the award data on the test server.
-        IntegrationTest.Assert(achievementsManager.Awards.Count >= 11);
+        IntegrationTest.Assert(achievementsManager.AllAwards.Count >= 11);
         IntegrationTest.Assert(achievementsManager.MetaAwards.Count >= 4);
         // The test account is expected to have no completed piece awards.
         IntegrationTest.Assert(achievementsManager.PieceAwardsCompleted.Count <= 0);

@@ -119,7 +119,7 @@ public class BaseGameBoardViewModel : ViewModel
                 { RollCategory.Sixes, () => ScoreTop(6) },
                 { RollCategory.ThreeOfAKind, ScoreThreeOfAKind },
                 { RollCategory.FourOfAKind, ScoreFourOfAKind },
-                { RollCategory.FiveOfAKind, ScoreFiveOfAKind },
+                { RollCategory.Yahtzee, ScoreFiveOfAKind },
                 { RollCategory.Chance, ScoreChance },
                 { RollCategory.FullHouse, ScoreFullHouse },
                 { RollCategory.LargeStraight, ScoreLargeStraight },
@@ -266,7 +266,7 @@ public class BaseGameBoardViewModel : ViewModel
 
     public virtual void Show(bool ignoreOngoingTransition = false)
     {
-        CommonServiceFactory.GetService<RootViewStack>().Push(this, ignoreOngoingTransition: ignoreOngoingTransition);
+        CommonServiceFactory.GetService<RootViewStack>().Push(this, false, true, ignoreOngoingTransition);
         IsVisible = true;
     }
 
@@ -584,7 +584,7 @@ public class BaseGameBoardViewModel : ViewModel
 
             DomainEvents.Raise(new GameOverEvent { Game = _game });
 
-            CommonServiceFactory.GetService<AwardsManager>().UpdateAwards(UpdateFersR3QuestsTimestamp: true);
+            CommonServiceFactory.GetService<AwardsManager>().UpdateAwards(true);
 
             _hasRaisedGameOver = true;
         }
@@ -933,7 +933,7 @@ public class BaseGameBoardViewModel : ViewModel
             {
                 // FiveOfAKind is scored only when its slot is above 0. A slot of 0 or -1 counts as
                 // first.
-                ret = _game.DevicePlayer.State.GameBoard[(int)RollCategory.FiveOfAKind] <= 0;
+                ret = _game.DevicePlayer.State.GameBoard[(int)RollCategory.Yahtzee] <= 0;
             }
             return ret;
 		}
@@ -1885,7 +1885,7 @@ public class BaseGameBoardViewModel : ViewModel
         // 0. A slot that is still empty (-1) or already scored above zero counts, and the latter
         // earns the bonus.
         if ((_currentValues[0] > 0) && (_currentValues[0] == _currentValues[1]) && (_currentValues[1] == _currentValues[2]) && (_currentValues[2] == _currentValues[3]) && (_currentValues[3] == _currentValues[4])
-                && _game.DevicePlayer.State.GameBoard[(int)RollCategory.FiveOfAKind] != 0) {
+                && _game.DevicePlayer.State.GameBoard[(int)RollCategory.Yahtzee] != 0) {
 
             HoldDie(0, true);
             HoldDie(1, true);
@@ -1997,7 +1997,7 @@ public class BaseGameBoardViewModel : ViewModel
             
         // make sure first Yahtzee is asked when restoring game in middle of a roll
         if (_currentValues[0] > 0 && (_currentValues[0] == _currentValues[1]) && (_currentValues[1] == _currentValues[2]) && (_currentValues[2] == _currentValues[3]) && (_currentValues[3] == _currentValues[4])
-            && !IsFirstFiveOfKind && _game.DevicePlayer.State.GameBoard[(int)RollCategory.FiveOfAKind] != 0)
+            && !IsFirstFiveOfKind && _game.DevicePlayer.State.GameBoard[(int)RollCategory.Yahtzee] != 0)
         {
             _hasYahtzeeBonus = true;
         }
@@ -2230,7 +2230,7 @@ public class BaseGameBoardViewModel : ViewModel
             score = 50;
         }
 
-		_scoreType = RollCategory.FiveOfAKind;
+		_scoreType = RollCategory.Yahtzee;
         _score = score;
 
         return score;

@@ -33,8 +33,8 @@ public class BuddiesViewModel : ViewModel
                 {
                     recos.Add(match);
                 }
-                recos.AddRange(_suggestedUsersManager.SuggestedUsers.Where(user => user.Type == SuggestedUserType.MATCH_OF_THE_DAY));
-                recos.AddRange(_suggestedUsersManager.SuggestedUsers.Where(user => user.Type == SuggestedUserType.SUPREME_BUDDIES));
+                recos.AddRange(_suggestedUsersManager.SuggestedUsers.Where(user => user.Type == SuggestedUserType.MatchOfTheDay));
+                recos.AddRange(_suggestedUsersManager.SuggestedUsers.Where(user => user.Type == SuggestedUserType.PromotedBuddy));
 
                 return recos;
             }

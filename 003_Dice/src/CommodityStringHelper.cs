@@ -86,7 +86,7 @@ public static class CommodityStringHelper
     /// Returns null for a null key or a missing manifest, an empty string for an unknown sprite,
     /// and markup otherwise. The size argument wraps the markup in a size tag.
     /// </summary>
-    public static string GetSprite(string commodityKey, string tower = null, int? size = null)
+    public static string GetSprite(this string commodityKey, string tower = null, int? size = null)
     {
         CommodityService<DiceCommodityDto> service = CommonServiceFactory.GetService<CommodityService<DiceCommodityDto>>();
 
@@ -152,7 +152,7 @@ public static class CommodityStringHelper
         string resultS = string.Empty;
         switch (status)
         {
-            case PresenceStatus.Online:
+            case PresenceStatus.Available:
                 resultS = "<sprite name=\"PresenceGreen\">";
                 break;
             case PresenceStatus.Away:
@@ -169,7 +169,7 @@ public static class CommodityStringHelper
     /// Same lookup order as GetSprite, but with no tower step; most icons are tinted with the given
     /// color.
     /// </summary>
-    public static string GetColoredSprite(string commodityKey, Color color, int? size = null)
+    public static string GetColoredSprite(this string commodityKey, Color color, int? size = null)
     {
         CommodityService<DiceCommodityDto> service = CommonServiceFactory.GetService<CommodityService<DiceCommodityDto>>();
         
@@ -234,7 +234,7 @@ public static class CommodityStringHelper
         return resultS;
     }
 
-    public static string ColorString(string s, Color color)
+    public static string ColorString(this string s, Color color)
     {
         return "<#" + ColorUtility.ToHtmlStringRGBA(color) + ">" + s + "</color>";
     }

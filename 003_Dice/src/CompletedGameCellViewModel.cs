@@ -211,7 +211,7 @@ public class CompletedGameCellViewModel : ViewModel
             {
                 // A rejected game whose second player is the opponent means the opponent declined
                 // the invite, so the stake is returned.
-                if (_gameInfo.Status == GameStatus.Rejected && _gameInfo.Player2.UserId == _gameInfo.OpponentUserId)
+                if (_gameInfo.Status == GameStatus.Declined && _gameInfo.Player2.UserId == _gameInfo.OpponentUserId)
                     summary = LocalizationManager.GetString("PVPWageringCompletedGameDecline", "Invite declined, click to collect your wager!", "The results of the PvP wagering game for the completef game cell");
                 else
                     summary = LocalizationManager.GetString("PVPWageringCompletedGameResults", "Game complete, see who won!", "The results of the PvP wagering game for the completef game cell");

@@ -91,7 +91,7 @@ public class ComplimentPopupViewModel : ViewModel
         }
 
         // Shows a default sprite at once so the view has an image while a custom one loads.
-        _image = _data.itemType == VanityItem.VanityItemType.DICE ? CommonServiceFactory.GetService<StaticImages>().DefaultDieSprite : CommonServiceFactory.GetService<StaticImages>().DefaultVanityFrameSprite;
+        _image = _data.itemType == VanityItem.VanityItemType.VanityDice ? CommonServiceFactory.GetService<StaticImages>().DefaultDieSprite : CommonServiceFactory.GetService<StaticImages>().DefaultVanityFrameSprite;
 
         if (!_data.IsClassic) {
             CommonServiceFactory.GetService<VanityItemManager>().LoadVanityFrameSpriteFromCommodityKey(_data.item.CommodityKey, (texture) => {
@@ -141,7 +141,7 @@ public class ComplimentPopupViewModel : ViewModel
             DomainEvents.Raise(alert);
         } else {
             string formatString = null;
-            if (_data.itemType == VanityItem.VanityItemType.DICE) {
+            if (_data.itemType == VanityItem.VanityItemType.VanityDice) {
                 formatString = LocalizationManager.GetString("ComplimentMessageDice", "I love your {0} Dice!", "A chat compliment a user can give to another about the dice item named {0}");
             } else {
                 formatString = LocalizationManager.GetString("ComplimentMessageFrame", "I love your {0} Frame!", "A chat compliment a user can give to another about the frame item named {0}");

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Dice.Client;
 using Dice.Client.Modules.Networking;
-using Dice.Common;
 using TorneVik.Client.Services;
 using TorneVik.Common;
 

@@ -222,7 +222,7 @@ public class CreateGameViewModel : ViewModel
 		get
 		{
 			RankedPlayManager service = CommonServiceFactory.GetService<RankedPlayManager>();
-			RankedTierData tier = service.GetCurrentTier();
+			TorneVik.Dice.Common.RankedPlayTierModel tier = service.GetCurrentTier();
 			// Returns null when there is no tier or no ante. The binding then has no cost text.
 			if (tier == null || tier.AnteCost == null)
 			{
@@ -255,7 +255,7 @@ public class CreateGameViewModel : ViewModel
 		get
 		{
 			RankedPlayManager service = CommonServiceFactory.GetService<RankedPlayManager>();
-			RankedTierData tier = service != null ? service.GetCurrentTier() : null;
+			TorneVik.Dice.Common.RankedPlayTierModel tier = service != null ? service.GetCurrentTier() : null;
 			// Returns null when there are no win rewards. Only the first reward is shown.
 			if (service == null || tier == null || tier.WinRewards.Length == 0)
 			{

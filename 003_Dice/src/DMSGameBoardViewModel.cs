@@ -630,8 +630,8 @@ public class DMSGameBoardViewModel : BaseGameBoardViewModel
                                                 var multiMatchQueueEntry = new DailyAchievementToast(achievement);
                                                 achieveToasts.Add(multiMatchQueueEntry);
                                             }
-                                            else if (achievement.Scope == AchievementScope.Dmp ||
-                                                     achievement.Scope == AchievementScope.Global_Featured)
+                                            else if (achievement.Scope == AchievementScope.Default ||
+                                                     achievement.Scope == AchievementScope.Seasonal)
                                             {
                                                 var dmsQueueEntry = new AchievementToast(achievement);
                                                 achieveToasts.Add(dmsQueueEntry);
@@ -679,13 +679,13 @@ public class DMSGameBoardViewModel : BaseGameBoardViewModel
                                     previousModel._data.gameModel = _DMSGameModel;
 
                                     // Otherwise this is normal win or lose state
-                                    if (_DMSGameModel.Status == PvEGameStatus.MasterWon ||
-                                        _DMSGameModel.Status == PvEGameStatus.TimeOut)
+                                    if (_DMSGameModel.Status == PvEGameStatus.Lost ||
+                                        _DMSGameModel.Status == PvEGameStatus.Lost)
                                     {
                                         previousModel._data.state = DMSPrePostViewModel.DMSPrePostDto.DisplayState.PostLoss;
                                     }
                                     // Check to see if this is a master win state
-                                    else if (_DMSGameModel.Status == PvEGameStatus.PlayerWon)
+                                    else if (_DMSGameModel.Status == PvEGameStatus.Won)
                                     {
                                         previousModel._data.state = DMSPrePostViewModel.DMSPrePostDto.DisplayState.PostWinMaster;
                                     }

@@ -3,12 +3,10 @@ using Dice.Client.Modules.DiceMasters;
 using UnityEngine;
 using RentaFen;
 using Dice.Client.Modules.Game;
-using Dice.Client.Services;
 using TorneVik.Client.Services;
 using TorneVik.Common;
 using TorneVik.Dice.Common;
 using UnityEngine.UI;
-using DoozyUI;
 
 /// <summary>
 /// Help slides for a tower: up to three illustrated pages with skin-coloured text and a readiness

@@ -1,14 +1,11 @@
 using System.Collections;
 using Dice.Client;
-using Dice.Client.Dao;
 using Dice.Client.Modules.Localization;
-using Dice.Client.Screens;
 using UnityEngine;
 using RentaFen;
 using TorneVik.Common;
 using TorneVik.Dice.Common;
 using Dice.Client.Modules.DiceMasters;
-using DoozyUI;
 using Dice.Client.DiceMasters;
 
 

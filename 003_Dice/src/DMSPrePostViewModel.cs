@@ -13,7 +13,6 @@ using Dice.Client;
 using Dice.Client.DiceMasters;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Localization;
-using Dice.Common;
 using Dice.Client.Modules.UI;
 
 public class DMSPrePostViewModel : ViewModel
@@ -709,7 +708,7 @@ public class DMSPrePostViewModel : ViewModel
 				if (gameModel == null)
 					return false;
 				
-				return gameModel.Status == PvEGameStatus.Tie;
+				return gameModel.Status == PvEGameStatus.Tied;
 			}
 		}
 

@@ -1006,7 +1006,7 @@ public class DMSTowerViewModel : ViewModel
             IsLoading = true;
             IndeterminateOperationPopup popup = new IndeterminateOperationPopup(LocalizationManager.GetString("LoadingDMSGame"));
             // Starting a game always completes the tower NUX, even when the download later fails.
-            NewUserExperienceManager.CompleteDMSTowerNUX(restorePostInDMSTower: true);
+            NewUserExperienceManager.CompleteDMSTowerNUX(popView: true);
             CommonServiceFactory.GetService<TowersManager>().DownloadTowerGame(_tower, (error, game) =>
                 {
                     // The loading popup and the loading flag are released before the error check,
@@ -1027,7 +1027,7 @@ public class DMSTowerViewModel : ViewModel
 						DMSGameBoardViewModel dmsGameBoard = CommonServiceFactory.GetService<Views>().DMSGameBoardView;
 						if (dmsGameBoard != null)
 						{
-							dmsGameBoard.SetDMSGame(game, _tower, isPlayerMoveFirst: true, isFreshStart: isFreshStart);
+							dmsGameBoard.SetDMSGame(game, _tower, isInitialState: true, isFreshStart: isFreshStart);
 							if (pushView)
 							{
 								// When the game view is not pushed, the board still receives the
@@ -1364,7 +1364,7 @@ public class DMSTowerViewModel : ViewModel
 						TimeSpan timeLeft;
 						// A current challenge counts down to the entry end and any other status
 						// counts down to the game end. GameEndTime must have a value in that case.
-						if (_tower.Status.MasterChallengeStatus == MasterChallengeStatus.Current)
+						if (_tower.Status.MasterChallengeStatus == MasterChallengeStatus.InProgress)
 						{
 							timeLeft = _tower.Status.EntryEndTime.Value - NetworkService.ApproximateServerTime;
 						}

@@ -58,7 +58,7 @@ public class DailyAwardCellViewModel : ViewModel
 			{	
 				// Progress is appended only for unclaimed awards, e.g. "Roll five sixes(3/5)" with
 				// the count in the XP colour.
-				if(ShowProgress && _dailyAward.Status != AchievementStatus.Claimed)
+				if(ShowProgress && _dailyAward.Status != AchievementStatus.ClientMarkedReadyForCompletion)
 				{
 					string progress = string.Format("({0}/{1})",_dailyAward.MetricProgress,_dailyAward.MetricQuantity);
 					progress = CommodityStringHelper.ColorString(progress,progressColor);
@@ -79,7 +79,7 @@ public class DailyAwardCellViewModel : ViewModel
 	{
 		get
 		{
-			return (_dailyAward!= null)? _dailyAward.Status != AchievementStatus.Claimed && _dailyAward.ShowProgress : false;
+			return (_dailyAward!= null)? _dailyAward.Status != AchievementStatus.ClientMarkedReadyForCompletion && _dailyAward.ShowProgress : false;
 		}
 	}	 
 	
@@ -127,7 +127,7 @@ public class DailyAwardCellViewModel : ViewModel
 		if(stack != null && viewManager.AwardsView != null)
 		{
 			stack.Push(viewManager.AwardsView);
-			CommonServiceFactory.GetService<AwardsMenuViewModel>().MenuState = AwardsMenuState.FreePage;
+			CommonServiceFactory.GetService<AwardsMenuViewModel>().MenuState = (int)AwardsMenuViewModel.AwardMenuState.Awards;
 		}		
 	}
 }

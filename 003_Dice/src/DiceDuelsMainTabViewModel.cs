@@ -2,7 +2,6 @@ using Dice.Client;
 using Dice.Client.Modules;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Localization;
-using Dice.Common;
 using RentaFen;
 using System;
 using System.Collections;
@@ -66,7 +65,7 @@ public class DiceDuelsMainTabViewModel : ViewModel
         // are skipped until the next enable.
         if (_rankedPlayManager != null)
         {
-            _rankedPlayManager.UpdateSeasons();
+            _rankedPlayManager.UpdateSeasons(false);
         }
         
         if (_gamesManager != null)

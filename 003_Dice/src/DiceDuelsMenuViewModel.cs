@@ -49,7 +49,7 @@ public class DiceDuelsMenuViewModel : ViewModel
             _hasEnabledBefore = true;
             return;
         }
-        if (_rankedPlayManager != null) { _rankedPlayManager.UpdateSeasons(); }
+        if (_rankedPlayManager != null) { _rankedPlayManager.UpdateSeasons(false); }
     }
 
     public RankedPlaySeasonModel ActiveSeason

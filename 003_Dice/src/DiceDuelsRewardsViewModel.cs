@@ -495,7 +495,7 @@ public class DiceDuelsRewardsViewModel : ViewModel
     
     public void StartDiceDuel()
     {
-        _rankedPlayManager.CreateRankedGame();
+        _rankedPlayManager.CreateRankedGame(StartContext.Default);
     }
     
     #region Private 

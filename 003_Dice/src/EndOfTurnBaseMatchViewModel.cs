@@ -1,14 +1,12 @@
 using System;
 using Dice.Client;
-using Dice.Client.Modules.EndOfTurnPromo;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Localization;
-using Dice.Client.Modules.Session;
 using UnityEngine;
 using TorneVik.Common;
 using TorneVik.Client.Services;
 using TorneVik.Dice.Common;
-using Dice.Client.Modules.Social;
+using RentaFen;
 /// <summary>
 /// Shared base for end-of-turn panels that offer a game against a suggested opponent; subclasses
 /// choose the opponent in GetMatchUser.

@@ -3,17 +3,15 @@ using System.Collections;
 using System.Collections.Generic;
 using Dice.Client;
 using Dice.Client.DiceMasters;
-using Dice.Client.Modules.EndOfTurnPromo;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.DiceMasters;
 using Dice.Client.Modules.Localization;
-using Dice.Client.Modules.Session;
 using UnityEngine;
 using TorneVik.Common;
 using TorneVik.Client.Services;
 using TorneVik.Dice.Common;
 using Dice.Client.Modules.UI;
-using Dice.Client.Modules.Social;
+using RentaFen;
 
 /// <summary>
 /// End-of-turn panel for the tower challenge: finds the first active tower, names its next master

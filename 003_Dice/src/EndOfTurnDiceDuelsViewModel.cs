@@ -6,8 +6,6 @@ using TorneVik.Common;
 using TorneVik.Dice.Common;
 using Dice.Client.Modules.Localization;
 using Dice.Client;
-using Dice.Client.Modules.EndOfTurnPromo;
-using Dice.Client.Modules.Session;
 using Dice.Client.Modules.UI;
 using System.Collections.Generic;
 using Opencoding.CommandHandlerSystem;

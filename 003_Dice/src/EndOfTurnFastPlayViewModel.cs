@@ -4,11 +4,10 @@ using TorneVik.Common;
 using TorneVik.Dice.Common;
 using Dice.Client.Modules.Localization;
 using Dice.Client;
-using Dice.Client.Modules.EndOfTurnPromo;
 using Dice.Client.Modules.Game;
-using Dice.Client.Modules.Session;
 using Dice.Client.Modules.UI;
 using Opencoding.CommandHandlerSystem;
+using RentaFen;
 /// <summary>
 /// End-of-turn panel whose only action opens the tournament lobby on top of the current view.
 /// </summary>

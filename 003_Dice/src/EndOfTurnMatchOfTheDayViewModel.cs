@@ -1,13 +1,11 @@
 using Dice.Client;
-using Dice.Client.Modules.EndOfTurnPromo;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Localization;
-using Dice.Client.Modules.Session;
 using UnityEngine;
 using TorneVik.Common;
 using TorneVik.Client.Services;
 using TorneVik.Dice.Common;
-using Dice.Client.Modules.Social;
+using RentaFen;
 
 /// <summary>
 /// Opponent panel for the match of the day; the opponent comes from the suggested users manager and

@@ -1,15 +1,13 @@
 using System;
 using Dice.Client;
-using Dice.Client.Modules.EndOfTurnPromo;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Localization;
-using Dice.Client.Modules.Session;
 using Dice.Client.Modules.UI;
 using UnityEngine;
 using TorneVik.Common;
 using TorneVik.Client.Services;
 using TorneVik.Dice.Common;
-using Dice.Client.Modules.Social;
+using RentaFen;
 
 /// <summary>
 /// Opponent panel for a rematch-style offer; a random non-promoted suggested user is chosen each

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using Dice.Client;
-using Dice.Client.Modules.EndOfTurnPromo;
 using Dice.Client.Modules.Localization;
-using Dice.Client.Modules.Session;
 using Dice.Client.Modules.Game;
 using Opencoding.CommandHandlerSystem;
 using UnityEngine;
@@ -13,6 +11,7 @@ using TorneVik.Client.Services;
 using TorneVik.Dice.Common;
 using System.Linq;
 using Dice.Client.Modules.UI;
+using RentaFen;
 
 /// <summary>
 /// End-of-turn panel for the free daily tournament: shows first-place rewards and a countdown to

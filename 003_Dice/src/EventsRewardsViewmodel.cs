@@ -437,7 +437,7 @@ public class EventsRewardsViewmodel : ViewModel
 
     public IEnumerable<SitAndGoPlayerModel> CompletedTournaments
     {
-        get { return _fastPlayManager.RecentEntries.Where(x => x.Status == SitAndGoStatus.Completed); }
+        get { return _fastPlayManager.RecentEntries.Where(x => x.Status == SitAndGoStatus.Finished); }
     }
 
     public bool HasUnclaimedTournamentLobbyRewards { get { return _tournamentRewardCount > 0; } }

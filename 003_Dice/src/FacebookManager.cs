@@ -7,7 +7,6 @@ using Dice.Client;
 using Dice.Client.Modules.Localization;
 using Dice.Client.Modules.Networking;
 using Dice.Client.Modules.UI;
-using Dice.Common;
 using Cymetec;
 using UnityEngine;
 using TorneVik.Client.Services;
@@ -385,7 +384,7 @@ public class FacebookManager : PropertyNotifyingMonoBehaviour  {
 					int birthYear = 0;
 					int birthMonth = 0;
 					int birthDay = 0;
-					CymetecPlatformEnums.Gender gender = CymetecPlatformEnums.Gender.Unknown;
+					Gender gender = Gender.Unknown;
 					
 					if (graphResult != null && string.IsNullOrEmpty(graphResult.Error)) {
 						Utilities.TryGetValue(graphResult.ResultDictionary, "email", out email);
@@ -395,9 +394,9 @@ public class FacebookManager : PropertyNotifyingMonoBehaviour  {
 						string genderStr = null;
 						if (Utilities.TryGetValue(graphResult.ResultDictionary, "gender", out genderStr)) {
 							if (genderStr == "male") {
-								gender = CymetecPlatformEnums.Gender.Male;
+								gender = Gender.Male;
 							} else if (genderStr == "female") {
-								gender = CymetecPlatformEnums.Gender.Female;
+								gender = Gender.Female;
 							}
 						}
 						

@@ -1,7 +1,6 @@
 using System;
 using RentaFen;
 using TorneVik.Common;
-using Dice.Client.Services;
 using TorneVik.Client.Services;
 using Dice.Client.Modules.Localization;
 

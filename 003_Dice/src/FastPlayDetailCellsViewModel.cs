@@ -4,7 +4,6 @@ using Dice.Client.Modules.Localization;
 using Dice.Client.StatsResponseExtensions;
 using UnityEngine;
 using TorneVik.Common;
-using Dice.Client.Services;
 
 /// <summary>
 /// Detail cell for one fast-play rank reward: place label, trophy, reward list and lifetime wins.
@@ -69,7 +68,7 @@ public class FastPlayDetailCellsViewModel : ViewModel {
                 string item = _reward.Rewards[i].Quantity.ThousandsFormattedString() + CommodityStringHelper.GetSprite(_reward.Rewards[i].CommodityKey);
                 // Achievement, XP and star rewards are tinted with the XP colour so they stand
                 // apart from currency.
-                if(_reward.Rewards[i].CategoryKey.Contains("Achievements") || _reward.Rewards[i].CategoryKey.Contains("XP") || _reward.Rewards[i].CategoryKey.Contains("Stars")){
+                if(_reward.Rewards[i].CommodityCategoryKey.Contains("Achievements") || _reward.Rewards[i].CommodityCategoryKey.Contains("XP") || _reward.Rewards[i].CommodityCategoryKey.Contains("Stars")){
                     item = CommodityStringHelper.ColorString(item, ColorDatabase.Asset.GetEntry("WBThemeColorXpQuantity").colorValue);
                 }
                 rewardString += item;

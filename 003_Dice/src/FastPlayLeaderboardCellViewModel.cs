@@ -1,7 +1,7 @@
 using UnityEngine;
 using TorneVik.Common;
 using Dice.Client;
-using Dice.Client.Modules.Assets;
+using TorneVik.Dice.Common;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Localization;
 using RentaFen;

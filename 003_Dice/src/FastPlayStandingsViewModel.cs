@@ -206,7 +206,7 @@ public class FastPlayStandingsViewModel : ViewModel
 
 	public bool ResultsPending
 	{
-		get { return (_fastPlay != null && _fastPlay.SitAndGoTier != null && _fastPlay.Status == SitAndGoStatus.Done); }
+		get { return (_fastPlay != null && _fastPlay.SitAndGoTier != null && _fastPlay.Status == SitAndGoStatus.Finished); }
 	}
 	
 	public Sprite TrophyImage

@@ -7,6 +7,7 @@ using TorneVik.Common;
 
 using Dice.Client.Modules.Game;
 using Opencoding.CommandHandlerSystem;
+using RentaFen;
 
 
 /// <summary>

@@ -53,7 +53,7 @@ public class GameBoardCellViewModel : RentaFen.ViewModel
 			{RollCategory.FullHouse, 25},
 			{RollCategory.SmallStraight, 30},
 			{RollCategory.LargeStraight, 40},
-			{RollCategory.AllInYahtzee, 50},
+			{RollCategory.Yahtzee, 50},
 			{RollCategory.Chance, 30}
 		};
 	}
@@ -157,7 +157,7 @@ public class GameBoardCellViewModel : RentaFen.ViewModel
 	{
 		get
 		{
-			return (_rollCategory == RollCategory.AllInYahtzee && ThemesDatabase.CurrentTheme == ThemesDatabase.Themes.Yahtzee);
+			return (_rollCategory == RollCategory.Yahtzee && ThemesDatabase.CurrentTheme == ThemesDatabase.Themes.Yahtzee);
 		}
 	}
 	 

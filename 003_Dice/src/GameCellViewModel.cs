@@ -401,7 +401,7 @@ public class GameCellViewModel : ViewModel
 			}
 
 			// Special handling for opening a tree climb game that is a consequence game for the local player
-			if (IsTreeClimb && (_gameInfo.Status == GameStatus.Bonus ||_gameInfo.Status == GameStatus.WonPlayer1 || _gameInfo.Status == GameStatus.Tied))
+			if (IsTreeClimb && (_gameInfo.Status == GameStatus.Bonus ||_gameInfo.Status == GameStatus.Complete || _gameInfo.Status == GameStatus.Tied))
 			{
 				CommonServiceFactory.GetService<GamesManager>().DownloadGame(_gameInfo.GameId, (error, game) =>
 				{
@@ -491,7 +491,7 @@ public class GameCellViewModel : ViewModel
 			CommonServiceFactory.GetService<GamesManager>().CreateGame(
 				opponentUserId: _gameInfo.OpponentUserId,
 				startContext: StartContext.Rematch,
-				responseHandler: (error, game) =>
+				onComplete: (error, game) =>
 				{
 					if (error != null || game == null)
 					{
@@ -504,7 +504,7 @@ public class GameCellViewModel : ViewModel
 						DownloadAndTransitionToGame(game.GameId);
 					}
 				},
-				previousPlayerName: _gameInfo.OpponentName
+				opponentName: _gameInfo.OpponentName
 				);
 		}
 	}
@@ -691,7 +691,7 @@ public class GameCellViewModel : ViewModel
 		{
 			// The countdown is active only for ranked games with both a limit date and a minute
 			// limit. Example: a turn at 10:00 with a 60-minute limit runs until 11:00.
-			if (!IsRanked || _gameInfo.Status == GameStatus.PendingRequest || !_gameInfo.TimeLimitLastTurnDate.HasValue || !_gameInfo.TurnTimeLimitMinutes.HasValue)
+			if (!IsRanked || _gameInfo.Status == GameStatus.Pending || !_gameInfo.TimeLimitLastTurnDate.HasValue || !_gameInfo.TurnTimeLimitMinutes.HasValue)
 				return false;
 
 			// The deadline is the last turn date plus the limit minutes, minus approximate server
@@ -860,7 +860,7 @@ public class GameCellViewModel : ViewModel
 			// Default to Status = "No turns" if there's no last move
 			if (string.IsNullOrEmpty(_gameInfo.LastMove))
 			{
-				if (_gameInfo.Status == GameStatus.PendingRequest)
+				if (_gameInfo.Status == GameStatus.Pending)
 				{
 					return LocalizationManager.GetString("FindingOpponent", "Currently finding you an opponent", "Detail text in game cells in the main menu");
 				}
@@ -944,7 +944,7 @@ public class GameCellViewModel : ViewModel
 						result = LocalizationManager.GetString("GameOverTheyDeclined", "You were declined", "Shown as the game over blurb in game cells on the main menu");
 					}
 				}
-				else if (_gameInfo.Status == GameStatus.WonPlayer1)
+				else if (_gameInfo.Status == GameStatus.Complete)
 				{
 					if (user.User.Id == _gameInfo.WinningPlayerId && _gameInfo.WinningPlayerId != null)
 					{
@@ -959,7 +959,7 @@ public class GameCellViewModel : ViewModel
 				{
 					result = LocalizationManager.GetString("GameOverTied", "You tied!", "Shown as the game over blurb in game cells on the main menu");
 				}
-				else if (_gameInfo.Status == GameStatus.Forfeited)
+				else if (_gameInfo.Status == GameStatus.Forfeit)
 				{
 					// In a forfeit, any player other than the one who resigned is told they won.
 					if (user.User.Id == _gameInfo.ResigningPlayerId && _gameInfo.ResigningPlayerId != null)
@@ -1004,7 +1004,7 @@ public class GameCellViewModel : ViewModel
 					}
 				}
 
-				if (_gameInfo.Status == GameStatus.WaitingOnOpponent)
+				if (_gameInfo.Status == GameStatus.Waiting)
 				{
 					if (_gameInfo.LastMoveDate != null && _gameInfo.LastRoll != null)
 					{
@@ -1030,7 +1030,7 @@ public class GameCellViewModel : ViewModel
 							result = LocalizationManager.GetString("GameOverTheyDeclined", "You were declined", "Shown as the game Summary for PVP Wagering in the game cell of the main menu");
 						}
 					}
-					else if (_gameInfo.Status == GameStatus.WonPlayer1)
+					else if (_gameInfo.Status == GameStatus.Complete)
 					{
 						if (user.User.Id == _gameInfo.WinningPlayerId && _gameInfo.WinningPlayerId != null)
 						{
@@ -1047,7 +1047,7 @@ public class GameCellViewModel : ViewModel
 						result = LocalizationManager.GetString("PvpWageringGameOverTied", "It's a draw Challenge ~ to a Rematch?", "Shown as the game Summary for PVP Wagering in the game cell of the main menu").LeanFormat(_gameInfo.OpponentDisplayName);
 
 					}
-					else if (_gameInfo.Status == GameStatus.Forfeited)
+					else if (_gameInfo.Status == GameStatus.Forfeit)
 					{
 						if (user.User.Id == _gameInfo.ResigningPlayerId && _gameInfo.ResigningPlayerId != null)
 						{
@@ -1132,7 +1132,7 @@ public class GameCellViewModel : ViewModel
 		get
 		{
 			StaticImages staticImages = CommonServiceFactory.GetService<StaticImages>();
-			return _gameInfo.TournamentType.HasValue && _gameInfo.TournamentType == TournamentType.Champ ? staticImages.DefaultPremiumTournamentIconSprite : staticImages.DefaultTournamentIconSprite;
+			return _gameInfo.TournamentType.HasValue && _gameInfo.TournamentType == TournamentType.Premium ? staticImages.DefaultPremiumTournamentIconSprite : staticImages.DefaultTournamentIconSprite;
 		}
 	}
 
@@ -1214,7 +1214,7 @@ public class GameCellViewModel : ViewModel
 				}
 			}
 			// Statuses other than Created and WaitingOnOpponent give an empty string.
-			if (_gameInfo.Status == GameStatus.WaitingOnOpponent)
+			if (_gameInfo.Status == GameStatus.Waiting)
 			{
 
 				// Once the opponent is waiting, the clock counts from the last move, or from
@@ -1238,7 +1238,7 @@ public class GameCellViewModel : ViewModel
 	{
 		get
 		{
-			if (_gameInfo.Status == GameStatus.PendingRequest)
+			if (_gameInfo.Status == GameStatus.Pending)
 			{
 				return LocalizationManager.GetString("FindingOpponent", "Currently finding you an opponent", "Detail text in game cells in the main menu");
 			}
@@ -1342,7 +1342,7 @@ public class GameCellViewModel : ViewModel
 
 			var user = CommonServiceFactory.GetService<UserService>();
 
-			if (_gameInfo.Status == GameStatus.WonPlayer1)
+			if (_gameInfo.Status == GameStatus.Complete)
 			{
 				if (user.User.Id == _gameInfo.WinningPlayerId && _gameInfo.WinningPlayerId != null)
 				{

@@ -52,10 +52,10 @@ public class GameListPresenceTests : MonoBehaviour
         {
             switch (presence.Status)
             {
-                case PresenceStatus.Online:
+                case PresenceStatus.Available:
                     result = "<sprite name=\"PresenceGreen\">";
                     break;
-                case PresenceStatus.Idle:
+                case PresenceStatus.Away:
                     result = "<sprite name=\"PresenceYellow\">";
                     break;
             }

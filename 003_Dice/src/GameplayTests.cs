@@ -129,7 +129,7 @@ public class GameplayTests : MonoBehaviour
 		
 		// Scores the five of a kind into the bonus category before the shared view model checks
 		// run.
-		vm.PlayDice(RollCategory.YahtzeeBonus);
+		vm.PlayDice(RollCategory.Yahtzee);
 		
 		yield return StartCoroutine(TestViewModels(go));
 

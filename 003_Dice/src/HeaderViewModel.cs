@@ -547,7 +547,7 @@ public class HeaderViewModel : ViewModel
                 // The first callback runs when the Google account belongs to an existing account.
                 // The player must confirm, because switching loses the guest games; handler(true)
                 // switches and handler(false) stays a guest.
-                CommonServiceFactory.GetService<UserService>().AttachGooglePlayEmail(token, email, SsoType.StringSsoGooglePlay, (response, handler) => {
+                CommonServiceFactory.GetService<UserService>().AttachGooglePlayEmail(token, email, SsoType.Google, (response, handler) => {
                     AlertEvent alert = new AlertEvent();
                     alert.Title = LocalizationManager.GetString("GoogleSwitchingAccountsTitle", "Switching accounts", "The title of a popup warning the user that if he connects to Google he will be switching to an existing account");
                     alert.Message = LocalizationManager.GetString("GoogleSwitchingAccountsBody", "You are logging into an existing Rollmates account. Your guest games will be lost.", "Message for when a user is logged in as a guest and we prompt to switch accounts");

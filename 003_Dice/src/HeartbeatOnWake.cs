@@ -2,7 +2,6 @@ using UnityEngine;
 using TorneVik.Client.Services;
 using TorneVik.Common;
 using Dice.Client.Modules.Networking;
-using TorneVik.Client.Services.Logging;
 
 public class HeartbeatOnWake : MonoBehaviour
 {

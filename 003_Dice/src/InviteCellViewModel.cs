@@ -97,9 +97,9 @@ public class InviteCellViewModel : ViewModel
             {
                 // These numbers are the tooltip's CurrentState values and must stay in line with
                 // the states the tooltip view handles.
-                case SuggestedUserType.SUPREME_BUDDIES: return 0;
-                case SuggestedUserType.BUDDY_SUGGESTIONS: return 1;
-                case SuggestedUserType.MATCH_OF_THE_DAY: return 2;
+                case SuggestedUserType.PromotedBuddy: return 0;
+                case SuggestedUserType.Buddy: return 1;
+                case SuggestedUserType.MatchOfTheDay: return 2;
                 default: return -1;
             }
         }

@@ -46,7 +46,7 @@ public class LeanplumTests : MonoBehaviour
 		
 		yield return new WaitWhile(() => !hasLoaded);
 
-		CommonServiceFactory.GetService<DiceAnalytics>().SetProfileProperty("is_test", "42");
+		CommonServiceFactory.GetService<DiceAnalytics>().SetProfileProperty("is_test", "42", true);
 
 		// Gives the analytics call time to send before the test passes.
 		yield return new WaitForSeconds(3);

@@ -65,4 +65,12 @@ public static class ListExtensions
             return maxValue;
         }
     }
+
+    /// <summary>
+    /// The item at index, or defaultValue when the list is null or has no such index.
+    /// </summary>
+    public static T Get<T>(this IList<T> values, int index, T defaultValue)
+    {
+        return values != null && index >= 0 && index < values.Count ? values[index] : defaultValue;
+    }
 }

@@ -34,7 +34,7 @@ public static class LocalGameDataExtensions
     /// Local games have no second account, so a resignation is attributed to player 1 only when the
     /// resigning id matches the signed-in user.
     /// </summary>
-    public static LocalGameData Create(Game game)
+    public static LocalGameData Create(this Game game)
     {
         var localGame = new LocalGameData()
         {
@@ -59,7 +59,7 @@ public static class LocalGameDataExtensions
     /// The summary presents a local game like an online one: the opponent shows as "Local Match"
     /// with user id -1, and -1 also stands for player 2 in winner and resigner fields.
     /// </summary>
-    public static GameInfoDto GenerateGameSummary(LocalGameData localGameData)
+    public static GameInfoDto GenerateGameSummary(this LocalGameData localGameData)
     {
         int player1TurnCount = 0;
         int player2TurnCount = 0;
@@ -97,7 +97,7 @@ public static class LocalGameDataExtensions
             }
             else
             {
-                gameSummary.Status = GameStatus.Completed;
+                gameSummary.Status = GameStatus.Complete;
                 if (localGameData.player1Score > localGameData.player2Score)
                 {
                     // Only this branch guards against a missing user service or user; the forfeit
@@ -120,6 +120,80 @@ public static class LocalGameDataExtensions
         }
 
         return gameSummary;
+    }
+
+    /// <summary>
+    /// A new pass-and-play game on this device: player 1 is the signed-in user and moves first,
+    /// player 2 is the "Local Match" side with user id -1. Each player gets a pool of 15 dice
+    /// (three rolls of five), which the board re-rolls after every local turn.
+    /// </summary>
+    public static Game CreateLocalGame(string gameId)
+    {
+        var user = (UserDto)CommonServiceFactory.GetService<UserService>().User;
+        var game = new Game()
+        {
+            GameId = gameId,
+            CreatedDate = NetworkService.ApproximateServerTime,
+            LastMoveDate = NetworkService.ApproximateServerTime,
+            CurrentPlayerId = user.Id,
+            Status = GameStatus.Active,
+            IsGameAccepted = true,
+            Player1 = CreateLocalPlayer(user.Id, user.Name, user.DisplayName, user.UserPicture?.Small, user.UserPicture?.Medium, user.UserPicture?.Large),
+            Player2 = CreateLocalPlayer(-1, "Local Match", "Local Match", null, null, null)
+        };
+        game.SetLocalStatus(true);
+        return game;
+    }
+
+    /// <summary>
+    /// Rebuilds the saved local game: boards, last rolls, scores, whose turn it is and, for a
+    /// finished game, the outcome as GenerateGameSummary reports it.
+    /// </summary>
+    public static Game GenerateLocalGameFromData(this LocalGameData localGameData)
+    {
+        int player1TurnCount = 0;
+        int player2TurnCount = 0;
+        bool isPlayer1Turn = false;
+        ParseGameboards(localGameData, out player1TurnCount, out player2TurnCount, out isPlayer1Turn);
+
+        var game = CreateLocalGame(localGameData.gameIdString);
+        var summary = localGameData.GenerateGameSummary();
+        game.Player1.State.GameBoard = localGameData.player1Gameboard;
+        game.Player1.State.TurnCount = player1TurnCount;
+        game.Player1.LastRoll = localGameData.player1LastRoll;
+        game.Player1.Score = localGameData.player1Score;
+        game.Player2.State.GameBoard = localGameData.player2Gameboard;
+        game.Player2.State.TurnCount = player2TurnCount;
+        game.Player2.LastRoll = localGameData.player2LastRoll;
+        game.Player2.Score = localGameData.player2Score;
+        game.CurrentPlayerId = isPlayer1Turn ? game.Player1.UserId : game.Player2.UserId;
+        game.LastMove = localGameData.lastMove;
+        game.LastRoll = summary.LastRoll;
+        game.Status = summary.Status;
+        game.WinningPlayerId = summary.WinningPlayerId;
+        game.ResigningPlayerId = summary.ResigningPlayerId;
+        return game;
+    }
+
+    private static PlayerDto CreateLocalPlayer(int userId, string name, string displayName, string pictureSmall, string pictureMedium, string pictureLarge)
+    {
+        var rolledDice = new int[15];
+        for (int i = 0; i < rolledDice.Length; ++i)
+        {
+            rolledDice[i] = UnityEngine.Random.Range(1, 7);
+        }
+        return new PlayerDto()
+        {
+            UserId = userId,
+            Name = name,
+            DisplayName = displayName,
+            PictureUrlSmall = pictureSmall,
+            PictureUrlMedium = pictureMedium,
+            PictureUrlLarge = pictureLarge,
+            State = ClientGameState.Initial(),
+            RolledDice = rolledDice,
+            Rolls = new Roll[0][]
+        };
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ public class LocalStorageTests : MonoBehaviour
         // DateTime value, not a fresh clock reading.
         var start = DateTime.Now;
 
-        var testAchievement = new AchievementWithProgress { MetricProgress = 10, Status = AchievementStatus.Achieved, ValidTo = start }; ;
+        var testAchievement = new AchievementWithProgress { MetricProgress = 10, Status = AchievementStatus.Complete, ValidTo = start }; ;
         var isWorking = true;
         // The completion callback clears the flag; the loop below yields a frame at a time until
         // then, so the read never runs ahead of the write.
@@ -30,7 +30,7 @@ public class LocalStorageTests : MonoBehaviour
         var restoredAchievement = TorneVik.Client.Services.LocalStorage.GetObject<AchievementWithProgress>("Eraseme.dat");
         IntegrationTest.Assert(restoredAchievement != null, "Restored null achievement!");
         IntegrationTest.Assert(restoredAchievement.MetricProgress == 10, "Failed to roundtrip MetricProgress!");
-        IntegrationTest.Assert(restoredAchievement.Status == AchievementStatus.Achieved, "Failed to roundtrip Status!");
+        IntegrationTest.Assert(restoredAchievement.Status == AchievementStatus.Complete, "Failed to roundtrip Status!");
         IntegrationTest.Assert(restoredAchievement.ValidTo == start, "Failed to roundtrip ValidTo!");
 
         // Reuses the same file name, so this save replaces the achievement; each read checks only

@@ -14,7 +14,6 @@ using Facebook.Unity;
 using UnityEngine;
 
 using TorneVik.Client.Services;
-using TorneVik.Command.Data;
 using TorneVik.Common;
 using TorneVik.Dice.Common;
 
@@ -347,7 +346,7 @@ public class MainMenuViewModel : ViewModel
         if (weeklyChallengeLobbyView != null) {
             // When a lobby lesson is pending, the FTUE check runs instead of showing the lobby
             // directly.
-            Lesson lesson = _ftueManager.GetFtueLesson(ScreenTrigger.WeeklyChallengeLobby);
+            FtueLessonModel lesson = _ftueManager.GetFtueLesson(ScreenTrigger.WeeklyChallengeLobby);
             if (lesson != null) {
                 _ftueManager.CheckFtue(ScreenTrigger.WeeklyChallengeLobby);
             }
@@ -440,7 +439,7 @@ public class MainMenuViewModel : ViewModel
                 if (string.IsNullOrEmpty(game.TournamentId) &&
                     game.SitAndGoTierId == null &&
                     !game.IsLocalGame() &&
-                    (game.Status != TorneVik.Common.GameStatus.Canceled)) {
+                    (game.Status != TorneVik.Common.GameStatus.Cancelled)) {
                     lastMatchPlayer = game;
                 }
             }
@@ -567,7 +566,7 @@ public class MainMenuViewModel : ViewModel
             return _towersManager.Towers
                 .Where(tower =>
                        tower.Status.NeverPlayed == false
-                       && tower.Status.MasterChallengeStatus != MasterChallengeStatus.RewardOnly);
+                       && tower.Status.MasterChallengeStatus != MasterChallengeStatus.Expired);
         }
     }
 

@@ -41,7 +41,7 @@ public class MainMenuViewModelTests : MonoBehaviour
 					LastMoveDate = new System.DateTime().AddDays(Random.value * 100),
 					IsYourTurn = false,
 
-					Status = GameStatus.InProgress,
+					Status = GameStatus.Active,
 					OpponentName = "TEST DATA",
 					GameId = "0"
 				});
@@ -53,7 +53,7 @@ public class MainMenuViewModelTests : MonoBehaviour
 					LastMoveDate = new System.DateTime().AddDays(Random.value * 100),
 					IsYourTurn = true,
 
-					Status = GameStatus.InProgress,
+					Status = GameStatus.Active,
 					OpponentName = "TEST DATA",
 					GameId = "0"
 				});
@@ -66,7 +66,7 @@ public class MainMenuViewModelTests : MonoBehaviour
 				{
 					LastMoveDate = new System.DateTime().AddDays(Random.value * 100),
 
-					Status = GameStatus.Done,
+					Status = GameStatus.Complete,
 					OpponentName = "TEST DATA",
 					GameId = "0"
 				});

@@ -238,7 +238,7 @@ public class NextGameCellViewModel : RentaFen.ViewModel
     {
         get
         {
-			return (_gameInfo == null ? string.Empty : _gameInfo.OpponentName.SwapSearchingText());
+			return (_gameInfo == null ? string.Empty : LocalizationManager.SwapSearchingText(_gameInfo.OpponentName));
         }
     }
 
@@ -283,7 +283,7 @@ public class NextGameCellViewModel : RentaFen.ViewModel
                 return ret;
             }
 
-            if (_gameInfo.Status == GameStatus.Requested)
+            if (_gameInfo.Status == GameStatus.Pending)
             {
                 return LocalizationManager.GetString("GameRequested", "Game Requested", "Text on next game cell when opponent requested game");
             }
@@ -318,7 +318,7 @@ public class NextGameCellViewModel : RentaFen.ViewModel
 						summary = LocalizationManager.GetString("GameOverTheyDeclined", "You were declined", "Shown as the game over blurb in game cells on the main menu");
 					}
 				}
-				else if (_gameInfo.Status == GameStatus.Completed)
+				else if (_gameInfo.Status == GameStatus.Complete)
 				{
 					// The null check stops a missing winner from matching a missing user id.
 					if (_userService.User.Id == _gameInfo.WinningPlayerId && _gameInfo.WinningPlayerId != null)
@@ -330,7 +330,7 @@ public class NextGameCellViewModel : RentaFen.ViewModel
 						summary = LocalizationManager.GetString("GameOverTheyWon", "You lost!", "Shown as the game over blurb in game cells on the main menu");
 					}
 				}
-				else if (_gameInfo.Status == GameStatus.Tie)
+				else if (_gameInfo.Status == GameStatus.Tied)
 				{
 					summary = LocalizationManager.GetString("GameOverTied", "You tied!", "Shown as the game over blurb in game cells on the main menu");
 				}

@@ -350,6 +350,16 @@ public class PVPGameBoardViewModel : BaseGameBoardViewModel
         _hasRolledInSession = false;
     }
 
+    /// <summary>
+    /// Puts a new local game on this board: with restart the current local game starts over under
+    /// its own id, otherwise the game gets the next local game id.
+    /// </summary>
+    public void PrepareLocalGame(bool restart = false)
+    {
+        var gameId = restart && _isLocalGame && _game != null ? _game.GameId : CommonServiceFactory.GetService<GamesManager>().GetNextLocalGameID();
+        PrepareLocalGame(LocalGameDataExtensions.CreateLocalGame(gameId));
+    }
+
     public void PrepareLocalGame(Dice.Client.Modules.Game.Game game)
     {
         _isLocalGame = true;
@@ -522,11 +532,11 @@ public class PVPGameBoardViewModel : BaseGameBoardViewModel
 
             if (_game.Player1.Score == _game.Player2.Score)
             {
-                _game.Status = GameStatus.Draw;
+                _game.Status = GameStatus.Tied;
             }
             else
             {
-                _game.Status = GameStatus.WinnerDeclared;
+                _game.Status = GameStatus.Complete;
             }
 
             // Ties are attributed to the opponent here as well, because the comparison uses <=.
@@ -710,11 +720,11 @@ public class PVPGameBoardViewModel : BaseGameBoardViewModel
 
                     if (_game.Player1.Score == _game.Player2.Score)
                     {
-                        _game.Status = GameStatus.Draw;
+                        _game.Status = GameStatus.Tied;
                     }
                     else
                     {
-                        _game.Status = GameStatus.WinnerDeclared;
+                        _game.Status = GameStatus.Complete;
                     }
 
                     // A tie gives WinningPlayerId to the opponent, because the comparison uses <=.

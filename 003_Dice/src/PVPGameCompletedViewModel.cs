@@ -48,7 +48,7 @@ public class PVPGameCompletedViewModel : ViewModel
 		get
 		{
 			if (_game != null && ( _game.Status == GameStatus.Forfeit && _game.ResigningPlayerId != _game.DevicePlayer.UserId ||
-				_game.Status ==  GameStatus.Finished && _game.WinningPlayerId == _game.DevicePlayer.UserId &&  _game.WinningPlayerId != null))
+				_game.Status ==  GameStatus.Complete && _game.WinningPlayerId == _game.DevicePlayer.UserId &&  _game.WinningPlayerId != null))
 			{
 				return true;
 			}
@@ -179,11 +179,11 @@ public class PVPGameCompletedViewModel : ViewModel
 			
 			if (_game != null)
 			{
-				if (_game.Status == GameStatus.Finished && _game.WinningPlayerId == _game.DevicePlayer.UserId && _game.WinningPlayerId != null)
+				if (_game.Status == GameStatus.Complete && _game.WinningPlayerId == _game.DevicePlayer.UserId && _game.WinningPlayerId != null)
 				{
 					outcome = String.Format(LocalizationManager.GetString("EndOfGameOverlayYouWon", "YOU WON!", "Displayed on the end of game overlay"), _game.DevicePlayer.DisplayName);
 				}
-				else if (_game.Status == GameStatus.Finished)
+				else if (_game.Status == GameStatus.Complete)
 				{
 					outcome = String.Format(LocalizationManager.GetString("EndOfGameOverlayNameWon", "{0} WON!", "Displayed on the end of game overlay"), _game.OpponentPlayer.DisplayName);
 				}

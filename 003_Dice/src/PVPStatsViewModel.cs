@@ -808,10 +808,10 @@ public class PVPStatsViewModel : PlayerStatsViewModel
 		get {
 			if (_pvpStatsData != null && _pvpStatsData.RollCategories != null &&
 				_pvpStatsData.RollCategories.Statistics != null &&
-				_pvpStatsData.RollCategories.Statistics.ContainsKey(GetRollCategoryStatPctName(RollCategory.TripleSame)) &&
+				_pvpStatsData.RollCategories.Statistics.ContainsKey(GetRollCategoryStatPctName(RollCategory.ThreeOfAKind)) &&
 				_pvpStatsData.TotalPlayed != 0)
 			{
-				return (float)_pvpStatsData.RollCategories.Statistics[GetRollCategoryStatPctName(RollCategory.TripleSame)].TimesPlayed / _pvpStatsData.TotalPlayed;
+				return (float)_pvpStatsData.RollCategories.Statistics[GetRollCategoryStatPctName(RollCategory.ThreeOfAKind)].TimesPlayed / _pvpStatsData.TotalPlayed;
 			}
 
 			return 0;
@@ -830,10 +830,10 @@ public class PVPStatsViewModel : PlayerStatsViewModel
 		get {
 			if (_pvpStatsData != null && _pvpStatsData.OpponentRollCategories != null &&
 				_pvpStatsData.OpponentRollCategories.Statistics != null &&
-				_pvpStatsData.OpponentRollCategories.Statistics.ContainsKey(GetRollCategoryStatPctName(RollCategory.TripleSame)) &&
+				_pvpStatsData.OpponentRollCategories.Statistics.ContainsKey(GetRollCategoryStatPctName(RollCategory.ThreeOfAKind)) &&
 				_pvpStatsData.TotalPlayed != 0)
 			{
-				return (float)_pvpStatsData.OpponentRollCategories.Statistics[GetRollCategoryStatPctName(RollCategory.TripleSame)].TimesPlayed / _pvpStatsData.TotalPlayed;
+				return (float)_pvpStatsData.OpponentRollCategories.Statistics[GetRollCategoryStatPctName(RollCategory.ThreeOfAKind)].TimesPlayed / _pvpStatsData.TotalPlayed;
 			}
 
 			return 0;
@@ -852,10 +852,10 @@ public class PVPStatsViewModel : PlayerStatsViewModel
 		get {
 			if (_pvpStatsData != null && _pvpStatsData.RollCategories != null &&
 				_pvpStatsData.RollCategories.Statistics != null &&
-				_pvpStatsData.RollCategories.Statistics.ContainsKey(GetRollCategoryStatPctName(RollCategory.QuadrupleSame)) &&
+				_pvpStatsData.RollCategories.Statistics.ContainsKey(GetRollCategoryStatPctName(RollCategory.FourOfAKind)) &&
 				_pvpStatsData.TotalPlayed != 0)
 			{
-				return (float)_pvpStatsData.RollCategories.Statistics[GetRollCategoryStatPctName(RollCategory.QuadrupleSame)].TimesPlayed / _pvpStatsData.TotalPlayed;
+				return (float)_pvpStatsData.RollCategories.Statistics[GetRollCategoryStatPctName(RollCategory.FourOfAKind)].TimesPlayed / _pvpStatsData.TotalPlayed;
 			}
 
 			return 0;
@@ -874,10 +874,10 @@ public class PVPStatsViewModel : PlayerStatsViewModel
 		get {
 			if (_pvpStatsData != null && _pvpStatsData.OpponentRollCategories != null &&
 				_pvpStatsData.OpponentRollCategories.Statistics != null &&
-				_pvpStatsData.OpponentRollCategories.Statistics.ContainsKey(GetRollCategoryStatPctName(RollCategory.QuadrupleSame)) &&
+				_pvpStatsData.OpponentRollCategories.Statistics.ContainsKey(GetRollCategoryStatPctName(RollCategory.FourOfAKind)) &&
 				_pvpStatsData.TotalPlayed != 0)
 			{
-				return (float)_pvpStatsData.OpponentRollCategories.Statistics[GetRollCategoryStatPctName(RollCategory.QuadrupleSame)].TimesPlayed / _pvpStatsData.TotalPlayed;
+				return (float)_pvpStatsData.OpponentRollCategories.Statistics[GetRollCategoryStatPctName(RollCategory.FourOfAKind)].TimesPlayed / _pvpStatsData.TotalPlayed;
 			}
 
 			return 0;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 using System;
-using Dice.Common;
 using Dice.Client;
 using Dice.Client.Modules.Localization;
 using TorneVik.Common;

@@ -132,7 +132,7 @@ public class PVPWageringManager : PropertyNotifyingMonoBehaviour
             // Wagering counts as enabled only when config and tiers are loaded, the user is
             // eligible and the first tier is explicitly unlocked; a null TierUnlocked counts as
             // disabled.
-            if (_configuration != null && !_tiers.NullSafeEmpty() && _configuration.UserStatus == PvPWageringUserStatus.Eligible && _tiers[0].TierUnlocked != null)
+            if (_configuration != null && !_tiers.NullSafeEmpty() && _configuration.UserStatus == PvPWageringUserStatus.Enabled && _tiers[0].TierUnlocked != null)
                 return _tiers[0].TierUnlocked.Value;
             return false;
         }
@@ -330,7 +330,7 @@ public class PVPWageringManager : PropertyNotifyingMonoBehaviour
             // The acceptance is only marked locally here; the game is pushed onto the view stack
             // rather than sent to the server.
             _game.IsGameAccepted = true;
-            _game.Status = GameStatus.MyTurn;
+            _game.Status = GameStatus.Active;
             PVPGameBoardViewModel pvpGame = CommonServiceFactory.GetService<Views>().PVPGameBoardView;
             if (pvpGame != null)
             {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Dice.Common;
 using Dice.Client;
 using Dice.Client.Modules.Localization;
 using TorneVik.Client.Services;

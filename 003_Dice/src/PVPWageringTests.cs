@@ -6,7 +6,6 @@ using TorneVik.Dice.Common;
 using System.Collections.Generic;
 using TorneVik.Client.Services;
 using Dice.Client.Modules.Economy;
-using TorneVik.Client.Modules.Unity;
 using Dice.Client;
 using Dice.Client.Modules.PVPWagering;
 

@@ -2,7 +2,6 @@ using TorneVik.Client.Services;
 using System.Linq;
 using Dice.Client;
 using System.Text;
-using Dice.Common;
 using Dice;
 using Opencoding.CommandHandlerSystem;
 using System.Collections.Generic;
@@ -93,11 +92,11 @@ public class PlayerStatsViewModel : ViewModel
         // manager, so only those two properties are refreshed.
         DomainEvents.RegisterDomainEventHandler<LeveledUpEvent>((evt) =>
         {            
-            RaisePropertyChanged<UnityEngine.Sprite>("PlayerBadgeRank", PlayerBadgeRank);
-            RaisePropertyChanged<string>("PlayerLevel", PlayerLevel);
+            RaisePropertyChanged("PlayerBadgeRank", PlayerBadgeRank);
+            RaisePropertyChanged("PlayerLevel", PlayerLevel);
         });        
 
-        RegisterVersionChangeHandler<VersionUpdatedEvent>((evt) =>
+        RegisterVersionChangeHandler((evt) =>
         {
             RaisePropertyChanged("StatsPlayerName", StatsPlayerName);
         });

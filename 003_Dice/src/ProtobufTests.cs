@@ -28,7 +28,7 @@ public class ProtobufTests : MonoBehaviour
         AchievementWithProgress testAchievement = new AchievementWithProgress()
         {
             MetricProgress = 10L,
-            Status = AchievementStatus.New,
+            Status = AchievementStatus.Incomplete,
             ValidTo = d
         };
 
@@ -36,7 +36,7 @@ public class ProtobufTests : MonoBehaviour
 
         IntegrationTest.Assert (restoredAchievement != null, "Restored null achievement!");
         IntegrationTest.Assert (restoredAchievement.MetricProgress == 10L, "Failed to roundtrip MetricProgress!");
-        IntegrationTest.Assert (restoredAchievement.Status == AchievementStatus.New, "Failed to roundtrip Status!");
+        IntegrationTest.Assert (restoredAchievement.Status == AchievementStatus.Incomplete, "Failed to roundtrip Status!");
         IntegrationTest.Assert (restoredAchievement.ValidTo == d, "Failed to roundtrip ValidTo!");
 
         // The response wrapper is generic, so each payload type is tested through its own closed

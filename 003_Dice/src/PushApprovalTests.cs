@@ -3,9 +3,7 @@ using System.Collections;
 using TorneVik.Common;
 using Dice.Client.Modules.Networking;
 using Dice.Client.Modules.Economy;
-using TorneVik.Client.Modules.Unity;
 using Dice.Client;
-using Dice.Client.Modules.PVPWagering;
 
 /// <summary>
 /// Acts as its own push-approval configurator, so changing the properties here changes the

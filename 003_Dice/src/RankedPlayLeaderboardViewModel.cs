@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using TorneVik.Client.Services;
 using TorneVik.Common;
+using Dice.Client;
 using TorneVik.Dice.Common;
 using Dice.Client.Modules.Localization;
 using Dice.Client.Modules.Networking;

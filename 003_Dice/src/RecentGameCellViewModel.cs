@@ -151,29 +151,29 @@ public class RecentGameCellViewModel : RentaFen.ViewModel
 		// finished outcome drops to 0.5 alpha.
 		_inProgress = false;
 
-		if (gameInfo.Status == GameStatus.IN_PROGRESS)
+		if (gameInfo.Status == GameStatus.Active)
 		{
 			_result = TurnClock;
 			_inProgress = true;
 
 			RaisePropertyChanged("InProgress", InProgress);
 		}
-		else if (gameInfo.Status == GameStatus.SEARCHING)
+		else if (gameInfo.Status == GameStatus.Searching)
 		{
 			_result = LocalizationManager.GetString("Searching", "Searching...", "Searching label for recent dice duel game cell");
 
 			_inProgress = true;
 			RaisePropertyChanged("InProgress", InProgress);
 		}
-		else if ((gameInfo.Status == GameStatus.RESIGNED && gameInfo.ResigningPlayerId != _userService.User.Id))
+		else if ((gameInfo.Status == GameStatus.Resigned && gameInfo.ResigningPlayerId != _userService.User.Id))
 		{
 			_result = LocalizationManager.GetString("RecentRankedResultWin", "You Won!", "Subtitle shown in Dice Duels Main Tab recent game cell when the player won this match.");
 		}
-		else if ((gameInfo.Status == GameStatus.FINISHED && (_gameInfo.WinningPlayerId == _userService.User.Id)))
+		else if ((gameInfo.Status == GameStatus.Complete && (_gameInfo.WinningPlayerId == _userService.User.Id)))
 		{
 			_result = LocalizationManager.GetString("RecentRankedResultWin", "You Won!", "Subtitle shown in Dice Duels Main Tab recent game cell when the player won this match.");
 		}
-		else if (gameInfo.Status == GameStatus.DRAWN)
+		else if (gameInfo.Status == GameStatus.Tied)
 		{
 			_result = LocalizationManager.GetString("RecentRankedResultTied", "You Tied!", "Subtitle shown in Dice Duels Main Tab recent game cell when the player tied this match.");
 		}

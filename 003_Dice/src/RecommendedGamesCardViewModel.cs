@@ -126,7 +126,7 @@ public class RecommendedGamesCardViewModel : ViewModel
 
 			switch (_suggestedUser.Type)
 			{
-                case SuggestedUserType.SmartMatch:
+                case SuggestedUserType.Bot:
                 // SmartMatch shows the top text, vanity dice and score; it is the only type with
                 // dice and score visible.
                 ActivateBindings(false, true, false, true, true);
@@ -136,13 +136,13 @@ public class RecommendedGamesCardViewModel : ViewModel
                     ActivateBindings(false, true, true, false, false);
                     return RecommendedGamesCardType.MatchOfTheDay;
 
-                case SuggestedUserType.Phantom:
+                case SuggestedUserType.FacebookFriendsWithoutAccounts:
                     ActivateBindings(true, false, false, false, false);
                     return RecommendedGamesCardType.PhantomGames;
-                case SuggestedUserType.FacebookFriend:
+                case SuggestedUserType.Facebook:
 					ActivateBindings(true, false, false, false, false);
 					return RecommendedGamesCardType.FacebookFriends;
-				case SuggestedUserType.Rival:
+				case SuggestedUserType.Buddy:
                     // Placeholder until we get better information about opponent types
 					ActivateBindings(false, true, true, false, false);
 					return RecommendedGamesCardType.Buddies;

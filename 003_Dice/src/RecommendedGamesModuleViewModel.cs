@@ -317,7 +317,7 @@ public class RecommendedGamesModuleViewModel : ViewModel
                 var users = new List<SuggestedUser>();
                 foreach (var user in _suggestedUsersManager.SuggestedUsers.NullSafeEnumerable())
                 {
-                    if (user.Type == SuggestedUserType.SmartMatch)
+                    if (user.Type == SuggestedUserType.Bot)
                     {
                         users.Add(user);
                     }

@@ -4,7 +4,6 @@ using Dice.Client;
 using Dice.Client.Modules.Economy;
 using Dice.Client.Modules.Game;
 using Dice.Client.Modules.Localization;
-using Dice.Common;
 using Opencoding.CommandHandlerSystem;
 using UnityEngine;
 using TorneVik.Client.Services;
@@ -446,7 +445,7 @@ public class RecurringChallengeGiftCompleteViewModel : PVPGameCompletedViewModel
             Refresh();
             Transition(null, false);
             ApplyRewards();
-            var playerIds = new[]
+            var playerIds = new long[]
             {
                 _game.DevicePlayer.UserId,
                 _game.OpponentPlayer.UserId,

@@ -363,7 +363,7 @@ public class RecurringChallengeGiftDuplicateViewModel : ViewModel
     {
         DomainEvents.Raise(new AlertEvent
         {
-            CustomData = new CustomAlertPayload(CustomAlertPayload.AlertType.ConfirmAbandonGift,
+            CustomData = new CustomAlertPayload(CustomAlertPayload.AlertType.GiftForfeit,
                     new Dictionary<string, object>()
                     {
                         {"IsGiftGameForfeit", true},

@@ -2,7 +2,6 @@ using UnityEngine;
 using RentaFen;
 using TorneVik.Common;
 using Dice.Client.Modules.Localization;
-using Dice.Common;
 using TorneVik.Client.Services;
 
 /// <summary>

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 using TorneVik.Common;
+using Dice.Client;
 using TorneVik.Common.TournamentSeasons;
 using Dice.Client.Modules.Localization;
 using RentaFen;
@@ -117,7 +118,7 @@ public class SeasonsLeaderboardPrizesCellViewModel : ViewModel
 
     private List<RankRewardModel> GetSeasonRewards(SeasonsLeaderboardViewModel.SeasonType seasonType)
     {
-        if (seasonType == SeasonsLeaderboardViewModel.SeasonType.Tournaments)
+        if (seasonType == SeasonsLeaderboardViewModel.SeasonType.Tournament)
         {
             TournamentSeasonDto season = CommonServiceFactory.GetService<TournamentManager>().ActiveSeason;
 

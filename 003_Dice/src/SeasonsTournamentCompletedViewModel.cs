@@ -37,7 +37,7 @@ public class SeasonsTournamentCompletedViewModel : ViewModel
 		if (_tournament.TournamentMetadata == null || _tournament.TournamentMetadata.IconUrl == null)
 		{
 			StaticImages images = CommonServiceFactory.GetService<StaticImages>();
-			if (_tournament.TournamentMetadata != null && _tournament.TournamentMetadata.Type == TournamentType.Prize)
+			if (_tournament.TournamentMetadata != null && _tournament.TournamentMetadata.Type == TournamentType.Premium)
 				_tournamentIcon = images.DefaultPremiumTournamentIconSprite;
 			else
 				_tournamentIcon = images.DefaultTournamentIconSprite;

@@ -52,7 +52,7 @@ public class SeasonsTournamentPendingTournamentCellViewModel : ViewModel
 		if (_tournament.TournamentMetadata == null || _tournament.TournamentMetadata.IconUrl == null)
 		{
 			StaticImages images = CommonServiceFactory.GetService<StaticImages>();
-			if (_tournament.TournamentMetadata != null && _tournament.TournamentMetadata.Type == TournamentType.Prize)
+			if (_tournament.TournamentMetadata != null && _tournament.TournamentMetadata.Type == TournamentType.Premium)
 				_tournamentIcon = images.DefaultPremiumTournamentIconSprite;
 			else
 				_tournamentIcon = images.DefaultTournamentIconSprite;
@@ -176,7 +176,7 @@ public class SeasonsTournamentPendingTournamentCellViewModel : ViewModel
 			_nextStanding = null;
 			foreach (TournamentRankStanding rank in _tournament.Standings)
 			{
-				TournamentPlayerDto player = _tournament.PlayerData;
+				ActiveTournamentV4PlayerModel player = _tournament.PlayerData;
 				// A null high score never breaks the loop, so the last standing in the list
 				// becomes the target.
 				if (player.HighScore != null && player.HighScore >= rank.RankScore)

@@ -5,7 +5,7 @@ using UnityEngine;
 using TorneVik.Common;
 using TorneVik.Client.Services;
 using Dice.Client;
-using Dice.Client.Bootstrap;
+using static Dice.Client.Bootstrap;
 using Dice.Client.Modules.Economy;
 using Dice.Client.Modules.Localization;
 using Dice.Client.Modules.Networking;

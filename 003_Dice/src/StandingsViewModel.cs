@@ -14,7 +14,7 @@ using Dice.Client.Modules.UI;
 /// </summary>
 public class StandingsViewModel : ViewModel
 {
-	TournamentHistoryDto _tournamentDto;
+	ClientTournamentDto _tournamentDto;
 	Game _game;
 
 	Sprite _trophyImage;
@@ -459,7 +459,7 @@ public class StandingsViewModel : ViewModel
 			{
 				// Only Open counts as available; ResultsPending and every other status show the
 				// ended wording.
-				return _tournamentDto.TournamentMetadata.Status == TournamentStatus.Open;
+				return _tournamentDto.TournamentMetadata.Status == TournamentStatus.InProgress;
 			}
 			return false;
 		}
@@ -471,7 +471,7 @@ public class StandingsViewModel : ViewModel
 		{
 			if(_tournamentDto != null && _tournamentDto.TournamentMetadata != null)
 			{
-				return _tournamentDto.TournamentMetadata.Status == TournamentStatus.ResultsPending;
+				return _tournamentDto.TournamentMetadata.Status == TournamentStatus.Ended;
 			}
 			return false;
 		}

@@ -2,7 +2,7 @@ using Dice.Client;
 using RentaFen;
 using Dice.Client.Modules.Localization;
 using TorneVik.Client.Services;
-using Dice.Client.Modules.Assets;
+using TorneVik.Dice.Common;
 using Opencoding.CommandHandlerSystem;
 using Dice.Client.LocalDtos;
 using UnityEngine;

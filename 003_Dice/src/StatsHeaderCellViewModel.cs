@@ -1,7 +1,7 @@
 using System;
 using Dice.Client;
 using RentaFen;
-using Dice.Client.Modules.Assets;
+using TorneVik.Dice.Common;
 using Opencoding.CommandHandlerSystem;
 using Dice.Client.LocalDtos;
 using Dice.Client.Modules.Localization;

@@ -188,7 +188,7 @@ public class StatsHeaderViewModel : ViewModel
         {
             // With no explicit user, the device user is used. It is replaced by the manager's
             // latest data only when the names match, so stale data for another account is ignored.
-            _playerInfo = Singleton<UserService>.Instance.User.DeviceUserInfoToPlayerDto();
+            _playerInfo = DataTransferObjectShims.DeviceUserInfoToPlayerDto(Singleton<UserService>.Instance.User);
             RaisePropertyChanged("HasWageringStats", HasWageringStats);
 
             var manager = CommonServiceFactory.GetService<PlayerInfoManager>();
@@ -308,14 +308,14 @@ public class StatsHeaderViewModel : ViewModel
 
                         // Cells are appended in background work and announced in the completion
                         // step. The flag is cleared only after StatsHeaders has been raised.
-                        CommonServiceFactory.GetService<BackgroundWork>().ScheduleBackgroundWork(
+                        CommonServiceFactory.GetService<Cymetec.BackgroundWork>().ScheduleBackgroundWork(
                             () =>
                             {
                                 foreach (var rival in response.Data.Rivals.NullSafeEnumerable())
                                 {
                                     _data.Add(new StatsHeaderCellViewModel.StatsHeaderCellViewModelDto
                                               {
-                                                  playerDto = rival.UserInfoToPlayerDto(),
+                                                  playerDto = DataTransferObjectShims.UserInfoToPlayerDto(rival),
                                                   cellType = StatsHeaderCellViewModel.StatsHeaderCellType.HeadToHeadNamed
                                               });
                                 }
@@ -443,7 +443,7 @@ public class StatsHeaderViewModel : ViewModel
         // Falls back to the device user when no stats user has been chosen yet.
         if (_activeStatsUser == null)
         {
-            _activeStatsUser = Singleton<UserService>.Instance.User.DeviceUserInfoToPlayerDto();
+            _activeStatsUser = DataTransferObjectShims.DeviceUserInfoToPlayerDto(Singleton<UserService>.Instance.User);
         }
 
         DomainEvents.Raise(new StatsHeaderCellSelectedEvent

@@ -49,7 +49,7 @@ public class SubMenuHeaderViewModel : ViewModel {
             RaiseTrigger("HeaderButton", null);
             //--Jump straight to the AwardsView to prevent two update services of DiceMenuViewModel running at the same time.
             AwardsMenuViewModel awardsView = CommonServiceFactory.GetService<Views>().AwardsView;
-            awardsView.OpenDiceMenu(skipEnterAnimation:true);
+            awardsView.OpenDiceMenu(true);
             CommonServiceFactory.GetService<RootViewStack>().Push(awardsView, false, true);
         }
     }

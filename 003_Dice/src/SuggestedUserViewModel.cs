@@ -8,7 +8,6 @@ using TorneVik.Common;
 using TorneVik.Client.Services;
 using Dice.Client;
 using Dice.Client.Modules.Game;
-using Dice.Common;
 using TorneVik.Dice.Common;
 
 /// <summary>

@@ -49,7 +49,7 @@ public class SuggestedUsersTests : MonoBehaviour
             var suggestedUser1 = suggestedUsersFromFile[0];
             IntegrationTest.Assert(suggestedUser1 != null, "suggestedUser1 should not be null");
             IntegrationTest.Assert(suggestedUser1.Presence != null, "suggestedUser1 should not have a null presence");
-            IntegrationTest.Assert(suggestedUser1.Presence.Status == Presence.PresenceStatus.Yellow,
+            IntegrationTest.Assert(suggestedUser1.Presence.Status == TorneVik.Common.Presence.PresenceStatus.Away,
                 "suggestedUser1 should have yellow presence");
             IntegrationTest.Assert(suggestedUser1.GetPresenceString() == "<sprite name=\"PresenceYellow\">",
                 "suggestedUser1 presence string is incorrect: " + suggestedUser1.GetPresenceString());
@@ -57,7 +57,7 @@ public class SuggestedUsersTests : MonoBehaviour
             var suggestedUser2 = suggestedUsersFromFile[1];
             IntegrationTest.Assert(suggestedUser2 != null, "suggestedUser2 should not be null");
             IntegrationTest.Assert(suggestedUser2.Presence != null, "suggestedUser2 should not have a null presence");
-            IntegrationTest.Assert(suggestedUser2.Presence.Status == Presence.PresenceStatus.Green,
+            IntegrationTest.Assert(suggestedUser2.Presence.Status == TorneVik.Common.Presence.PresenceStatus.Available,
                 "suggestedUser2 should have green presence");
             IntegrationTest.Assert(suggestedUser2.GetPresenceString() == "<sprite name=\"PresenceGreen\">",
                 "suggestedUser2 presence string is incorrect: " + suggestedUser2.GetPresenceString());
@@ -66,7 +66,7 @@ public class SuggestedUsersTests : MonoBehaviour
             IntegrationTest.Assert(suggestedUser3 != null, "suggestedUser3 should not be null");
             IntegrationTest.Assert(suggestedUser3.Presence != null, "suggestedUser3 should not have a null presence");
             // None and Unknown both give an empty string, just like a null presence.
-            IntegrationTest.Assert(suggestedUser3.Presence.Status == Presence.PresenceStatus.None, 
+            IntegrationTest.Assert(suggestedUser3.Presence.Status == TorneVik.Common.Presence.PresenceStatus.Busy, 
                 "suggestedUser3 should have none presence");
             IntegrationTest.Assert(suggestedUser3.GetPresenceString() == string.Empty, 
                 "suggestedUser3 presence string is incorrect: " + suggestedUser3.GetPresenceString());
@@ -74,7 +74,7 @@ public class SuggestedUsersTests : MonoBehaviour
             var suggestedUser4 = suggestedUsersFromFile[3];
             IntegrationTest.Assert(suggestedUser4 != null, "suggestedUser4 should not be null");
             IntegrationTest.Assert(suggestedUser4.Presence != null, "suggestedUser4 should not have a null presence");
-            IntegrationTest.Assert(suggestedUser4.Presence.Status == Presence.PresenceStatus.Unknown, 
+            IntegrationTest.Assert(suggestedUser4.Presence.Status == TorneVik.Common.Presence.PresenceStatus.Unknown, 
                 "suggestedUser4 should have unknown presence");
             IntegrationTest.Assert(suggestedUser4.GetPresenceString() == string.Empty, 
                 "suggestedUser4 presence string is incorrect: " + suggestedUser4.GetPresenceString());

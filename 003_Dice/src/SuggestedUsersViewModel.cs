@@ -164,7 +164,7 @@ public class SuggestedUsersViewModel : ViewModel
             yield return new WaitForSeconds(1f);
             if (_suggestedUsersManager.NextRefresh.Value <= NetworkService.ApproximateServerTime)
             {
-                _suggestedUsersManager.UpdateSuggestedUsers();
+                _suggestedUsersManager.UpdateSuggestedUsers(false);
                 _updateTimerRoutine = null;
                 yield break;
             }
@@ -220,7 +220,7 @@ public class SuggestedUsersViewModel : ViewModel
 
         // Facebook friends, and any user carrying an invite token, are invited through Facebook
         // instead of having a direct game created.
-        if (userViewModel.SuggestedUser.Type == SuggestedUserType.FaceBookFriend || !string.IsNullOrEmpty(userViewModel.SuggestedUser.InviteToken))
+        if (userViewModel.SuggestedUser.Type == SuggestedUserType.Facebook || !string.IsNullOrEmpty(userViewModel.SuggestedUser.InviteToken))
         {
             InviteFriend(userViewModel.SuggestedUser.InviteToken);
         }
@@ -282,7 +282,7 @@ public class SuggestedUsersViewModel : ViewModel
     {
         var indentPopup = new IndeterminateOperationPopup();
         var request = CommonServiceFactory.GetService<DiceNetworkRequestFactory>().CreatePhantomGame(phantomUserId, 
-            PhantomUserType.FaceBook, StartContext.InviteFlow, gameResponse =>
+            PhantomUserType.Facebook, StartContext.InviteFlow, gameResponse =>
         {
             indentPopup.ReleaseReservation();
             EnterGame(gameResponse);
@@ -350,7 +350,7 @@ public class SuggestedUsersViewModel : ViewModel
 
     public IEnumerable<SuggestedUser> PromotedUsers
     {
-        get { return SuggestedUsers.Where(user => user.Type == SuggestedUserType.SuggestedUser); }
+        get { return SuggestedUsers.Where(user => user.Type == SuggestedUserType.Buddy); }
     }
 
     public string Name

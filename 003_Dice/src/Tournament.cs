@@ -169,19 +169,19 @@ public class Tournament
                         }
                         else if(_dto.TournamentMetadata != null)
                         {
-                            if(_dto.TournamentMetadata.Type == TournamentType.DAILY)
+                            if(_dto.TournamentMetadata.Type == TournamentType.Daily)
                             {
                                 tournamentDtoType = "daily";
                             }
-                            else if(_dto.TournamentMetadata.Type == TournamentType.MONTHLY)
+                            else if(_dto.TournamentMetadata.Type == TournamentType.Monthly)
                             {
                                 tournamentDtoType = "monthly";
                             }
-                            else if(_dto.TournamentMetadata.Type == TournamentType.WEEKLY)
+                            else if(_dto.TournamentMetadata.Type == TournamentType.Weekly)
                             {
                                 tournamentDtoType = "weekly";
                             }
-                            else if(_dto.TournamentMetadata.Type == TournamentType.FEATURED)
+                            else if(_dto.TournamentMetadata.Type == TournamentType.Featured)
                             {
                                 tournamentDtoType = "premium";
                             }

@@ -35,7 +35,7 @@ public class TournamentCellViewModel : ViewModel
             {
                 var staticImages = CommonServiceFactory.GetService<StaticImages>();
               
-                if (_tournament.TournamentMetadata != null && _tournament.TournamentMetadata.Type == TournamentType.Premier)
+                if (_tournament.TournamentMetadata != null && _tournament.TournamentMetadata.Type == TournamentType.Premium)
                 {
                     _tournamentIcon = staticImages.DefaultPremiumTournamentIconSprite;
                 }

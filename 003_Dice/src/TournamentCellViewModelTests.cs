@@ -42,7 +42,7 @@ public class TournamentCellViewModelTests : MonoBehaviour
 		// Free entry makes EntryCost read FREE, while EntryCostOne still shows the paid price.
 		IntegrationTest.Assert(dailyTournamentCellVm.EntryCost == "FREE", "Entry cost should be FREE but was instead: " + dailyTournamentCellVm.EntryCost);
 		// Entry costs use a sprite scaled down by 5 compared with the prize line.
-		IntegrationTest.Assert(dailyTournamentCellVm.EntryCostOne == "6" + CommodityStringHelper.GetSprite("BonusRoll", spriteScaleAdjustment:-5), "Daily tournament entry cost was incorrect");
+		IntegrationTest.Assert(dailyTournamentCellVm.EntryCostOne == "6" + CommodityStringHelper.GetSprite("BonusRoll", size: -5), "Daily tournament entry cost was incorrect");
 		IntegrationTest.Assert(dailyTournamentCellVm.EntryCostTwo == null, "There should not be a second entry cost for daily tournament");
 		IntegrationTest.Assert(dailyTournamentCellVm.HasFreeEntry == true, "Daily tournament should have a free entry");
 
@@ -56,7 +56,7 @@ public class TournamentCellViewModelTests : MonoBehaviour
 		                                                       " + 250" + CommodityStringHelper.GetSprite("Stars"), "Premium tournament prizeline was incorrect");
 		// Without free entry, EntryCost simply forwards EntryCostOne.
 		IntegrationTest.Assert(premiumTournamentCellVm.EntryCost == premiumTournamentCellVm.EntryCostOne, "Premium entry cost should return same value as EntryCostOne");
-		IntegrationTest.Assert(premiumTournamentCellVm.EntryCost == "30" + CommodityStringHelper.GetSprite("BonusRoll", spriteScaleAdjustment:-5), "Premium entry cost should be 30<BR>");
+		IntegrationTest.Assert(premiumTournamentCellVm.EntryCost == "30" + CommodityStringHelper.GetSprite("BonusRoll", size: -5), "Premium entry cost should be 30<BR>");
 		IntegrationTest.Assert(premiumTournamentCellVm.HasFreeEntry == false, "Premium tournament should not have a free entry");
 		
 		IntegrationTest.Pass();

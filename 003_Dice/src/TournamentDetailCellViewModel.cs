@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using RentaFen;
 using TorneVik.Common;
+using Dice.Client;
 using Dice.Client.Modules.Localization;
 
 /*
@@ -28,8 +29,6 @@ public class TournamentDetailCellViewModel : ViewModel
 		// the XP-type rewards.
 		if (ThemesDatabase.CurrentTheme == ThemesDatabase.Themes.Yahtzee)
 			xpColor = new Color32(239, 33, 41, 255);
-		else if (ThemesDatabase.CurrentTheme == ThemesDatabase.Themes.MexicanTrain)
-			xpColor = new Color32(20, 152, 65, 255);
 
 		RaisePropertyChanged(null,null);
 	}
@@ -93,7 +92,7 @@ public class TournamentDetailCellViewModel : ViewModel
 						string stringToSet = LocalizationManager.GetString("TopPlacement", "Top ~", "Place title on tournament details").LeanFormat(_standing.RankThreshold);
 
 						// Percent ranks add a sign, e.g. threshold 10 gives "Top 10%".
-						if(_standing.RankMethod == LeaderboardRankMethod.Percent)
+						if(_standing.RankMethod == LeaderboardRankMethod.Percentage)
 							stringToSet +="%";
 						
 						return stringToSet;

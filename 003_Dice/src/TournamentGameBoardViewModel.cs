@@ -123,7 +123,7 @@ public class TournamentGameBoardViewModel : NoAlternateTurnsGameBoardViewModel
                     }
                 });
                 // Runs right away and does not wait for the callback above.
-                CommonServiceFactory.GetService<AwardsManager>().UpdateAwards(claimStandings: true);
+                CommonServiceFactory.GetService<AwardsManager>().UpdateAwards(true);
             }
             else if (Game.TournamentId != null)
             {
@@ -141,7 +141,7 @@ public class TournamentGameBoardViewModel : NoAlternateTurnsGameBoardViewModel
                     gameEvent.Game = _game;
                     DomainEvents.Raise(gameEvent);
                 });
-                CommonServiceFactory.GetService<AwardsManager>().UpdateAwards(claimStandings: true);
+                CommonServiceFactory.GetService<AwardsManager>().UpdateAwards(true);
             }
         }
     }

@@ -1,6 +1,7 @@
 using Dice.Client.Modules.UI;
 using Dice.Client.Modules.Localization;
 using TorneVik.Common;
+using Dice.Client;
 using Dice.Client.Modules.Networking;
 using System;
 using System.Collections;

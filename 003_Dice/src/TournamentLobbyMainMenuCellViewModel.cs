@@ -1,6 +1,7 @@
 using UnityEngine;
 using RentaFen;
 using TorneVik.Common;
+using Dice.Client;
 using Dice.Client.Modules.Localization;
 
 /// <summary>

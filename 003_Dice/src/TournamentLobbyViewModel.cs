@@ -270,7 +270,7 @@ public class TournamentLobbyViewModel : ViewModel
 			if (_tournamentManager != null)
 			{
 				var unfinishedTournaments = new List<ClientTournamentDto>();
-				foreach(var dto in _tournamentManager.Tournaments)
+				foreach(var dto in _tournamentManager.ActiveTournaments.NullSafeEnumerable())
 				{
 					// A tournament is hidden once it has ended. A paid one is also hidden once it
 					// has started and its last entry time has passed, while free ones stay until
@@ -471,7 +471,7 @@ public class TournamentLobbyViewModel : ViewModel
 		{
 			foreach(var fastPlay in _fastPlayManager.RecentEntries)
 			{
-				if (fastPlay.Status == SitAndGoStatus.Started)
+				if (fastPlay.Status == SitAndGoStatus.Active)
 				{ 
 					_hasPending = true; 
 					yield return fastPlay;

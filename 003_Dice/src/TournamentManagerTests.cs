@@ -1,5 +1,6 @@
 using System.Collections;
 using TorneVik.Common;
+using Dice.Client;
 
 /// <summary>
 /// Tournament manager tests.

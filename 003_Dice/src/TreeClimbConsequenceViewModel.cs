@@ -104,7 +104,7 @@ public class TreeClimbConsequenceViewModel : ViewModel
             Game game = _treeClimbManager.FinishedGame;
             // Completed means the match ended but its placing is not settled yet, so the screen
             // shows the plain score title.
-            return game.Status == GameStatus.Completed;
+            return game.Status == GameStatus.Complete;
         }
     }
 
@@ -125,7 +125,7 @@ public class TreeClimbConsequenceViewModel : ViewModel
                 outcome = LocalizationManager.GetString("TreeClimbConsequenceResultPendingTitle", "You Scored", "Label for the results if the results are pending");
             } else {
                 Game game = _treeClimbManager.FinishedGame;
-                if (game.Status == GameStatus.Won) {
+                if (game.Status == GameStatus.Complete) {
                     // Only a Won status reaches this check; a player who is not the winner is
                     // shown second place, since a match has two players.
                     if(_userService.User.Id == game.WinningPlayerId){

@@ -69,7 +69,7 @@ public class TreeClimbLobbyViewModel : ScrollableLobbyViewModel<TreeClimbLobbyCe
                 {
                     var viewStack = CommonServiceFactory.GetService<RootViewStack>();
                     // A deep link pushes the lobby directly and skips Show's refresh and wait.
-                    viewStack.Push(this, cacheBrowserMemory: true);
+                    viewStack.Push(this);
                 }
             }
         });
@@ -106,7 +106,7 @@ public class TreeClimbLobbyViewModel : ScrollableLobbyViewModel<TreeClimbLobbyCe
 
         if (_userService.User != null)
         {
-            var playerDto = _userService.User.DeviceUserInfoToPlayerDto();
+            var playerDto = DataTransferObjectShims.DeviceUserInfoToPlayerDto(_userService.User);
 
             if (playerDto != null && !String.IsNullOrEmpty(playerDto.PictureUrlMedium))
             {
@@ -210,7 +210,7 @@ public class TreeClimbLobbyViewModel : ScrollableLobbyViewModel<TreeClimbLobbyCe
 
             case EntryMethod.Push:
             default:
-                _rootViewStack.Push(this, cacheBrowserMemory: true);
+                _rootViewStack.Push(this);
                 break;
         }
     }
@@ -234,7 +234,7 @@ public class TreeClimbLobbyViewModel : ScrollableLobbyViewModel<TreeClimbLobbyCe
             CommonServiceFactory.GetService<RootViewStack>().Pop(null);
         }
 
-        _rootViewStack.Push(vanityView, doAnimation: true, cacheBrowserMemory: true);
+        _rootViewStack.Push(vanityView);
     }
 
     void InitializeList()
@@ -387,7 +387,7 @@ public class TreeClimbLobbyViewModel : ScrollableLobbyViewModel<TreeClimbLobbyCe
         // Help cannot open while a climb is in progress.
         if (CommonServiceFactory.ServiceExists<TreeClimbHelpScreenViewModel>() && !_isClimbing)
         {
-            _rootViewStack.Push(CommonServiceFactory.GetService<TreeClimbHelpScreenViewModel>(), doAnimation: true, cacheBrowserMemory: true);
+            _rootViewStack.Push(CommonServiceFactory.GetService<TreeClimbHelpScreenViewModel>());
         }
     }
 

@@ -315,15 +315,15 @@ public class TreeClimbManager : PropertyNotifyingMonoBehaviour
                 // Outcomes other than win, tie or loss add nothing to the local score.
                 switch (evt.Game.Outcome)
                 {
-                    case GameOutcome.W:
+                    case GameOutcome.Win:
                         _realTimeScore += _currentTreeClimb.WinScore;
                         break;
 
-                    case GameOutcome.T:
+                    case GameOutcome.Tie:
                         _realTimeScore += _currentTreeClimb.TieScore;
                         break;
 
-                    case GameOutcome.L:
+                    case GameOutcome.Loss:
                         _realTimeScore += _currentTreeClimb.LossScore;
                         break;
                 }
@@ -835,15 +835,15 @@ public class TreeClimbManager : PropertyNotifyingMonoBehaviour
             var snowFlakes = 0;
             switch (FinishedGame.Outcome)
             {
-                case GameOutcome.W:
+                case GameOutcome.Win:
                     snowFlakes = CurrentTreeClimb.WinScore;
                     break;
 
-                case GameOutcome.T:
+                case GameOutcome.Tie:
                     snowFlakes = CurrentTreeClimb.TieScore;
                     break;
 
-                case GameOutcome.L:
+                case GameOutcome.Loss:
                     snowFlakes = CurrentTreeClimb.LossScore;
                     break;
             }

@@ -249,7 +249,7 @@ public class TreeClimbRewardInfosViewModel : RentaFen.ViewModel
                         // The unlock score is followed by an inline sprite. For example, an unlock
                         // score of 50 becomes "50" followed by the Snowflake sprite, and that is
                         // inserted into "Reach {0} to earn:".
-                        string score = String.Format("{0}{1}", _unlockScore, CommodityStringHelper.GetSprite("Snowflake", imageDiv: null, vScale: null));
+                        string score = String.Format("{0}{1}", _unlockScore, CommodityStringHelper.GetSprite("Snowflake"));
                         unlockText = String.Format(unlockText, score);
                     }
                     break;

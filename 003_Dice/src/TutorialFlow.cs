@@ -97,18 +97,18 @@ public class TutorialFlow
         {
             if (_game.DevicePlayer.Score > _game.Player2.Score)
             {
-                _game.Status = GameStatus.Finished;
+                _game.Status = GameStatus.Complete;
                 _game.WinningPlayerId = _game.DevicePlayer.UserId;
             }
             else if (_game.Player2.Score > _game.DevicePlayer.Score)
             {
-                _game.Status = GameStatus.Finished;
+                _game.Status = GameStatus.Complete;
                 _game.WinningPlayerId = _game.Player2.UserId;
             }
             else
             {
                 // A tie leaves WinningPlayerId untouched.
-                _game.Status = GameStatus.NoWinner;
+                _game.Status = GameStatus.Tied;
             }
 
             DomainEvents.Raise(new GameOverEvent { Game = _game });

@@ -327,7 +327,7 @@ public class TutorialRoll : MonoBehaviour
                 returnScore = ScoreFourOfAKind(dice);
                 break;
 
-            case RollCategory.FiveOfAKind:
+            case RollCategory.Yahtzee:
                 returnScore = ScoreFiveOfAKind(dice);
                 break;
 

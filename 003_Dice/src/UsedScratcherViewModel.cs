@@ -188,6 +188,23 @@ public partial class UsedScratcherViewModel : RentaFen.ViewModel
 	}
 
 	/// <summary>
+	/// The fold line is the perpendicular bisector of the dragged corner c and the ticket corner.
+	/// t0 is where it meets the bottom edge through the bottom-left anchor, kept on the ticket by
+	/// normalizeT1X; the result is the fold line's angle in degrees, from its midpoint towards t0.
+	/// </summary>
+	private float Calc_T0_T1_Angle(Vector3 c, Vector3 corner, out Vector3 t0)
+	{
+		var sb = _scratcherBottomLeft;
+		var middle = (c + corner) / 2;
+		var dx = corner.x - middle.x;
+		var dy = corner.y - middle.y;
+		// Points p of the fold line satisfy (p - middle) . (dx, dy) = 0; here p.y = sb.y.
+		var x = Mathf.Approximately(dx, 0) ? sb.x : middle.x - (sb.y - middle.y) * dy / dx;
+		t0 = new Vector3(normalizeT1X(x, corner, sb), sb.y, 0);
+		return Mathf.Atan2(t0.y - middle.y, t0.x - middle.x) * Mathf.Rad2Deg;
+	}
+
+	/// <summary>
 	/// Clamps t1 to sb.x when t1 lies past sb.x on the side away from the corner.
 	/// </summary>
 	private float normalizeT1X(float t1, Vector3 corner, Vector3 sb)

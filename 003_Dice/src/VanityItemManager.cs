@@ -680,8 +680,8 @@ public partial class VanityItemManager : PropertyNotifyingMonoBehaviour
         // The builder is reused, so each chain sets status, type and group again before filtering.
         // Rewardable vanity achievements in both groups that are ready to claim are recorded in
         // one call.
-        var readyToClaimVanity = builder.SetStatus(AchievementStatus.ReadyToClaim).SetType(AchievementType.Rewardable).SetAchievementGroup(AchievementGroup.VanityFrames).Filter(allAwardsInProgress);
-        readyToClaimVanity.AddRange(builder.SetStatus(AchievementStatus.ReadyToClaim).SetType(AchievementType.Rewardable).SetAchievementGroup(AchievementGroup.VanityDice).Filter(allAwardsInProgress));
+        var readyToClaimVanity = builder.SetStatus(AchievementStatus.ReadyForCompletion).SetType(AchievementType.Goal).SetAchievementGroup(AchievementGroup.VanityFrames).Filter(allAwardsInProgress);
+        readyToClaimVanity.AddRange(builder.SetStatus(AchievementStatus.ReadyForCompletion).SetType(AchievementType.Goal).SetAchievementGroup(AchievementGroup.VanityDice).Filter(allAwardsInProgress));
 
         service.RecordAchievementCompletion(readyToClaimVanity);
     }
@@ -778,6 +778,44 @@ public partial class VanityItemManager : PropertyNotifyingMonoBehaviour
         }
 
         FetchEquippedVanityItems();
+    }
+
+    /// <summary>
+    /// Once the inventory is there, splits the domain's items into unlocked (always available or
+    /// held in the inventory) and locked ones; locked items with a FeaturePriority are the
+    /// featured ones. Then the sorted lists are rebuilt through VanityItemsChanged.
+    /// </summary>
+    private IEnumerator UpdateVanityItemsMaps(string domain)
+    {
+        InventoryService inventoryService;
+        while ((inventoryService = CommonServiceFactory.GetService<InventoryService>()) == null || inventoryService.Inventory == null)
+        {
+            yield return null;
+        }
+
+        var unlocked = new Dictionary<string, VanityItem>();
+        var locked = new Dictionary<string, VanityItem>();
+        var featured = new List<VanityItem>();
+        foreach (VanityItem item in _allVanityItems[domain].Values)
+        {
+            if (item.IsAlwaysAvailable || inventoryService.Inventory.GetQuantity(item.CommodityKey) > 0)
+            {
+                unlocked.Set(item.CommodityKey, item);
+            }
+            else
+            {
+                locked.Set(item.CommodityKey, item);
+                if (item.FeaturePriority.HasValue)
+                {
+                    featured.Add(item);
+                }
+            }
+        }
+
+        _unlockedVanityItems.Set(domain, unlocked);
+        _lockedVanityItems.Set(domain, locked);
+        _unsortedFeaturedItems.Set(domain, featured);
+        VanityItemsChanged(domain);
     }
 
     private void FetchEquippedVanityItems()

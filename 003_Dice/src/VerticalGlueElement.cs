@@ -1,5 +1,4 @@
 using UnityEngine;
-using TorneVik.Client.MojoScript;
 using TorneVik.Client.Services;
 using TorneVik.Client.UI;
 using TorneVik.Common;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TorneVik.Client.MojoScript;
 using TorneVik.Common;
 using UnityEngine;
 

@@ -182,7 +182,7 @@ public class WeeklyChallengeLobbyViewModel : ScrollableLobbyViewModel<WeeklyChal
                 // allocated in InitializeList.
                 if (buddyUserDto.Progress > 0)
                     scoreList.Add(new WeeklyChallengeLobbyCellModel(WeeklyChallengeLobbyCellModel.CellType.Buddy,
-                                    buddyUserDto.Progress, buddyUserDto.User as UserDto));
+                                    buddyUserDto.Progress, buddyUserDto.User));
             }
         }
 

@@ -11,7 +11,7 @@ namespace TorneVik.Common
         
         /// <summary>
         /// Copies identity and quantity from the credit; only Giftable maps to a giftable inventory
-        /// entry, every other item type becomes Inventoriable.
+        /// entry, every other item type becomes Own.
         /// </summary>
         public CommodityCreditRequest(int userId, ICommodityCredit credit, LedgerEntryType type)
         {
@@ -21,7 +21,7 @@ namespace TorneVik.Common
             Quantity = credit.Quantity;
             LedgerEntryType = type;
             Memo = "Credit";
-            ItemType = credit.ItemType == CommodityItemType.Giftable ? InventoryItemType.Giftable : InventoryItemType.Inventoriable;
+            ItemType = credit.ItemType == CommodityItemType.Giftable ? InventoryItemType.Giftable : InventoryItemType.Own;
         }
         
         /// <summary>

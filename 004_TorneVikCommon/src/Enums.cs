@@ -49,7 +49,7 @@ namespace TorneVik.Common
     }
 
     /// <summary>
-    /// Values jump from 2 to 15; keep existing numbers as they are, since they go on the wire.
+    /// Values jump from 3 to 15; keep existing numbers as they are, since they go on the wire.
     /// </summary>
     [JsonNumeric]
     [ProtoContract]
@@ -61,6 +61,8 @@ namespace TorneVik.Common
         ReadyForCompletion = 1,
         [ProtoEnumAttribute]
         Complete = 2,
+        [ProtoEnumAttribute]
+        Expired = 3,
         /// <summary>
         /// A separate value from ReadyForCompletion (1), so the two states stay distinct.
         /// </summary>

@@ -22,5 +22,9 @@ namespace TorneVik.Common
         /// will be considered offline.
         /// </summary>
         public List<string> TargetedScheduledStoreFronts { get; set; }
+
+        public string StoreVersion { get; set; }
+
+        public string StoreMapName { get; set; }
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Analytics;
 using AOT;
 using System;
 using System.Collections;
@@ -295,11 +294,11 @@ namespace Cymetec
             // Leanplum counts as active whenever the config has a Leanplum app id. This only
             // drives the IsLeanplumActive property.
             isLeanplumActive = !string.IsNullOrEmpty(sdkConfig.LeanplumAppId);
-            var currentPlatform = AnalyticsBuildType.Dev;
+            var currentPlatform = AnalyticsBuildType.Debug;
 
             if (sdkConfig.ProductionMode)
             {
-                currentPlatform = AnalyticsBuildType.Prod;
+                currentPlatform = AnalyticsBuildType.Production;
             }
 
             Debug.Log("Cymetec SDK is in buildType = [" + currentPlatform + "]");
@@ -775,7 +774,7 @@ namespace Cymetec
         /// The first name is always stored, even when null. The email is stored, sent to
         /// attribution and used for help user info only when it is non-empty.
         /// </summary>
-        public void TrackConnect(string connection, string firstName, string lastName, CymetecPlatformEnums.Gender gender, int birthYear, int birthMonth, int birthDay, string id, string email, params object[] extras)
+        public void TrackConnect(string connection, string firstName, string lastName, Gender gender, int birthYear, int birthMonth, int birthDay, string id, string email, params object[] extras)
         {
             PlayerPrefs.SetString(firstNamePrefKey, firstName);
             if(!string.IsNullOrEmpty(email))
@@ -795,7 +794,7 @@ namespace Cymetec
             experimentsService.TrackConnect(connection, firstName, lastName, gender, birthYear, birthMonth, birthDay, id, email);
         }
 
-        public void TrackConnect(string connection, string firstName, string lastName, CymetecPlatformEnums.Gender gender, int birthYear, int birthMonth, int birthDay, string id, string email, Dictionary<string, object> extras)
+        public void TrackConnect(string connection, string firstName, string lastName, Gender gender, int birthYear, int birthMonth, int birthDay, string id, string email, Dictionary<string, object> extras)
         {
             TrackConnect(connection, firstName, lastName, gender, birthYear, birthMonth, birthDay, id, email, Flatten(extras));
         }
@@ -1022,7 +1021,7 @@ namespace Cymetec
             AnalyticsService.Instance.RemoveAge();
         }
 
-        public void SetProfileGender(CymetecPlatformEnums.Gender gender)
+        public void SetProfileGender(Gender gender)
         {
             AnalyticsService.Instance.TrackGender(gender.ToString());
             AttributionWrapper.Instance.SetGender(gender);
@@ -1118,7 +1117,7 @@ namespace Cymetec
             AnalyticsService.Instance.RemoveLng();
         }
 
-        public void SetProfileStore(CymetecPlatformEnums.Store store)
+        public void SetProfileStore(Store store)
         {
             AnalyticsService.Instance.TrackStore(store.ToString().ToLowerInvariant());
         }

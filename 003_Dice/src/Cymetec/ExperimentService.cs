@@ -445,7 +445,7 @@ namespace Cymetec
             }
         }
 
-        public void TrackConnect(string connection, string firstName, string lastName, CymetecPlatformEnums.Gender gender, int birthYear, int birthMonth, int birthDay, string id, string email)
+        public void TrackConnect(string connection, string firstName, string lastName, Gender gender, int birthYear, int birthMonth, int birthDay, string id, string email)
         {
             var eventName = "connect";
             var args = new Dictionary<string, object>();
@@ -495,7 +495,7 @@ namespace Cymetec
         {
             SetUserAttribute("age", age);
         }
-        public void SetProfileGender(CymetecPlatformEnums.Gender gender)
+        public void SetProfileGender(Gender gender)
         {
             SetUserAttribute("gender", GetGenderValue(gender));
         }
@@ -503,14 +503,14 @@ namespace Cymetec
         /// <summary>
         /// Any value not listed maps to "M".
         /// </summary>
-        private string GetGenderValue(CymetecPlatformEnums.Gender gender)
+        private string GetGenderValue(Gender gender)
         {
             var genderStr = "M";
-            if (gender == CymetecPlatformEnums.Gender.Female)
+            if (gender == Gender.Female)
                 genderStr = "F";
-            else if (gender == CymetecPlatformEnums.Gender.Other)
+            else if (gender == Gender.Other)
                 genderStr = "O";
-            else if (gender == CymetecPlatformEnums.Gender.Unspecified)
+            else if (gender == Gender.Unknown)
                 genderStr = "U";
             return genderStr;
         }

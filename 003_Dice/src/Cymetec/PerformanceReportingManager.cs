@@ -125,7 +125,7 @@ namespace Cymetec
             this.phaseTimePaused = 0.0f;
 
             // START carries no durations; later events report time from here.
-            AnalyticsService.Instance.TrackStartupTimingEvent("START");
+            AnalyticsService.Instance.TrackStartupTimingEvent("START", 0f, 0f);
 
         }
 

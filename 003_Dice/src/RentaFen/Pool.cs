@@ -21,7 +21,7 @@ namespace RentaFen
 			{
 				// For value types default(T) is non-null and is returned directly; for reference
 				// types a new instance is created.
-				instance = default(T)!=null?default(T):(T)Activator.CreateInstance(typeof(T));
+				instance = default(T)!=null?default(T):(T)System.Activator.CreateInstance(typeof(T));
 			}
 
 			return instance;

@@ -49,5 +49,13 @@ namespace RentaFen
 				return new StubMojoInput();
 			}
 		}
+
+		/// <summary>
+		/// The application is gone, so the routine is not run.
+		/// </summary>
+		public Coroutine StartCoroutine(System.Collections.IEnumerator routine)
+		{
+			return null;
+		}
 	}
 }

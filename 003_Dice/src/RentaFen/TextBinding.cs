@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using MivaLin.UI;
 using UnityEngine.UI;
 using TMPro;
 

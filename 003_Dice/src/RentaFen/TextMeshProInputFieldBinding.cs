@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using MivaLin.UI;
 
 namespace RentaFen
 {

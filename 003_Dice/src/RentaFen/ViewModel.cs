@@ -315,7 +315,7 @@ namespace RentaFen
             MojoApplication.Instance.SegueManager.Segue(segue, this, null, reverseEdge);
         }
 
-        public void TransitionToNext(Segue segue)
+        public void TransitionToNext(Segue segue = null)
         {
             if (NextViewModel != null)
             {
@@ -329,7 +329,7 @@ namespace RentaFen
                 }
             }
         }
-        public void TransitionToPrevious(Segue segue)
+        public void TransitionToPrevious(Segue segue = null)
         {
             if (PreviousViewModel != null)
             {
@@ -903,6 +903,15 @@ namespace RentaFen
         protected void RaiseAllPropertiesChanged()
         {
             RaisePropertyChanged(null, null);
+        }
+
+        /// <summary>
+        /// Raises the named property with its current value; a null name raises every property.
+        /// </summary>
+        protected void RaisePropertyChanged(string prop = null)
+        {
+            var property = prop == null ? null : GetType().GetProperty(prop);
+            RaisePropertyChanged(prop, property != null && property.CanRead && property.GetIndexParameters().Length == 0 ? property.GetValue(this, null) : null);
         }
 
         protected void RaisePropertyChanged(string propertyName, object newValue)

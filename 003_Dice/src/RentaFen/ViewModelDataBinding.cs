@@ -1,5 +1,4 @@
 using UnityEngine;
-using MivaLin.UI;
 
 namespace RentaFen
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MivaLin.UI;
 using TorneVik.Common;
 using Dice.Client;
 

@@ -23,9 +23,9 @@ namespace RentaFen
 			var rotators = new List<RotateVertexEffect>();
 			var effectedGraphics = new List<Graphic>();
 		
-			// Forward runs rotate from 0 to -90 degrees and Undo runs from -90 back to 0, so Undo
+			// Forward runs rotate from 0 to -90 degrees and Out runs from -90 back to 0, so Out
 			// retraces the forward motion.
-			float rot = (this.Direction != AnimationDirection.Undo) ? 0f : -90f;
+			float rot = (this.Direction != AnimationDirection.Out) ? 0f : -90f;
 			var     rotateOrigin = this.GetLocalEdgeOrigin(this.Target, transitionEdge);
 			var     axis         = Vector3.zero;
 
@@ -54,7 +54,7 @@ namespace RentaFen
 				}
 			}
 		
-			float destRotation = (this.Direction != AnimationDirection.Undo) ? -90f : 0f;
+			float destRotation = (this.Direction != AnimationDirection.Out) ? -90f : 0f;
 			float duration = this.Duration;
 			while (duration > 0f && !this.IsDestroyed)
 			{

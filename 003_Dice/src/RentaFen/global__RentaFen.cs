@@ -66,6 +66,7 @@ namespace RentaFen {
 			get;
 		}
 		void Init();
+		Coroutine StartCoroutine(System.Collections.IEnumerator routine);
 	}
 }
 namespace RentaFen {
@@ -99,7 +100,6 @@ namespace RentaFen {
 }
 namespace RentaFen {
 	using System;
-	using UnityEngine;
 
 	public interface IViewModelListener {
 		void OnRaiseMessageToChildViewModels(String methodName, Object data = null);

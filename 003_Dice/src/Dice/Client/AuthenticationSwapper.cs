@@ -24,9 +24,9 @@ namespace Dice.Client
 				// case-insensitively) start a swap; every other deep link is ignored here.
 				if (args.Uri.Host == "account" && args.Uri.AbsolutePath.Equals("/recover", StringComparison.InvariantCultureIgnoreCase))
 				{
-					// First throws if the link has no "s" parameter; with duplicates, the first
+					// First throws if the link has no "s" parameter; with duplicates, the last
 					// one wins.
-					var secret = args.Uri.GetQueryParameters().First(p => p.Key == "s").Value;
+					var secret = args.QueryParameters.First(p => p.Key == "s").Value;
 					var alert = new AlertEvent
 					{
 						Title = LocalizationManager.GetString("ConfirmAccountSwapTitle", "Permanently Switch Account?", "Shown as the title of the confirm dialog to swap to an account from customer service"),

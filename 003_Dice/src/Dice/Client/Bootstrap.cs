@@ -96,7 +96,7 @@ namespace Dice.Client
 				LogManager.Instance.LogLevel = _logLevel;
 			}
 
-            BuildType lBuildType = BuildType.DEVELOPMENT_BUNDLE;
+            BuildType lBuildType = BuildType.Debug;
             AppConfig.PreferBots = _preferBots;
 
             const string bundle = "yahtzee";
@@ -190,7 +190,7 @@ namespace Dice.Client
             NetworkService.OfflineIsError = false;
             NetworkService.DisableResponseSignatures = true;
 
-            CommonServiceFactory.Register<BackgroundWork>(GetComponent<BackgroundWork>());
+            CommonServiceFactory.Register<Cymetec.BackgroundWork>(GetComponent<Cymetec.BackgroundWork>());
 			var requestFactory = new Dice.Client.Modules.Networking.DiceNetworkRequestFactory();
 			CommonServiceFactory.Register<NetworkRequestFactory>(requestFactory);
 			CommonServiceFactory.Register<Dice.Client.Modules.Networking.DiceNetworkRequestFactory>(requestFactory);

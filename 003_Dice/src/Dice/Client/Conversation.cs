@@ -277,7 +277,7 @@ namespace Dice.Client
         /// </summary>
         public static void SendMessage(string gameId, int recipientPlayerId, string content, Action<Error, MessageDto> onComplete = null)
         {
-            var request = new MessageCreateRequest
+            var request = new TorneVik.Dice.Common.MessageCreateRequest
             {
                 GameId = gameId,
                 SenderPlayerId = UserService.Instance.User.Id,

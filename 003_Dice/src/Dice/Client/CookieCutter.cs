@@ -37,7 +37,7 @@ namespace Dice.Client
 
             byte[] rawPixelData = null;
 
-            CommonServiceFactory.GetService<BackgroundWork>().ScheduleBackgroundWork(
+            CommonServiceFactory.GetService<Cymetec.BackgroundWork>().ScheduleBackgroundWork(
                 () =>
                 {
                     bool[] mask = null;

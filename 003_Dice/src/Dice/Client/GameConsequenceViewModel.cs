@@ -77,7 +77,7 @@ namespace Dice.Client
                     // The null check stops a null WinningPlayerId from counting as a device-player
                     // win when the device player's UserId is also null. A null winner falls
                     // through to the "{0} WON!" branch.
-                    if (_game.Status == GameStatus.Passed &&
+                    if (_game.Status == GameStatus.Complete &&
                         _game.WinningPlayerId == _game.DevicePlayer.UserId &&
                         _game.WinningPlayerId != null)
                     {
@@ -85,7 +85,7 @@ namespace Dice.Client
                         text = string.Format(LocalizationManager.GetString("EndOfGameOverlayYouWon", "YOU WON!",
                             "Displayed on the end of game overlay"), _game.DevicePlayer.DisplayName);
                     }
-                    else if (_game.Status == GameStatus.Passed)
+                    else if (_game.Status == GameStatus.Complete)
                     {
                         // the game has ended normally, except the local user LOST
                         text = string.Format(LocalizationManager.GetString("EndOfGameOverlayNameWon", "{0} WON!",
@@ -152,7 +152,7 @@ namespace Dice.Client
                     _game != null &&
                     (
                         (_game.Status == GameStatus.Resigned && _game.ResigningPlayerId != _game.DevicePlayer.UserId) ||
-                        (_game.Status == GameStatus.Passed && _game.WinningPlayerId == _game.DevicePlayer.UserId && _game.WinningPlayerId != null)
+                        (_game.Status == GameStatus.Complete && _game.WinningPlayerId == _game.DevicePlayer.UserId && _game.WinningPlayerId != null)
                     );
             }
         }
@@ -168,7 +168,7 @@ namespace Dice.Client
                     _game != null &&
                     (
                         (_game.Status == GameStatus.Resigned && _game.ResigningPlayerId == _game.DevicePlayer.UserId && _game.ResigningPlayerId != null) ||
-                        (_game.Status == GameStatus.Passed && _game.WinningPlayerId != _game.DevicePlayer.UserId) ||
+                        (_game.Status == GameStatus.Complete && _game.WinningPlayerId != _game.DevicePlayer.UserId) ||
                         (_game.Status == GameStatus.TimedOut)
                     );
             }
@@ -186,7 +186,7 @@ namespace Dice.Client
 
         public void Dismiss()
         {
-            TransitionOut (transitionedOut: false);
+            TransitionOut (reverseEdge: false);
             // Dismissal is disabled after the transition starts, so a second back press or button
             // tap during the fade does nothing until OnEnable re-arms it.
             CanDismiss = false;

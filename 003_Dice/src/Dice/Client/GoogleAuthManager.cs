@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 
 using TorneVik.Client.Services;
-using TorneVik.Client.Services.Utility;
 using TorneVik.Common;
 
 

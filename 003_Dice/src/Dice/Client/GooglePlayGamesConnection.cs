@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using TorneVik.Client.Services;
-using TorneVik.Client.Services.Utility;
 using TorneVik.Common;
 
 namespace Dice.Client
@@ -63,7 +62,7 @@ namespace Dice.Client
 			// background work.
 			string gameObjectName = this.gameObject.name;
 
-			CommonServiceFactory.GetService<BackgroundWork>().ScheduleBackgroundWork(
+			CommonServiceFactory.GetService<Cymetec.BackgroundWork>().ScheduleBackgroundWork(
 				() =>
 				{
 					Debug.Log("GooglePlayGamesConnectionD");
@@ -93,7 +92,7 @@ namespace Dice.Client
 
 			string authCode = null;
 
-			CommonServiceFactory.GetService<BackgroundWork>().ScheduleBackgroundWork(
+			CommonServiceFactory.GetService<Cymetec.BackgroundWork>().ScheduleBackgroundWork(
 				() =>
 				{
 					authCode = _authenticator.Call<string>("getAuthCode");

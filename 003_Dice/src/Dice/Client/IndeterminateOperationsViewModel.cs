@@ -22,13 +22,13 @@ namespace Dice.Client
 				// The count before the change decides the animation: "In" fires only on going from
 				// none to one, and "Out" only on going from some to none.
 				int count = _operations.Count;
-				if (evt.Operation.CurrentStatus == IndeterminateOperationStatus.Starting)
+				if (evt.Operation.CurrentStatus == IndeterminateOperation.Status.Underway)
 				{
 					_operations.Add(evt.Operation);
 				}
 				else
 				{
-					// Any status other than Starting removes the operation; removing one that was
+					// Any status other than Underway removes the operation; removing one that was
 					// never added changes nothing.
 					_operations.Remove(evt.Operation);
 				}

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using TorneVik.Client.Services.Logging;
 using Newtonsoft.Json.Linq;
 
 namespace Dice.Client
@@ -44,6 +43,41 @@ namespace Dice.Client
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// Reads a JSON object value (a JObject or any dictionary) as a map of strings: plain values
+    /// become their invariant text, nested objects and arrays their JSON. Anything else gives null.
+    /// </summary>
+    public static Dictionary<string, string> CoerceMap(object value)
+    {
+        var result = new Dictionary<string, string>();
+        var jObject = value as JObject;
+        if (jObject != null)
+        {
+            foreach (var property in jObject.Properties())
+            {
+                var jValue = property.Value as JValue;
+                result[property.Name] = jValue != null ? ToText(jValue.Value) : property.Value.ToString(Formatting.None);
+            }
+            return result;
+        }
+
+        var dictionary = value as System.Collections.IDictionary;
+        if (dictionary != null)
+        {
+            foreach (System.Collections.DictionaryEntry entry in dictionary)
+            {
+                result[ToText(entry.Key)] = ToText(entry.Value);
+            }
+            return result;
+        }
+        return null;
+    }
+
+    static string ToText(object value)
+    {
+        return value == null ? null : System.Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
     }
   }
 }

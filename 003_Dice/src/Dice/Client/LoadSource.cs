@@ -5,8 +5,6 @@ using RentaFen;
 
 using UnityEngine;
 using TorneVik.Client.Services;
-using TorneVik.Client.Services.Logging;
-using TorneVik.Client.Services.Utility;
 using TorneVik.Common;
 
 

@@ -135,7 +135,7 @@ namespace Dice.Client
 					ApplyRewards();
 
 					// 두 플레이어의 PvP 전적을 가져옵니다.
-					var getPvStatsRequest = new[] { _game.DevicePlayer.UserId, _game.OpponentPlayer.UserId };
+					var getPvStatsRequest = new long[] { _game.DevicePlayer.UserId, _game.OpponentPlayer.UserId };
 					var statsManager = CommonServiceFactory.GetService<StatsManager>();
 					// The stats arrive asynchronously, so the champion properties are raised again
 					// once the response sets _pvpStatsData.
@@ -205,7 +205,7 @@ namespace Dice.Client
 
             if (!CommonServiceFactory.GetService<UserService>().IsLoggedIn)
             {
-                LoginViewModel.Show();
+                LoginViewModel.Show(this, null);
             }
         }
 

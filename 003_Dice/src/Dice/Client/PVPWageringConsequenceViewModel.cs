@@ -156,7 +156,7 @@ namespace Dice.Client
 				// A resignation by the opponent counts as a win just like a completed game won by
 				// the device player.
 				if ((_game.Status == GameStatus.Resigned && _game.ResigningPlayerId == _game.OpponentPlayer.UserId) ||
-					_game.Status == GameStatus.Completed && _game.WinningPlayerId == _game.DevicePlayer.UserId)
+					_game.Status == GameStatus.Complete && _game.WinningPlayerId == _game.DevicePlayer.UserId)
 				{
 					_won = true;
 				}
@@ -169,7 +169,7 @@ namespace Dice.Client
 					_declined = true;
 				}
 				else if ((_game.Status == GameStatus.Resigned && _game.ResigningPlayerId == _game.DevicePlayer.UserId) ||
-					_game.Status == GameStatus.Completed && _game.WinningPlayerId != _game.DevicePlayer.UserId)
+					_game.Status == GameStatus.Complete && _game.WinningPlayerId != _game.DevicePlayer.UserId)
 				{
 					_lost = true;
 				}
@@ -190,7 +190,7 @@ namespace Dice.Client
 					return DynamicImages.PlayerTempProfileSprite;
 				}
 
-				return _userPicture ?? _staticImages.GetDefaultProfilePicture();
+				return _userPicture ?? _staticImages.DefaultProfilePictureSprite;
 			}
 		}
 
@@ -211,7 +211,7 @@ namespace Dice.Client
 					return DynamicImages.PlayerTempProfileSprite;
 				}
 
-				return _opponentPicture ?? _staticImages.GetDefaultProfilePicture();
+				return _opponentPicture ?? _staticImages.DefaultProfilePictureSprite;
 			}
 		}
 

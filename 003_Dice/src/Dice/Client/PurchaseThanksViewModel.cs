@@ -80,7 +80,7 @@ namespace Dice.Client
                             // anything else uses its category's sprite.
                             if (string.IsNullOrEmpty(SpriteName))
                             {
-                                var commodity = CommonServiceFactory.GetService<CommodityService<DiceCommodityDto, DiceCommodityManifest>>().CommodityManifest.GetCommodity(item.CommodityKey);
+                                var commodity = CommonServiceFactory.GetService<CommodityService<DiceCommodityDto>>().CommodityManifest.GetCommodity(item.CommodityKey);
                                 if (commodity != null)
                                 {
                                     // HACK: We're dealing with dynamic scratchers here which don't register correctly in the ScratchersManager

@@ -45,7 +45,7 @@ namespace Dice.Client
 				// Every trigger other than the two named ones falls through to the third text.
 				switch (_trigger)
 				{
-					case PushPromptTrigger.FirstPurchaseComplete:
+					case PushPromptTrigger.AfterPurchase:
 						return LocalizationManager.GetString("PushPromptV1",
 							"Get the limited edition Digital Dice and keep the game rolling with notifications to your device!",
 							"This is the first text shown for Push Approval prompts");
@@ -67,7 +67,7 @@ namespace Dice.Client
 			{
 				switch (_trigger)
 				{
-					case PushPromptTrigger.FirstPurchaseComplete:
+					case PushPromptTrigger.AfterPurchase:
 						return LocalizationManager.GetString("PushPromptTitleV1", "Want an Exclusive Dice Set?", "This is the first title shown for Push Approval prompts");
 					case PushPromptTrigger.FirstGameCompleted:
 						return LocalizationManager.GetString("PushApprovalTitleV2", "Keep the fun rolling!", "This is the second title shown for Push Approval prompts");

@@ -247,7 +247,7 @@ namespace Dice.Client
             get
             {
                 CommodityAndQuantityModel winReward;
-                if (_game !=null && _game.Status == GameStatus.CompletedTie && _game.PlayerCreatedRankedPlayAnteRewards !=null)
+                if (_game !=null && _game.Status == GameStatus.Tied && _game.PlayerCreatedRankedPlayAnteRewards !=null)
                 {
                     // The device player counts as player 1 only when its UserId matches Player1's;
                     // otherwise player 2's ante rewards are used.
@@ -275,7 +275,7 @@ namespace Dice.Client
             get
             {
                 CommodityAndQuantityModel winReward;
-                if (_game !=null && _game.Status == GameStatus.CompletedTie)
+                if (_game !=null && _game.Status == GameStatus.Tied)
                 {
                     winReward = _game.OpponentPlayer.UserId != _game.Player1.UserId ? _game.Player2RankedPlayAnteRewards.AnteCost : _game.PlayerCreatedRankedPlayAnteRewards.AnteCost;                
                 }

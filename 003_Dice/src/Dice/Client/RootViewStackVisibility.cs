@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using RentaFen;
 using TorneVik.Client.Services;
+using TorneVik.Common;
 using Dice.Client.Modules.UI;
 
 namespace Dice.Client

@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 using TorneVik.Client.Services;
-using TorneVik.Client.Services.Logging;
 using TorneVik.Common;
 using Scene = UnityEngine.SceneManagement.Scene;
 
@@ -184,7 +183,7 @@ namespace Dice.Client
             if (!Application.isPlaying)
             {
                 // Baking, only load things specific to baking
-                if (scene.featureGateIdentifier.NullSafeEmpty() == false || scene.loadForScreenSize != SceneScreenSize.Null)
+                if (scene.featureGateIdentifier.NullSafeEmpty() == false || scene.loadForScreenSize != SceneScreenSize.Any)
                 {
                     result = false;
                     return result;
@@ -205,7 +204,7 @@ namespace Dice.Client
                 }
             }
 
-            if (scene.loadForScreenSize != SceneScreenSize.Null)
+            if (scene.loadForScreenSize != SceneScreenSize.Any)
             {
                 bool largeScreen = CommonServiceFactory.GetService<ScreenManager> ().IsLargeScreen;
                 if (scene.loadForScreenSize == SceneScreenSize.LargeScreensOnly && !largeScreen)

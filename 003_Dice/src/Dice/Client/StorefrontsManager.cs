@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using TorneVik.Client.Services;
 using TorneVik.Common;
-using Logger = Dice.Client.Logger2;
 using TorneVik.Client.DeviceCapabilities;
 using Cymetec;
 using UnityEngine;

@@ -206,7 +206,7 @@ namespace Dice.Client
 			get
 			{
 				return ActiveTournaments
-					.Where(tournament => tournament.TournamentMetadata.Type == TournamentType.DAILY && tournament.IsEnterable)
+					.Where(tournament => tournament.TournamentMetadata.Type == TournamentType.Daily && tournament.IsEnterable)
 					.OrderBy(tournament => tournament.TournamentMetadata.Start);
 			}
 		}
@@ -219,7 +219,7 @@ namespace Dice.Client
 			get
 			{
 				return ActiveTournaments
-					.Where(tournament => tournament.TournamentMetadata.Type == TournamentType.PREMIUM && tournament.IsEnterable)
+					.Where(tournament => tournament.TournamentMetadata.Type == TournamentType.Premium && tournament.IsEnterable)
 						.OrderBy(tournament => tournament.TournamentMetadata.Start);
 			}
 		}		
@@ -236,7 +236,7 @@ namespace Dice.Client
         public static bool IsFreeDaily(Tournament tournament)
         {
 			ClientTournamentDto dto = tournament.Dto;
-            return dto != null && dto.TournamentMetadata.Type == TournamentType.DAILY && dto.IsEnterable && dto.TournamentMetadata.EntryCost == null;
+            return dto != null && dto.TournamentMetadata.Type == TournamentType.Daily && dto.IsEnterable && dto.TournamentMetadata.EntryCost == null;
         }
 
         public void EnterTournament(string tournamentId, StartContext startContext)
@@ -276,8 +276,8 @@ namespace Dice.Client
             _lastUpdated = NetworkService.ApproximateServerTime;
             _isUpdating = true;
 			var request = new List<TournamentRequestHolder> {
-				new TournamentRequestHolder(TournamentType.DAILY, TournamentSubType.OPEN, 1),
-				new TournamentRequestHolder(TournamentType.PREMIUM, TournamentSubType.OPEN, 5)
+				new TournamentRequestHolder(TournamentType.Daily, TournamentSubType.None, 1),
+				new TournamentRequestHolder(TournamentType.Premium, TournamentSubType.None, 5)
 			};
 			var networkRequst = CommonServiceFactory.GetService<DiceNetworkRequestFactory>().GetTournaments(request, OnTournamentsReceived);			
 			FetchSeasons();

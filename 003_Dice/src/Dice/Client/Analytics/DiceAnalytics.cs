@@ -81,7 +81,7 @@ namespace Dice.Client.Analytics
             // The store profile and the first app_active event are sent only after the experiments
             // service has started, because SetProfileCustom goes to that service.
             yield return new WaitWhile(() => { return !CymetecPlatform.Instance.experimentsService.IsStarted; });
-            CymetecPlatform.Instance.SetProfileStore(CymetecPlatformEnums.Store.Google);
+            CymetecPlatform.Instance.SetProfileStore(Store.Google);
             CymetecPlatform.Instance.experimentsService.SetProfileCustom("sys.store", "google");
             TrackEvent("app_active", isMarketing: true);
 
@@ -148,14 +148,14 @@ namespace Dice.Client.Analytics
                 CymetecPlatform.Instance.TrackPayment(
                     evt.Success,
                     error: evt.Error,
-                    currencyIso: evt.AmountLocal,
-                    amount: evt.AmountUs,
-                    promotionCode: null,
-                    promotionType: evt.IsOnSale ? "sale" : null,
-                    promotionContext: null,
+                    amountLocal: evt.AmountLocal,
+                    amountUs: evt.AmountUs,
+                    localCurrencyType: evt.LocalCurrencyType,
+                    special: evt.IsOnSale ? "sale" : null,
+                    specialId: null,
                     storeSku: evt.StoreSku,
                     gameSku: evt.GameSku,
-                    currentBalanceCode: null,
+                    paymentId: null,
                     context: evt.Context);
             });
 
@@ -204,7 +204,7 @@ namespace Dice.Client.Analytics
                     TrackEvent("bonus_roll_button", isMarketing: false, parms: new object[] {
                     "action", evt.WasFree ? "use_free" : "use_inventory",
                     "is_tournament", evt.Game != null && !String.IsNullOrEmpty(evt.Game.TournamentId),
-                    "is_premium_tournament", evt.Game != null && !String.IsNullOrEmpty(evt.Game.TournamentId) && evt.Game.TournamentType == TournamentType.PrivateMatch,
+                    "is_premium_tournament", evt.Game != null && !String.IsNullOrEmpty(evt.Game.TournamentId) && evt.Game.TournamentType == TournamentType.Premium,
                     "is_dms", false
                     });
                 }
@@ -213,7 +213,7 @@ namespace Dice.Client.Analytics
                     TrackEvent("bonus_roll_button", isMarketing: false, parms: new object[] {
                     "action", evt.WasFree ? "use_free" : "use_inventory",
                     "is_tournament", evt.Game != null && !String.IsNullOrEmpty(evt.Game.TournamentId),
-                    "is_premium_tournament", evt.Game != null && !String.IsNullOrEmpty(evt.Game.TournamentId) && evt.Game.TournamentType == TournamentType.PrivateMatch,
+                    "is_premium_tournament", evt.Game != null && !String.IsNullOrEmpty(evt.Game.TournamentId) && evt.Game.TournamentType == TournamentType.Premium,
                     "is_dms", true,
                     "dms_tier", evt.Tower.Status.TierIndex,
                     "dms_level", evt.Tower.Status.ChallengeIndex,
@@ -357,10 +357,10 @@ namespace Dice.Client.Analytics
             {
                 CymetecPlatform.Instance.TrackGameTransaction(
                 "game_transaction_item",
-                context: evt.Context,
-                type: string.Empty,
-                item: evt.DuplicateDiceItem,
-                quantity: evt.Quantity);
+                transactionDescription: evt.Context,
+                transactionId: string.Empty,
+                itemId: evt.DuplicateDiceItem,
+                quanity: evt.Quantity);
 
             });
         }
@@ -427,7 +427,7 @@ namespace Dice.Client.Analytics
             {
                 return "first_purchase";
             }
-            else if (trigger == PushPromptTrigger.BeforeFirstGamePlayed)
+            else if (trigger == PushPromptTrigger.FirstTurnPlayed)
             {
                 return "first_turn";
             }
@@ -494,11 +494,11 @@ namespace Dice.Client.Analytics
                 {
                     _eventParms[(string)parms[i]] = parms[i + 1];
                 }
-                CymetecPlatform.Instance.TrackCustomEvent(name, _eventParms, isMarketing: isMarketing);
+                CymetecPlatform.Instance.TrackCustomEvent(name, _eventParms, trackMarketing: isMarketing);
             }
             else
             {
-                CymetecPlatform.Instance.TrackCustomEvent(name, _emptyEventParms, isMarketing: isMarketing);
+                CymetecPlatform.Instance.TrackCustomEvent(name, _emptyEventParms, trackMarketing: isMarketing);
             }
         }
 

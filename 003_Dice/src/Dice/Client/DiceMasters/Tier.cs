@@ -1,4 +1,3 @@
-using Dice.Client.Services;
 using TorneVik.Dice.Common;
 
 namespace Dice.Client.DiceMasters

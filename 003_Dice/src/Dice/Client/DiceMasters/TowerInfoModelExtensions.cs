@@ -21,11 +21,11 @@ namespace Dice.Client.DiceMasters
 		public static bool IsActive(this TowerInfoModel tower)
 		{
 			bool isActive = true;
-			if (tower.Status == null || tower.Status.MasterChallengeStatus == MasterChallengeStatus.Failed)
+			if (tower.Status == null || tower.Status.MasterChallengeStatus == MasterChallengeStatus.Expired)
 			{
 				isActive = false;
 			}
-			else if (tower.Status.MasterChallengeStatus == MasterChallengeStatus.PendingInvitation
+			else if (tower.Status.MasterChallengeStatus == MasterChallengeStatus.NotStarted
 					 && tower.Tower.EndDate != null)
 			{
 				if (NetworkService.ApproximateServerTime > tower.Tower.EndDate.Value)

@@ -68,7 +68,7 @@ namespace Dice.Client.Infrastructure
         /// </summary>
         public void Start()
         {
-            CommonServiceFactory.GetService<BackgroundWork>().ScheduleBackgroundWork(() =>
+            CommonServiceFactory.GetService<Cymetec.BackgroundWork>().ScheduleBackgroundWork(() =>
             {
                 if (!Directory.Exists(_cacheDirectory))
                 {
@@ -247,7 +247,7 @@ namespace Dice.Client.Infrastructure
                 entry.LastAccessed = NetworkService.ApproximateServerTime;
                 // The path is returned before the background write has finished, so the file may
                 // not exist yet.
-                CommonServiceFactory.GetService<BackgroundWork>().ScheduleBackgroundWork(() =>
+                CommonServiceFactory.GetService<Cymetec.BackgroundWork>().ScheduleBackgroundWork(() =>
                 {
                     File.WriteAllBytes(entry.Filename, data);
                 });

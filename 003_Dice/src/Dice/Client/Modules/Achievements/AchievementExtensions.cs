@@ -66,13 +66,13 @@ namespace Dice.Client.Modules.Achievements
 			string localizedSectionTitle = string.Empty;
 			
 			// Get the achievement group from the achievement metadata.
-			AchievementGroup achievementGroup = TorneVik.Common.AchievementGroup.unknown;
+			AchievementGroup achievementGroup = global::AchievementGroup.unknown;
 			
 			// Daily achievements skip metadata and always use the Daily Goal section.
-			if (achievement.Scope == AchievementScope.daily)
+			if (achievement.Scope == AchievementScope.Daily)
 			{
 				// Hardcode.  This type of achievement is the daily.
-				achievementGroup = TorneVik.Common.AchievementGroup.DailyAchievement;
+				achievementGroup = global::AchievementGroup.DailyAchievement;
 			}
 			else
 			{
@@ -93,60 +93,60 @@ namespace Dice.Client.Modules.Achievements
 			// Switch the achievement metadata on the localized keys.
 			switch(achievementGroup)
 			{
-				case TorneVik.Common.AchievementGroup.AtLeastXPoints:
+				case global::AchievementGroup.AtLeastXPoints:
 					localizedSectionTitle = LocalizationManager.GetString("TotalScoreSectionHeader", "Total Score", "This is the title of the Total Score (At Least) section of the Awards Page");
 					break;
-				case TorneVik.Common.AchievementGroup.BasicMastery:
+				case global::AchievementGroup.BasicMastery:
 					localizedSectionTitle = LocalizationManager.GetString("BasicMasterySectionHeader", "Basic Mastery", "This is the title of the Basic Mastery section of the Awards Page");
 					break;
-				case TorneVik.Common.AchievementGroup.Claim:
+				case global::AchievementGroup.Claim:
 					// Claim, unknown and vanity groups share the empty title with any unlisted
 					// group.
 					localizedSectionTitle = string.Empty;
 					break;
-				case TorneVik.Common.AchievementGroup.DailyAchievement:
+				case global::AchievementGroup.DailyAchievement:
 					localizedSectionTitle = LocalizationManager.GetString("DailyGoalSectionHeader", "Daily Goal", "This is the title of the Daily Goal section of the Awards Page");
 					break;
-				case TorneVik.Common.AchievementGroup.DiceMasterShowdown:
+				case global::AchievementGroup.DiceMasterShowdown:
 					localizedSectionTitle = LocalizationManager.GetString("DiceMasterSectionHeader", "Dice Master Showdown", "This is the title of the Dice Master section of the Awards Page");
 					break;
-				case TorneVik.Common.AchievementGroup.ExactlyXPoints:
+				case global::AchievementGroup.ExactlyXPoints:
 					localizedSectionTitle = LocalizationManager.GetString("PreciseScoreSectionHeader", "Precise Score", "This is the title of the Precise Score (Exactly) section of the Awards Page");
 					break;
-				case TorneVik.Common.AchievementGroup.FourKind:
+				case global::AchievementGroup.FourKind:
 					localizedSectionTitle = LocalizationManager.GetString("FourKindSectionHeader", "Four of a Kind", "This is the title of the Four of a Kind section of the Awards Page");
 					break;
-				case TorneVik.Common.AchievementGroup.LowerSection:
+				case global::AchievementGroup.LowerSection:
 					localizedSectionTitle = LocalizationManager.GetString("LowerSectionHeader", "Lower Section", "This is the title of the Lower Section of the Awards Page");
 					break;
-				case TorneVik.Common.AchievementGroup.ThreeKind:
+				case global::AchievementGroup.ThreeKind:
 					localizedSectionTitle = LocalizationManager.GetString("ThreeKindSectionHeader", "Three of a Kind", "This is the title of the Three of a Kind Section of the Awards Page");
 					break;
-				case TorneVik.Common.AchievementGroup.Tournament:
+				case global::AchievementGroup.Tournament:
 					localizedSectionTitle = LocalizationManager.GetString("TournamentSectionHeader", "Tournament", "This is the title of the Tournament Section of the Awards Page");
 					break;
-				case TorneVik.Common.AchievementGroup.TrickPlay:
+				case global::AchievementGroup.TrickPlay:
 					localizedSectionTitle = LocalizationManager.GetString("TrickPlaySectionHeader", "Trick Play", "This is the title of the Trick Play Section of the Awards Page");
 					break;
-				case TorneVik.Common.AchievementGroup.unknown:
+				case global::AchievementGroup.unknown:
 					localizedSectionTitle = string.Empty;
 					break;
-				case TorneVik.Common.AchievementGroup.UpperSection:
+				case global::AchievementGroup.UpperSection:
 					localizedSectionTitle = LocalizationManager.GetString("UpperSectionHeader", "Upper Section", "This is the title of the Upper Section of the Awards Page");
 					break;
-				case TorneVik.Common.AchievementGroup.VanityDice:
+				case global::AchievementGroup.VanityDice:
 					localizedSectionTitle = string.Empty;
 					break;
-				case TorneVik.Common.AchievementGroup.VanityFrames:
+				case global::AchievementGroup.VanityFrames:
 					localizedSectionTitle = string.Empty;
 					break;
-				case TorneVik.Common.AchievementGroup.Winning:
+				case global::AchievementGroup.Winning:
 					localizedSectionTitle = LocalizationManager.GetString("WinnerSectionHeader", "Winner", "This is the title of the Winner Section of the Awards Page");
 					break;
-				case TorneVik.Common.AchievementGroup.WeeklyChallenge:
+				case global::AchievementGroup.WeeklyChallenge:
 					localizedSectionTitle = LocalizationManager.GetString("WeeklyChallengeSectionheader", "Weekly Challenge", "This is the title of the Weekly Challenge Section of the Awards Page");
 					break;
-				case TorneVik.Common.AchievementGroup.PvPWagering:
+				case global::AchievementGroup.PvPWagering:
 					// The displayed title "High Rollers" differs from the group name; key and
 					// fallback must stay in step.
 					localizedSectionTitle = LocalizationManager.GetString("PvpWageringAwardSectionHeader", "High Rollers", "This is the title of the PvP Wagering Section of the Award");

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Dice.Client.DiceMasters;
-using Dice.Client.Services;
 using UnityEngine;
 using UnityEngine.UI;
 using TorneVik.Common;

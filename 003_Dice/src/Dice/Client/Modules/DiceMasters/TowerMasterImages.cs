@@ -1,5 +1,4 @@
 using Dice.Client.DiceMasters;
-using Dice.Client.Services;
 using UnityEngine;
 using TorneVik.Common;
 using TorneVik.Dice.Common;

@@ -58,7 +58,7 @@ namespace Dice.Client.Modules.DownloadableContent
         {
             // Crippled devices always ask for the iPhone, low-fidelity content set regardless of
             // the real device.
-            var formFactor = DeviceQualityManager.IsCrippledDevice ? FormFactor.iPhone : (FormFactor)TorneVik.Client.Services.DeviceInfo.Instance.FormFactor;
+            var formFactor = DeviceQualityManager.IsCrippledDevice ? FormFactor.Smartphone : (FormFactor)TorneVik.Client.Services.DeviceInfo.Instance.FormFactor;
             var fidelityType = DeviceQualityManager.IsCrippledDevice ? FidelityType.Low : (FidelityType)TorneVik.Client.Services.DeviceInfo.Instance.Fidelity;
 
             var getContentRequest = CommonServiceFactory.GetService<Dice.Client.Modules.Networking.DiceNetworkRequestFactory>().GetContent(formFactor, fidelityType, _cachedContentManifestVersion, (response) =>

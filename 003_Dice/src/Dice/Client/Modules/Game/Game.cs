@@ -1,7 +1,6 @@
 namespace Dice.Client.Modules.Game
 {
     using System;
-    using System.ComponentModel;
     using System.Text;
     using Dice.Client.Modules.Localization;
     using TorneVik.Common;
@@ -175,22 +174,22 @@ namespace Dice.Client.Modules.Game
 
             switch (dmsGameModel.Status)
             {
-                case PvEGameStatus.Defeat:
+                case PvEGameStatus.Lost:
                     Status = GameStatus.Complete;
                     // Defeat has no real winner id here; 0 matches no user, so the local player is
                     // never treated as the winner.
                     WinningPlayerId = 0; // Close enough
                     break;
-                case PvEGameStatus.Open:
-                    Status = GameStatus.Open;
+                case PvEGameStatus.Playing:
+                    Status = GameStatus.Active;
                     break;
-                case PvEGameStatus.Waiting:
+                case PvEGameStatus.NotStarted:
                     Status = GameStatus.Waiting;
                     break;
                 case PvEGameStatus.Resigned:
                     Status = GameStatus.Resigned;
                     break;
-                case PvEGameStatus.Victory:
+                case PvEGameStatus.Won:
                     Status = GameStatus.Complete;
                     // On Victory the local user is recorded as the winner, whatever id the model
                     // reported.

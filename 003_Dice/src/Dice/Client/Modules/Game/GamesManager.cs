@@ -947,8 +947,8 @@ namespace Dice.Client.Modules.Game
         {
             get
             {
-                return GameSummaries.Where(game => (game.Status == GameStatus.Player1Resign ||
-                                                    game.Status == GameStatus.Player2Resign) &&
+                return GameSummaries.Where(game => (game.Status == GameStatus.Resigned ||
+                                                    game.Status == GameStatus.Resigned) &&
                                                     !_eventManager.IsUnclaimedGame(game.GameId) && 
                                                     game.PvPWageringTier != null).OrderByDescending(game => game.LastMoveDate);
             }
@@ -1358,7 +1358,7 @@ namespace Dice.Client.Modules.Game
         {
             // A pending invite cannot be forfeited, except when the flag for the gift recipient's
             // first forfeit dialog is set.
-            bool inviteIsPending = _game.Status == GameStatus.PendingResponse && !isGiftRecipientPlayer1stForfeitDialog;
+            bool inviteIsPending = _game.Status == GameStatus.Pending && !isGiftRecipientPlayer1stForfeitDialog;
 
             // Forfeit needs both players, a game that is not Incomplete, and no pending invite.
             // Otherwise an alert is raised and the dismiss callback runs.
@@ -1473,7 +1473,7 @@ namespace Dice.Client.Modules.Game
                         }
                     },
                     IsConfirm = true,
-                    CustomData = new CustomAlertPayload(_game.IsGiftingGame ? CustomAlertPayload.AlertType.GiftGamePlayerForfeit : CustomAlertPayload.AlertType.Generic,
+                    CustomData = new CustomAlertPayload(_game.IsGiftingGame ? CustomAlertPayload.AlertType.GiftForfeit : CustomAlertPayload.AlertType.Default,
                                                         new Dictionary<string, object>() { {"IsGiftGameForfeit", _game.IsGiftingGame},
                                                                                            {"IsGiftGameRecipientPlayer", !(_game.Player1.UserId == CommonServiceFactory.GetService<UserService>().User.Id)} }) 
                 });

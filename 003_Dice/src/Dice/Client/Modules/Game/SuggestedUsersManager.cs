@@ -220,7 +220,7 @@ namespace Dice.Client.Modules.Game
             {
                 return _suggestedUsers.Where(x =>
                     x.Type != SuggestedUserType.MatchOfTheDay &&
-                    x.Type != SuggestedUserType.HintMgmNoDelay).ToList();
+                    x.Type != SuggestedUserType.PromotedBuddy).ToList();
             }
         }
 

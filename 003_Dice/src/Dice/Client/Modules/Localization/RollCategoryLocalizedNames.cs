@@ -20,44 +20,44 @@ namespace Dice.Client.Modules.Localization
             String name = String.Empty;
             switch (cat)
             {
-                case RollCategory.CATEGORY_ONES:
+                case RollCategory.Ones:
                     name = LocalizationManager.GetString("Ones", "Ones", "Ones score category");
                     break;
-                case RollCategory.CATEGORY_TWOS:
+                case RollCategory.Twos:
                     name = LocalizationManager.GetString("Twos", "Twos", "Twos score category");
                     break;
-                case RollCategory.CATEGORY_THREES:
+                case RollCategory.Threes:
                     name = LocalizationManager.GetString("Threes", "Threes", "Threes score category");
                     break;
-                case RollCategory.CATEGORY_FOURS:
+                case RollCategory.Fours:
                     name = LocalizationManager.GetString("Fours", "Fours", "Fours score category");
                     break;
-                case RollCategory.CATEGORY_FIVES:
+                case RollCategory.Fives:
                     name = LocalizationManager.GetString("Fives", "Fives", "Fives score category");
                     break;
-                case RollCategory.CATEGORY_SIXES:
+                case RollCategory.Sixes:
                     name = LocalizationManager.GetString("Sixes", "Sixes", "Sixes score category");
                     break;
-                case RollCategory.CATEGORY_THREE_OF_A_KIND:
+                case RollCategory.ThreeOfAKind:
                     name = LocalizationManager.GetString("ThreeOfAKind", "Three of a Kind", "Three of a Kind score category");
                     break;
-                case RollCategory.CATEGORY_FOUR_OF_A_KIND:
+                case RollCategory.FourOfAKind:
                     name = LocalizationManager.GetString("FourOfAKind", "Four of a Kind", "Four of a Kind score category");
                     break;
-                case RollCategory.CATEGORY_LARGE_STRAIGHT:
+                case RollCategory.LargeStraight:
                     name = LocalizationManager.GetString("LargeStraight", "Large Straight", "Large Straight score category");
                     break;
-                case RollCategory.CATEGORY_SMALL_STRAIGHT:
+                case RollCategory.SmallStraight:
                     name = LocalizationManager.GetString("SmallStraight", "Small Straight", "Small Straight score category");
                     break;
-                case RollCategory.CATEGORY_FULL_HOUSE:
+                case RollCategory.FullHouse:
                     name = LocalizationManager.GetString("FullHouse", "Full House", "Full House score category");
                     break;
-                case RollCategory.CATEGORY_YAHTZEE:
+                case RollCategory.Yahtzee:
                     // The Yahtzee category is shown under the key and text "Five of a Kind".
                     name = LocalizationManager.GetString("FiveOfAKind", "Five of a Kind", "Yahtzee score category");
                     break;
-                case RollCategory.CATEGORY_CHANCE:
+                case RollCategory.Chance:
                     name = LocalizationManager.GetString("Chance", "Chance", "Chance score category");
                     break;
             }
@@ -74,10 +74,10 @@ namespace Dice.Client.Modules.Localization
             switch (cat)
             {
                 // Need to do this because the Straight English values compress almost all of them together
-                case RollCategory.CATEGORY_LARGE_STRAIGHT:
+                case RollCategory.LargeStraight:
                     name = LocalizationManager.GetString("LargeStraightTournament", "Large Straight", "Large Straight score category");
                     break;
-                case RollCategory.CATEGORY_SMALL_STRAIGHT:
+                case RollCategory.SmallStraight:
                     name = LocalizationManager.GetString("SmallStraightTournament", "Small Straight", "Small Straight score category");
                     break;
                 default:
@@ -96,25 +96,25 @@ namespace Dice.Client.Modules.Localization
             String name = String.Empty;
             switch (cat)
             {
-                case RollCategory.CATEGORY_THREE_OF_A_KIND:
+                case RollCategory.ThreeOfAKind:
                     name = LocalizationManager.GetString("ThreeOfAKindSubtitle", "Three of a Kind", "Three of a Kind score category");
                     break;
-                case RollCategory.CATEGORY_FOUR_OF_A_KIND:
+                case RollCategory.FourOfAKind:
                     name = LocalizationManager.GetString("FourOfAKindSubtitle", "Four of a Kind", "Four of a Kind score category");
                     break;
-                case RollCategory.CATEGORY_LARGE_STRAIGHT:
+                case RollCategory.LargeStraight:
                     name = LocalizationManager.GetString("LargeStraightSubtitle", "Large Straight", "Large Straight score category");
                     break;
-                case RollCategory.CATEGORY_SMALL_STRAIGHT:
+                case RollCategory.SmallStraight:
                     name = LocalizationManager.GetString("SmallStraightSubtitle", "Small Straight", "Small Straight score category");
                     break;
-                case RollCategory.CATEGORY_FULL_HOUSE:
+                case RollCategory.FullHouse:
                     name = LocalizationManager.GetString("FullHouseSubtitle", "Full House", "Full House score category");
                     break;
-                case RollCategory.CATEGORY_YAHTZEE:
+                case RollCategory.Yahtzee:
                     name = LocalizationManager.GetString("FiveOfAKindSubtitle", "Five of a Kind", "Yahtzee score category");
                     break;
-                case RollCategory.CATEGORY_CHANCE:
+                case RollCategory.Chance:
                     name = LocalizationManager.GetString("ChanceSubtitle", "Chance", "Chance score category");
                     break;
             }

@@ -967,7 +967,7 @@ namespace Dice.Client.Modules.Networking
                 priority: NetworkRequestPriority.Low, queryStringParams: parameters);
         }
 
-        public NetworkRequest SendMessage(string gameId, MessageCreateRequest request, Action<Response<MessageDto>> callback)
+        public NetworkRequest SendMessage(string gameId, TorneVik.Dice.Common.MessageCreateRequest request, Action<Response<MessageDto>> callback)
         {
             return CreateNetworkRequest(string.Format("messages/{0}", gameId), HttpMethod.POST, request, callback);
         }

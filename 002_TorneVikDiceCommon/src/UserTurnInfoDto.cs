@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace TorneVik.Dice.Common
+{
+    [ProtoContract]
+    public class UserTurnInfoDto
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorneVik.Common
+{
+    public interface ILoggerFactory
+    {
+        ILogger GetLogger(string context);
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorneVik.Common
+{
+    public interface IValidatable
+    {
+        ValidationResult IsValid();
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorneVik.Common
+{
+    public class LeaderboardRequest
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using ProtoBuf;
+
+namespace TorneVik.Common
+{
+    [JsonNumeric]
+    [ProtoContract(EnumPassthru = true)]
+    public enum LedgerEntryType
+    {
+        [ProtoEnum]
+        IncentivizedVideoWatched = 0
+    }
+}

@@ -1,0 +1,54 @@
+using ProtoBuf;
+
+namespace TorneVik.Common
+{
+    [JsonNumeric]
+    [ProtoContract]
+    public enum RewardInboxItemType
+    {
+        [ProtoEnum]
+        AchievementReward,
+        [ProtoEnum]
+        DailyAchievementReward,
+        [ProtoEnum]
+        EndGameReward,
+        [ProtoEnum]
+        EndGameTournamentReward,
+        [ProtoEnum]
+        Tournament,
+        [ProtoEnum]
+        TournamentAward,
+        [ProtoEnum]
+        TournamentFirst,
+        [ProtoEnum]
+        TournamentPerfect,
+        [ProtoEnum]
+        TournamentPrize,
+        [ProtoEnum]
+        TournamentTenCaptures,
+        [ProtoEnum]
+        TournamentTopLines,
+        [ProtoEnum]
+        ClaimableTournament,
+        [ProtoEnum]
+        PremiumTournament,
+        [ProtoEnum]
+        FastPlayTournament,
+        [ProtoEnum]
+        FastPlayParticipation,
+        [ProtoEnum]
+        FastPlayReward,
+        [ProtoEnum]
+        SitAndGoFirst,
+        [ProtoEnum]
+        SeasonBoardCompetition,
+        [ProtoEnum]
+        TripleReplay,
+        [ProtoEnum]
+        Frame,
+        [ProtoEnum]
+        VanityDice,
+        [ProtoEnum]
+        CustomerService
+    }
+}

@@ -1,0 +1,430 @@
+// Stand-in for the game's server: games (create, list, get, hide, nudge), turns with server-owned dice and
+// scoring, the bot's turns, do-over, and the chat between two players.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using TorneVik.Client.Services;
+using TorneVik.Common;
+using TorneVik.Dice.Common;
+
+namespace GameServer
+{
+    public static class GameRoutes
+    {
+        private const int Categories = 13, Yahtzee = 11;
+
+        public static void Register(Router r, State s)
+        {
+            r.Add("POST", "games", c => Response.Success(List(s, c.Me, c.Read<GameListRequest>() ?? new GameListRequest())));
+            r.Add("GET", "games/{id}", c => Response.Success(View(s, c.Me, Mine(s, c.Me, c["id"]))));
+            r.Add("DELETE", "games/{id}", c => { c.Me.HiddenGames.Add(Mine(s, c.Me, c["id"]).GameId); return Response.Success(); });
+            r.Add("POST", "games/random", c =>
+            {
+                // Against the bot when asked (or for the tutorial), else a recently active player, else the bot.
+                var req = c.Read<DiceCreateRandomGameRequest>() ?? new DiceCreateRandomGameRequest();
+                var humans = s.Users.Where(u => u != c.Me && u.PlayerType == PlayerType.Player && !u.Blocked.Contains(c.Me.Id) && !c.Me.Blocked.Contains(u.Id)
+                    && u.LastActive > DateTime.UtcNow.AddDays(-1)).ToList();
+                var opponent = req.FembotLust || req.IsTutorialGame || humans.Count == 0 ? s.Bot() : humans[s.Random.Next(humans.Count)];
+                var game = NewGame(s, c.Me, opponent, (StartContext)(req.StartContext ?? 0));
+                game.IsRandom = true;
+                return Response.Success(View(s, c.Me, game));
+            });
+            r.Add("POST", "games/pvp", c => Response.Success(View(s, c.Me, NewGame(s, c.Me, Opponent(s, c.Me, c.Read<DiceCreatePvPGameRequest>()), Context(c)))));
+            r.Add("POST", "games/motd", c => Response.Success(View(s, c.Me, NewGame(s, c.Me, Opponent(s, c.Me, c.Read<DiceCreatePvPGameRequest>()), Context(c)))));
+            r.Add("POST", "games/promoted", c =>
+            {
+                var pick = UserRoutes.Opponents(s, c.Me).FirstOrDefault() ?? s.Bot();
+                return Response.Success(View(s, c.Me, NewGame(s, c.Me, pick, StartContext.Standard)));
+            });
+            r.Add("POST", "games/phantom", c =>
+            {
+                var req = c.Read<DiceCreatePhantomGameRequest>() ?? new DiceCreatePhantomGameRequest();
+                var game = NewGame(s, c.Me, s.Bot(), (StartContext)(req.StartContext ?? 0));
+                game.PhantomUserType = req.PhantomUserType;
+                game.PhantomUserId = req.PhantomUserId;
+                return Response.Success(View(s, c.Me, game));
+            });
+            r.Add("POST", "games/gifting-game", c =>
+            {
+                var req = c.Read<DiceCreateGiftingGameRequest>() ?? new DiceCreateGiftingGameRequest();
+                var opponent = req.OpponentUserId != null ? s.UserById(req.OpponentUserId.Value) : s.Bot();
+                if (opponent == null) throw new Fail(Errors.Games.OpponentNameNotFound);
+                var game = NewGame(s, c.Me, opponent, (StartContext)(req.StartContext ?? 0));
+                game.Player1Gift = new TorneVik.Dice.Common.GiftingGame.GiftRewardDto { CommodityKey = req.CommodityKey, Quantity = 1 };
+                return Response.Success(View(s, c.Me, game));
+            });
+            r.Add("POST", "games/pvp-wagering", c =>
+            {
+                var req = c.Read<DiceCreatePvPWageringGameRequest>() ?? new DiceCreatePvPWageringGameRequest();
+                var tier = s.Cat<PvPWageringConfigResponse>("pvpWagering")?.Tiers?.FirstOrDefault(t => t.TierKey == req.WageringTierKey);
+                if (tier == null) throw new Fail(Errors.General.EntityNotFound);
+                var opponent = req.OpponentUserId != null ? s.UserById(req.OpponentUserId.Value) : req.OpponentName != null ? s.UserByName(req.OpponentName) : s.Bot();
+                if (opponent == null) throw new Fail(Errors.Games.OpponentNameNotFound);
+                foreach (var wager in tier.Wager?.Adjustments ?? new List<LineItemAdjustmentDto>()) s.Adjust(c.Me, wager.CommodityKey, -wager.Quantity);
+                var game = NewGame(s, c.Me, opponent, (StartContext)(req.StartContext ?? 0));
+                game.PvPWageringTier = tier;
+                return Response.Success(View(s, c.Me, game));
+            });
+            r.Add("POST", "games/autoplay", c =>
+            {
+                var req = c.Read<AutoplayRequest>() ?? new AutoplayRequest();
+                var game = Mine(s, c.Me, req.GameId);
+                while (game.GameOverDate == null) BotTurn(s, game, game.GetCurrentPlayer());
+                return Response.Success(View(s, c.Me, game));
+            });
+            r.Add("POST", "games/turn", c => Response.Success(View(s, c.Me, Turn(s, c.Me, c.Read<TurnCreateRequest>()))));
+            r.Add("POST", "games/{id}/do-over", c =>
+            {
+                var game = Mine(s, c.Me, c["id"]);
+                var me = game.GetPlayer(c.Me.Id);
+                if (game.GameOverDate != null || game.CurrentPlayerId != c.Me.Id) throw new Fail(Errors.Turns.GameNotPlayable);
+                var req = c.Read<DoOverRequest>() ?? new DoOverRequest();
+                s.Adjust(c.Me, "BonusRoll", -Math.Max(0, req.BonusRollsSpent));
+                me.RolledDice = Pool(s);
+                me.StateVersion = s.NextVersion();
+                game.Version = s.NextVersion();
+                return Response.Success(View(s, c.Me, game));
+            });
+            r.Add("POST", "games/{id}/nudge", c =>
+            {
+                var game = Mine(s, c.Me, c["id"]);
+                if (game.GameOverDate != null || game.CurrentPlayerId == c.Me.Id) throw new Fail(Errors.Turns.GameNotPlayable);
+                return Response.Success();
+            });
+
+            r.Add("GET", "messages/{id}", c =>
+            {
+                var game = Mine(s, c.Me, c["id"]);
+                var list = Conversation(s, game, c.Me).AsEnumerable();
+                long afterId;
+                if (long.TryParse(c.Q("AfterId"), out afterId)) list = list.Where(m => m.MessageId > afterId);
+                DateTime before;
+                if (DateTime.TryParseExact(c.Q("BeforeDate"), "ddd MMM d yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out before))
+                    list = list.Where(m => m.CreatedDate < before);
+                var result = list.ToList();
+                if (string.Equals(c.Q("ClearUnreadCount"), "true", StringComparison.OrdinalIgnoreCase) && result.Count > 0)
+                    c.Me.ReadUpTo[PairKey(game)] = result.Max(m => m.MessageId);
+                return Response.Success(new MessageDtosResponse { Messages = result });
+            });
+            r.Add("POST", "messages/{id}", c =>
+            {
+                var game = Mine(s, c.Me, c["id"]);
+                var req = c.Read<TorneVik.Dice.Common.MessageCreateRequest>() ?? new TorneVik.Dice.Common.MessageCreateRequest();
+                if (string.IsNullOrEmpty(req.Message)) throw new Fail(Errors.General.EntityNotFound);
+                var other = game.Player1.UserId == c.Me.Id ? game.Player2 : game.Player1;
+                var message = new MessageDto { MessageId = s.NextMessageId(), FromPlayerId = c.Me.Id, ToPlayerId = other.UserId, IsSystem = req.IsSystem, Text = req.Message, CreatedDate = DateTime.UtcNow };
+                Thread(s, game).Add(message);
+                c.Me.ReadUpTo[PairKey(game)] = message.MessageId;
+                return Response.Success(message);
+            });
+            r.Add("PUT", "messages/{id}", c =>
+            {
+                var game = Mine(s, c.Me, c["id"]);
+                var req = c.Read<MessagesUpdateRequest>() ?? new MessagesUpdateRequest();
+                var mine = Conversation(s, game, c.Me);
+                var cutoff = req.Cutoff ?? DateTime.UtcNow;
+                c.Me.ClearedBefore[PairKey(game)] = mine.Where(m => m.CreatedDate <= cutoff).Select(m => m.MessageId).DefaultIfEmpty(0).Max();
+                c.Me.ReadUpTo[PairKey(game)] = Thread(s, game).Select(m => m.MessageId).DefaultIfEmpty(0).Max();
+                return Response.Success();
+            });
+        }
+
+        // ---- creating games
+
+        internal static StartContext Context(Call c)
+        {
+            var req = c.Read<DiceCreatePvPGameRequest>();
+            return (StartContext)(req?.StartContext ?? 0);
+        }
+
+        internal static User Opponent(State s, User me, DiceCreatePvPGameRequest req)
+        {
+            if (req == null) throw new Fail(Errors.Games.OpponentNameNotFound);
+            var opponent = req.OpponentUserId != null && req.OpponentUserId.Value != 0 ? s.UserById(req.OpponentUserId.Value) : s.UserByName(req.OpponentName);
+            if (opponent == null) throw new Fail(Errors.Games.OpponentNameNotFound);
+            if (opponent == me) throw new Fail(Errors.Games.CannotPlaySelf);
+            if (opponent.Blocked.Contains(me.Id)) throw new Fail(Errors.Games.UserHasBlockedYou);
+            return opponent;
+        }
+
+        /// <summary>A new game; the creator plays first.</summary>
+        public static GameDto NewGame(State s, User me, User opponent, StartContext context)
+        {
+            var now = DateTime.UtcNow;
+            var game = new GameDto
+            {
+                GameId = s.NextGameId(), CreatedDate = now, CurrentPlayerId = me.Id, Status = GameStatus.Active, LastMoveDate = now,
+                Player1 = Player(s, me), Player2 = Player(s, opponent), IsGameAccepted = opponent.PlayerType == PlayerType.Bot,
+                Version = s.NextVersion(), StartContext = context
+            };
+            if (game.IsGameAccepted) game.AcceptedDate = now;
+            s.Games[game.GameId] = game;
+            if (opponent.PlayerType == PlayerType.Player)
+            {
+                me.Buddies.Add(opponent.Id);
+                opponent.Buddies.Add(me.Id);
+            }
+            me.HiddenGames.Remove(game.GameId);
+            return game;
+        }
+
+        internal static PlayerDto Player(State s, User u)
+        {
+            var picture = s.Picture(u);
+            return new PlayerDto
+            {
+                UserId = u.Id, Name = u.Name, DisplayName = u.DisplayName, PictureUrlSmall = picture.Small, PictureUrlMedium = picture.Medium, PictureUrlLarge = picture.Large,
+                State = ClientGameState.Initial(), StateVersion = s.NextVersion(), RolledDice = Pool(s), Level = s.Level(u), PlayerType = u.PlayerType,
+                EquippedVanityItems = UserRoutes.Vanity(u), Presence = UserRoutes.Presence(u)
+            };
+        }
+
+        /// <summary>The dice a turn draws from, in order: five for the first roll, then one per re-rolled die.</summary>
+        internal static int[] Pool(State s)
+        {
+            return Enumerable.Range(0, 25).Select(i => s.Random.Next(1, 7)).ToArray();
+        }
+
+        public static GameDto Mine(State s, User me, string gameId)
+        {
+            GameDto game;
+            if (gameId == null || !s.Games.TryGetValue(gameId, out game)) throw new Fail(Errors.General.EntityNotFound);
+            if (game.Player1.UserId != me.Id && game.Player2.UserId != me.Id) throw new Fail(Errors.Games.DoesntHaveGame);
+            return game;
+        }
+
+        // ---- views
+
+        public static GameGetResponse View(State s, User me, GameDto game)
+        {
+            var messages = Conversation(s, game, me);
+            return new GameGetResponse
+            {
+                Game = game, Messages = messages, MessageCount = messages.Count, BonusRollCount = me.Count("BonusRoll"), GlobalBonusRollCount = me.Count("BonusRoll"),
+                ProjectedScore = game.GetPlayer(me.Id).State?.GetScore()
+            };
+        }
+
+        internal static GameListResponse List(State s, User me, GameListRequest req)
+        {
+            var known = (req.ExistingGames ?? new List<GameVersionDto>()).Where(v => v.GameId != null).GroupBy(v => v.GameId).ToDictionary(g => g.Key, g => g.First().Version);
+            var mine = s.Games.Values.Where(g => g.Player1.UserId == me.Id || g.Player2.UserId == me.Id).ToList();
+            var response = new GameListResponse();
+            foreach (var game in mine.Where(g => !me.HiddenGames.Contains(g.GameId)))
+            {
+                ulong version;
+                if (!known.TryGetValue(game.GameId, out version) || version != game.Version) response.ShowGames.Add(Info(s, me, game));
+            }
+            foreach (var id in known.Keys)
+            {
+                var game = mine.FirstOrDefault(g => g.GameId == id);
+                if (game == null || me.HiddenGames.Contains(id))
+                    response.HideGames.Add(game != null ? Info(s, me, game) : new GameInfoDto { GameId = id, Version = known[id] });
+            }
+            return response;
+        }
+
+        internal static GameInfoDto Info(State s, User me, GameDto game)
+        {
+            var other = game.Player1.UserId == me.Id ? game.Player2 : game.Player1;
+            var info = new GameInfoDto(game)
+            {
+                CreatedDate = game.CreatedDate, OpponentUserId = other.UserId, OpponentName = other.Name, OpponentDisplayName = other.DisplayName,
+                OpponentPictureUrlSmall = other.PictureUrlSmall, OpponentPictureUrlMedium = other.PictureUrlMedium, IsYourTurn = game.GameOverDate == null && game.CurrentPlayerId == me.Id,
+                StartContext = game.StartContext, UsersTurn = game.CurrentPlayerId, Version = game.Version, TournamentId = game.TournamentId, TournamentType = game.TournamentType
+            };
+            long read;
+            me.ReadUpTo.TryGetValue(PairKey(game), out read);
+            info.UnreadMessageCount = Conversation(s, game, me).Count(m => m.MessageId > read && m.FromPlayerId != me.Id);
+            return info;
+        }
+
+        // ---- chat: one thread per pair of players, shown in every game between them
+
+        internal static string PairKey(GameDto game)
+        {
+            return Math.Min(game.Player1.UserId, game.Player2.UserId) + ":" + Math.Max(game.Player1.UserId, game.Player2.UserId);
+        }
+
+        internal static List<MessageDto> Thread(State s, GameDto game)
+        {
+            List<MessageDto> list;
+            if (!s.Messages.TryGetValue(PairKey(game), out list)) s.Messages[PairKey(game)] = list = new List<MessageDto>();
+            return list;
+        }
+
+        internal static List<MessageDto> Conversation(State s, GameDto game, User me)
+        {
+            long cleared;
+            me.ClearedBefore.TryGetValue(PairKey(game), out cleared);
+            return Thread(s, game).Where(m => m.MessageId > cleared).ToList();
+        }
+
+        // ---- turns
+
+        internal static GameDto Turn(State s, User user, TurnCreateRequest req)
+        {
+            if (req == null) throw new Fail(Errors.Turns.GameNotPlayable);
+            var game = Mine(s, user, req.GameId);
+            if (game.GameOverDate != null) throw new Fail(game.Expiration != null && game.Expiration < DateTime.UtcNow ? Errors.Turns.GameExpired : Errors.Turns.GameNotPlayable);
+            var me = game.GetPlayer(user.Id);
+            var other = game.Player1 == me ? game.Player2 : game.Player1;
+            var now = DateTime.UtcNow;
+            if (req.Declined || req.Resigned)
+            {
+                game.Status = req.Declined ? GameStatus.Declined : GameStatus.Resigned;
+                if (req.Resigned) { game.ResigningPlayerId = user.Id; game.WinningPlayerId = other.UserId; }
+                Finish(s, game, now);
+                return game;
+            }
+            if (req.Accepted && !game.IsGameAccepted) { game.IsGameAccepted = true; game.AcceptedDate = now; }
+            var board = req.State?.GameBoard;
+            var old = me.State.GameBoard;
+            var filled = board == null ? new List<int>() : Enumerable.Range(0, Categories).Where(i => i < board.Length && old[i] < 0 && board[i] >= 0).ToList();
+            if (filled.Count == 0)
+            {
+                game.Version = s.NextVersion();
+                return game;
+            }
+            if (game.CurrentPlayerId != user.Id || filled.Count != 1) throw new Fail(Errors.Turns.GameNotPlayable);
+            ulong sentVersion;
+            if (ulong.TryParse(req.StateVersion, out sentVersion) && sentVersion != 0 && sentVersion != me.StateVersion) throw new Fail(Errors.Turns.GameNotPlayable);
+            var rolls = (req.Rolls ?? req.State.Rolls ?? new List<List<Roll>>()).Where(roll => roll != null && roll.Count == 5).ToList();
+            if (rolls.Count == 0 || (!req.DisableRollValidation && !Drawn(rolls, me.RolledDice))) throw new Fail(Errors.Turns.GameNotPlayable);
+            if (rolls.Count >= 3)
+            {
+                // Two rolls are free; the third (and a fourth) is paid with a bonus roll of the game if any, else of the inventory.
+                if (me.GameBonusRollCount > 0) me.GameBonusRollCount--;
+                else s.Adjust(user, "BonusRoll", -1);
+            }
+            var dice = rolls[rolls.Count - 1].Select(d => d.Die).ToArray();
+            Score(s, game, me, filled[0], dice, rolls.Select(roll => roll.ToArray()).ToArray(), now);
+            if (game.GameOverDate == null && other.UserId != 0 && s.UserById(other.UserId)?.PlayerType == PlayerType.Bot) BotTurn(s, game, other);
+            if (Done(game.Player1) && Done(game.Player2)) Finish(s, game, now);
+            return game;
+        }
+
+        /// <summary>Checks the rolls against the pool: kept dice keep their value, the others come from the pool in order.</summary>
+        internal static bool Drawn(List<List<Roll>> rolls, int[] pool)
+        {
+            int next = 0;
+            for (int i = 0; i < rolls.Count; i++)
+            {
+                for (int j = 0; j < 5; j++)
+                {
+                    var die = rolls[i][j].Die;
+                    if (i > 0 && rolls[i - 1][j].Kept && rolls[i - 1][j].Die == die) continue;
+                    if (pool == null || next >= pool.Length || pool[next++] != die) return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>Scores one category by the game's rules (a repeat five of a kind adds 50) and passes the turn.</summary>
+        internal static void Score(State s, GameDto game, PlayerDto me, int category, int[] dice, Roll[][] rolls, DateTime now)
+        {
+            var points = Points(category, dice);
+            bool five = dice[0] > 0 && dice.All(d => d == dice[0]);
+            if (five && category != Yahtzee && me.State.GameBoard[Yahtzee] > 0) points += 50;
+            me.State.GameBoard[category] = points;
+            me.State.TurnCount++;
+            me.State.CurrentTurn = dice;
+            me.State.Rolls = rolls.Select(roll => roll.ToList()).ToList();
+            me.State.GameOver = Done(me);
+            me.Score = me.State.GetScore();
+            me.Rolls = rolls;
+            me.RolledDice = Pool(s);
+            me.StateVersion = me.StateVersion + 1;
+            me.LastRoll = new LastRollDto { Category = (RollCategory)category, Points = points, Dice = dice };
+            game.LastRoll = me.LastRoll;
+            game.LastMove = me.DisplayName + " scored " + points;
+            game.LastMoveDate = now;
+            var other = game.Player1 == me ? game.Player2 : game.Player1;
+            if (!Done(other)) game.CurrentPlayerId = other.UserId;
+            game.Version++;
+        }
+
+        internal static bool Done(PlayerDto p) { return p.State.GameBoard.All(v => v >= 0); }
+
+        public static int Points(int category, int[] dice)
+        {
+            var sorted = dice.OrderBy(d => d).ToArray();
+            var counts = Enumerable.Range(1, 6).Select(v => dice.Count(d => d == v)).ToArray();
+            var distinct = new HashSet<int>(dice);
+            int sum = dice.Sum(), most = counts.Max();
+            switch (category)
+            {
+                case 6: return most >= 3 ? sum : 0;
+                case 7: return most >= 4 ? sum : 0;
+                case 8: return counts.Contains(3) && counts.Contains(2) ? 25 : 0;
+                case 9: return new[] { new[] { 1, 2, 3, 4 }, new[] { 2, 3, 4, 5 }, new[] { 3, 4, 5, 6 } }.Any(run => run.All(distinct.Contains)) ? 30 : 0;
+                case 10: return distinct.Count == 5 && sorted[4] - sorted[0] == 4 ? 40 : 0;
+                case 11: return dice[0] > 0 && most == 5 ? 50 : 0;
+                case 12: return sum;
+                default: return dice.Where(d => d == category + 1).Sum();
+            }
+        }
+
+        /// <summary>The bot's turn: up to three rolls from its pool keeping its most common value, then its best open category.</summary>
+        public static void BotTurn(State s, GameDto game, PlayerDto bot)
+        {
+            var pool = bot.RolledDice;
+            int next = 0;
+            var dice = pool.Take(5).ToArray();
+            next = 5;
+            var rolls = new List<Roll[]> { dice.Select(d => new Roll { Die = d, Kept = true }).ToArray() };
+            var open = Enumerable.Range(0, Categories).Where(i => bot.State.GameBoard[i] < 0).ToList();
+            for (int roll = 1; roll < 3; roll++)
+            {
+                var keep = dice.GroupBy(d => d).OrderByDescending(g => g.Count()).ThenByDescending(g => g.Key).First().Key;
+                if (dice.All(d => d == keep)) break;
+                var previous = rolls[rolls.Count - 1];
+                for (int j = 0; j < 5; j++)
+                {
+                    previous[j].Kept = dice[j] == keep;
+                    if (dice[j] != keep) dice[j] = pool[next++];
+                }
+                rolls.Add(dice.Select(d => new Roll { Die = d, Kept = true }).ToArray());
+            }
+            var best = open.OrderByDescending(i => Points(i, dice)).ThenByDescending(i => i).First();
+            Score(s, game, bot, best, dice, rolls.ToArray(), DateTime.UtcNow);
+            if (Done(game.Player1) && Done(game.Player2)) Finish(s, game, DateTime.UtcNow);
+        }
+
+        private static long Wins(State s, User user, string season)
+        {
+            return s.Games.Values.Count(g => g.WinningPlayerId == user.Id && s.RankedSeason.ContainsKey(g.GameId) && s.RankedSeason[g.GameId] == season);
+        }
+
+        /// <summary>Ends a game: winner, date, and the scores that feed the leaderboards, xp and the tree climb.</summary>
+        internal static void Finish(State s, GameDto game, DateTime now)
+        {
+            if (game.GameOverDate != null) return;
+            game.GameOverDate = now;
+            game.LastMoveDate = now;
+            if (game.Status == GameStatus.Active)
+            {
+                game.Status = GameStatus.Complete;
+                game.WinningPlayerId = game.Player1.Score == game.Player2.Score ? (int?)null : game.Player1.Score > game.Player2.Score ? game.Player1.UserId : game.Player2.UserId;
+            }
+            game.Outcome = game.WinningPlayerId == null ? GameOutcome.Tie : game.WinningPlayerId == game.Player1.UserId ? GameOutcome.Win : GameOutcome.Loss;
+            game.Version = s.NextVersion();
+            foreach (var p in new[] { game.Player1, game.Player2 })
+            {
+                var user = s.UserById(p.UserId);
+                if (user == null || user.PlayerType != PlayerType.Player) continue;
+                user.Xp += p.Score;
+                if (game.Status != GameStatus.Complete) continue;
+                s.AddScore("pvp", user.Id, p.Score);
+                if (game.TournamentId != null) s.AddScore("tournament:" + game.TournamentId, user.Id, p.Score);
+                if (s.TournamentSeason.ContainsKey(game.GameId)) s.AddScore("season:" + s.TournamentSeason[game.GameId], user.Id, p.Score);
+                if (game.SitAndGoRoomId != null) s.AddScore("room:" + game.SitAndGoRoomId, user.Id, p.Score);
+                string season;
+                if (game.IsRanked && s.RankedSeason.TryGetValue(game.GameId, out season)) s.AddScore("ranked:" + season, user.Id, Wins(s, user, season));
+                if (game.TreeClimbKey != null) EventRoutes.TreeClimbFinished(s, user, game, p);
+                foreach (var e in s.CatList<CommunityEventModel>("communityEvents")) s.AddScore("event:" + e.Key, user.Id, p.Score);
+            }
+        }
+    }
+}
