@@ -127,8 +127,8 @@ public class AwardsTests : MonoBehaviour
         // The minimum counts depend on the award data on the test server.
         IntegrationTest.Assert(achievementsManager.AllAwards.Count >= 11);
         IntegrationTest.Assert(achievementsManager.MetaAwards.Count >= 4);
-        // The test account is expected to have no completed piece awards.
-        IntegrationTest.Assert(achievementsManager.PieceAwardsCompleted.Count <= 0);
+        // The test account is expected to have no completed awards waiting to be claimed.
+        IntegrationTest.Assert(achievementsManager.CountReadyForCompletion() <= 0);
 
         List<AchievementWithProgress> metaAwards = achievementsManager.MetaAwards;
         if (metaAwards.Count > 0)

@@ -161,7 +161,7 @@ public class DMSGameBoardViewModel : BaseGameBoardViewModel
         Game.GameId = _universalGameID;
 
         // Only an initial load caches the tier and master indexes and preloads the post screen. A
-        // fresh start preloads PostWin; a first load preloads PreWin.
+        // fresh start preloads PostWinMaster; a first load preloads Pre.
         if (isInitialState)
         {
             // cache the current tier and master index so we know how to set the icon when this game is done
@@ -173,7 +173,7 @@ public class DMSGameBoardViewModel : BaseGameBoardViewModel
 
             var dto = new DMSPrePostViewModel.DMSPrePostDto
             {
-                state = isFreshStart ? DMSPrePostViewModel.DMSPrePostDto.DisplayState.PostWin : DMSPrePostViewModel.DMSPrePostDto.DisplayState.PreWin,
+                state = isFreshStart ? DMSPrePostViewModel.DMSPrePostDto.DisplayState.PostWinMaster : DMSPrePostViewModel.DMSPrePostDto.DisplayState.Pre,
                 tower = _tower,
                 gameModel = _DMSGameModel,
                 tier = _tower.Tower.Tiers[_tower.Status.TierIndex],

@@ -7,7 +7,6 @@ using Opencoding.CommandHandlerSystem;
 using UnityEngine;
 using TorneVik.Client.Services;
 using TorneVik.Common;
-using EventGameStarted = TorneVik.Client.Services.EventGameStarted;
 
 /// <summary>
 /// Registers itself with the service factory when loaded, so other code can look up the lobby view

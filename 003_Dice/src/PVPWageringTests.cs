@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using TorneVik.Client.Services;
 using Dice.Client.Modules.Economy;
 using Dice.Client;
-using Dice.Client.Modules.PVPWagering;
 
 /// <summary>
 /// Integration test that creates wagering players, fetches the first wagering tier and its buddies,
@@ -100,17 +99,14 @@ public class PVPWageringTests : MonoBehaviour
         {
             // Logs out any non-default session first so the register response is applied to a
             // clean session.
-            if (OAuthAccountLogin.Instance.CurrentSession.UserId != TestAuthentication.DefaultUserId)
-                OAuthAccountLogin.Instance.LogoutPlayer();
+            if (UserService.Instance.IsLoggedIn && UserService.Instance.User.Id != TestAuthentication.DefaultUserId)
+                UserService.Instance.Logout();
 
             if (playerInfo.testAccountEmail != string.Empty && playerInfo.testAccountPassword != string.Empty)
             {
                 //Prepare to purchase gold
                 string adjustGoldSource = "UnitTests";
                 int adjustGoldAmount = 999;
-                // The adjustment is a delta from the starting balance, e.g. 999 -
-                // DefaultStartingGold; with a starting balance of 500 this adds 499 to reach 999.
-                int adjustGoldDiff = adjustGoldAmount - TestAuthentication.DefaultStartingGold;
                 bool adjustGoldInFlight = true;
 
                 string registrationDeviceId = System.Guid.NewGuid().ToString("N");
@@ -125,10 +121,8 @@ public class PVPWageringTests : MonoBehaviour
                         {
                             IntegrationTest.Fail("Error setting session from registration response.");
                         }
-                        else
-                        {
-                            OAuthAccountLogin.Instance.CurrentSession.UpdateWithLoginInfo(loginResponse.Data);
-                        }
+                        // On success CreateRegisterRequest has already made the new user the
+                        // session's user.
                         // Cleared even on error so the wait below never hangs; the Fail call is
                         // what records the problem.
                         isRequesting = false;
@@ -138,18 +132,22 @@ public class PVPWageringTests : MonoBehaviour
 
                 yield return new WaitWhile(() => isRequesting);
 
-                // Gives the in-app product service a 60 second window measured from now, before
-                // waiting on purchase manager initialization.
-                UnitTestInAppProductService.TimeOut = Time.time + 60f;
-                // Gold is only adjusted after the purchase manager is ready.
+                // Gold is only adjusted after the purchase manager is ready (it gives up on the
+                // store after its own time-out) and the new user's inventory has loaded.
                 yield return new WaitWhile(() => !CommonServiceFactory.GetService<InAppPurchaseManager>().IsInitialized);
+                yield return new WaitWhile(() => !CommonServiceFactory.GetService<InventoryManager>().IsLoaded);
+                // The adjustment is a delta from the starting balance, e.g. with a starting
+                // balance of 500 this adds 499 to reach 999. The wagers are placed in bonus rolls.
+                int adjustGoldDiff = adjustGoldAmount - CommonServiceFactory.GetService<InventoryService>().Inventory.GetQuantity("BonusRoll");
 
                 switch ((PlayerId)playerInfo.playerId)
                 {
                     case PlayerId.PvPWageringPlayer1:
-                        CommonServiceFactory.GetService<InventoryManager>().AdjustGoldAmount(
+                        NetworkService.QueueNetworkRequest(CommonServiceFactory.GetService<InventoryService>().AdjustInventory(
+                        "BonusRoll",
                         adjustGoldDiff,
-                        adjustGoldSource,
+                        null,
+                        null,
                         (error) =>
                         {
                             if (error != null)
@@ -158,14 +156,14 @@ public class PVPWageringTests : MonoBehaviour
                             }
                             // Cleared on both success and error so the coroutine can continue.
                             adjustGoldInFlight = false;
-                        });
+                        }, adjustGoldSource));
 
                         yield return new WaitWhile(()=>adjustGoldInFlight);
                         break;
                 }
 
-                if (OAuthAccountLogin.Instance.CurrentSession.UserId != TestAuthentication.DefaultUserId)
-                    OAuthAccountLogin.Instance.LogoutPlayer();
+                if (UserService.Instance.IsLoggedIn && UserService.Instance.User.Id != TestAuthentication.DefaultUserId)
+                    UserService.Instance.Logout();
 
             }
         }

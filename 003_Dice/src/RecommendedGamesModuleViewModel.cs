@@ -11,7 +11,6 @@ using TorneVik.Client.Services;
 using TorneVik.Common;
 using TorneVik.Dice.Common;
 using System.IO;
-using EventGameStarted = TorneVik.Client.Services.EventGameStarted;
 using DomainEvents = TorneVik.Client.Services.DomainEvents;
 
 /// <summary>

@@ -1047,17 +1047,26 @@ public class TreeClimbManager : PropertyNotifyingMonoBehaviour
             yield return new WaitWhile(() => _cheat_shouldWaitForTurnFinish);
             _cheat_shouldWaitForTurnFinish = true;
 
+            // Rolls, then picks the open cell the roll scores most in; the last one meeting the
+            // comparison wins because of the greater-or-equal check.
+            tcGameboard.Roll();
+            yield return new WaitUntil(() => tcGameboard.DevicePlayerHasRolled);
+
             var maxValue = -1;
             GameBoardCellViewModel maxValuePlayer = null;
 
-            // Picks a cell from the player's final cell values; the last entry meeting the
-            // comparison wins because of the greater-or-equal check.
-            foreach (var finalCellValue in tcGameboard.Game.PlayerPhase.FinalCellValues)
+            foreach (var cell in cells)
             {
-                if (finalCellValue.Value >= maxValue)
+                if (cell.IsScoreLocked)
                 {
-                    maxValue = finalCellValue.Key;
-                    maxValuePlayer = tcGameboard.GetCell(finalCellValue.Value.ToString());
+                    continue;
+                }
+
+                var value = tcGameboard.PlayDice(cell.RollCategory);
+                if (value >= maxValue)
+                {
+                    maxValue = value;
+                    maxValuePlayer = cell;
                 }
             }
 
@@ -1067,11 +1076,9 @@ public class TreeClimbManager : PropertyNotifyingMonoBehaviour
                 break;
             }
 
-            // Simulate the mouse of the player entering the target cell and releasing.
-            gameboardCellViewModel.OnHoverEnter();
-            gameboardCellViewModel.OnDrop();
-            maxValuePlayer.OnHoverEnter();
-            maxValuePlayer.OnDrop();
+            // Simulate the player tapping the target cell and submitting the turn.
+            maxValuePlayer.PlayDice();
+            tcGameboard.SubmitTurn();
 
             yield return new WaitForEndOfFrame();
         }

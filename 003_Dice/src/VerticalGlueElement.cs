@@ -1,6 +1,5 @@
 using UnityEngine;
 using TorneVik.Client.Services;
-using TorneVik.Client.UI;
 using TorneVik.Common;
 using Dice.Client;
 using Opencoding.CommandHandlerSystem;

@@ -2,8 +2,6 @@
 // frame loop through this small class, since no engine runs here.
 using System;
 using System.Diagnostics;
-using System.Linq;
-using System.Threading;
 
 namespace UnityEngine
 {

@@ -70,11 +70,9 @@ namespace UnityEngine
             return _tag == tag;
         }
 
-        [Obsolete("gameObject.active is obsolete. Use GameObject.SetActive(), GameObject.activeSelf or GameObject.activeInHierarchy.")]
-        public bool active
+        public bool activeSelf
         {
-            get { return activeInHierarchy; }
-            set { SetActive(value); }
+            get { return _activeSelf; }
         }
 
         public bool activeInHierarchy
@@ -391,6 +389,5 @@ namespace UnityEngine
         {
             return EngineState.GameObjects.Where(g => g._tag == tag && g.activeInHierarchy).ToArray();
         }
-
     }
 }

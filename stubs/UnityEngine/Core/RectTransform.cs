@@ -41,14 +41,7 @@ namespace UnityEngine
         public Vector2 pivot
         {
             get { return m_Pivot; }
-            set
-            {
-                // The engine keeps the rectangle in place and moves the pivot inside it.
-                Vector2 size = rect.size;
-                Vector2 delta = value - m_Pivot;
-                m_AnchoredPosition += Vector2.Scale(delta, size);
-                m_Pivot = value;
-            }
+            set { m_Pivot = value; }
         }
 
         public Vector2 anchoredPosition

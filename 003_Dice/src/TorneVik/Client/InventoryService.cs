@@ -135,25 +135,29 @@ namespace TorneVik.Client.Services
             var user = UserService.Instance != null ? UserService.Instance.User : null;
             if (user != null)
                 request.UserId = user.Id;
-            if (adjustLocally)
-                AdjustInventoryLocally(commodityKey, quantity);
+            bool adjusted = adjustLocally && AdjustInventoryLocally(commodityKey, quantity) == null;
             var requestTime = DateTime.UtcNow;
             return NetworkRequestFactory.Build<InventoryResponse>("me/inventory", HttpMethod.POST, request, response =>
             {
                 if (response.Error == null)
                     UpdateInventory(new Inventory(response.Data), requestTime);
-                else if (adjustLocally)
+                else if (adjusted)
                     AdjustInventoryLocally(commodityKey, -quantity);
                 if (callback != null)
                     callback(response.Error);
             }, priority);
         }
 
-        /// <summary>Changes a quantity here only, e.g. for a reward the server has already credited.</summary>
-        public void AdjustInventoryLocally(string commodityKey, int delta)
+        /// <summary>
+        /// Changes a quantity here only, e.g. for a reward the server has already credited. A debit
+        /// larger than the quantity held changes nothing and returns InsufficientFunds; otherwise null.
+        /// </summary>
+        public Error AdjustInventoryLocally(string commodityKey, int delta)
         {
             if (Inventory == null)
                 Inventory = new Inventory(null);
+            if (delta < 0 && Inventory.GetQuantity(commodityKey) + delta < 0)
+                return Errors.Economy.InsufficientFunds;
             var item = Inventory.Get(commodityKey);
             if (item == null)
             {
@@ -164,6 +168,7 @@ namespace TorneVik.Client.Services
             item.Quantity = before + delta;
             DomainEvents.Raise(new InventoryItemUpdatedEvent { InventoryItem = item, PreviousQuantity = before });
             DomainEvents.Raise(new InventoryUpdatedEvent { Inventory = Inventory });
+            return null;
         }
     }
 }

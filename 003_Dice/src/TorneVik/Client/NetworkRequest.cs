@@ -47,7 +47,7 @@ namespace TorneVik.Client.Services
         internal string Path { get; private set; }
         internal HttpMethod Method { get; private set; }
         internal Request Body { get; private set; }
-        internal NetworkRequestPriority Priority { get; private set; }
+        internal NetworkRequestPriority Priority { get; set; }
         internal Dictionary<string, string> QueryStringParams { get; private set; }
         internal bool ShouldCache { get; private set; }
         internal Type ResponseType { get; private set; }

@@ -69,6 +69,14 @@ namespace TorneVik.Client.Services
             ServiceRunner.Ensure();
         }
 
+        /// <summary>Queues the request at the given priority instead of the one it was built with.</summary>
+        public static void QueueNetworkRequest(NetworkRequest request, NetworkRequestPriority priority)
+        {
+            if (request != null)
+                request.Priority = priority;
+            QueueNetworkRequest(request);
+        }
+
         /// <summary>Downloads a file from any URL; the callback gets null on failure.</summary>
         public static IEnumerator DownloadRawContent(string url, Action<byte[]> callback)
         {

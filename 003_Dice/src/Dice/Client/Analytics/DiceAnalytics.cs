@@ -216,7 +216,7 @@ namespace Dice.Client.Analytics
                     "is_premium_tournament", evt.Game != null && !String.IsNullOrEmpty(evt.Game.TournamentId) && evt.Game.TournamentType == TournamentType.Premium,
                     "is_dms", true,
                     "dms_tier", evt.Tower.Status.TierIndex,
-                    "dms_level", evt.Tower.Status.ChallengeIndex,
+                    "dms_level", evt.Tower.Status.MasterChallengeIndex,
                     "dms_tower_id", evt.Tower.Tower.Id,
                     "dms_master_id", evt.Tower.Status.MasterChallengeIndex.ToString(CultureInfo.InvariantCulture)
                     });

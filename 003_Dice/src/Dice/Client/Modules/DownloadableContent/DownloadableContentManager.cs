@@ -307,7 +307,8 @@ namespace Dice.Client.Modules.DownloadableContent
             {
                 // Extraction goes straight into the item's directory, so once it exists Deploy
                 // treats the item as cached.
-                lzip.decompress_File(null, destinationDirectory, _lZipFileProgress, zipBuffer, _lZipBytesProgress);
+                using (var archive = new System.IO.Compression.ZipArchive(new MemoryStream(zipBuffer, 0, length)))
+                    System.IO.Compression.ZipFileExtensions.ExtractToDirectory(archive, destinationDirectory, true);
                 success = true;
             }
             catch (Exception e)

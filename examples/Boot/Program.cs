@@ -1,0 +1,273 @@
+// The start of the game. The engine loads the boot scene, whose objects wake (Bootstrap.Awake starts the game);
+// scenes are not written here, so this program does the engine's part and no more: it creates the objects the boot
+// scene holds, with their serialized fields set as the scene sets them, and runs the engine stand-in's frame loop.
+// Meanwhile it runs debug-console command lines read from standard input through the game's [CommandHandler]
+// methods, one a frame, until "quit" or the end of the input ("wait SECONDS" runs frames only).
+//
+//   Boot [--data DIR]              DIR: Application.persistentDataPath (PlayerPrefs, caches)
+//   Boot --test NAME [--data DIR]  one of the first commit's integration tests as its scene ran it: the boot
+//                                  objects plus the test's MonoBehaviour on a new GameObject, until Pass, Fail, an
+//                                  exception or 60 s; exit code 0 on Pass, else 1 (a fresh temp DIR by default).
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Opencoding.CommandHandlerSystem;
+using UnityEngine;
+
+namespace Boot
+{
+    public static class Program
+    {
+        private static readonly TimeSpan TestTimeout = TimeSpan.FromSeconds(60);
+
+        /// <summary>The boot scene's objects, each with its components, in the order they wake: InstallTracker
+        /// before Bootstrap, which reads its migrated user; BackgroundWork beside Bootstrap, which registers it.</summary>
+        private static readonly string[][] BootObjects =
+        {
+            new[] { "Dice.Client.InstallTracker" },
+            new[] { "Cymetec.BackgroundWork", "Dice.Client.Bootstrap" },
+            new[] { "Dice.Client.SceneLoader" },
+            new[] { "Views" },
+            new[] { "RootViewStack" },
+            new[] { "ScoreService" },
+            new[] { "StaticImages" },
+            new[] { "Dice.Client.PreloaderViewModel" },
+            new[] { "TutorialViewModel" },
+            new[] { "Dice.Client.NotLoggedInCurtainViewModel" }
+        };
+
+        /// <summary>The values the boot scene gives to serialized fields (type.field); the others keep their
+        /// defaults. Scenes list no others to load (SceneLoader.scenesToLoad stays empty): none is written.</summary>
+        private static readonly Dictionary<string, object> SceneValues = new Dictionary<string, object>
+        {
+            { "Bootstrap._serverConfig", "LocalDevServer" },
+            { "Bootstrap._language", "Auto" },
+            // The board's rules: +50 for each further five of a kind, +35 for an upper section above 62.
+            { "ScoreService._yahtzeeBonus", 50 },
+            { "ScoreService._upperCellBonusThreshold", 62 },
+            { "ScoreService._upperCellBonus", 35 }
+        };
+
+        public static int Main(string[] args)
+        {
+            string data = null;
+            string test = null;
+            for (int i = 0; i < args.Length; i += 2)
+            {
+                if (i + 1 < args.Length && args[i] == "--data")
+                {
+                    data = args[i + 1];
+                }
+                else if (i + 1 < args.Length && args[i] == "--test")
+                {
+                    test = args[i + 1];
+                }
+                else
+                {
+                    Console.Error.WriteLine("usage: Boot [--data DIR] [--test NAME]");
+                    return 2;
+                }
+            }
+
+            Assembly game = Assembly.Load("Dice");
+            bool testing = test != null;
+            bool tempData = testing && data == null;
+            if (tempData)
+            {
+                data = Path.Combine(Path.GetTempPath(), "dice-" + test + "-" + Guid.NewGuid().ToString("N"));
+            }
+            if (data != null)
+            {
+                EngineLoop.SetPersistentDataPath(data);
+            }
+
+            int exitCode;
+            if (testing)
+            {
+                // The tests read Application.dataPath + "/../../TestData/": the folder TestData beside this program.
+                string assets = Path.Combine(AppContext.BaseDirectory, "Project", "Assets");
+                Directory.CreateDirectory(assets);
+                EngineLoop.SetDataPath(assets);
+                exitCode = RunTest(game, test);
+                if (tempData)
+                {
+                    try { Directory.Delete(data, true); } catch (IOException) { }
+                }
+            }
+            else
+            {
+                LoadBootScene(game, false);
+                exitCode = RunConsole();
+            }
+            Console.Out.Flush();
+            // Background work of the game (requests, timers) must not keep the process alive.
+            Environment.Exit(exitCode);
+            return exitCode;
+        }
+
+        private static void LoadBootScene(Assembly game, bool unitTests)
+        {
+            var objects = new List<GameObject>();
+            foreach (string[] names in BootObjects)
+            {
+                GameObject go = null;
+                foreach (string name in names)
+                {
+                    Type type = game.GetType(name);
+                    if (type == null)
+                    {
+                        Console.WriteLine("Boot: " + name + " is not built yet; the boot scene goes without it");
+                        continue;
+                    }
+                    if (go == null)
+                    {
+                        // Inactive until every field is set: the engine deserializes a scene before anything wakes.
+                        go = new GameObject(names[names.Length - 1].Split('.').Last());
+                        go.SetActive(false);
+                        objects.Add(go);
+                    }
+                    SetSerializedFields(go.AddComponent(type), unitTests);
+                }
+            }
+            foreach (GameObject go in objects)
+            {
+                go.SetActive(true);
+            }
+        }
+
+        /// <summary>As the engine's scene loading does: the scene's values, empty lists and arrays where the scene
+        /// holds none, and a blank sprite where it names art (art is not here).</summary>
+        private static void SetSerializedFields(Component component, bool unitTests)
+        {
+            for (Type type = component.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    bool serialized = !field.IsInitOnly && (field.IsPublic ? !field.IsNotSerialized : field.IsDefined(typeof(SerializeField), true));
+                    if (!serialized)
+                    {
+                        continue;
+                    }
+                    object value;
+                    if (field.Name == "_unitTests")
+                    {
+                        field.SetValue(component, unitTests);
+                    }
+                    else if (SceneValues.TryGetValue(type.Name + "." + field.Name, out value))
+                    {
+                        field.SetValue(component, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, (string)value) : value);
+                    }
+                    else if (field.FieldType == typeof(Sprite) && field.GetValue(component) == null)
+                    {
+                        field.SetValue(component, BlankSprite(field.Name));
+                    }
+                    else if (field.FieldType == typeof(Sprite[]))
+                    {
+                        var sprites = (Sprite[])field.GetValue(component) ?? new Sprite[0];
+                        for (int i = 0; i < sprites.Length; i++)
+                        {
+                            sprites[i] = sprites[i] ?? BlankSprite(field.Name + i);
+                        }
+                        field.SetValue(component, sprites);
+                    }
+                    else if ((field.FieldType.IsArray || typeof(IList).IsAssignableFrom(field.FieldType)) && field.GetValue(component) == null)
+                    {
+                        field.SetValue(component, field.FieldType.IsArray
+                            ? Array.CreateInstance(field.FieldType.GetElementType(), 0)
+                            : Activator.CreateInstance(field.FieldType));
+                    }
+                }
+            }
+        }
+
+        private static Sprite BlankSprite(string name)
+        {
+            Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+            sprite.name = name;
+            return sprite;
+        }
+
+        /// <summary>The test's scene: the boot objects, then, as the test runner activates it, the test's object.
+        /// An exception logged in the scene fails the test, as under the engine's test runner.</summary>
+        private static int RunTest(Assembly game, string name)
+        {
+            Type testType = game.GetType(name) ?? game.GetTypes().FirstOrDefault(t => t.Name == name);
+            if (testType == null || !typeof(MonoBehaviour).IsAssignableFrom(testType))
+            {
+                Console.WriteLine("FAIL " + name + ": no such test MonoBehaviour in the game (not built yet?)");
+                return 1;
+            }
+            Application.logMessageReceived += (condition, stackTrace, type) =>
+            {
+                if (type == LogType.Exception)
+                {
+                    IntegrationTest.Fail(condition);
+                }
+            };
+            IntegrationTest.Reset();
+            LoadBootScene(game, true);
+            EngineLoop.RunFrame();
+            new GameObject(testType.Name).AddComponent(testType);
+            bool finished = EngineLoop.RunUntil(() => IntegrationTest.Result != IntegrationTest.TestResult.None || EngineLoop.QuitRequested, TestTimeout);
+            if (IntegrationTest.Result == IntegrationTest.TestResult.Passed)
+            {
+                Console.WriteLine("PASS " + name);
+                return 0;
+            }
+            Console.WriteLine("FAIL " + name + ": " + (finished
+                ? IntegrationTest.Message ?? "failed without a message (or the game quit)"
+                : "timed out after " + TestTimeout.TotalSeconds + " s"));
+            return 1;
+        }
+
+        private static int RunConsole()
+        {
+            var lines = new BlockingCollection<string>();
+            var reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    lines.Add(line);
+                }
+                lines.CompleteAdding();
+            }) { IsBackground = true, Name = "stdin" };
+            reader.Start();
+
+            DateTime waitUntil = DateTime.MinValue;
+            while (!EngineLoop.QuitRequested)
+            {
+                EngineLoop.RunUntil(() => DateTime.UtcNow >= waitUntil && (lines.Count > 0 || lines.IsCompleted) || EngineLoop.QuitRequested, TimeSpan.FromDays(1));
+                string line;
+                if (!lines.TryTake(out line))
+                {
+                    break;
+                }
+                line = line.Trim();
+                string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (line == "quit")
+                {
+                    break;
+                }
+                double seconds;
+                if (words.Length == 2 && words[0] == "wait" && double.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                {
+                    waitUntil = DateTime.UtcNow.AddSeconds(seconds);
+                }
+                else if (line.Length > 0)
+                {
+                    CommandHandlers.RunCommand(line);
+                }
+                EngineLoop.RunFrame();
+            }
+            Application.Quit();
+            return EngineLoop.ExitCode;
+        }
+    }
+}
