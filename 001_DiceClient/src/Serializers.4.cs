@@ -6,7 +6,6 @@ using ProtoBuf;
 using ProtoBuf.Meta;
 using ProtoBuf.Serializers;
 using TorneVik.Client.Services;
-using Dice.Common;
 using TorneVik.Common;
 
 namespace Dice.Client

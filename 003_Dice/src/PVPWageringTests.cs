@@ -139,6 +139,8 @@ public class PVPWageringTests : MonoBehaviour
                 // The adjustment is a delta from the starting balance, e.g. with a starting
                 // balance of 500 this adds 499 to reach 999. The wagers are placed in bonus rolls.
                 int adjustGoldDiff = adjustGoldAmount - CommonServiceFactory.GetService<InventoryService>().Inventory.GetQuantity("BonusRoll");
+                // With nothing to adjust no request is sent, so there is nothing to wait for.
+                adjustGoldInFlight = adjustGoldDiff != 0;
 
                 switch ((PlayerId)playerInfo.playerId)
                 {

@@ -664,6 +664,47 @@ public class TutorialGameboardViewModel : DMSGameBoardViewModel
 		IsNavigationLocked = true;
 	}
 
+	/// <summary>
+	/// Builds the local match the tutorial plays: the device player against a scripted opponent.
+	/// Both boards already hold the five boxes the script's opponent never plays, leaving one open
+	/// box per tutorial turn.
+	/// </summary>
+	private void CreateBasicGameData()
+	{
+		// GameId "0" keeps the board from caching or restoring rolls for this match.
+		var game = new Dice.Client.Modules.Game.Game
+		{
+			GameId = "0",
+			Status = GameStatus.Active,
+			Player1 = CreateTutorialPlayer(0, LocalizationManager.GetString("TutorialPlayerName", "You", "The player's name on the tutorial game board")),
+			Player2 = CreateTutorialPlayer(-1, LocalizationManager.GetString("TutorialOpponentName", "Dice Master", "The scripted opponent's name on the tutorial game board"))
+		};
+		game.CurrentPlayerId = game.Player1.UserId;
+		game.DevicePlayer = game.Player1;
+		Game = game;
+	}
+
+	private static PlayerDto CreateTutorialPlayer(int userId, string name)
+	{
+		var state = ClientGameState.Initial();
+		state.GameBoard[(int)RollCategory.Sixes] = 18;
+		state.GameBoard[(int)RollCategory.FullHouse] = 25;
+		state.GameBoard[(int)RollCategory.SmallStraight] = 30;
+		state.GameBoard[(int)RollCategory.LargeStraight] = 0;
+		state.GameBoard[(int)RollCategory.Yahtzee] = 0;
+		state.TurnCount = 13 - Dice.Common.TutorialCreation.TurnCount;
+		state.Rolls = new List<List<Roll>>();
+		return new PlayerDto
+		{
+			UserId = userId,
+			Name = name,
+			DisplayName = name,
+			State = state,
+			Score = state.GetScore(),
+			LastRoll = new LastRollDto()
+		};
+	}
+
 	public override void Show (bool ignoreOngoingTransition = false)
 	{
 		// Pushes onto the root view stack, then restarts the existing flow from its beginning.

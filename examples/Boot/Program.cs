@@ -54,6 +54,14 @@ namespace Boot
             { "ScoreService._upperCellBonus", 35 }
         };
 
+        /// <summary>The names of the art the scene references (type.field, or type.field + index in an array), where
+        /// the game's code or tests go by the name; other art gets its field's name.</summary>
+        private static readonly Dictionary<string, string> ArtNames = new Dictionary<string, string>
+        {
+            { "StaticImages._levelBadgesIconsSprite0", "level-badge-bronze-Circle-large@2x" },
+            { "StaticImages._defaultVanityFrameSprite", "vanity-frame-default-xlarge@2x" }
+        };
+
         public static int Main(string[] args)
         {
             string data = null;
@@ -165,14 +173,14 @@ namespace Boot
                     }
                     else if (field.FieldType == typeof(Sprite) && field.GetValue(component) == null)
                     {
-                        field.SetValue(component, BlankSprite(field.Name));
+                        field.SetValue(component, BlankSprite(type.Name + "." + field.Name));
                     }
                     else if (field.FieldType == typeof(Sprite[]))
                     {
                         var sprites = (Sprite[])field.GetValue(component) ?? new Sprite[0];
                         for (int i = 0; i < sprites.Length; i++)
                         {
-                            sprites[i] = sprites[i] ?? BlankSprite(field.Name + i);
+                            sprites[i] = sprites[i] ?? BlankSprite(type.Name + "." + field.Name + i);
                         }
                         field.SetValue(component, sprites);
                     }
@@ -186,10 +194,11 @@ namespace Boot
             }
         }
 
-        private static Sprite BlankSprite(string name)
+        private static Sprite BlankSprite(string field)
         {
+            string name;
             Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
-            sprite.name = name;
+            sprite.name = ArtNames.TryGetValue(field, out name) ? name : field.Substring(field.IndexOf('.') + 1);
             return sprite;
         }
 

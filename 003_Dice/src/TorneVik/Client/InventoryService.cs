@@ -154,10 +154,10 @@ namespace TorneVik.Client.Services
         /// </summary>
         public Error AdjustInventoryLocally(string commodityKey, int delta)
         {
+            if (delta < 0 && (Inventory != null ? Inventory.GetQuantity(commodityKey) : 0) + delta < 0)
+                return Errors.Economy.InsufficientFunds;
             if (Inventory == null)
                 Inventory = new Inventory(null);
-            if (delta < 0 && Inventory.GetQuantity(commodityKey) + delta < 0)
-                return Errors.Economy.InsufficientFunds;
             var item = Inventory.Get(commodityKey);
             if (item == null)
             {
