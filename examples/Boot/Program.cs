@@ -140,12 +140,26 @@ namespace Boot
                         go.SetActive(false);
                         objects.Add(go);
                     }
+                    AddUiTransform(go, type);
                     SetSerializedFields(go.AddComponent(type), unitTests);
                 }
             }
             foreach (GameObject go in objects)
             {
                 go.SetActive(true);
+            }
+        }
+
+        /// <summary>A view model is a UI object: in the scene it has a RectTransform (segues move it).</summary>
+        private static void AddUiTransform(GameObject go, Type type)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                if (t.FullName == "RentaFen.ViewModel")
+                {
+                    go.AddComponent<RectTransform>();
+                    return;
+                }
             }
         }
 
@@ -222,7 +236,9 @@ namespace Boot
             IntegrationTest.Reset();
             LoadBootScene(game, true);
             EngineLoop.RunFrame();
-            new GameObject(testType.Name).AddComponent(testType);
+            var test = new GameObject(testType.Name);
+            AddUiTransform(test, testType);
+            test.AddComponent(testType);
             bool finished = EngineLoop.RunUntil(() => IntegrationTest.Result != IntegrationTest.TestResult.None || EngineLoop.QuitRequested, TestTimeout);
             if (IntegrationTest.Result == IntegrationTest.TestResult.Passed)
             {

@@ -11,9 +11,10 @@ namespace UnityEngine
     {
         public const string unsupportedIdentifier = "n/a";
 
+        /// <summary>In the form the engine gives on phones, "NAME OS VERSION", which the game's device info parses.</summary>
         public static string operatingSystem
         {
-            get { return RuntimeInformation.OSDescription; }
+            get { return "Linux OS " + Environment.OSVersion.Version; }
         }
 
         public static string deviceModel
