@@ -217,7 +217,7 @@ namespace Boot
         }
 
         /// <summary>The test's scene: the boot objects, then, as the test runner activates it, the test's object.
-        /// An exception logged in the scene fails the test, as under the engine's test runner.</summary>
+        /// An exception logged while the test runs fails it, as under the engine's test runner.</summary>
         private static int RunTest(Assembly game, string name)
         {
             Type testType = game.GetType(name) ?? game.GetTypes().FirstOrDefault(t => t.Name == name);
@@ -226,6 +226,9 @@ namespace Boot
                 Console.WriteLine("FAIL " + name + ": no such test MonoBehaviour in the game (not built yet?)");
                 return 1;
             }
+            IntegrationTest.Reset();
+            LoadBootScene(game, true);
+            EngineLoop.RunFrame();
             Application.logMessageReceived += (condition, stackTrace, type) =>
             {
                 if (type == LogType.Exception)
@@ -233,9 +236,6 @@ namespace Boot
                     IntegrationTest.Fail(condition);
                 }
             };
-            IntegrationTest.Reset();
-            LoadBootScene(game, true);
-            EngineLoop.RunFrame();
             var test = new GameObject(testType.Name);
             AddUiTransform(test, testType);
             test.AddComponent(testType);
