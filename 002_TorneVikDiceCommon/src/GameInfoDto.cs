@@ -197,10 +197,9 @@ namespace TorneVik.Dice.Common
         public GameOutcome Outcome { get; set; }
 
         /// <summary>
-        /// Any status except these three counts as over. A new status value lands on the "over"
-        /// side unless it is added here.
+        /// The same five terminal statuses as Game.IsGameOver count as over.
         /// </summary>
-        public bool IsGameOver => Status != GameStatus.NotYetStarted && Status != GameStatus.Created && Status != GameStatus.AppUnsupported;
+        public bool IsGameOver => Status == GameStatus.TimedOut || Status == GameStatus.Declined || Status == GameStatus.Complete || Status == GameStatus.Resigned || Status == GameStatus.Cancelled;
 
         /// <summary>
         /// Prints LastRoll through its own ToString, which LastRollDto does not override, so only

@@ -26,10 +26,14 @@ namespace Boot
     {
         private static readonly TimeSpan TestTimeout = TimeSpan.FromSeconds(60);
 
-        /// <summary>The boot scene's objects, each with its components, in the order they wake: InstallTracker
-        /// before Bootstrap, which reads its migrated user; BackgroundWork beside Bootstrap, which registers it.</summary>
+        private static GameObject _canvas;
+
+        /// <summary>The boot scene's objects, each with its components, in the order they wake: the UI application
+        /// (the view models' services); InstallTracker before Bootstrap, which reads its migrated user; BackgroundWork
+        /// beside Bootstrap, which registers it.</summary>
         private static readonly string[][] BootObjects =
         {
+            new[] { "RentaFen.MojoApplication" },
             new[] { "Dice.Client.InstallTracker" },
             new[] { "Cymetec.BackgroundWork", "Dice.Client.Bootstrap" },
             new[] { "Dice.Client.SceneLoader" },
@@ -51,7 +55,12 @@ namespace Boot
             // The board's rules: +50 for each further five of a kind, +35 for an upper section above 62.
             { "ScoreService._yahtzeeBonus", 50 },
             { "ScoreService._upperCellBonusThreshold", 62 },
-            { "ScoreService._upperCellBonus", 35 }
+            { "ScoreService._upperCellBonus", 35 },
+            // How many pictures the scene gives (blank here): six die faces and six held faces, a cell icon per
+            // category, a chest per rank.
+            { "StaticImages._defaultDiceSkinSprite", 12 },
+            { "StaticImages._gameboardsCellIcons", 13 },
+            { "StaticImages._dmsChestsSprite", 5 }
         };
 
         /// <summary>The names of the art the scene references (type.field, or type.field + index in an array), where
@@ -105,7 +114,7 @@ namespace Boot
                 exitCode = RunTest(game, test);
                 if (tempData)
                 {
-                    try { Directory.Delete(data, true); } catch (IOException) { }
+                    try { Directory.Delete(data, true); } catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) { }
                 }
             }
             else
@@ -121,6 +130,24 @@ namespace Boot
 
         private static void LoadBootScene(Assembly game, bool unitTests)
         {
+            // The UI root, and the container the toasts are shown in (ToasterManager finds it by its tag).
+            _canvas = new GameObject("Canvas");
+            _canvas.AddComponent<RectTransform>();
+            _canvas.AddComponent<Canvas>();
+            var toasts = new GameObject("Toasts");
+            AddUiTransform(toasts, typeof(RectTransform));
+            toasts.tag = "Toasts";
+
+            // The prefabs of the game's Resources folder are not written either: the toast ToasterManager shows,
+            // and the normalized curves the UI animations read (here all ease in and out from 0 to 1).
+            AddPrefab("CustomToast", game.GetType("AchievementToastViewModel"));
+            foreach (string curve in new[] { "ArriveCurveNormalized", "BounceCurveNormalized", "PulseCurveNormalized",
+                "ScreechCurveNormalized", "ShakeCurveNormalized", "SlideCurveNormalized", "SpringCurveNormalized" })
+            {
+                Component host = AddPrefab(curve, game.GetType("CurveHost"));
+                host?.GetType().GetField("curve").SetValue(host, AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
+            }
+
             var objects = new List<GameObject>();
             foreach (string[] names in BootObjects)
             {
@@ -150,14 +177,32 @@ namespace Boot
             }
         }
 
-        /// <summary>A view model is a UI object: in the scene it has a RectTransform (segues move it).</summary>
+        private static Component AddPrefab(string path, Type type)
+        {
+            if (type == null)
+            {
+                return null;
+            }
+            // Built inactive: a prefab's behaviours don't wake; its copies are active.
+            var prefab = new GameObject(path);
+            prefab.SetActive(false);
+            prefab.AddComponent<RectTransform>();
+            Component component = prefab.AddComponent(type);
+            EngineLoop.AddResource(path, prefab);
+            prefab.SetActive(true);
+            return component;
+        }
+
+        /// <summary>A view model is a UI object: in the scene it has a RectTransform under the canvas (segues move
+        /// it, and tell its parent).</summary>
         private static void AddUiTransform(GameObject go, Type type)
         {
             for (Type t = type; t != null; t = t.BaseType)
             {
-                if (t.FullName == "RentaFen.ViewModel")
+                if (t.FullName == "RentaFen.ViewModel" || t == typeof(RectTransform))
                 {
                     go.AddComponent<RectTransform>();
+                    go.transform.SetParent(_canvas.transform, false);
                     return;
                 }
             }
@@ -181,7 +226,7 @@ namespace Boot
                     {
                         field.SetValue(component, unitTests);
                     }
-                    else if (SceneValues.TryGetValue(type.Name + "." + field.Name, out value))
+                    else if (SceneValues.TryGetValue(type.Name + "." + field.Name, out value) && field.FieldType != typeof(Sprite[]))
                     {
                         field.SetValue(component, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, (string)value) : value);
                     }
@@ -191,7 +236,7 @@ namespace Boot
                     }
                     else if (field.FieldType == typeof(Sprite[]))
                     {
-                        var sprites = (Sprite[])field.GetValue(component) ?? new Sprite[0];
+                        var sprites = value != null ? new Sprite[(int)value] : (Sprite[])field.GetValue(component) ?? new Sprite[0];
                         for (int i = 0; i < sprites.Length; i++)
                         {
                             sprites[i] = sprites[i] ?? BlankSprite(type.Name + "." + field.Name + i);

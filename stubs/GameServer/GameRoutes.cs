@@ -387,7 +387,9 @@ namespace GameServer
                 }
                 rolls.Add(dice.Select(d => new Roll { Die = d, Kept = true }).ToArray());
             }
-            var best = open.OrderByDescending(i => Points(i, dice)).ThenByDescending(i => i).First();
+            // Each category's points against a typical score for it, so the bot does not waste Chance or the big boxes.
+            var par = new[] { 2, 5, 8, 11, 14, 17, 15, 8, 15, 20, 12, 5, 22 };
+            var best = open.OrderByDescending(i => Points(i, dice) - par[i]).First();
             Score(s, game, bot, best, dice, rolls.ToArray(), DateTime.UtcNow);
             if (Done(game.Player1) && Done(game.Player2)) Finish(s, game, DateTime.UtcNow);
         }

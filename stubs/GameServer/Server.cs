@@ -122,8 +122,16 @@ namespace GameServer
             }
             catch (Fail f) when (f.NoRoute && call.Path != null && call.Path.Contains("."))
             {
-                // A file (content, pictures) this server does not hold: a plain 404, not an envelope.
-                context.Response.StatusCode = 404;
+                // A file: a content zip the catalogue lists, else (pictures, unknown content) a plain 404, not an envelope.
+                byte[] zip;
+                lock (State) zip = call.Method == "GET" ? ContentFiles.Zip(State, call.Path) : null;
+                context.Response.StatusCode = zip == null ? 404 : 200;
+                if (zip != null)
+                {
+                    context.Response.ContentType = "application/zip";
+                    context.Response.ContentLength64 = zip.Length;
+                    context.Response.OutputStream.Write(zip, 0, zip.Length);
+                }
                 context.Response.Close();
                 return;
             }

@@ -316,9 +316,10 @@ namespace GameServer
                 { "MultiFiveOfAKindGames", boards.Count(b => b.Any(v => v >= 100) || b.Count(v => v >= 50) > 1).ToString() },
                 { "YahtzeesPct", pct(b => b[11] > 0) }, { "FullHousesPct", pct(b => b[8] > 0) }, { "SmallStraightsPct", pct(b => b[9] > 0) },
                 { "LargeStraightsPct", pct(b => b[10] > 0) }, { "ThreeOfAKindsPct", pct(b => b[6] > 0) }, { "FourOfAKindsPct", pct(b => b[7] > 0) },
-                { "UpperBonusesPct", pct(b => new ClientGameState { GameBoard = b }.GetUpperScoreForBonus() >= 63) }
+                { "UpperBonusesPct", pct(b => new ClientGameState { GameBoard = b }.GetUpperScoreForBonus() >= 63) },
+                { "LastUpdated", games.Select(g => g.LastMoveDate ?? u.Created).DefaultIfEmpty(u.Created).Max().ToString("o") }
             };
-            return new StatsResponse { StatsStrings = stats, Stats = stats.Where(kv => !kv.Key.EndsWith("Pct")).ToDictionary(kv => kv.Key, kv => long.Parse(kv.Value)), Behaviors = new List<UserBehaviorDto>() };
+            return new StatsResponse { StatsStrings = stats, Stats = stats.Where(kv => !kv.Key.EndsWith("Pct") && kv.Key != "LastUpdated").ToDictionary(kv => kv.Key, kv => long.Parse(kv.Value)), Behaviors = new List<UserBehaviorDto>() };
         }
 
         public static int ParseInt(string text) { int v; return int.TryParse(text, out v) ? v : 0; }

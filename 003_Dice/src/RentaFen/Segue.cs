@@ -279,6 +279,39 @@ namespace RentaFen
                     toRectxform.SetSiblingIndex(index + 1);
                 }
             }
+
+            RealizeAnimations();
+        }
+
+        /// <summary>
+        /// Creates a fresh set of animation components on each side that has a view: the registered
+        /// types, then the extra ones, aimed at that view (out of From, into To).
+        /// </summary>
+        private void RealizeAnimations()
+        {
+            ResetAnimations();
+            fromAnimations = new HashSet<MojoAnimation>();
+            toAnimations = new HashSet<MojoAnimation>();
+            if (From != null)
+            {
+                RealizeAnimationInstances(fromAnimationTypes, fromAnimations);
+                RealizeAnimationInstances(extraOutAnimations, fromAnimations);
+            }
+            if (To != null)
+            {
+                RealizeAnimationInstances(toAnimationTypes, toAnimations);
+                RealizeAnimationInstances(extraInAnimations, toAnimations);
+            }
+            foreach (MojoAnimation animation in fromAnimations)
+            {
+                animation.Target = fromRectxform;
+                animation.Direction = AnimationDirection.Out;
+            }
+            foreach (MojoAnimation animation in toAnimations)
+            {
+                animation.Target = toRectxform;
+                animation.Direction = AnimationDirection.In;
+            }
         }
 
         /// <summary>
@@ -383,8 +416,7 @@ namespace RentaFen
         }
 
         /// <summary>
-        /// Throws if enumerated before animation instances have been realized, since the set is
-        /// null then.
+        /// The animation instances Begin realized; enumerate them after Begin.
         /// </summary>
         protected IEnumerable<MojoAnimation> FromAnimations
         {

@@ -1,5 +1,6 @@
 // Stand-in for the game engine's Java bridge (AndroidJavaObject, AndroidJavaClass, AndroidJNI). There is no Java
-// VM here: as the engine does off Android, creating a Java object or class fails with an exception.
+// VM or Android device here: a Java object or class is created empty, a call does nothing, and a call or field that
+// gives a value gives nothing (a Java object gives another empty object, anything else its default).
 using System;
 
 namespace UnityEngine
@@ -8,26 +9,25 @@ namespace UnityEngine
     {
         public AndroidJavaObject(string className, params object[] args)
         {
-            throw NoJava(className);
         }
 
         internal AndroidJavaObject()
         {
         }
 
-        internal static Exception NoJava(string className)
+        private static T Nothing<T>()
         {
-            return new UnityException("Java class " + className + " is not available: AndroidJavaObject is only supported on Android, this runs on " + Application.platform + ".");
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject() : default(T);
         }
 
-        public void Call(string methodName, params object[] args) { throw NoJava(methodName); }
-        public ReturnType Call<ReturnType>(string methodName, params object[] args) { throw NoJava(methodName); }
-        public void CallStatic(string methodName, params object[] args) { throw NoJava(methodName); }
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { throw NoJava(methodName); }
-        public FieldType Get<FieldType>(string fieldName) { throw NoJava(fieldName); }
-        public void Set<FieldType>(string fieldName, FieldType val) { throw NoJava(fieldName); }
-        public FieldType GetStatic<FieldType>(string fieldName) { throw NoJava(fieldName); }
-        public void SetStatic<FieldType>(string fieldName, FieldType val) { throw NoJava(fieldName); }
+        public void Call(string methodName, params object[] args) { }
+        public ReturnType Call<ReturnType>(string methodName, params object[] args) { return Nothing<ReturnType>(); }
+        public void CallStatic(string methodName, params object[] args) { }
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return Nothing<ReturnType>(); }
+        public FieldType Get<FieldType>(string fieldName) { return Nothing<FieldType>(); }
+        public void Set<FieldType>(string fieldName, FieldType val) { }
+        public FieldType GetStatic<FieldType>(string fieldName) { return Nothing<FieldType>(); }
+        public void SetStatic<FieldType>(string fieldName, FieldType val) { }
 
         public void Dispose()
         {
@@ -38,7 +38,6 @@ namespace UnityEngine
     {
         public AndroidJavaClass(string className)
         {
-            throw NoJava(className);
         }
     }
 

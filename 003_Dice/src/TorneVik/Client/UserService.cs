@@ -188,6 +188,7 @@ namespace TorneVik.Client.Services
         {
             _user = null;
             NetworkService.SessionToken = null;
+            CommonServiceFactory.Unregister<UserInfo>();
             LocalStorage.DeleteObject(UserFile);
         }
 
@@ -277,10 +278,14 @@ namespace TorneVik.Client.Services
             DomainEvents.Raise(new UserLoggedInEvent { IsNewUser = isNewUser, FacebookConnectIncentives = user.FacebookConnectIncentives });
         }
 
+        /// <summary>The session user is also the UserInfo service (GetService&lt;UserInfo&gt;) that views compare rows with.</summary>
         void SetUser(DeviceUserDto user)
         {
             _user = user;
             NetworkService.SessionToken = user.SecretKey;
+            var info = new UserInfo();
+            info.PopulateFromUser(user);
+            CommonServiceFactory.Register(info);
         }
 
         static void Queue(NetworkRequest request)
