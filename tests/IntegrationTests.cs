@@ -163,11 +163,12 @@ namespace Dice.Tests
                 start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Boot.dll"));
                 start.ArgumentList.Add("--test");
                 start.ArgumentList.Add(test);
-                foreach (string name in new[] { "HTTP_PROXY", "no_proxy", "NO_PROXY", "all_proxy", "ALL_PROXY" })
+                foreach (string name in new[] { "HTTP_PROXY", "HTTPS_PROXY", "no_proxy", "NO_PROXY", "all_proxy", "ALL_PROXY" })
                 {
                     start.Environment.Remove(name);
                 }
                 start.Environment["http_proxy"] = "http://127.0.0.1:" + port;
+                start.Environment["https_proxy"] = "http://127.0.0.1:" + port;
 
                 var output = new StringBuilder();
                 using (var process = new Process { StartInfo = start })
