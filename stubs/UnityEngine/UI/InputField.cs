@@ -1,11 +1,16 @@
 // Stand-in for the game engine's UI package: InputField, holding its text. No keyboard feeds it;
 // setting text tells onValueChanged, and ending the edit tells onEndEdit, as in the engine.
+// InputFieldBase (not an engine name) holds what InputField and TMPro's TMP_InputField share.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class InputField : Selectable, ISubmitHandler, IDeselectHandler
+    public class InputField : InputFieldBase
+    {
+    }
+
+    public abstract class InputFieldBase : Selectable, ISubmitHandler, IDeselectHandler
     {
         [System.Serializable]
         public class SubmitEvent : UnityEvent<string>
