@@ -68,7 +68,7 @@ public class GameplayTests : MonoBehaviour
 		IntegrationTest.Assert(vm.TurnsRemaining == 13);
 		IntegrationTest.Assert(!vm.UsedBonusRoll);
 		IntegrationTest.Assert(vm.HasFreeTripleReplay);
-		IntegrationTest.Assert(vm.TripleReplayCost.Contains(vm.Game.DevicePlayer.DoOverStatus.Cost + CommodityStringHelper.GetSprite(vm.Game.DevicePlayer.DoOverStatus.CostCommodityKey)));
+		IntegrationTest.Assert(vm.TripleReplayCost.Contains(LocalizationManager.GetString("FreeCaps", "FREE", "Shown as the cost on a button when the cost is free should be capitalized")), "A free Triple Replay shows FREE as its cost but shows " + vm.TripleReplayCost);
 		IntegrationTest.Assert(vm.TripleReplayRollsRemaining == LocalizationManager.GetString("YouHave", "You have: ", "Shown as the message on the Triple Replay button showing how many bonus rolls are left.") + inventoryService.Inventory.GetQuantity(vm.Game.DevicePlayer.DoOverStatus.CostCommodityKey) + CommodityStringHelper.GetSprite(vm.Game.DevicePlayer.DoOverStatus.CostCommodityKey));
 		
 		var expectations = new RentaFen.ViewModelExpectations(vm);
