@@ -207,7 +207,7 @@ public class GiftDuplicateManager : PropertyNotifyingMonoBehaviour {
         }
         Opencoding.CommandHandlerSystem.CommandHandlers.RegisterCommandHandlers(this);
 
-        _vanityItemManager = CommonServiceFactory.GetService<VanityItemManager>();
+        ServiceUtility.WaitForService<VanityItemManager>(vanityItemManager => _vanityItemManager = vanityItemManager);
         _textureManager = CommonServiceFactory.GetService<Dice.Client.TextureManager>();
         _playerInfoManager = CommonServiceFactory.GetService<PlayerInfoManager>();
 

@@ -79,6 +79,8 @@ public class TreeClimbManager : PropertyNotifyingMonoBehaviour
     {
         CommonServiceFactory.Register<TreeClimbManager>(this);
 
+        // AuthenticationManager registers in its own Awake, which may come after this one.
+        yield return null;
         var authManager = CommonServiceFactory.GetService<AuthenticationManager>();
         // Polls every frame until services and authentication are both ready; requesting the tree
         // climb earlier would hit the network without a session.

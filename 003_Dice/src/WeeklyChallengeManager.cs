@@ -46,6 +46,8 @@ public class WeeklyChallengeManager : PropertyNotifyingMonoBehaviour
 
     IEnumerator SetWCInfo()
     {
+        // AuthenticationManager registers in its own Awake, which may come after this one.
+        yield return null;
         var authManager = CommonServiceFactory.GetService<AuthenticationManager>();
         // Polls every frame until the services are initialized and the player can play, because
         // the requests below need an authenticated session.
