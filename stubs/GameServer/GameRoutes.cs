@@ -12,7 +12,7 @@ namespace GameServer
 {
     public static class GameRoutes
     {
-        private const int Categories = 13, Yahtzee = 11;
+        private const int Categories = 13, FiveOfAKindSlot = 11;
 
         public static void Register(Router r, State s)
         {
@@ -326,7 +326,7 @@ namespace GameServer
         {
             var points = Points(category, dice);
             bool five = dice[0] > 0 && dice.All(d => d == dice[0]);
-            if (five && category != Yahtzee && me.State.GameBoard[Yahtzee] > 0) points += 50;
+            if (five && category != FiveOfAKindSlot && me.State.GameBoard[FiveOfAKindSlot] > 0) points += 50;
             me.State.GameBoard[category] = points;
             me.State.TurnCount++;
             me.State.CurrentTurn = dice;
