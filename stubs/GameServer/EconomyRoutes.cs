@@ -100,7 +100,7 @@ namespace GameServer
                 return Response.Success(Awards(s, c.Me));
             });
 
-            r.Add("GET", "me/prize-boxes", c => Response.Success(new PrizeBoxesResponse { PrizeBoxes = new List<PrizeBoxDto>() }));
+            r.Add("GET", "me/prize-boxes", c => Response.Success(new PrizeBoxesResponse { PrizeBoxes = c.Me.PrizeBoxes }));
             r.Add("GET", "prize-box-types", c => Response.Success(new PrizeBoxTypesResponse { PrizeBoxTypes = s.CatList<PrizeBoxTypeDto>("prizeBoxTypes") }));
             r.Add("GET", "prize-box-types/{id}", c =>
             {

@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Linq;
 using TorneVik.Client.Services;
 using TorneVik.Common;
+using TorneVik.Common.PrizeBoxes;
+using TorneVik.Common.RecurringChallenges;
 using TorneVik.Common.TournamentSeasons;
 using TorneVik.Dice.Common;
 using TorneVik.Dice.Common.TreeClimb;
@@ -169,17 +171,66 @@ namespace GameServer
                 // No aid is ever sent through this server (it needs the social network), so every id is unknown.
                 return Response.Success(new AcceptAidResults { Results = (req.RequestIds ?? new string[0]).ToDictionary(id => id, id => new AcceptAidResult { Error = Errors.General.EntityNotFound }) });
             });
-            r.Add("GET", "me/challenges", c => Response.Success(new TorneVik.Common.RecurringChallenges.RecurringChallengesResponse { Challenges = s.CatList<TorneVik.Common.RecurringChallenges.RecurringChallengeDto>("challenges") }));
+            r.Add("GET", "me/challenges", c => Response.Success(new RecurringChallengesResponse { Challenges = s.CatList<RecurringChallengeDto>("challenges").Select(x => Challenge(s, c.Me, x)).ToList() }));
             r.Add("GET", "me/challenges/{id}", c =>
             {
-                var challenge = s.CatList<TorneVik.Common.RecurringChallenges.RecurringChallengeDto>("challenges").FirstOrDefault(x => x.Id == UserRoutes.ParseInt(c["id"]));
+                var challenge = s.CatList<RecurringChallengeDto>("challenges").FirstOrDefault(x => x.Id == UserRoutes.ParseInt(c["id"]));
                 if (challenge == null) throw new Fail(Errors.General.EntityNotFound);
-                return Response.Success(new TorneVik.Common.RecurringChallenges.RecurringChallengeResponse { Challenge = challenge });
+                return Response.Success(new RecurringChallengeResponse { Challenge = Challenge(s, c.Me, challenge) });
             });
-            r.Add("GET", "me/challenges/{id}/buddies", c => Response.Success(new TorneVik.Common.RecurringChallenges.RecurringChallengeBuddiesResponse
+            r.Add("GET", "me/challenges/{id}/buddies", c => Response.Success(new RecurringChallengeBuddiesResponse
             {
-                Buddies = UserRoutes.Opponents(s, c.Me).Select(u => new TorneVik.Common.RecurringChallenges.RecurringChallengeBuddyDto { User = UserRoutes.Info<UserInfo>(s, u), Progress = UserRoutes.Finished(s, u).Count() }).ToList()
+                Buddies = UserRoutes.Opponents(s, c.Me).Select(u => new RecurringChallengeBuddyDto { User = UserRoutes.Info<UserInfo>(s, u), Progress = ChallengeScore(s, u) }).ToList()
             }));
+        }
+
+        // ---- weekly challenges: the catalogue's challenges recur weekly, Monday to Monday (UTC)
+
+        internal static DateTime WeekStart()
+        {
+            var today = DateTime.UtcNow.Date;
+            return today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
+        }
+
+        /// <summary>The user's score in this week's period: the sum of their scores in the games finished since it began.</summary>
+        internal static int ChallengeScore(State s, User u)
+        {
+            return UserRoutes.Finished(s, u).Where(g => g.GameOverDate >= WeekStart()).Sum(g => g.GetPlayer(u.Id).Score);
+        }
+
+        /// <summary>A catalogue challenge in this week's period with the user's score; a reached milestone names the prize box it gave.</summary>
+        internal static RecurringChallengeDto Challenge(State s, User u, RecurringChallengeDto challenge)
+        {
+            challenge.PeriodEndDate = WeekStart().AddDays(7);
+            challenge.WarningDate = challenge.PeriodEndDate.AddDays(-1);
+            challenge.CurrentScore = ChallengeScore(s, u);
+            challenge.Milestones = challenge.Milestones ?? new List<RecurringChallengeMilestoneDto>();
+            foreach (var m in challenge.Milestones) m.PrizeBoxId = u.PrizeBoxes.Any(b => b.Id == BoxId(challenge, m)) ? BoxId(challenge, m) : null;
+            return challenge;
+        }
+
+        private static string BoxId(RecurringChallengeDto challenge, RecurringChallengeMilestoneDto m)
+        {
+            return challenge.Id + "-" + WeekStart().ToString("yyyyMMdd") + "-" + m.Score;
+        }
+
+        /// <summary>After a finished game: each milestone reached this week gives a prize box (its loot drawn and credited), the goal the featured item.</summary>
+        internal static void ChallengesFinished(State s, User u)
+        {
+            foreach (var challenge in s.CatList<RecurringChallengeDto>("challenges").Select(x => Challenge(s, u, x)))
+            {
+                foreach (var m in challenge.Milestones.Where(m => m.PrizeBoxId == null && challenge.CurrentScore >= m.Score))
+                {
+                    var loot = s.CatList<PrizeBoxTypeDto>("prizeBoxTypes").Where(t => t.Id == m.PrizeBoxTypeId).SelectMany(t => t.Loot ?? new List<PrizeBoxLootDto>());
+                    var box = new PrizeBoxDto { Id = BoxId(challenge, m), PrizeBoxTypeId = m.PrizeBoxTypeId, Date = DateTime.UtcNow, Claimed = true };
+                    // Each loot entry drops with its chance (in percent), in a quantity from Min to Max.
+                    box.Contents = loot.Where(l => s.Random.Next(10000) < l.Chance * 100).Select(l => new PrizeBoxContentDto { CommodityKey = l.CommodityKey, Quantity = s.Random.Next(l.Min, l.Max + 1) }).ToList();
+                    foreach (var item in box.Contents) s.Adjust(u, item.CommodityKey, item.Quantity);
+                    u.PrizeBoxes.Add(box);
+                }
+                if (challenge.CurrentScore >= challenge.Goal && challenge.FeaturedItem != null && u.ClaimedRewards.Add("challenge:" + challenge.Id + ":" + WeekStart().ToString("yyyyMMdd")))
+                    s.Adjust(u, challenge.FeaturedItem.CommodityKey, challenge.FeaturedItem.Quantity);
+            }
         }
 
         internal static FacebookClientRequestsResponse AidRequests(Call c)

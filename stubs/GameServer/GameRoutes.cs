@@ -417,6 +417,7 @@ namespace GameServer
                 var user = s.UserById(p.UserId);
                 if (user == null || user.PlayerType != PlayerType.Player) continue;
                 user.Xp += p.Score;
+                EventRoutes.ChallengesFinished(s, user);
                 if (game.Status != GameStatus.Complete) continue;
                 s.AddScore("pvp", user.Id, p.Score);
                 if (game.TournamentId != null) s.AddScore("tournament:" + game.TournamentId, user.Id, p.Score);

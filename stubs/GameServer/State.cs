@@ -30,6 +30,7 @@ namespace GameServer
         public Dictionary<string, int> TreeScore = new Dictionary<string, int>(), TreeAcknowledged = new Dictionary<string, int>();
         public HashSet<string> TreeClaims = new HashSet<string>();
         public Dictionary<string, long> ReadUpTo = new Dictionary<string, long>(), ClearedBefore = new Dictionary<string, long>();
+        public List<TorneVik.Common.PrizeBoxes.PrizeBoxDto> PrizeBoxes = new List<TorneVik.Common.PrizeBoxes.PrizeBoxDto>();
         public byte[] Picture;
 
         public int Count(string key) { int n; return Inventory.TryGetValue(key, out n) ? n : 0; }
