@@ -31,19 +31,19 @@ namespace Boot
         /// <summary>The boot scene's objects, each with its components, in the order they wake: the UI application
         /// (the view models' services); InstallTracker before Bootstrap, which reads its migrated user; BackgroundWork
         /// beside Bootstrap, which registers it.</summary>
-        private static readonly string[][] BootObjects =
+        private static readonly Type[][] BootObjects =
         {
-            new[] { "RentaFen.MojoApplication" },
-            new[] { "Dice.Client.InstallTracker" },
-            new[] { "Cymetec.BackgroundWork", "Dice.Client.Bootstrap" },
-            new[] { "Dice.Client.SceneLoader" },
-            new[] { "Views" },
-            new[] { "RootViewStack" },
-            new[] { "ScoreService" },
-            new[] { "StaticImages" },
-            new[] { "Dice.Client.PreloaderViewModel" },
-            new[] { "TutorialViewModel" },
-            new[] { "Dice.Client.NotLoggedInCurtainViewModel" }
+            new[] { typeof(RentaFen.MojoApplication) },
+            new[] { typeof(Dice.Client.InstallTracker) },
+            new[] { typeof(Cymetec.BackgroundWork), typeof(Dice.Client.Bootstrap) },
+            new[] { typeof(Dice.Client.SceneLoader) },
+            new[] { typeof(Views) },
+            new[] { typeof(RootViewStack) },
+            new[] { typeof(ScoreService) },
+            new[] { typeof(StaticImages) },
+            new[] { typeof(Dice.Client.PreloaderViewModel) },
+            new[] { typeof(TutorialViewModel) },
+            new[] { typeof(Dice.Client.NotLoggedInCurtainViewModel) }
         };
 
         /// <summary>The values the boot scene gives to serialized fields (type.field); the others keep their
@@ -92,7 +92,7 @@ namespace Boot
                 }
             }
 
-            Assembly game = Assembly.Load("Dice");
+            Assembly game = typeof(Dice.Client.Bootstrap).Assembly;
             bool testing = test != null;
             bool tempData = testing && data == null;
             if (tempData)
@@ -119,7 +119,7 @@ namespace Boot
             }
             else
             {
-                LoadBootScene(game, false);
+                LoadBootScene(false);
                 exitCode = RunConsole();
             }
             Console.Out.Flush();
@@ -128,7 +128,7 @@ namespace Boot
             return exitCode;
         }
 
-        private static void LoadBootScene(Assembly game, bool unitTests)
+        private static void LoadBootScene(bool unitTests)
         {
             // The UI root, and the container the toasts are shown in (ToasterManager finds it by its tag).
             _canvas = new GameObject("Canvas");
@@ -140,33 +140,22 @@ namespace Boot
 
             // The prefabs of the game's Resources folder are not written either: the toast ToasterManager shows,
             // and the normalized curves the UI animations read (here all ease in and out from 0 to 1).
-            AddPrefab("CustomToast", game.GetType("AchievementToastViewModel"));
+            AddPrefab("CustomToast", typeof(AchievementToastViewModel));
             foreach (string curve in new[] { "ArriveCurveNormalized", "BounceCurveNormalized", "PulseCurveNormalized",
                 "ScreechCurveNormalized", "ShakeCurveNormalized", "SlideCurveNormalized", "SpringCurveNormalized" })
             {
-                Component host = AddPrefab(curve, game.GetType("CurveHost"));
-                host?.GetType().GetField("curve").SetValue(host, AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
+                ((CurveHost)AddPrefab(curve, typeof(CurveHost))).curve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
             }
 
             var objects = new List<GameObject>();
-            foreach (string[] names in BootObjects)
+            foreach (Type[] types in BootObjects)
             {
-                GameObject go = null;
-                foreach (string name in names)
+                // Inactive until every field is set: the engine deserializes a scene before anything wakes.
+                var go = new GameObject(types[types.Length - 1].Name);
+                go.SetActive(false);
+                objects.Add(go);
+                foreach (Type type in types)
                 {
-                    Type type = game.GetType(name);
-                    if (type == null)
-                    {
-                        Console.WriteLine("Boot: " + name + " is not built yet; the boot scene goes without it");
-                        continue;
-                    }
-                    if (go == null)
-                    {
-                        // Inactive until every field is set: the engine deserializes a scene before anything wakes.
-                        go = new GameObject(names[names.Length - 1].Split('.').Last());
-                        go.SetActive(false);
-                        objects.Add(go);
-                    }
                     AddUiTransform(go, type);
                     SetSerializedFields(go.AddComponent(type), unitTests);
                 }
@@ -179,10 +168,6 @@ namespace Boot
 
         private static Component AddPrefab(string path, Type type)
         {
-            if (type == null)
-            {
-                return null;
-            }
             // Built inactive: a prefab's behaviours don't wake; its copies are active.
             var prefab = new GameObject(path);
             prefab.SetActive(false);
@@ -268,11 +253,11 @@ namespace Boot
             Type testType = game.GetType(name) ?? game.GetTypes().FirstOrDefault(t => t.Name == name);
             if (testType == null || !typeof(MonoBehaviour).IsAssignableFrom(testType))
             {
-                Console.WriteLine("FAIL " + name + ": no such test MonoBehaviour in the game (not built yet?)");
+                Console.WriteLine("FAIL " + name + ": no such test MonoBehaviour in the game");
                 return 1;
             }
             IntegrationTest.Reset();
-            LoadBootScene(game, true);
+            LoadBootScene(true);
             EngineLoop.RunFrame();
             Application.logMessageReceived += (condition, stackTrace, type) =>
             {
