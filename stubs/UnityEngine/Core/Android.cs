@@ -47,10 +47,5 @@ namespace UnityEngine
         {
             return -1;
         }
-
-        public static int DetachCurrentThread()
-        {
-            return -1;
-        }
     }
 }

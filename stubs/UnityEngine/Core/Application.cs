@@ -53,16 +53,6 @@ namespace UnityEngine
             internal set { _dataPath = value == null ? null : Path.GetFullPath(value).Replace('\\', '/').TrimEnd('/'); }
         }
 
-        public static string streamingAssetsPath
-        {
-            get { return dataPath + "/StreamingAssets"; }
-        }
-
-        public static string temporaryCachePath
-        {
-            get { return Path.GetTempPath().Replace('\\', '/').TrimEnd('/'); }
-        }
-
         public static string version
         {
             get

@@ -267,7 +267,7 @@ namespace UnityEngine
             {
                 return;
             }
-            foreach (GameObject g in ActiveSubtree(go))
+            foreach (GameObject g in go.Subtree(false).ToList())
             {
                 if (now && !g.activeInHierarchy)
                 {
@@ -287,33 +287,6 @@ namespace UnityEngine
                     }
                 }
             }
-        }
-
-        /// <summary>The object and the descendants that are active below it (their own activeSelf set).</summary>
-        private static List<GameObject> ActiveSubtree(GameObject go)
-        {
-            List<GameObject> result = new List<GameObject>();
-            Stack<GameObject> stack = new Stack<GameObject>();
-            stack.Push(go);
-            while (stack.Count > 0)
-            {
-                GameObject g = stack.Pop();
-                result.Add(g);
-                List<Transform> children = g.transform._children;
-                for (int i = children.Count - 1; i >= 0; i--)
-                {
-                    if (children[i].gameObject._activeSelf)
-                    {
-                        stack.Push(children[i].gameObject);
-                    }
-                }
-            }
-            return result;
-        }
-
-        private static List<GameObject> WholeSubtree(GameObject go)
-        {
-            return go.SelfAndDescendants(true).ToList();
         }
 
         // ---- Destroy ----
@@ -402,10 +375,10 @@ namespace UnityEngine
 
         private static void DestroyGameObject(GameObject go)
         {
-            List<GameObject> all = WholeSubtree(go);
+            List<GameObject> all = go.SelfAndDescendants(true).ToList();
             if (go.activeInHierarchy)
             {
-                foreach (GameObject g in ActiveSubtree(go))
+                foreach (GameObject g in go.Subtree(false).ToList())
                 {
                     foreach (MonoBehaviour mb in g._components.OfType<MonoBehaviour>().ToArray())
                     {

@@ -254,6 +254,15 @@ namespace UnityEngine
             {
                 yield break;
             }
+            foreach (GameObject g in Subtree(includeInactive))
+            {
+                yield return g;
+            }
+        }
+
+        /// <summary>As SelfAndDescendants, whether or not this object is active: below it, inactive ones only when asked.</summary>
+        internal IEnumerable<GameObject> Subtree(bool includeInactive)
+        {
             Stack<GameObject> stack = new Stack<GameObject>();
             stack.Push(this);
             while (stack.Count > 0)

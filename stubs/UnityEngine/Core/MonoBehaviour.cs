@@ -69,16 +69,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            Scheduler.AddInvoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            if (repeatRate <= 1E-05f && repeatRate != 0f)
-            {
-                throw new UnityException("Invoke repeat rate has to be larger than 0.00001F");
-            }
-            Scheduler.AddInvoke(this, methodName, time, repeatRate);
+            Scheduler.AddInvoke(this, methodName, time);
         }
 
         public void CancelInvoke()
@@ -99,11 +90,6 @@ namespace UnityEngine
         public bool IsInvoking(string methodName)
         {
             return Scheduler.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for the game engine's coroutine and Invoke scheduling (not an engine API): steps coroutines at the
-// engine's points of the frame and calls delayed/repeating invokes by name.
+// engine's points of the frame and calls delayed invokes by name.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,7 +14,6 @@ namespace UnityEngine
             public MonoBehaviour Owner;
             public string Name;
             public float Time;
-            public float Rate;
             public bool Cancelled;
         }
 
@@ -181,9 +180,9 @@ namespace UnityEngine
 
         // ---- Invoke ----
 
-        internal static void AddInvoke(MonoBehaviour owner, string methodName, float time, float repeatRate)
+        internal static void AddInvoke(MonoBehaviour owner, string methodName, float time)
         {
-            _invokes.Add(new InvokeEntry { Owner = owner, Name = methodName, Time = UnityEngine.Time.time + time, Rate = repeatRate });
+            _invokes.Add(new InvokeEntry { Owner = owner, Name = methodName, Time = UnityEngine.Time.time + time });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string methodName)
@@ -215,14 +214,7 @@ namespace UnityEngine
                     e.Cancelled = true;
                     continue;
                 }
-                if (e.Rate > 0f)
-                {
-                    e.Time += e.Rate;
-                }
-                else
-                {
-                    e.Cancelled = true;
-                }
+                e.Cancelled = true;
                 EngineState.InvokeMethod(e.Owner, e.Name, null, false);
             }
             _invokes.RemoveAll(e => e.Cancelled);

@@ -9,8 +9,6 @@ namespace UnityEngine
 {
     public static class SystemInfo
     {
-        public const string unsupportedIdentifier = "n/a";
-
         /// <summary>In the form the engine gives on phones, "NAME OS VERSION", which the game's device info parses.</summary>
         public static string operatingSystem
         {
@@ -24,11 +22,6 @@ namespace UnityEngine
                 string product = ReadFirstLine("/sys/devices/virtual/dmi/id/product_name");
                 return string.IsNullOrEmpty(product) ? "PC" : product;
             }
-        }
-
-        public static string deviceName
-        {
-            get { return Environment.MachineName; }
         }
 
         /// <summary>As the engine does on desktops: a hash of the machine's identity, as hex.</summary>
@@ -52,11 +45,6 @@ namespace UnityEngine
         public static int systemMemorySize
         {
             get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); }
-        }
-
-        public static int processorCount
-        {
-            get { return Environment.ProcessorCount; }
         }
 
         public static int graphicsMemorySize

@@ -21,8 +21,6 @@ namespace UnityEngine
         public static float unscaledTime { get { return _unscaledTime; } }
         public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
         public static float timeSinceLevelLoad { get { return _time - _levelLoadTime; } }
-        public static float fixedTime { get { return _time; } }
-        public static float fixedUnscaledTime { get { return _unscaledTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get { return _frameCount; } }

@@ -244,8 +244,6 @@ namespace UnityEngine
             get { return rotation * Vector3.right; }
         }
 
-        public bool hasChanged { get; set; }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 v = m_LocalRotation * Vector3.Scale(m_LocalScale, p) + localPosition;
@@ -272,11 +270,6 @@ namespace UnityEngine
         public Vector3 TransformDirection(Vector3 direction)
         {
             return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
         }
 
         public void Translate(Vector3 translation)

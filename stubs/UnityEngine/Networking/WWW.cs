@@ -199,10 +199,5 @@ namespace UnityEngine
             }
             return result.ToString();
         }
-
-        public static string UnEscapeURL(string s)
-        {
-            return s == null ? null : System.Net.WebUtility.UrlDecode(s);
-        }
     }
 }

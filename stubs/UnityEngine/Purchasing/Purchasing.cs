@@ -90,9 +90,6 @@ namespace UnityEngine.Purchasing
     public class ProductMetadata
     {
         public string localizedPriceString { get; set; }
-        public string localizedTitle { get; set; }
-        public string localizedDescription { get; set; }
-        public string isoCurrencyCode { get; set; }
         public decimal localizedPrice { get; set; }
     }
 
@@ -108,10 +105,7 @@ namespace UnityEngine.Purchasing
         /// <summary>Null: no store has described the product.</summary>
         public ProductMetadata metadata { get; internal set; }
 
-        public bool availableToPurchase { get; internal set; }
-        public bool hasReceipt { get { return receipt != null; } }
         public string receipt { get; internal set; }
-        public string transactionID { get; internal set; }
 
         public override string ToString()
         {

@@ -56,8 +56,6 @@ namespace UnityEngine
     {
         private Color _color = Color.white;
 
-        [field: SerializeField] public bool cull { get; set; }
-
         public float GetAlpha()
         {
             return _color.a;

@@ -36,7 +36,6 @@ namespace UnityEngine.UI
         [System.NonSerialized] private float m_PrevScaleFactor = 1;
         [System.NonSerialized] private float m_PrevReferencePixelsPerUnit = 100;
 
-        public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; } }
         public float referencePixelsPerUnit { get { return m_ReferencePixelsPerUnit; } set { m_ReferencePixelsPerUnit = value; } }
         public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max(0.01f, value); } }
         public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }

@@ -54,12 +54,6 @@ namespace UnityEngine
         {
             _parameters[StringToHash(name)] = value;
         }
-
-        public bool GetBool(string name)
-        {
-            object value;
-            return _parameters.TryGetValue(StringToHash(name), out value) && (bool)value;
-        }
     }
 
     public class AudioSource : Behaviour

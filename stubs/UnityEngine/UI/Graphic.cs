@@ -21,7 +21,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] protected Material m_Material;
-        [SerializeField] private bool m_RaycastTarget = true;
 
         private Coroutine _alphaTween;
 
@@ -42,12 +41,6 @@ namespace UnityEngine.UI
         {
             get { return m_Material; }
             set { m_Material = value; SetMaterialDirty(); }
-        }
-
-        public virtual bool raycastTarget
-        {
-            get { return m_RaycastTarget; }
-            set { m_RaycastTarget = value; }
         }
 
         public RectTransform rectTransform

@@ -10,13 +10,11 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_IgnoreLayout;
         [SerializeField] private float m_MinWidth = -1;
         [SerializeField] private float m_MinHeight = -1;
-        [SerializeField] private float m_PreferredWidth = -1;
         [SerializeField] private float m_PreferredHeight = -1;
 
         public virtual bool ignoreLayout { get { return m_IgnoreLayout; } set { m_IgnoreLayout = value; } }
         public virtual float minWidth { get { return m_MinWidth; } set { m_MinWidth = value; } }
         public virtual float minHeight { get { return m_MinHeight; } set { m_MinHeight = value; } }
-        public virtual float preferredWidth { get { return m_PreferredWidth; } set { m_PreferredWidth = value; } }
         public virtual float preferredHeight { get { return m_PreferredHeight; } set { m_PreferredHeight = value; } }
     }
 

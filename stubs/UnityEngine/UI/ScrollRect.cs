@@ -48,7 +48,6 @@ namespace UnityEngine.UI
         public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
         public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
         public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
-        public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }

@@ -34,9 +34,7 @@ namespace UnityEngine.UI
     [System.Serializable]
     public struct SpriteState
     {
-        public Sprite highlightedSprite;
         public Sprite pressedSprite;
-        public Sprite disabledSprite;
     }
 
     [DisallowMultipleComponent]
@@ -72,12 +70,6 @@ namespace UnityEngine.UI
         {
             get { return m_SpriteState; }
             set { m_SpriteState = value; }
-        }
-
-        public Graphic targetGraphic
-        {
-            get { return m_TargetGraphic; }
-            set { m_TargetGraphic = value; }
         }
 
         public bool interactable

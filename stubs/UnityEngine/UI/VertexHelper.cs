@@ -11,25 +11,10 @@ namespace UnityEngine.UI
         private readonly List<UIVertex> _vertices = new List<UIVertex>();
         private readonly List<int> _indices = new List<int>();
 
-        public int currentVertCount
-        {
-            get { return _vertices.Count; }
-        }
-
-        public int currentIndexCount
-        {
-            get { return _indices.Count; }
-        }
-
         public void Clear()
         {
             _vertices.Clear();
             _indices.Clear();
-        }
-
-        public void AddVert(UIVertex v)
-        {
-            _vertices.Add(v);
         }
 
         public void AddTriangle(int idx0, int idx1, int idx2)

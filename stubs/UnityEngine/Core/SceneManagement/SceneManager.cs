@@ -59,11 +59,6 @@ namespace UnityEngine.SceneManagement
             return m_Handle != 0;
         }
 
-        public int rootCount
-        {
-            get { return GetRootGameObjects().Length; }
-        }
-
         public GameObject[] GetRootGameObjects()
         {
             int h = m_Handle;
@@ -97,16 +92,6 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
         public static event Action<Scene, Scene> activeSceneChanged;
-
-        public static int sceneCount
-        {
-            get { return _loaded.Count; }
-        }
-
-        public static int sceneCountInBuildSettings
-        {
-            get { return _buildOrder.Count; }
-        }
 
         /// <summary>The scene new GameObjects go into: the one being loaded, else the active one.</summary>
         internal static int CreationHandle
