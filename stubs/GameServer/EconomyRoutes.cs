@@ -44,7 +44,7 @@ namespace GameServer
                 {
                     Gifts = new List<InventoryInfo>(),
                     Items = c.Me.Inventory.Where(kv => kv.Value > 0 && manifest.ContainsKey(kv.Key) && (category == null || manifest[kv.Key].CategoryKey == category))
-                        .Select(kv => new InventoryInfo(IdOf(s, kv.Key), manifest[kv.Key].Name, kv.Value) { CommodityKey = kv.Key, ModifiedDate = c.Me.Modified.ContainsKey(kv.Key) ? c.Me.Modified[kv.Key] : (DateTime?)null }).ToList()
+                        .Select(kv => new InventoryInfo(IdOf(manifest, kv.Key), manifest[kv.Key].Name, kv.Value) { CommodityKey = kv.Key, ModifiedDate = c.Me.Modified.ContainsKey(kv.Key) ? c.Me.Modified[kv.Key] : (DateTime?)null }).ToList()
                 });
             });
 
@@ -137,9 +137,9 @@ namespace GameServer
             return s.Cat<Dictionary<string, InventoryAdjustmentDto>>("scratchers") ?? new Dictionary<string, InventoryAdjustmentDto>();
         }
 
-        internal static int IdOf(State s, string key)
+        internal static int IdOf(Dictionary<string, DiceCommodityDto> manifest, string key)
         {
-            return Manifest(s).AllCommodities.Keys.ToList().IndexOf(key) + 1;
+            return manifest.Keys.ToList().IndexOf(key) + 1;
         }
 
         public static InventoryResponse Inventory(User u)

@@ -79,8 +79,7 @@ namespace GameServer
                 var req = c.Read<DiceCreateSitAndGoGameRequest>() ?? new DiceCreateSitAndGoGameRequest();
                 var tier = Tiers(s).FirstOrDefault(t => t.TierMetadata.TierId == req.SitAndGoTierId);
                 if (tier == null) throw new Fail(Errors.General.EntityNotFound);
-                var today = s.Games.Values.Count(g => g.SitAndGoTierId == tier.TierMetadata.TierId && g.Player1.UserId == c.Me.Id && g.CreatedDate.Date == DateTime.UtcNow.Date);
-                if (today >= tier.TierMetadata.NumFreeEntries) s.Adjust(c.Me, tier.TierMetadata.EntryCommodityKey, -tier.TierMetadata.EntryCommodityQuantity);
+                if (EntriesToday(s, c.Me, tier.TierMetadata.TierId) >= tier.TierMetadata.NumFreeEntries) s.Adjust(c.Me, tier.TierMetadata.EntryCommodityKey, -tier.TierMetadata.EntryCommodityQuantity);
                 var game = GameRoutes.NewGame(s, c.Me, s.Bot(), (StartContext)(req.StartContext ?? 0));
                 game.SitAndGoTierId = tier.TierMetadata.TierId;
                 game.SitAndGoRoomId = Room(s, tier.TierMetadata.TierId);
@@ -121,7 +120,7 @@ namespace GameServer
                 var tree = Tree(c.Me, FindTree(s, c["key"]));
                 var previous = tree.AcknowledgedScore;
                 c.Me.TreeAcknowledged[tree.Key] = tree.CurrentScore;
-                return Response.Success(new TreeClimbAcknowledgeResponse { Tree = Tree(c.Me, FindTree(s, c["key"])), LastAcknowledgedScore = previous });
+                return Response.Success(new TreeClimbAcknowledgeResponse { Tree = Tree(c.Me, tree), LastAcknowledgedScore = previous });
             });
             r.Add("POST", "me/tree-climb/{key}/game", c => Response.Success(TreeGame(s, c.Me, c["key"], false)));
             r.Add("POST", "me/tree-climb/{key}/pay-ahead", c => Response.Success(TreeGame(s, c.Me, c["key"], true)));
@@ -298,7 +297,7 @@ namespace GameServer
         internal static SitAndGoTierModel Tier(State s, User me, SitAndGoTierModel tier)
         {
             var id = tier.TierMetadata.TierId;
-            var today = s.Games.Values.Count(g => g.SitAndGoTierId == id && g.Player1.UserId == me.Id && g.CreatedDate.Date == DateTime.UtcNow.Date);
+            var today = EntriesToday(s, me, id);
             var scores = s.Scores.Where(e => e.Board.StartsWith("room:") && s.Games.Values.Any(g => g.SitAndGoTierId == id && "room:" + g.SitAndGoRoomId == e.Board)).Select(e => e.Score).ToList();
             tier.NumUserEntriesToday = today;
             tier.AverageScore = scores.Count == 0 ? tier.AverageScore : (long)scores.Average();
@@ -306,6 +305,11 @@ namespace GameServer
             tier.NextEntryCommodityKey = free ? null : tier.TierMetadata.EntryCommodityKey;
             tier.NextEntryCommodityQuantity = free ? 0 : tier.TierMetadata.EntryCommodityQuantity;
             return tier;
+        }
+
+        internal static int EntriesToday(State s, User me, int tierId)
+        {
+            return s.Games.Values.Count(g => g.SitAndGoTierId == tierId && g.Player1.UserId == me.Id && g.CreatedDate.Date == DateTime.UtcNow.Date);
         }
 
         /// <summary>The open room of a tier (seeded rooms first), a new one when it is full.</summary>

@@ -30,8 +30,14 @@ namespace GameServer
                 game.IsRandom = true;
                 return Response.Success(View(s, c.Me, game));
             });
-            r.Add("POST", "games/pvp", c => Response.Success(View(s, c.Me, NewGame(s, c.Me, Opponent(s, c.Me, c.Read<DiceCreatePvPGameRequest>()), Context(c)))));
-            r.Add("POST", "games/motd", c => Response.Success(View(s, c.Me, NewGame(s, c.Me, Opponent(s, c.Me, c.Read<DiceCreatePvPGameRequest>()), Context(c)))));
+            Func<Call, Response> pvp = c =>
+            {
+                var req = c.Read<DiceCreatePvPGameRequest>();
+                var opponent = Opponent(s, c.Me, req);
+                return Response.Success(View(s, c.Me, NewGame(s, c.Me, opponent, (StartContext)(req.StartContext ?? 0))));
+            };
+            r.Add("POST", "games/pvp", pvp);
+            r.Add("POST", "games/motd", pvp);
             r.Add("POST", "games/promoted", c =>
             {
                 var pick = UserRoutes.Opponents(s, c.Me).FirstOrDefault() ?? s.Bot();
@@ -131,12 +137,6 @@ namespace GameServer
         }
 
         // ---- creating games
-
-        internal static StartContext Context(Call c)
-        {
-            var req = c.Read<DiceCreatePvPGameRequest>();
-            return (StartContext)(req?.StartContext ?? 0);
-        }
 
         internal static User Opponent(State s, User me, DiceCreatePvPGameRequest req)
         {
@@ -321,12 +321,10 @@ namespace GameServer
             return true;
         }
 
-        /// <summary>Scores one category by the game's rules (a repeat five of a kind adds 50) and passes the turn.</summary>
+        /// <summary>Scores one category by the game's rules and passes the turn.</summary>
         internal static void Score(State s, GameDto game, PlayerDto me, int category, int[] dice, Roll[][] rolls, DateTime now)
         {
-            var points = Points(category, dice);
-            bool five = dice[0] > 0 && dice.All(d => d == dice[0]);
-            if (five && category != FiveOfAKindSlot && me.State.GameBoard[FiveOfAKindSlot] > 0) points += 50;
+            var points = Points(category, dice, me.State.GameBoard);
             me.State.GameBoard[category] = points;
             me.State.TurnCount++;
             me.State.CurrentTurn = dice;
@@ -346,6 +344,13 @@ namespace GameServer
         }
 
         internal static bool Done(PlayerDto p) { return p.State.GameBoard.All(v => v >= 0); }
+
+        /// <summary>The points of a category on a board: a repeat five of a kind (the five-of-a-kind box already scored) adds 50.</summary>
+        internal static int Points(int category, int[] dice, int[] board)
+        {
+            bool five = dice[0] > 0 && dice.All(d => d == dice[0]);
+            return Points(category, dice) + (five && category != FiveOfAKindSlot && board[FiveOfAKindSlot] > 0 ? 50 : 0);
+        }
 
         public static int Points(int category, int[] dice)
         {
@@ -412,6 +417,7 @@ namespace GameServer
             }
             game.Outcome = game.WinningPlayerId == null ? GameOutcome.Tie : game.WinningPlayerId == game.Player1.UserId ? GameOutcome.Win : GameOutcome.Loss;
             game.Version = s.NextVersion();
+            var events = s.CatList<CommunityEventModel>("communityEvents");
             foreach (var p in new[] { game.Player1, game.Player2 })
             {
                 var user = s.UserById(p.UserId);
@@ -426,7 +432,7 @@ namespace GameServer
                 string season;
                 if (game.IsRanked && s.RankedSeason.TryGetValue(game.GameId, out season)) s.AddScore("ranked:" + season, user.Id, Wins(s, user, season));
                 if (game.TreeClimbKey != null) EventRoutes.TreeClimbFinished(s, user, game, p);
-                foreach (var e in s.CatList<CommunityEventModel>("communityEvents")) s.AddScore("event:" + e.Key, user.Id, p.Score);
+                foreach (var e in events) s.AddScore("event:" + e.Key, user.Id, p.Score);
             }
         }
     }

@@ -55,7 +55,7 @@ namespace GameServer
                 var climb = Current(s, c.Me, c["tower"]);
                 var req = c.Read<DoOverMutateGameRequest>() ?? new DoOverMutateGameRequest();
                 s.Adjust(c.Me, "BonusRoll", -Math.Max(0, req.BonusRollsSpent));
-                climb.State.Game.Player1.RolledDice = Enumerable.Range(0, 25).Select(i => s.Random.Next(1, 7)).ToArray();
+                climb.State.Game.Player1.RolledDice = GameRoutes.Pool(s);
                 return Response.Success(Mutate(climb));
             });
             r.Add("POST", "me/towers/{tower}/pay-ahead", c => Response.Success(Restart(s, c.Me, c["tower"], true, 1)));
@@ -112,7 +112,7 @@ namespace GameServer
             var game = new GameModel
             {
                 Id = s.NextGameId(), CurrentPlayerId = me.Id, Status = PvEGameStatus.Playing, LastMoveDate = now, Expiration = tower.EndDate,
-                Player1 = new GameChallengerModel { UserId = me.Id, Name = me.Name, DisplayName = me.DisplayName, State = new ClientGameStateModel { GameBoard = board }, RolledDice = Enumerable.Range(0, 25).Select(i => s.Random.Next(1, 7)).ToArray() },
+                Player1 = new GameChallengerModel { UserId = me.Id, Name = me.Name, DisplayName = me.DisplayName, State = new ClientGameStateModel { GameBoard = board }, RolledDice = GameRoutes.Pool(s) },
                 Player2 = new GamePlayerModel { UserId = MasterId, Name = challenge.Master?.Name, DisplayName = challenge.Master?.Name, Score = s.Random.Next(challenge.MinScore, challenge.MaxScore + 1), ProjectedScore = (challenge.MinScore + challenge.MaxScore) / 2 },
                 CurrentPosition = new TowerPositionModel { TierIndex = climb.TierIndex, MasterChallengeIndex = climb.MasterIndex },
                 WinPosition = Next(tower, climb.TierIndex, climb.MasterIndex), LossPosition = new TowerPositionModel { TierIndex = climb.TierIndex, MasterChallengeIndex = climb.MasterIndex }
@@ -141,14 +141,13 @@ namespace GameServer
             var game = climb.State.Game;
             var p = game.Player1;
             var board = p.State.GameBoard;
-            var points = GameRoutes.Points(category, dice);
-            if (dice.All(d => d == dice[0]) && category != 11 && board[11] > 0) points += 50;
+            var points = GameRoutes.Points(category, dice, board);
             board[category] = points;
             p.State.TurnCount++;
             p.StateVersion++;
             p.Score = new ClientGameState { GameBoard = board }.GetScore();
             p.LastRoll = game.LastRoll = new TurnModel { Category = (RollCategory)category, Points = points, Dice = dice };
-            p.RolledDice = Enumerable.Range(0, 25).Select(i => s.Random.Next(1, 7)).ToArray();
+            p.RolledDice = GameRoutes.Pool(s);
             game.LastMoveDate = DateTime.UtcNow;
             if (board.Any(v => v < 0)) return new RewardModel[0];
             p.State.GameOver = true;
