@@ -38,12 +38,7 @@ namespace TorneVik.Client.Services
 
         public static T GetOrCreate<T>(CacheKey key, Func<T> create)
         {
-            var bytes = Read(key);
-            if (bytes != null)
-                return LocalStorage.Decode<T>(bytes, key.Name);
-            var value = create();
-            Set(key, value);
-            return value;
+            return DecodeOrCreate(key, Read(key), create);
         }
 
         public static void GetAsync<T>(CacheKey key, Action<T> callback)
@@ -62,8 +57,17 @@ namespace TorneVik.Client.Services
             Task.Run(() =>
             {
                 var bytes = Read(key);
-                ServiceRunner.Post(() => callback(bytes != null ? LocalStorage.Decode<T>(bytes, key.Name) : GetOrCreate(key, create)));
+                ServiceRunner.Post(() => callback(DecodeOrCreate(key, bytes, create)));
             });
+        }
+
+        static T DecodeOrCreate<T>(CacheKey key, byte[] bytes, Func<T> create)
+        {
+            if (bytes != null)
+                return LocalStorage.Decode<T>(bytes, key.Name);
+            var value = create();
+            Set(key, value);
+            return value;
         }
 
         static byte[] Read(CacheKey key)

@@ -88,7 +88,10 @@ namespace TorneVik.Client.Services
                     return;
                 handlers = list.ToArray();
             }
-            var handleMethod = typeof(IDomainEventHandler<>).MakeGenericType(domainEvent.GetType()).GetMethod("Handle");
+            // Handlers are kept by the event's own type; only an event raised as a base type needs
+            // Handle looked up by reflection.
+            var handleMethod = domainEvent.GetType() == typeof(T) ? null
+                : typeof(IDomainEventHandler<>).MakeGenericType(domainEvent.GetType()).GetMethod("Handle");
             foreach (var handler in handlers)
             {
                 // A handler may unregister itself or others while the event is delivered; the
