@@ -679,8 +679,7 @@ public class DMSGameBoardViewModel : BaseGameBoardViewModel
                                     previousModel._data.gameModel = _DMSGameModel;
 
                                     // Otherwise this is normal win or lose state
-                                    if (_DMSGameModel.Status == PvEGameStatus.Lost ||
-                                        _DMSGameModel.Status == PvEGameStatus.Lost)
+                                    if (_DMSGameModel.Status == PvEGameStatus.Lost)
                                     {
                                         previousModel._data.state = DMSPrePostViewModel.DMSPrePostDto.DisplayState.PostLoss;
                                     }

@@ -9,13 +9,5 @@ namespace TorneVik.Common
         {
             return enumerable == null || !enumerable.Any();
         }
-
-        /// <summary>
-        /// The number of items, 0 for null.
-        /// </summary>
-        public static int NullSafeCount<T>(this IEnumerable<T> enumerable)
-        {
-            return enumerable == null ? 0 : enumerable.Count();
-        }
     }
 }

@@ -947,8 +947,7 @@ namespace Dice.Client.Modules.Game
         {
             get
             {
-                return GameSummaries.Where(game => (game.Status == GameStatus.Resigned ||
-                                                    game.Status == GameStatus.Resigned) &&
+                return GameSummaries.Where(game => game.Status == GameStatus.Resigned &&
                                                     !_eventManager.IsUnclaimedGame(game.GameId) && 
                                                     game.PvPWageringTier != null).OrderByDescending(game => game.LastMoveDate);
             }
