@@ -169,6 +169,7 @@ namespace Dice.Tests
                 }
                 start.Environment["http_proxy"] = "http://127.0.0.1:" + port;
                 start.Environment["https_proxy"] = "http://127.0.0.1:" + port;
+                start.Environment["SSL_CERT_FILE"] = GameServer.Proxy.CertificateFile(port);
 
                 var output = new StringBuilder();
                 using (var process = new Process { StartInfo = start })

@@ -18,6 +18,7 @@ namespace GameServer
             var server = new Server(catalogue);
             server.Start(port);
             Console.WriteLine("GameServer listening on port " + port + " (Ctrl+C to stop)");
+            Console.WriteLine("The game trusts the analytics collector's certificate with SSL_CERT_FILE=" + Proxy.CertificateFile(port));
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             stop.WaitOne();

@@ -1,9 +1,11 @@
-// Stand-in for the game's server: an HttpListener on a loopback port that answers the game's requests
-// (any host, reached through the http_proxy setting) with protobuf bodies of the shared TypeModel.
+// Stand-in for the game's server: an HttpListener that answers the game's requests (any host, reached through the
+// http_proxy setting and the proxy front on the server's loopback port) with protobuf bodies of the shared TypeModel;
+// the analytics collector's hosts are answered by the collector stand-in.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using ProtoBuf.Meta;
 using TorneVik.Common;
@@ -50,8 +52,10 @@ namespace GameServer
     public class Server
     {
         private readonly Router _router = new Router();
+        private readonly Collector _collector = new Collector();
         private readonly TypeModel _model;
         private HttpListener _listener;
+        private Proxy _proxy;
         private Thread _thread;
 
         public State State { get; private set; }
@@ -69,13 +73,19 @@ namespace GameServer
             TowerRoutes.Register(_router, State);
         }
 
-        /// <summary>Listens for every host on the port (prefix http://*:PORT/); the game reaches it through http_proxy.</summary>
+        /// <summary>The game reaches the port through http_proxy and https_proxy: the proxy front there passes the requests
+        /// on to the listener for every host (prefix http://*:PORT/) on a free port of its own.</summary>
         public void Start(int port)
         {
             Port = port;
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int target = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
             _listener = new HttpListener();
-            _listener.Prefixes.Add("http://*:" + port + "/");
+            _listener.Prefixes.Add("http://*:" + target + "/");
             _listener.Start();
+            _proxy = new Proxy(port, target);
             _thread = new Thread(Loop) { IsBackground = true, Name = "GameServer" };
             _thread.Start();
         }
@@ -85,6 +95,7 @@ namespace GameServer
             var listener = _listener;
             _listener = null;
             if (listener != null) listener.Close();
+            if (_proxy != null) _proxy.Stop();
         }
 
         private void Loop()
@@ -100,6 +111,11 @@ namespace GameServer
 
         private void Serve(HttpListenerContext context)
         {
+            if (context.Request.Url.Host.EndsWith(Collector.Domain))
+            {
+                _collector.Serve(context);
+                return;
+            }
             var call = new Call { Method = context.Request.HttpMethod.ToUpperInvariant(), Model = _model };
             Response reply;
             try
