@@ -19,6 +19,7 @@ namespace GameServer
     public class Proxy
     {
         private readonly TcpListener _listener;
+        private readonly int _port;
         private readonly int _target;
         private readonly X509Certificate2 _authority;
         private readonly Dictionary<string, X509Certificate2> _certificates = new Dictionary<string, X509Certificate2>(StringComparer.OrdinalIgnoreCase);
@@ -32,6 +33,7 @@ namespace GameServer
         /// <summary>Listens on the loopback port and passes every request on to the listener on the target port.</summary>
         public Proxy(int port, int target)
         {
+            _port = port;
             _target = target;
             var request = new CertificateRequest("CN=GameServer " + port + " local CA", ECDsa.Create(ECCurve.NamedCurves.nistP256), HashAlgorithmName.SHA256);
             request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
@@ -46,6 +48,7 @@ namespace GameServer
         public void Stop()
         {
             _listener.Stop();
+            File.Delete(CertificateFile(_port));
         }
 
         private async void Accept()
