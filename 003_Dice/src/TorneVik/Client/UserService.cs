@@ -142,7 +142,8 @@ namespace TorneVik.Client.Services
             SendUpdate(new UserUpdateRequest { Name = newName, DisplayName = displayName, PromotedBuddiesEnabled = promotedBuddies }, callback);
         }
 
-        /// <summary>Changes the user name, password and the promoted-buddies and presence flags; null keeps a value.</summary>
+        /// <summary>Changes the user name, password and the promoted-buddies and presence flags; null (or an empty
+        /// name or password) keeps a value.</summary>
         public void Update(string currentName, string newName, string password, bool? promotedBuddies, bool? presence, Action<Error> callback)
         {
             SendUpdate(new UserUpdateRequest { Name = newName, Password = string.IsNullOrEmpty(password) ? null : password,
@@ -244,7 +245,7 @@ namespace TorneVik.Client.Services
             {
                 if (response.Error == null && _user != null)
                 {
-                    if (request.Name != null)
+                    if (!string.IsNullOrEmpty(request.Name))
                         _user.Name = request.Name;
                     if (request.DisplayName != null)
                         _user.DisplayName = request.DisplayName;
