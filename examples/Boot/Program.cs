@@ -41,6 +41,9 @@ namespace Boot
             new[] { typeof(RootViewStack) },
             new[] { typeof(ScoreService) },
             new[] { typeof(StaticImages) },
+            new[] { typeof(CommoditySpritesheetBuilder) },
+            new[] { typeof(Dice.Client.GoogleAuthManager) },
+            new[] { typeof(HeartbeatOnWake) },
             new[] { typeof(Dice.Client.PreloaderViewModel) },
             new[] { typeof(TutorialViewModel) },
             new[] { typeof(Dice.Client.NotLoggedInCurtainViewModel) }
@@ -60,7 +63,10 @@ namespace Boot
             // category, a chest per rank.
             { "StaticImages._defaultDiceSkinSprite", 12 },
             { "StaticImages._gameboardsCellIcons", 13 },
-            { "StaticImages._dmsChestsSprite", 5 }
+            { "StaticImages._dmsChestsSprite", 5 },
+            // The ten dynamic commodity slots of the text's inline-icon sheet (DynamicCommodity_1..10); the sheet
+            // is art, not here.
+            { "CommoditySpritesheetBuilder._spriteCoordinates", new Vector2[10] }
         };
 
         /// <summary>The names of the art the scene references (type.field, or type.field + index in an array), where
