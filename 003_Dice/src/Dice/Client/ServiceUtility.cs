@@ -1,14 +1,15 @@
 using System;
-using System.Collections;
-using RentaFen;
+using TorneVik.Client.Services;
 using TorneVik.Common;
 
 namespace Dice.Client
 {
     /// <summary>
     /// Hands a service to a callback as soon as it is registered with CommonServiceFactory: at
-    /// once when it already is, otherwise from a coroutine on the MojoApplication that checks once
-    /// a frame.
+    /// once when it already is, otherwise from the framework's main-thread work (ServiceRunner),
+    /// looking again each frame ahead of the callbacks posted after the wait began, so that a
+    /// service registered in the same Start phase is handed over before a disk or network
+    /// callback begun there.
     /// </summary>
     public static class ServiceUtility
     {
@@ -20,17 +21,7 @@ namespace Dice.Client
                 handler(service);
                 return;
             }
-            MojoApplication.Instance.StartCoroutine(WaitForServiceRoutine(handler));
-        }
-
-        static IEnumerator WaitForServiceRoutine<T>(Action<T> handler) where T : class
-        {
-            T service;
-            while ((service = CommonServiceFactory.GetService<T>()) == null)
-            {
-                yield return null;
-            }
-            handler(service);
+            ServiceRunner.Post(() => WaitForService(handler));
         }
     }
 }
