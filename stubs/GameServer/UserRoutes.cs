@@ -52,8 +52,15 @@ namespace GameServer
                 c.Me.IsGuest = false;
                 return Response.Success(Login(s, c.Me, false));
             });
-            // No recovery codes are ever issued here, so every code is an invalid link (code the game checks).
-            r.Add("POST", "users/recover", c => { throw new Fail(new Error(2017, "The recovery link is invalid.")); });
+            // Recovery codes are handed out by customer service: the catalogue's recoveryCodes (code -> user name). An
+            // unknown code is an invalid link (code the game checks).
+            r.Add("POST", "users/recover", c =>
+            {
+                string name;
+                var user = (s.Cat<Dictionary<string, string>>("recoveryCodes") ?? new Dictionary<string, string>()).TryGetValue(c.Q("s") ?? "", out name) ? s.UserByName(name) : null;
+                if (user == null) throw new Fail(new Error(2017, "The recovery link is invalid."));
+                return Response.Success(Login(s, user, false));
+            });
             r.Add("GET", "features", c => Response.Success(new FeatureManifestResponse { Manifest = new HashSet<string>(s.CatList<string>("features")) }));
             r.Add("GET", "me/profile", c => Response.Success(Profile(s, c.Me)));
             r.Add("PUT", "me/picture", c => { c.Me.Picture = (c.Read<ImageUpload>() ?? new ImageUpload()).ImageStream; return Response.Success(); });
