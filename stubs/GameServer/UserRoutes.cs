@@ -358,9 +358,10 @@ namespace GameServer
 
         public static List<LeaderboardEntry<T>> Window<T>(Call c, List<Tuple<User, long>> ranked, Func<User, T> info) where T : UserInfo
         {
-            int pageSize = (int)c.QLong("pageSize", c.QLong("end", 49) - c.QLong("start", 0) + 1);
+            // "start" and "end" are ranks from 1, as every caller sends them (rank 1 first): start is an index here.
+            long start = Math.Max(0, c.QLong("start", 1) - 1);
+            int pageSize = (int)c.QLong("pageSize", c.QLong("end", start + 50) - start);
             if (pageSize <= 0) pageSize = 50;
-            long start = c.QLong("start", 0);
             var around = c.Q("aroundUser");
             if (!string.IsNullOrEmpty(around))
             {
