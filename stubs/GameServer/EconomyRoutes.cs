@@ -92,7 +92,7 @@ namespace GameServer
             r.Add("POST", "me/achievements/complete", c =>
             {
                 var req = c.Read<AchievementCompleteRequest>() ?? new AchievementCompleteRequest();
-                foreach (var award in AwardList(s, c.Me).Where(a => req.Ids != null && req.Ids.Contains(a.Id) && a.Status == AchievementStatus.ReadyForCompletion))
+                foreach (var award in AwardList(s, c.Me).Where(a => req.Ids != null && req.Ids.Contains(a.Id) && a.Status != AchievementStatus.Incomplete && !c.Me.CompletedAwards.Contains(a.Id)))
                 {
                     c.Me.CompletedAwards.Add(award.Id);
                     foreach (var reward in award.AchievementRewards ?? new List<AchievementReward>()) s.Adjust(c.Me, reward.CommodityKey, reward.Quantity ?? 0);
@@ -224,7 +224,11 @@ namespace GameServer
                     : a.Metric == "highscore" ? finished.Select(g => g.GetPlayer(u.Id).Score).DefaultIfEmpty(0).Max()
                     : a.Metric == "xp" ? u.Xp : finished.Count;
                 a.MetricProgress = Math.Min(progress, a.MetricQuantity);
-                a.Status = u.CompletedAwards.Contains(a.Id) ? AchievementStatus.Complete : progress >= a.MetricQuantity ? AchievementStatus.ReadyForCompletion : AchievementStatus.Incomplete;
+                // A level reached is Complete at once (the game announces it, then completes it); a completed level
+                // reads as claimed (15), which still counts as reached but is not announced again.
+                bool level = a.Type == AchievementType.Level;
+                a.Status = u.CompletedAwards.Contains(a.Id) ? (level ? AchievementStatus.ClientMarkedReadyForCompletion : AchievementStatus.Complete)
+                    : progress >= a.MetricQuantity ? (level ? AchievementStatus.Complete : AchievementStatus.ReadyForCompletion) : AchievementStatus.Incomplete;
             }
             return list;
         }

@@ -124,7 +124,8 @@ namespace GameServer
             return bot;
         }
 
-        public int Level(User user) { return 1 + user.Xp / 1000; }
+        /// <summary>1 + the catalogue's Level achievements whose xp the user has reached.</summary>
+        public int Level(User user) { return 1 + CatList<Achievement>("achievements").Count(a => a.Type == AchievementType.Level && user.Xp >= a.MetricQuantity); }
 
         public void AddScore(string board, int userId, long score)
         {
