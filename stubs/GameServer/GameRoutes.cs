@@ -292,9 +292,9 @@ namespace GameServer
             if (ulong.TryParse(req.StateVersion, out sentVersion) && sentVersion != 0 && sentVersion != me.StateVersion) throw new Fail(Errors.Turns.GameNotPlayable);
             var rolls = (req.Rolls ?? req.State.Rolls ?? new List<List<Roll>>()).Where(roll => roll != null && roll.Count == 5).ToList();
             if (rolls.Count == 0 || (!req.DisableRollValidation && !Drawn(rolls, me.RolledDice))) throw new Fail(Errors.Turns.GameNotPlayable);
-            if (rolls.Count >= 3)
+            if (rolls.Count >= 4)
             {
-                // Two rolls are free; the third (and a fourth) is paid with a bonus roll of the game if any, else of the inventory.
+                // Three rolls are free; a fourth is paid with a bonus roll of the game if any, else of the inventory.
                 if (me.GameBonusRollCount > 0) me.GameBonusRollCount--;
                 else s.Adjust(user, "BonusRoll", -1);
             }
