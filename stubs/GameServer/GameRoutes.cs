@@ -21,12 +21,9 @@ namespace GameServer
             r.Add("DELETE", "games/{id}", c => { c.Me.HiddenGames.Add(Mine(s, c.Me, c["id"]).GameId); return Response.Success(); });
             r.Add("POST", "games/random", c =>
             {
-                // Against the bot when asked (or for the tutorial), else a recently active player, else the bot.
+                // Against the bot when asked (or for the tutorial), else a random opponent.
                 var req = c.Read<DiceCreateRandomGameRequest>() ?? new DiceCreateRandomGameRequest();
-                var humans = s.Users.Where(u => u != c.Me && u.PlayerType == PlayerType.Player && !u.Blocked.Contains(c.Me.Id) && !c.Me.Blocked.Contains(u.Id)
-                    && u.LastActive > DateTime.UtcNow.AddDays(-1)).ToList();
-                var opponent = req.FembotLust || req.IsTutorialGame || humans.Count == 0 ? s.Bot() : humans[s.Random.Next(humans.Count)];
-                var game = NewGame(s, c.Me, opponent, (StartContext)(req.StartContext ?? 0));
+                var game = NewGame(s, c.Me, RandomOpponent(s, c.Me, req.FembotLust || req.IsTutorialGame), (StartContext)(req.StartContext ?? 0));
                 game.IsRandom = true;
                 return Response.Success(View(s, c.Me, game));
             });
@@ -138,9 +135,19 @@ namespace GameServer
 
         // ---- creating games
 
+        /// <summary>A random opponent: the bot when asked, else a recently active player, else the bot.</summary>
+        internal static User RandomOpponent(State s, User me, bool bot)
+        {
+            var humans = s.Users.Where(u => u != me && u.PlayerType == PlayerType.Player && !u.Blocked.Contains(me.Id) && !me.Blocked.Contains(u.Id)
+                && u.LastActive > DateTime.UtcNow.AddDays(-1)).ToList();
+            return bot || humans.Count == 0 ? s.Bot() : humans[s.Random.Next(humans.Count)];
+        }
+
         internal static User Opponent(State s, User me, DiceCreatePvPGameRequest req)
         {
             if (req == null) throw new Fail(Errors.Games.OpponentNameNotFound);
+            // OpponentUserId -1: no chosen opponent (GamesManager's game/random/start).
+            if (req.OpponentUserId == -1) return RandomOpponent(s, me, false);
             var opponent = req.OpponentUserId != null && req.OpponentUserId.Value != 0 ? s.UserById(req.OpponentUserId.Value) : s.UserByName(req.OpponentName);
             if (opponent == null) throw new Fail(Errors.Games.OpponentNameNotFound);
             if (opponent == me) throw new Fail(Errors.Games.CannotPlaySelf);
