@@ -1,5 +1,5 @@
 // Stand-in for the game's server: games (create, list, get, hide, nudge), turns with server-owned dice and
-// scoring, the bot's turns, do-over, and the chat between two players.
+// scoring, the bot's turns and autoplay, do-over, and the chat between two players.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -73,7 +73,16 @@ namespace GameServer
             {
                 var req = c.Read<AutoplayRequest>() ?? new AutoplayRequest();
                 var game = Mine(s, c.Me, req.GameId);
-                while (game.GameOverDate == null) BotTurn(s, game, game.GetCurrentPlayer());
+                // Each side with score bounds plays to a final score drawn within them, the others as the bot plays.
+                var mine = Target(s, req.MinScore, req.MaxScore);
+                var theirs = Target(s, req.OpponentMinScore, req.OpponentMaxScore);
+                while (game.GameOverDate == null)
+                {
+                    var p = game.GetCurrentPlayer();
+                    var target = p.UserId == c.Me.Id ? mine : theirs;
+                    if (target == null) BotTurn(s, game, p);
+                    else SteeredTurn(s, game, p, target.Value);
+                }
                 return Response.Success(View(s, c.Me, game));
             });
             r.Add("POST", "games/turn", c => Response.Success(View(s, c.Me, Turn(s, c.Me, c.Read<TurnCreateRequest>()))));
@@ -403,6 +412,40 @@ namespace GameServer
             var par = new[] { 2, 5, 8, 11, 14, 17, 15, 8, 15, 20, 12, 5, 22 };
             var best = open.OrderByDescending(i => Points(i, dice) - par[i]).First();
             Score(s, game, bot, best, dice, rolls.ToArray(), DateTime.UtcNow);
+            if (Done(game.Player1) && Done(game.Player2)) Finish(s, game, DateTime.UtcNow);
+        }
+
+        /// <summary>A final score drawn within the bounds, none without them.</summary>
+        private static int? Target(State s, int? min, int? max)
+        {
+            return min == null || max == null ? (int?)null : s.Random.Next(min.Value, max.Value + 1);
+        }
+
+        /// <summary>Every hand of five dice once (in ascending order), and the points each category can score.</summary>
+        private static readonly int[][] Hands = Enumerable.Range(0, 7776).Select(n => Enumerable.Range(0, 5).Select(i => n / (int)Math.Pow(6, 4 - i) % 6 + 1).ToArray())
+            .Where(h => h.SequenceEqual(h.OrderBy(d => d))).ToArray();
+        private static readonly int[][] Values = Enumerable.Range(0, Categories).Select(i => Hands.Select(h => Points(i, h)).Distinct().ToArray()).ToArray();
+
+        /// <summary>An autoplayed turn played to a final score: the least flexible open category first (Chance last), with
+        /// the hand whose points keep the rest of the target reachable and come nearest an even share of it.</summary>
+        internal static void SteeredTurn(State s, GameDto game, PlayerDto p, int target)
+        {
+            var board = p.State.GameBoard;
+            var open = new[] { 11, 10, 9, 8, 5, 4, 3, 2, 1, 0, 7, 6, 12 }.Where(i => board[i] < 0).ToList();
+            var rest = open.Skip(1).ToList();
+            // What the other open categories can add: upper points toward the bonus (up to 63) * 1000 + points.
+            var reach = new HashSet<int> { 0 };
+            foreach (var i in rest) reach = new HashSet<int>(reach.SelectMany(k => Values[i].Select(v => i < 6 ? Math.Min(63, k / 1000 + v) * 1000 + k % 1000 + v : k + v)));
+            int score = p.State.GetScore(), share = (target - score) / open.Count;
+            var hands = Hands.GroupBy(h => Points(open[0], h, board)).OrderBy(g =>
+            {
+                var after = new ClientGameState { GameBoard = (int[])board.Clone() };
+                after.GameBoard[open[0]] = g.Key;
+                int need = target - after.GetScore(), upper = after.GetUpperScoreForBonus();
+                return reach.Min(k => Math.Abs(need - k % 1000 - (upper < 63 && upper + k / 1000 >= 63 ? 35 : 0))) * 100 + Math.Abs(g.Key - share);
+            }).ThenBy(g => s.Random.Next()).First().ToList();
+            var dice = hands[s.Random.Next(hands.Count)];
+            Score(s, game, p, open[0], dice, new[] { dice.Select(d => new Roll { Die = d, Kept = true }).ToArray() }, DateTime.UtcNow);
             if (Done(game.Player1) && Done(game.Player2)) Finish(s, game, DateTime.UtcNow);
         }
 
