@@ -90,9 +90,16 @@ namespace GameServer
             {
                 var game = Mine(s, c.Me, c["id"]);
                 var me = game.GetPlayer(c.Me.Id);
-                if (game.GameOverDate != null || game.CurrentPlayerId != c.Me.Id) throw new Fail(Errors.Turns.GameNotPlayable);
-                var req = c.Read<DoOverRequest>() ?? new DoOverRequest();
-                s.Adjust(c.Me, "BonusRoll", -Math.Max(0, req.BonusRollsSpent));
+                var status = DoOverStatus(s, game, me);
+                if (game.GameOverDate != null || game.CurrentPlayerId != c.Me.Id || status.NumberAvailable == 0) throw new Fail(Errors.Turns.GameNotPlayable);
+                // One use on this turn: a free one while any is left, else paid at the turn's cost.
+                var used = s.DoOvers[game.GameId + ":" + c.Me.Id];
+                if (status.FreeNumberAvailable > 0) used.FreeUsedByTurn[me.State.TurnCount]++;
+                else
+                {
+                    s.Adjust(c.Me, status.CostCommodityKey, -status.Cost);
+                    used.PaidUsedByTurn[me.State.TurnCount]++;
+                }
                 me.RolledDice = Pool(s);
                 me.StateVersion = s.NextVersion();
                 game.Version = s.NextVersion();
@@ -215,10 +222,30 @@ namespace GameServer
         public static GameGetResponse View(State s, User me, GameDto game)
         {
             var messages = Conversation(s, game, me);
+            foreach (var p in new[] { game.Player1, game.Player2 }) p.DoOverStatus = DoOverStatus(s, game, p);
             return new GameGetResponse
             {
                 Game = game, Messages = messages, MessageCount = messages.Count, BonusRollCount = me.Count("BonusRoll"), GlobalBonusRollCount = me.Count("BonusRoll"),
                 ProjectedScore = game.GetPlayer(me.Id).State?.GetScore()
+            };
+        }
+
+        /// <summary>A player's Triple Replays on this turn, from the catalogue's do-over config, the player's uses in this game
+        /// (State.DoOvers, recorded from the first look) and inventory: left in the game, free ones left, the turn's cost, and
+        /// how many can be used now.</summary>
+        internal static DoOverStatusModel DoOverStatus(State s, GameDto game, PlayerDto p)
+        {
+            var config = s.Cat<DoOverConfig>("doOver") ?? new DoOverConfig();
+            DoOverState used;
+            if (!s.DoOvers.TryGetValue(game.GameId + ":" + p.UserId, out used)) s.DoOvers[game.GameId + ":" + p.UserId] = used = new DoOverState(config);
+            int turn = Math.Min(p.State.TurnCount, Categories - 1);
+            var cost = config.HasCost() ? config.CostByTurn[turn] : new DoOverCost();
+            int remaining = config.GameLimit - used.GetNumberUsed(), free = config.FreeLimit - used.GetFreeUsed();
+            int payable = free > 0 || cost.Cost == 0 ? remaining : s.UserById(p.UserId).Count(cost.CostCommodityKey) / cost.Cost;
+            return new DoOverStatusModel
+            {
+                CostCommodityKey = cost.CostCommodityKey, Cost = cost.Cost, NumberRemainingInGame = remaining, FreeNumberAvailable = free,
+                NumberAvailable = new[] { remaining, config.TurnLimit - used.GetUsedOnTurn(turn), payable }.Min()
             };
         }
 

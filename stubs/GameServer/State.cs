@@ -61,6 +61,8 @@ namespace GameServer
         public readonly Dictionary<string, string> RankedSeason = new Dictionary<string, string>();
         /// <summary>Game id -> tournament season key of the tournament games.</summary>
         public readonly Dictionary<string, string> TournamentSeason = new Dictionary<string, string>();
+        /// <summary>Game id:user id -> the player's Triple Replays (do-overs) used in that game.</summary>
+        public readonly Dictionary<string, DoOverState> DoOvers = new Dictionary<string, DoOverState>();
 
         public State(string cataloguePath)
         {
