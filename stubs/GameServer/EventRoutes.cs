@@ -98,10 +98,7 @@ namespace GameServer
                 var req = c.Read<DiceCreateRankedGameRequest>() ?? new DiceCreateRankedGameRequest();
                 var season = Seasons(s).FirstOrDefault(m => m.SeasonKey == req.SeasonKey);
                 if (season == null) throw new Fail(Errors.General.EntityNotFound);
-                if (req.ExpectedEntryCommodityKey != null) s.Adjust(c.Me, req.ExpectedEntryCommodityKey, -req.ExpectedEntryCost);
-                var game = GameRoutes.NewGame(s, c.Me, s.Bot(), (StartContext)(req.StartContext ?? 0));
-                game.IsRanked = true;
-                s.RankedSeason[game.GameId] = season.SeasonKey;
+                var game = GameRoutes.NewRankedGame(s, c.Me, s.Bot(), season, Season(s, c.Me, season).Player.HasFreeAnte, (StartContext)(req.StartContext ?? 0));
                 return Response.Success(GameRoutes.View(s, c.Me, game));
             });
 
@@ -359,7 +356,7 @@ namespace GameServer
                 Season = m,
                 Player = new RankedPlaySeasonPlayerModel
                 {
-                    Rank = new RankedPlayRankModel { Wins = mine.Count(g => g.WinningPlayerId == me.Id) },
+                    Rank = GameRoutes.Rank(s, me.Id, m),
                     Losses = mine.Count(g => g.WinningPlayerId != null && g.WinningPlayerId != me.Id), Ties = mine.Count(g => g.WinningPlayerId == null),
                     AverageScore = mine.Count == 0 ? 0 : (int)mine.Average(g => g.GetPlayer(me.Id).Score), HasFreeAnte = mine.Count == 0
                 },

@@ -1,5 +1,5 @@
 // Stand-in for the game's server: games (create, list, get, hide, nudge), turns with server-owned dice and
-// scoring, the bot's turns and autoplay, do-over, and the chat between two players.
+// scoring, the bot's turns and autoplay, do-over, ranked games, and the chat between two players.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -476,9 +476,41 @@ namespace GameServer
             if (Done(game.Player1) && Done(game.Player2)) Finish(s, game, DateTime.UtcNow);
         }
 
-        private static long Wins(State s, User user, string season)
+        // ---- ranked
+
+        /// <summary>A player's rank in a season as RankedPlayManager.OnTurnPosted counts it over the player's finished games
+        /// of the season: wins, and wins in a row since the last level reached.</summary>
+        internal static RankedPlayRankModel Rank(State s, int userId, RankedPlaySeasonMetadataModel season)
         {
-            return s.Games.Values.Count(g => g.WinningPlayerId == user.Id && s.RankedSeason.ContainsKey(g.GameId) && s.RankedSeason[g.GameId] == season);
+            var rank = new RankedPlayRankModel();
+            var levels = season.Tiers.SelectMany(t => t.Levels).Select(l => l.ThresholdRewards.Threshold.Wins).ToList();
+            foreach (var g in s.Games.Values.Where(g => g.GameOverDate != null && (g.Player1.UserId == userId || g.Player2.UserId == userId)
+                && s.RankedSeason.ContainsKey(g.GameId) && s.RankedSeason[g.GameId] == season.SeasonKey).OrderBy(g => g.GameOverDate))
+            {
+                if (g.WinningPlayerId == userId) { rank.Wins++; rank.MasterWinStreak++; }
+                else rank.MasterWinStreak = 0;
+                if (levels.Contains(rank.Wins)) rank.MasterWinStreak = 0;
+            }
+            return rank;
+        }
+
+        /// <summary>A new game of a ranked season: each player's rank, and the ante and rewards of the player's tier (the last
+        /// whose threshold the rank meets, as RankedPlayManager.GetTierAndLevel finds it); the creator pays the ante unless free.</summary>
+        internal static GameDto NewRankedGame(State s, User me, User opponent, RankedPlaySeasonMetadataModel season, bool freeAnte, StartContext context)
+        {
+            var ranks = new[] { Rank(s, me.Id, season), Rank(s, opponent.Id, season) };
+            var tiers = ranks.Select(rank => season.Tiers.LastOrDefault(t => rank.Wins >= t.TierThresholdReward.Threshold.Wins
+                && rank.MasterWinStreak >= t.TierThresholdReward.Threshold.WinStreak) ?? season.Tiers[0]).ToArray();
+            var ante = freeAnte ? new CommodityAndQuantityModel { CommodityKey = tiers[0].AnteCost.CommodityKey } : tiers[0].AnteCost;
+            s.Adjust(me, ante.CommodityKey, -ante.Quantity);
+            var game = NewGame(s, me, opponent, context);
+            game.IsRanked = true;
+            s.RankedSeason[game.GameId] = season.SeasonKey;
+            game.Player1.RankedPlayRank = ranks[0];
+            game.Player2.RankedPlayRank = ranks[1];
+            game.PlayerCreatedRankedPlayAnteRewards = new RankedPlayAnteRewardData { AnteCost = ante, WinRewards = tiers[0].WinRewards, CompleteGameIncentive = tiers[0].CompleteGameIncentive };
+            game.Player2RankedPlayAnteRewards = new RankedPlayAnteRewardData { AnteCost = tiers[1].AnteCost, WinRewards = tiers[1].WinRewards, CompleteGameIncentive = tiers[1].CompleteGameIncentive };
+            return game;
         }
 
         /// <summary>Ends a game: winner, date, and the scores that feed the leaderboards, xp and the tree climb.</summary>
@@ -507,7 +539,14 @@ namespace GameServer
                 if (s.TournamentSeason.ContainsKey(game.GameId)) s.AddScore("season:" + s.TournamentSeason[game.GameId], user.Id, p.Score);
                 if (game.SitAndGoRoomId != null) s.AddScore("room:" + game.SitAndGoRoomId, user.Id, p.Score);
                 string season;
-                if (game.IsRanked && s.RankedSeason.TryGetValue(game.GameId, out season)) s.AddScore("ranked:" + season, user.Id, Wins(s, user, season));
+                if (game.IsRanked && s.RankedSeason.TryGetValue(game.GameId, out season))
+                {
+                    s.AddScore("ranked:" + season, user.Id, Rank(s, user.Id, s.CatList<RankedPlaySeasonMetadataModel>("rankedSeasons").First(m => m.SeasonKey == season)).Wins);
+                    // The player's side: the win rewards to the winner, the ante back on a tie, and to both the rewards for finishing.
+                    var side = p == game.Player1 ? game.PlayerCreatedRankedPlayAnteRewards : game.Player2RankedPlayAnteRewards;
+                    var won = game.WinningPlayerId == null ? new[] { side.AnteCost } : game.WinningPlayerId == p.UserId ? side.WinRewards : new CommodityAndQuantityModel[0];
+                    foreach (var reward in won.Concat(side.CompleteGameIncentive)) s.Adjust(user, reward.CommodityKey, reward.Quantity);
+                }
                 if (game.TreeClimbKey != null) EventRoutes.TreeClimbFinished(s, user, game, p);
                 foreach (var e in events) s.AddScore("event:" + e.Key, user.Id, p.Score);
             }
