@@ -1,5 +1,5 @@
 // Stand-in for the game's server: games (create, list, get, hide, nudge), turns with server-owned dice and
-// scoring, the bot's turns, do-over, and the chat between two players.
+// scoring, the bot's turns and autoplay, do-over, ranked games, and the chat between two players.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,12 +21,9 @@ namespace GameServer
             r.Add("DELETE", "games/{id}", c => { c.Me.HiddenGames.Add(Mine(s, c.Me, c["id"]).GameId); return Response.Success(); });
             r.Add("POST", "games/random", c =>
             {
-                // Against the bot when asked (or for the tutorial), else a recently active player, else the bot.
+                // Against the bot when asked (or for the tutorial), else a random opponent.
                 var req = c.Read<DiceCreateRandomGameRequest>() ?? new DiceCreateRandomGameRequest();
-                var humans = s.Users.Where(u => u != c.Me && u.PlayerType == PlayerType.Player && !u.Blocked.Contains(c.Me.Id) && !c.Me.Blocked.Contains(u.Id)
-                    && u.LastActive > DateTime.UtcNow.AddDays(-1)).ToList();
-                var opponent = req.FembotLust || req.IsTutorialGame || humans.Count == 0 ? s.Bot() : humans[s.Random.Next(humans.Count)];
-                var game = NewGame(s, c.Me, opponent, (StartContext)(req.StartContext ?? 0));
+                var game = NewGame(s, c.Me, RandomOpponent(s, c.Me, req.FembotLust || req.IsTutorialGame), (StartContext)(req.StartContext ?? 0));
                 game.IsRandom = true;
                 return Response.Success(View(s, c.Me, game));
             });
@@ -76,7 +73,16 @@ namespace GameServer
             {
                 var req = c.Read<AutoplayRequest>() ?? new AutoplayRequest();
                 var game = Mine(s, c.Me, req.GameId);
-                while (game.GameOverDate == null) BotTurn(s, game, game.GetCurrentPlayer());
+                // Each side with score bounds plays to a final score drawn within them, the others as the bot plays.
+                var mine = Target(s, req.MinScore, req.MaxScore);
+                var theirs = Target(s, req.OpponentMinScore, req.OpponentMaxScore);
+                while (game.GameOverDate == null)
+                {
+                    var p = game.GetCurrentPlayer();
+                    var target = p.UserId == c.Me.Id ? mine : theirs;
+                    if (target == null) BotTurn(s, game, p);
+                    else SteeredTurn(s, game, p, target.Value);
+                }
                 return Response.Success(View(s, c.Me, game));
             });
             r.Add("POST", "games/turn", c => Response.Success(View(s, c.Me, Turn(s, c.Me, c.Read<TurnCreateRequest>()))));
@@ -84,9 +90,16 @@ namespace GameServer
             {
                 var game = Mine(s, c.Me, c["id"]);
                 var me = game.GetPlayer(c.Me.Id);
-                if (game.GameOverDate != null || game.CurrentPlayerId != c.Me.Id) throw new Fail(Errors.Turns.GameNotPlayable);
-                var req = c.Read<DoOverRequest>() ?? new DoOverRequest();
-                s.Adjust(c.Me, "BonusRoll", -Math.Max(0, req.BonusRollsSpent));
+                var status = DoOverStatus(s, game, me);
+                if (game.GameOverDate != null || game.CurrentPlayerId != c.Me.Id || status.NumberAvailable == 0) throw new Fail(Errors.Turns.GameNotPlayable);
+                // One use on this turn: a free one while any is left, else paid at the turn's cost.
+                var used = s.DoOvers[game.GameId + ":" + c.Me.Id];
+                if (status.FreeNumberAvailable > 0) used.FreeUsedByTurn[me.State.TurnCount]++;
+                else
+                {
+                    s.Adjust(c.Me, status.CostCommodityKey, -status.Cost);
+                    used.PaidUsedByTurn[me.State.TurnCount]++;
+                }
                 me.RolledDice = Pool(s);
                 me.StateVersion = s.NextVersion();
                 game.Version = s.NextVersion();
@@ -138,9 +151,19 @@ namespace GameServer
 
         // ---- creating games
 
+        /// <summary>A random opponent: the bot when asked, else a recently active player, else the bot.</summary>
+        internal static User RandomOpponent(State s, User me, bool bot)
+        {
+            var humans = s.Users.Where(u => u != me && u.PlayerType == PlayerType.Player && !u.Blocked.Contains(me.Id) && !me.Blocked.Contains(u.Id)
+                && u.LastActive > DateTime.UtcNow.AddDays(-1)).ToList();
+            return bot || humans.Count == 0 ? s.Bot() : humans[s.Random.Next(humans.Count)];
+        }
+
         internal static User Opponent(State s, User me, DiceCreatePvPGameRequest req)
         {
             if (req == null) throw new Fail(Errors.Games.OpponentNameNotFound);
+            // OpponentUserId -1: no chosen opponent (GamesManager's game/random/start).
+            if (req.OpponentUserId == -1) return RandomOpponent(s, me, false);
             var opponent = req.OpponentUserId != null && req.OpponentUserId.Value != 0 ? s.UserById(req.OpponentUserId.Value) : s.UserByName(req.OpponentName);
             if (opponent == null) throw new Fail(Errors.Games.OpponentNameNotFound);
             if (opponent == me) throw new Fail(Errors.Games.CannotPlaySelf);
@@ -199,10 +222,30 @@ namespace GameServer
         public static GameGetResponse View(State s, User me, GameDto game)
         {
             var messages = Conversation(s, game, me);
+            foreach (var p in new[] { game.Player1, game.Player2 }) p.DoOverStatus = DoOverStatus(s, game, p);
             return new GameGetResponse
             {
                 Game = game, Messages = messages, MessageCount = messages.Count, BonusRollCount = me.Count("BonusRoll"), GlobalBonusRollCount = me.Count("BonusRoll"),
                 ProjectedScore = game.GetPlayer(me.Id).State?.GetScore()
+            };
+        }
+
+        /// <summary>A player's Triple Replays on this turn, from the catalogue's do-over config, the player's uses in this game
+        /// (State.DoOvers, recorded from the first look) and inventory: left in the game, free ones left, the turn's cost, and
+        /// how many can be used now.</summary>
+        internal static DoOverStatusModel DoOverStatus(State s, GameDto game, PlayerDto p)
+        {
+            var config = s.Cat<DoOverConfig>("doOver") ?? new DoOverConfig();
+            DoOverState used;
+            if (!s.DoOvers.TryGetValue(game.GameId + ":" + p.UserId, out used)) s.DoOvers[game.GameId + ":" + p.UserId] = used = new DoOverState(config);
+            int turn = Math.Min(p.State.TurnCount, Categories - 1);
+            var cost = config.HasCost() ? config.CostByTurn[turn] : new DoOverCost();
+            int remaining = config.GameLimit - used.GetNumberUsed(), free = config.FreeLimit - used.GetFreeUsed();
+            int payable = free > 0 || cost.Cost == 0 ? remaining : s.UserById(p.UserId).Count(cost.CostCommodityKey) / cost.Cost;
+            return new DoOverStatusModel
+            {
+                CostCommodityKey = cost.CostCommodityKey, Cost = cost.Cost, NumberRemainingInGame = remaining, FreeNumberAvailable = free,
+                NumberAvailable = new[] { remaining, config.TurnLimit - used.GetUsedOnTurn(turn), payable }.Min()
             };
         }
 
@@ -292,9 +335,9 @@ namespace GameServer
             if (ulong.TryParse(req.StateVersion, out sentVersion) && sentVersion != 0 && sentVersion != me.StateVersion) throw new Fail(Errors.Turns.GameNotPlayable);
             var rolls = (req.Rolls ?? req.State.Rolls ?? new List<List<Roll>>()).Where(roll => roll != null && roll.Count == 5).ToList();
             if (rolls.Count == 0 || (!req.DisableRollValidation && !Drawn(rolls, me.RolledDice))) throw new Fail(Errors.Turns.GameNotPlayable);
-            if (rolls.Count >= 3)
+            if (rolls.Count >= 4)
             {
-                // Two rolls are free; the third (and a fourth) is paid with a bonus roll of the game if any, else of the inventory.
+                // Three rolls are free; a fourth is paid with a bonus roll of the game if any, else of the inventory.
                 if (me.GameBonusRollCount > 0) me.GameBonusRollCount--;
                 else s.Adjust(user, "BonusRoll", -1);
             }
@@ -399,9 +442,75 @@ namespace GameServer
             if (Done(game.Player1) && Done(game.Player2)) Finish(s, game, DateTime.UtcNow);
         }
 
-        private static long Wins(State s, User user, string season)
+        /// <summary>A final score drawn within the bounds, none without them.</summary>
+        private static int? Target(State s, int? min, int? max)
         {
-            return s.Games.Values.Count(g => g.WinningPlayerId == user.Id && s.RankedSeason.ContainsKey(g.GameId) && s.RankedSeason[g.GameId] == season);
+            return min == null || max == null ? (int?)null : s.Random.Next(min.Value, max.Value + 1);
+        }
+
+        /// <summary>Every hand of five dice once (in ascending order), and the points each category can score.</summary>
+        private static readonly int[][] Hands = Enumerable.Range(0, 7776).Select(n => Enumerable.Range(0, 5).Select(i => n / (int)Math.Pow(6, 4 - i) % 6 + 1).ToArray())
+            .Where(h => h.SequenceEqual(h.OrderBy(d => d))).ToArray();
+        private static readonly int[][] Values = Enumerable.Range(0, Categories).Select(i => Hands.Select(h => Points(i, h)).Distinct().ToArray()).ToArray();
+
+        /// <summary>An autoplayed turn played to a final score: the least flexible open category first (Chance last), with
+        /// the hand whose points keep the rest of the target reachable and come nearest an even share of it.</summary>
+        internal static void SteeredTurn(State s, GameDto game, PlayerDto p, int target)
+        {
+            var board = p.State.GameBoard;
+            var open = new[] { 11, 10, 9, 8, 5, 4, 3, 2, 1, 0, 7, 6, 12 }.Where(i => board[i] < 0).ToList();
+            var rest = open.Skip(1).ToList();
+            // What the other open categories can add: upper points toward the bonus (up to 63) * 1000 + points.
+            var reach = new HashSet<int> { 0 };
+            foreach (var i in rest) reach = new HashSet<int>(reach.SelectMany(k => Values[i].Select(v => i < 6 ? Math.Min(63, k / 1000 + v) * 1000 + k % 1000 + v : k + v)));
+            int score = p.State.GetScore(), share = (target - score) / open.Count;
+            var hands = Hands.GroupBy(h => Points(open[0], h, board)).OrderBy(g =>
+            {
+                var after = new ClientGameState { GameBoard = (int[])board.Clone() };
+                after.GameBoard[open[0]] = g.Key;
+                int need = target - after.GetScore(), upper = after.GetUpperScoreForBonus();
+                return reach.Min(k => Math.Abs(need - k % 1000 - (upper < 63 && upper + k / 1000 >= 63 ? 35 : 0))) * 100 + Math.Abs(g.Key - share);
+            }).ThenBy(g => s.Random.Next()).First().ToList();
+            var dice = hands[s.Random.Next(hands.Count)];
+            Score(s, game, p, open[0], dice, new[] { dice.Select(d => new Roll { Die = d, Kept = true }).ToArray() }, DateTime.UtcNow);
+            if (Done(game.Player1) && Done(game.Player2)) Finish(s, game, DateTime.UtcNow);
+        }
+
+        // ---- ranked
+
+        /// <summary>A player's rank in a season as RankedPlayManager.OnTurnPosted counts it over the player's finished games
+        /// of the season: wins, and wins in a row since the last level reached.</summary>
+        internal static RankedPlayRankModel Rank(State s, int userId, RankedPlaySeasonMetadataModel season)
+        {
+            var rank = new RankedPlayRankModel();
+            var levels = season.Tiers.SelectMany(t => t.Levels).Select(l => l.ThresholdRewards.Threshold.Wins).ToList();
+            foreach (var g in s.Games.Values.Where(g => g.GameOverDate != null && (g.Player1.UserId == userId || g.Player2.UserId == userId)
+                && s.RankedSeason.ContainsKey(g.GameId) && s.RankedSeason[g.GameId] == season.SeasonKey).OrderBy(g => g.GameOverDate))
+            {
+                if (g.WinningPlayerId == userId) { rank.Wins++; rank.MasterWinStreak++; }
+                else rank.MasterWinStreak = 0;
+                if (levels.Contains(rank.Wins)) rank.MasterWinStreak = 0;
+            }
+            return rank;
+        }
+
+        /// <summary>A new game of a ranked season: each player's rank, and the ante and rewards of the player's tier (the last
+        /// whose threshold the rank meets, as RankedPlayManager.GetTierAndLevel finds it); the creator pays the ante unless free.</summary>
+        internal static GameDto NewRankedGame(State s, User me, User opponent, RankedPlaySeasonMetadataModel season, bool freeAnte, StartContext context)
+        {
+            var ranks = new[] { Rank(s, me.Id, season), Rank(s, opponent.Id, season) };
+            var tiers = ranks.Select(rank => season.Tiers.LastOrDefault(t => rank.Wins >= t.TierThresholdReward.Threshold.Wins
+                && rank.MasterWinStreak >= t.TierThresholdReward.Threshold.WinStreak) ?? season.Tiers[0]).ToArray();
+            var ante = freeAnte ? new CommodityAndQuantityModel { CommodityKey = tiers[0].AnteCost.CommodityKey } : tiers[0].AnteCost;
+            s.Adjust(me, ante.CommodityKey, -ante.Quantity);
+            var game = NewGame(s, me, opponent, context);
+            game.IsRanked = true;
+            s.RankedSeason[game.GameId] = season.SeasonKey;
+            game.Player1.RankedPlayRank = ranks[0];
+            game.Player2.RankedPlayRank = ranks[1];
+            game.PlayerCreatedRankedPlayAnteRewards = new RankedPlayAnteRewardData { AnteCost = ante, WinRewards = tiers[0].WinRewards, CompleteGameIncentive = tiers[0].CompleteGameIncentive };
+            game.Player2RankedPlayAnteRewards = new RankedPlayAnteRewardData { AnteCost = tiers[1].AnteCost, WinRewards = tiers[1].WinRewards, CompleteGameIncentive = tiers[1].CompleteGameIncentive };
+            return game;
         }
 
         /// <summary>Ends a game: winner, date, and the scores that feed the leaderboards, xp and the tree climb.</summary>
@@ -430,7 +539,14 @@ namespace GameServer
                 if (s.TournamentSeason.ContainsKey(game.GameId)) s.AddScore("season:" + s.TournamentSeason[game.GameId], user.Id, p.Score);
                 if (game.SitAndGoRoomId != null) s.AddScore("room:" + game.SitAndGoRoomId, user.Id, p.Score);
                 string season;
-                if (game.IsRanked && s.RankedSeason.TryGetValue(game.GameId, out season)) s.AddScore("ranked:" + season, user.Id, Wins(s, user, season));
+                if (game.IsRanked && s.RankedSeason.TryGetValue(game.GameId, out season))
+                {
+                    s.AddScore("ranked:" + season, user.Id, Rank(s, user.Id, s.CatList<RankedPlaySeasonMetadataModel>("rankedSeasons").First(m => m.SeasonKey == season)).Wins);
+                    // The player's side: the win rewards to the winner, the ante back on a tie, and to both the rewards for finishing.
+                    var side = p == game.Player1 ? game.PlayerCreatedRankedPlayAnteRewards : game.Player2RankedPlayAnteRewards;
+                    var won = game.WinningPlayerId == null ? new[] { side.AnteCost } : game.WinningPlayerId == p.UserId ? side.WinRewards : new CommodityAndQuantityModel[0];
+                    foreach (var reward in won.Concat(side.CompleteGameIncentive)) s.Adjust(user, reward.CommodityKey, reward.Quantity);
+                }
                 if (game.TreeClimbKey != null) EventRoutes.TreeClimbFinished(s, user, game, p);
                 foreach (var e in events) s.AddScore("event:" + e.Key, user.Id, p.Score);
             }
