@@ -106,7 +106,7 @@ namespace GameServer
             });
 
             // ---- towers (master showdown)
-            r.Add("GET", "towers", c => Response.Success(new TowersResponse { Towers = s.CatList<TowerModel>("towers").Where(t => t.EndDate == null || t.EndDate > DateTime.UtcNow).Select(t => new TowerInfoModel { Tower = t }).ToArray() }));
+            r.Add("GET", "towers", c => Response.Success(new TowersResponse { Towers = s.CatList<TowerModel>("towers").Where(t => t.EndDate == null || t.EndDate > DateTime.UtcNow).Select(t => new TowerInfoModel { Tower = t, Status = TowerRoutes.Current(s, c.Me, t.Id).State.TowerStatus }).ToArray() }));
             r.Add("GET", "dms/me/seasons", c => Response.Success(new DmsSeasonsResponse { ActiveSeasons = new List<DmsSeasonDto>() }));
             r.Add("GET", "dms/seasons/{key}/leaderboard", c => Response.Success(Leaderboard(s, c, "dms:" + c["key"], null)));
             r.Add("GET", "dms/seasons/{key}/buddies/leaderboard", c => Response.Success(new BuddiesLeaderboardResponse<DiceUserInfo> { Leaderboard = UserRoutes.Board(s, c, "dms:" + c["key"], UserRoutes.Circle(s, c.Me), u => UserRoutes.Info<DiceUserInfo>(s, u)), InviteList = new List<PlayerEntry>(), Messages = new List<string>() }));

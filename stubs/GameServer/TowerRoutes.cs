@@ -32,15 +32,17 @@ namespace GameServer
                 var rolls = (req.Rolls ?? new Roll[0][]).Where(x => x != null && x.Length == 5).Select(x => x.ToList()).ToList();
                 if (rolls.Count == 0 || req.CategoryId < 0 || req.CategoryId > 12 || game.Player1.State.GameBoard[req.CategoryId] >= 0
                     || (!req.DisableRollValidation && !GameRoutes.Drawn(rolls, game.Player1.RolledDice))) throw new Fail(Errors.Turns.GameNotPlayable);
+                var played = climb.State;
                 var granted = Play(s, c.Me, c["tower"], climb, req.CategoryId, rolls.Last().Select(d => d.Die).ToArray());
-                return Response.Success(new PlayTurnResponse { States = new[] { climb.State }, RewardsGranted = granted });
+                return Response.Success(Turn(played, climb, granted));
             });
             r.Add("POST", "me/towers/{tower}/autoplay", c =>
             {
                 var climb = Current(s, c.Me, c["tower"]);
+                var played = climb.State;
                 var granted = new List<RewardModel>();
                 var win = c.Q("win");
-                while (climb.State.Game.Status == PvEGameStatus.Playing)
+                while (played.Game.Status == PvEGameStatus.Playing)
                 {
                     var p = climb.State.Game.Player1;
                     var dice = p.RolledDice.Take(5).ToArray();
@@ -48,7 +50,7 @@ namespace GameServer
                     if (p.State.TurnCount == 12 && win != null) climb.State.Game.Player2.Score = bool.Parse(win) ? 0 : 9999;
                     granted.AddRange(Play(s, c.Me, c["tower"], climb, open, dice));
                 }
-                return Response.Success(new PlayTurnResponse { States = new[] { climb.State }, RewardsGranted = granted.ToArray() });
+                return Response.Success(Turn(played, climb, granted.ToArray()));
             });
             r.Add("POST", "me/towers/{tower}/do-over", c =>
             {
@@ -76,7 +78,7 @@ namespace GameServer
             return tower;
         }
 
-        private static Climb Current(State s, User me, string towerId)
+        internal static Climb Current(State s, User me, string towerId)
         {
             Climb climb;
             if (!s.Climbs.TryGetValue(me.Id + "/" + towerId, out climb)) s.Climbs[me.Id + "/" + towerId] = climb = new Climb();
@@ -88,6 +90,16 @@ namespace GameServer
         {
             var climb = Current(s, me, towerId);
             return new GameResponse { Game = climb.State.Game, TowerStatus = climb.State.TowerStatus, GlobalBonusRollCount = me.Count("BonusRoll") };
+        }
+
+        /// <summary>
+        /// The turn's states: after the player's turn, then after the master's, which the board reads (the master's score
+        /// is drawn when the game starts, so its turn changes nothing); a finished game adds the climb's state after it.
+        /// </summary>
+        private static PlayTurnResponse Turn(GameStateModel played, Climb climb, RewardModel[] granted)
+        {
+            var states = played.Game.Status == PvEGameStatus.Playing ? new[] { played, played } : new[] { played, played, climb.State };
+            return new PlayTurnResponse { States = states, RewardsGranted = granted };
         }
 
         private static MutateGameResponse Mutate(Climb climb)
@@ -113,7 +125,8 @@ namespace GameServer
             {
                 Id = s.NextGameId(), CurrentPlayerId = me.Id, Status = PvEGameStatus.Playing, LastMoveDate = now, Expiration = tower.EndDate,
                 Player1 = new GameChallengerModel { UserId = me.Id, Name = me.Name, DisplayName = me.DisplayName, State = new ClientGameStateModel { GameBoard = board }, RolledDice = GameRoutes.Pool(s) },
-                Player2 = new GamePlayerModel { UserId = MasterId, Name = challenge.Master?.Name, DisplayName = challenge.Master?.Name, Score = s.Random.Next(challenge.MinScore, challenge.MaxScore + 1), ProjectedScore = (challenge.MinScore + challenge.MaxScore) / 2 },
+                Player2 = new GamePlayerModel { UserId = MasterId, Name = challenge.Master?.Name, DisplayName = challenge.Master?.Name, Score = s.Random.Next(challenge.MinScore, challenge.MaxScore + 1), ProjectedScore = (challenge.MinScore + challenge.MaxScore) / 2,
+                    State = new ClientGameStateModel { GameBoard = Enumerable.Repeat(-1, 13).ToArray() } },
                 CurrentPosition = new TowerPositionModel { TierIndex = climb.TierIndex, MasterChallengeIndex = climb.MasterIndex },
                 WinPosition = Next(tower, climb.TierIndex, climb.MasterIndex), LossPosition = new TowerPositionModel { TierIndex = climb.TierIndex, MasterChallengeIndex = climb.MasterIndex }
             };
@@ -124,7 +137,8 @@ namespace GameServer
                 {
                     TierIndex = climb.TierIndex, MasterChallengeIndex = climb.MasterIndex, MasterChallengeStatus = MasterChallengeStatus.InProgress, GameId = game.Id,
                     GameCreatedDate = now, CurrentTime = now, EntryStartTime = tower.StartDate, EntryEndTime = tower.EndDate, StreakCount = climb.Streak,
-                    HighestDefeatedChallenge = climb.Highest, TowerCompletionCount = climb.Completions, PayAheadCost = 1, PayAheadCostKey = "DiamondDice"
+                    HighestDefeatedChallenge = climb.Highest, TowerCompletionCount = climb.Completions, PayAheadCost = 1, PayAheadCostKey = "DiamondDice",
+                    ResurrectionOption = new ResurrectionOptionModel { TierIndex = climb.TierIndex, MasterChallengeIndex = climb.MasterIndex, Cost = 1, CostKey = "DiamondDice" }
                 }
             };
         }
@@ -135,7 +149,7 @@ namespace GameServer
             return tier + 1 < tower.Tiers.Length ? new TowerPositionModel { TierIndex = tier + 1, MasterChallengeIndex = 0 } : new TowerPositionModel();
         }
 
-        /// <summary>Scores one turn of the tower game; after the 13th, compares with the master and moves the climber.</summary>
+        /// <summary>Scores one turn of the tower game; after the 13th, compares with the master and, on a win, moves the climber to the next master's game.</summary>
         private static RewardModel[] Play(State s, User me, string towerId, Climb climb, int category, int[] dice)
         {
             var game = climb.State.Game;
@@ -168,6 +182,7 @@ namespace GameServer
             climb.State.TowerStatus.StreakCount = climb.Streak;
             climb.State.TowerStatus.HighestDefeatedChallenge = climb.Highest;
             climb.State.TowerStatus.TowerCompletionCount = climb.Completions;
+            NewGame(s, me, tower, climb);
             return rewards;
         }
     }
