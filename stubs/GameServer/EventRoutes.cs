@@ -37,8 +37,8 @@ namespace GameServer
             r.Add("GET", "tournaments/{id}", c => Response.Success(Tournament(s, c.Me, FindTournament(s, c["id"]))));
             r.Add("GET", "tournaments/history", c => Response.Success(new TournamentHistoryResponse
             {
-                TournamentHistory = s.CatList<TournamentMetadataModel>("tournaments").Where(t => t.End != null && t.End < DateTime.UtcNow && s.Standings("tournament:" + t.Id).Any(e => e.UserId == c.Me.Id))
-                    .Select(t => new TournamentHistoryModel { TournamentMetadata = t, TournamentPlayer = new FinishedTournamentPlayerModel { Rank = Rank(s, "tournament:" + t.Id, c.Me), Score = Best(s, "tournament:" + t.Id, c.Me) } }).ToList()
+                TournamentHistory = s.CatList<TournamentMetadataModel>("tournaments").Where(t => t.End != null && t.End < DateTime.UtcNow && s.Standings(t.Id).Any(e => e.UserId == c.Me.Id))
+                    .Select(t => new TournamentHistoryModel { TournamentMetadata = t, TournamentPlayer = new FinishedTournamentPlayerModel { Rank = Rank(s, t.Id, c.Me), Score = Best(s, t.Id, c.Me) } }).ToList()
             }));
             r.Add("GET", "tournaments/seasons/{key}/leaderboard", c => Response.Success(Leaderboard(s, c, "season:" + c["key"], null)));
             r.Add("GET", "tournaments/seasons/{key}/buddies/leaderboard", c => Response.Success(Leaderboard(s, c, "season:" + c["key"], UserRoutes.Circle(s, c.Me))));
@@ -47,9 +47,8 @@ namespace GameServer
                 // The first entry of a tournament is free; later ones cost its entry fee unless a video paid for them.
                 var req = c.Read<DiceCreateTournamentGameRequest>() ?? new DiceCreateTournamentGameRequest();
                 var t = FindTournament(s, req.TournamentId);
-                if (t.End != null && t.End < DateTime.UtcNow) throw new Fail(Errors.Tournaments.TournamentGameNotPlayable);
-                var entries = s.Games.Values.Count(g => g.TournamentId == t.Id && g.Player1.UserId == c.Me.Id);
-                if (!req.IncentivizedVideoOverrideCost && entries > 0)
+                if (t.LastEntry == null || t.LastEntry < DateTime.UtcNow) throw new Fail(Errors.Tournaments.TournamentGameNotPlayable);
+                if (!req.IncentivizedVideoOverrideCost && TournamentEntries(s, c.Me, t) > 0)
                     foreach (var cost in t.EntryCost ?? new List<TournamentCommodity>()) s.Adjust(c.Me, cost.Key, -cost.Quantity);
                 var game = GameRoutes.NewGame(s, c.Me, s.Bot(), (StartContext)(req.StartContext ?? 0));
                 game.TournamentId = t.Id;
@@ -280,14 +279,21 @@ namespace GameServer
             return t;
         }
 
+        /// <summary>A tournament with the user's entries; its leaderboard is named by its id, as the game asks for it (Tournament.cs).</summary>
         internal static TournamentModel Tournament(State s, User me, TournamentMetadataModel t)
         {
-            var board = "tournament:" + t.Id;
+            var entries = TournamentEntries(s, me, t);
             return new TournamentModel
             {
-                TournamentMetadata = t, LeaderboardId = board, BuddiesLeaderboardId = board,
-                Standings = new List<TournamentRankStanding>()
+                TournamentMetadata = t, LeaderboardId = t.Id, BuddiesLeaderboardId = t.Id,
+                Standings = new List<TournamentRankStanding>(),
+                PlayerData = new ActiveTournamentV4PlayerModel { HighScore = Best(s, t.Id, me), HasFreeEntry = entries == 0, NumEntries = entries }
             };
+        }
+
+        internal static int TournamentEntries(State s, User me, TournamentMetadataModel t)
+        {
+            return s.Games.Values.Count(g => g.TournamentId == t.Id && g.Player1.UserId == me.Id);
         }
 
         // ---- fast play

@@ -426,7 +426,7 @@ namespace GameServer
                 EventRoutes.ChallengesFinished(s, user);
                 if (game.Status != GameStatus.Complete) continue;
                 s.AddScore("pvp", user.Id, p.Score);
-                if (game.TournamentId != null) s.AddScore("tournament:" + game.TournamentId, user.Id, p.Score);
+                if (game.TournamentId != null) s.AddScore(game.TournamentId, user.Id, p.Score);
                 if (s.TournamentSeason.ContainsKey(game.GameId)) s.AddScore("season:" + s.TournamentSeason[game.GameId], user.Id, p.Score);
                 if (game.SitAndGoRoomId != null) s.AddScore("room:" + game.SitAndGoRoomId, user.Id, p.Score);
                 string season;
