@@ -398,6 +398,7 @@ namespace GameServer
             me.TreeAcknowledged.TryGetValue(tree.Key, out acknowledged);
             tree.CurrentScore = score;
             tree.AcknowledgedScore = acknowledged;
+            tree.NextEntryDate = me.TreeNextEntry.ContainsKey(tree.Key) ? me.TreeNextEntry[tree.Key] : (DateTime?)null;
             tree.Complete = me.TreeClaims.Contains(tree.Key + "/complete");
             foreach (var f in tree.FixedRewards ?? new List<TreeClimbFixedRewardDto>()) f.Claimed = me.TreeClaims.Contains(tree.Key + "/" + f.Key);
             return tree;
@@ -410,6 +411,7 @@ namespace GameServer
             var open = s.Games.Values.FirstOrDefault(g => g.TreeClimbKey == tree.Key && g.Player1.UserId == me.Id && g.GameOverDate == null);
             if (open != null) return GameRoutes.View(s, me, open);
             if (paid && tree.EntryCost != null) s.Adjust(me, tree.EntryCost.CommodityKey, -tree.EntryCost.Quantity);
+            if (!paid) me.TreeNextEntry[tree.Key] = DateTime.UtcNow.AddMinutes(s.Section("treeClimbCooldownMinutes")?.Value<int?>(tree.Key) ?? 0);
             var game = GameRoutes.NewGame(s, me, s.Bot(), StartContext.Standard);
             game.TreeClimbKey = tree.Key;
             return GameRoutes.View(s, me, game);

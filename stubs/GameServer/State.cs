@@ -28,6 +28,7 @@ namespace GameServer
         public HashSet<int> CompletedAwards = new HashSet<int>();
         public Dictionary<string, int> Purchases = new Dictionary<string, int>();
         public Dictionary<string, int> TreeScore = new Dictionary<string, int>(), TreeAcknowledged = new Dictionary<string, int>();
+        public Dictionary<string, DateTime> TreeNextEntry = new Dictionary<string, DateTime>();
         public HashSet<string> TreeClaims = new HashSet<string>();
         public Dictionary<string, long> ReadUpTo = new Dictionary<string, long>(), ClearedBefore = new Dictionary<string, long>();
         public List<TorneVik.Common.PrizeBoxes.PrizeBoxDto> PrizeBoxes = new List<TorneVik.Common.PrizeBoxes.PrizeBoxDto>();
