@@ -37,8 +37,8 @@ namespace GameServer
             r.Add("GET", "tournaments/{id}", c => Response.Success(Tournament(s, c.Me, FindTournament(s, c["id"]))));
             r.Add("GET", "tournaments/history", c => Response.Success(new TournamentHistoryResponse
             {
-                TournamentHistory = s.CatList<TournamentMetadataModel>("tournaments").Where(t => t.End != null && t.End < DateTime.UtcNow && s.Standings("tournament:" + t.Id).Any(e => e.UserId == c.Me.Id))
-                    .Select(t => new TournamentHistoryModel { TournamentMetadata = t, TournamentPlayer = new FinishedTournamentPlayerModel { Rank = Rank(s, "tournament:" + t.Id, c.Me), Score = Best(s, "tournament:" + t.Id, c.Me) } }).ToList()
+                TournamentHistory = s.CatList<TournamentMetadataModel>("tournaments").Where(t => t.End != null && t.End < DateTime.UtcNow && s.Standings(t.Id).Any(e => e.UserId == c.Me.Id))
+                    .Select(t => new TournamentHistoryModel { TournamentMetadata = t, TournamentPlayer = new FinishedTournamentPlayerModel { Rank = Rank(s, t.Id, c.Me), Score = Best(s, t.Id, c.Me) } }).ToList()
             }));
             r.Add("GET", "tournaments/seasons/{key}/leaderboard", c => Response.Success(Leaderboard(s, c, "season:" + c["key"], null)));
             r.Add("GET", "tournaments/seasons/{key}/buddies/leaderboard", c => Response.Success(Leaderboard(s, c, "season:" + c["key"], UserRoutes.Circle(s, c.Me))));
@@ -47,9 +47,8 @@ namespace GameServer
                 // The first entry of a tournament is free; later ones cost its entry fee unless a video paid for them.
                 var req = c.Read<DiceCreateTournamentGameRequest>() ?? new DiceCreateTournamentGameRequest();
                 var t = FindTournament(s, req.TournamentId);
-                if (t.End != null && t.End < DateTime.UtcNow) throw new Fail(Errors.Tournaments.TournamentGameNotPlayable);
-                var entries = s.Games.Values.Count(g => g.TournamentId == t.Id && g.Player1.UserId == c.Me.Id);
-                if (!req.IncentivizedVideoOverrideCost && entries > 0)
+                if (t.LastEntry == null || t.LastEntry < DateTime.UtcNow) throw new Fail(Errors.Tournaments.TournamentGameNotPlayable);
+                if (!req.IncentivizedVideoOverrideCost && TournamentEntries(s, c.Me, t) > 0)
                     foreach (var cost in t.EntryCost ?? new List<TournamentCommodity>()) s.Adjust(c.Me, cost.Key, -cost.Quantity);
                 var game = GameRoutes.NewGame(s, c.Me, s.Bot(), (StartContext)(req.StartContext ?? 0));
                 game.TournamentId = t.Id;
@@ -103,7 +102,7 @@ namespace GameServer
             });
 
             // ---- towers (master showdown)
-            r.Add("GET", "towers", c => Response.Success(new TowersResponse { Towers = s.CatList<TowerModel>("towers").Where(t => t.EndDate == null || t.EndDate > DateTime.UtcNow).Select(t => new TowerInfoModel { Tower = t }).ToArray() }));
+            r.Add("GET", "towers", c => Response.Success(new TowersResponse { Towers = s.CatList<TowerModel>("towers").Where(t => t.EndDate == null || t.EndDate > DateTime.UtcNow).Select(t => new TowerInfoModel { Tower = t, Status = TowerRoutes.Current(s, c.Me, t.Id).State.TowerStatus }).ToArray() }));
             r.Add("GET", "dms/me/seasons", c => Response.Success(new DmsSeasonsResponse { ActiveSeasons = new List<DmsSeasonDto>() }));
             r.Add("GET", "dms/seasons/{key}/leaderboard", c => Response.Success(Leaderboard(s, c, "dms:" + c["key"], null)));
             r.Add("GET", "dms/seasons/{key}/buddies/leaderboard", c => Response.Success(new BuddiesLeaderboardResponse<DiceUserInfo> { Leaderboard = UserRoutes.Board(s, c, "dms:" + c["key"], UserRoutes.Circle(s, c.Me), u => UserRoutes.Info<DiceUserInfo>(s, u)), InviteList = new List<PlayerEntry>(), Messages = new List<string>() }));
@@ -277,14 +276,21 @@ namespace GameServer
             return t;
         }
 
+        /// <summary>A tournament with the user's entries; its leaderboard is named by its id, as the game asks for it (Tournament.cs).</summary>
         internal static TournamentModel Tournament(State s, User me, TournamentMetadataModel t)
         {
-            var board = "tournament:" + t.Id;
+            var entries = TournamentEntries(s, me, t);
             return new TournamentModel
             {
-                TournamentMetadata = t, LeaderboardId = board, BuddiesLeaderboardId = board,
-                Standings = new List<TournamentRankStanding>()
+                TournamentMetadata = t, LeaderboardId = t.Id, BuddiesLeaderboardId = t.Id,
+                Standings = new List<TournamentRankStanding>(),
+                PlayerData = new ActiveTournamentV4PlayerModel { HighScore = Best(s, t.Id, me), HasFreeEntry = entries == 0, NumEntries = entries }
             };
+        }
+
+        internal static int TournamentEntries(State s, User me, TournamentMetadataModel t)
+        {
+            return s.Games.Values.Count(g => g.TournamentId == t.Id && g.Player1.UserId == me.Id);
         }
 
         // ---- fast play
@@ -389,6 +395,7 @@ namespace GameServer
             me.TreeAcknowledged.TryGetValue(tree.Key, out acknowledged);
             tree.CurrentScore = score;
             tree.AcknowledgedScore = acknowledged;
+            tree.NextEntryDate = me.TreeNextEntry.ContainsKey(tree.Key) ? me.TreeNextEntry[tree.Key] : (DateTime?)null;
             tree.Complete = me.TreeClaims.Contains(tree.Key + "/complete");
             foreach (var f in tree.FixedRewards ?? new List<TreeClimbFixedRewardDto>()) f.Claimed = me.TreeClaims.Contains(tree.Key + "/" + f.Key);
             return tree;
@@ -401,6 +408,7 @@ namespace GameServer
             var open = s.Games.Values.FirstOrDefault(g => g.TreeClimbKey == tree.Key && g.Player1.UserId == me.Id && g.GameOverDate == null);
             if (open != null) return GameRoutes.View(s, me, open);
             if (paid && tree.EntryCost != null) s.Adjust(me, tree.EntryCost.CommodityKey, -tree.EntryCost.Quantity);
+            if (!paid) me.TreeNextEntry[tree.Key] = DateTime.UtcNow.AddMinutes(s.Section("treeClimbCooldownMinutes")?.Value<int?>(tree.Key) ?? 0);
             var game = GameRoutes.NewGame(s, me, s.Bot(), StartContext.Standard);
             game.TreeClimbKey = tree.Key;
             return GameRoutes.View(s, me, game);
