@@ -71,7 +71,7 @@ namespace TorneVik.Client.Services
     public class LeaderboardUserInfoResponse
     {
         [ProtoMember(1)]
-        public List<LeaderboardUserInfoEntry> Leaderboard { get; set; }
+        public List<LeaderboardUserInfoEntry> Leaderboard { get; set; } = new List<LeaderboardUserInfoEntry>();
     }
 
     [ProtoContract]
