@@ -810,9 +810,8 @@ public class PVPGameBoardViewModel : BaseGameBoardViewModel
                 }
                 else
                 {
-                    // Sequence 0 marks the board as back at the start of a turn before the next
-                    // outcome arrives.
-                    _currentRollSequenceNumber = 0; // reset the state of the game boared before we fetch the new outcome tree from the game manager
+                    // Sequence -1 marks the board as back at the start of a turn, not yet rolled.
+                    _currentRollSequenceNumber = -1; // reset the state of the game boared before we fetch the new outcome tree from the game manager
 
                     // we got outcome tree, update inventory, which will trigger the score popup
                     NetworkService.QueueNetworkRequest(CommonServiceFactory.GetService<InventoryService>().UpdateInventory((inventoryError) =>
