@@ -35,6 +35,7 @@ namespace Dice.Tests
         [InlineData("AlertTests", Skip = "Needs its scene's AlertDialog view (Canvas/AlertDialog/Dialog/Title and Button): test scenes are not written")]
         [InlineData("AuthTests")]
         [InlineData("AwardsTests")]
+        [InlineData("BotGameTurnsTests")]
         [InlineData("BuddiesRivalsTests")]
         [InlineData("ChatTests")]
         [InlineData("CommunityEventManagerTests")]
