@@ -344,7 +344,6 @@ namespace GameServer
             var dice = rolls[rolls.Count - 1].Select(d => d.Die).ToArray();
             Score(s, game, me, filled[0], dice, rolls.Select(roll => roll.ToArray()).ToArray(), now);
             if (game.GameOverDate == null && other.UserId != 0 && s.UserById(other.UserId)?.PlayerType == PlayerType.Bot) BotTurn(s, game, other);
-            if (Done(game.Player1) && Done(game.Player2)) Finish(s, game, now);
             return game;
         }
 
@@ -364,7 +363,7 @@ namespace GameServer
             return true;
         }
 
-        /// <summary>Scores one category by the game's rules and passes the turn.</summary>
+        /// <summary>Scores one category by the game's rules and passes the turn; the game ends when both boards are full.</summary>
         internal static void Score(State s, GameDto game, PlayerDto me, int category, int[] dice, Roll[][] rolls, DateTime now)
         {
             var points = Points(category, dice, me.State.GameBoard);
@@ -384,6 +383,7 @@ namespace GameServer
             var other = game.Player1 == me ? game.Player2 : game.Player1;
             if (!Done(other)) game.CurrentPlayerId = other.UserId;
             game.Version++;
+            if (Done(me) && Done(other)) Finish(s, game, now);
         }
 
         internal static bool Done(PlayerDto p) { return p.State.GameBoard.All(v => v >= 0); }
@@ -439,7 +439,6 @@ namespace GameServer
             var par = new[] { 2, 5, 8, 11, 14, 17, 15, 8, 15, 20, 12, 5, 22 };
             var best = open.OrderByDescending(i => Points(i, dice) - par[i]).First();
             Score(s, game, bot, best, dice, rolls.ToArray(), DateTime.UtcNow);
-            if (Done(game.Player1) && Done(game.Player2)) Finish(s, game, DateTime.UtcNow);
         }
 
         /// <summary>A final score drawn within the bounds, none without them.</summary>
@@ -473,7 +472,6 @@ namespace GameServer
             }).ThenBy(g => s.Random.Next()).First().ToList();
             var dice = hands[s.Random.Next(hands.Count)];
             Score(s, game, p, open[0], dice, new[] { dice.Select(d => new Roll { Die = d, Kept = true }).ToArray() }, DateTime.UtcNow);
-            if (Done(game.Player1) && Done(game.Player2)) Finish(s, game, DateTime.UtcNow);
         }
 
         // ---- ranked
