@@ -56,8 +56,7 @@ namespace GameServer
             // unknown code is an invalid link (code the game checks).
             r.Add("POST", "users/recover", c =>
             {
-                string name;
-                var user = (s.Cat<Dictionary<string, string>>("recoveryCodes") ?? new Dictionary<string, string>()).TryGetValue(c.Q("s") ?? "", out name) ? s.UserByName(name) : null;
+                var user = s.UserByName(s.Section("recoveryCodes")?.Value<string>(c.Q("s") ?? ""));
                 if (user == null) throw new Fail(new Error(2017, "The recovery link is invalid."));
                 return Response.Success(Login(s, user, false));
             });
