@@ -18,12 +18,12 @@ namespace TorneVik.Common
         [ProtoMember(9)] public int MetricQuantity { get; set; }
         [ProtoMember(10)] public bool ShowProgress { get; set; }
         [ProtoMember(11)] public int Order { get; set; }
-        [ProtoMember(12)] public DateTime DailyAchievementDate { get; set; }
-        [ProtoMember(13)] public int DailyAchievementSequence { get; set; }
+        [ProtoMember(12)] public DateTime? DailyAchievementDate { get; set; }
+        [ProtoMember(13)] public int? DailyAchievementSequence { get; set; }
         [ProtoMember(14)] public List<AchievementReward> AchievementRewards { get; set; }
         [ProtoMember(15)] public string Metadata { get; set; }
-        [ProtoMember(16)] public DateTime StartDate { get; set; }
-        [ProtoMember(17)] public DateTime EndDate { get; set; }
+        [ProtoMember(16)] public DateTime? StartDate { get; set; }
+        [ProtoMember(17)] public DateTime? EndDate { get; set; }
         [ProtoMember(18)] public int TimeStamp { get; set; }
         [ProtoMember(19)] public bool IsShowable { get; set; }
     }
