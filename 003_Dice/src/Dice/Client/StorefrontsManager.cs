@@ -239,7 +239,6 @@ namespace Dice.Client
                             storeVersion = "none";
                         }
                     });
-                    NetworkService.QueueNetworkRequest(apiRequest);
 
                     // Both the request callback and the nested cache read clear isLoading before
                     // this wait ends.

@@ -27,7 +27,8 @@ namespace TorneVik.Client.DeviceCapabilities
     using System.Reflection;
     using TorneVik.Client.Services;
 
-    /// <summary>The store's listings (GET store), asked as the game's request factory asks: the request's properties and the version in the query.</summary>
+    /// <summary>The store's listings (GET store), asked as the game's request factory asks: the request's properties and the version in the query.
+    /// The request is queued here; it is returned for reference.</summary>
     public static class AleaServerApiService
     {
         public static NetworkRequest GetStoreListings(string version, StoreListRequest request, Action<Response<StoreResponseDto>> callback)
@@ -46,7 +47,9 @@ namespace TorneVik.Client.DeviceCapabilities
                 }
             }
             query["version"] = version;
-            return NetworkRequestFactory.Build("store", HttpMethod.GET, null, callback, NetworkRequestPriority.Low, query);
+            var networkRequest = NetworkRequestFactory.Build("store", HttpMethod.GET, null, callback, NetworkRequestPriority.Low, query);
+            NetworkService.QueueNetworkRequest(networkRequest);
+            return networkRequest;
         }
     }
 }
