@@ -17,7 +17,7 @@ namespace TorneVik.Client.Services
 {
     /// <summary>
     /// Sends queued requests to the server over HTTP, highest priority first, and hands each
-    /// decoded reply to its callback on the main thread (see framework-routes.md for the wire
+    /// decoded reply to its callback on the main thread (see README.md, "Protocol", for the wire
     /// rules).
     /// </summary>
     public static class NetworkService

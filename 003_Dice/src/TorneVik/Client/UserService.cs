@@ -7,7 +7,7 @@ namespace TorneVik.Client.Services
     /// <summary>
     /// The session's user: account creation, login (email, SSO, stored device user), updates and
     /// logout. The user is kept on disk (PersistUserInfo) and restored at start; its secret key
-    /// is the session token every request carries. Routes: framework-routes.md.
+    /// is the session token every request carries. Routes: README.md, "Protocol".
     /// </summary>
     public class UserService
     {
