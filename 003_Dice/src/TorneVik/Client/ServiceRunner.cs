@@ -22,7 +22,7 @@ namespace TorneVik.Client.Services
 
         internal static void Ensure(MonoBehaviour host = null)
         {
-            if (!ReferenceEquals(_instance, null) && _instance != null)
+            if (_instance != null)
                 return;
             GameObject go;
             if (host != null)
