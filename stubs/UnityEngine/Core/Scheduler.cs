@@ -209,13 +209,11 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (e.Owner._destroyed)
-                {
-                    e.Cancelled = true;
-                    continue;
-                }
                 e.Cancelled = true;
-                EngineState.InvokeMethod(e.Owner, e.Name, null, false);
+                if (!e.Owner._destroyed)
+                {
+                    EngineState.InvokeMethod(e.Owner, e.Name, null, false);
+                }
             }
             _invokes.RemoveAll(e => e.Cancelled);
         }
