@@ -300,7 +300,8 @@ namespace UnityEngine
             s.Write(crc, 0, 4);
         }
 
-        private static uint Crc32(byte[] data)
+        /// <summary>CRC-32 (IEEE), as PNG chunks and the engine's name hashes use it.</summary>
+        internal static uint Crc32(byte[] data)
         {
             uint crc = 0xFFFFFFFF;
             foreach (byte b in data)

@@ -23,16 +23,7 @@ namespace UnityEngine
         /// <summary>CRC-32 of the name, the engine's parameter and state hash.</summary>
         public static int StringToHash(string name)
         {
-            uint crc = 0xFFFFFFFF;
-            foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name ?? string.Empty))
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++)
-                {
-                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-                }
-            }
-            return unchecked((int)~crc);
+            return unchecked((int)Texture2D.Crc32(System.Text.Encoding.UTF8.GetBytes(name ?? string.Empty)));
         }
 
         /// <summary>No state machine runs here: playing a state changes nothing.</summary>
