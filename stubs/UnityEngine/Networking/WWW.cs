@@ -64,11 +64,7 @@ namespace UnityEngine
 
         public string text
         {
-            get
-            {
-                int skip = _bytes.Length >= 3 && _bytes[0] == 0xEF && _bytes[1] == 0xBB && _bytes[2] == 0xBF ? 3 : 0;
-                return Encoding.UTF8.GetString(_bytes, skip, _bytes.Length - skip);
-            }
+            get { return TextAsset.DecodeText(_bytes); }
         }
 
         /// <summary>Response headers; the status line (e.g. "HTTP/1.1 200 OK") is under the key "NULL".</summary>
