@@ -39,7 +39,7 @@ namespace UnityEngine
             {
                 if (pair.Key is Component)
                 {
-                    CopyFields(pair.Key, pair.Value, map);
+                    CopyFields(pair.Key, pair.Value, map, 0);
                 }
             }
             Transform t = rootClone.transform;
@@ -132,11 +132,11 @@ namespace UnityEngine
             }
         }
 
-        private static void CopyFields(object source, object target, Dictionary<Object, Object> map)
+        private static void CopyFields(object source, object target, Dictionary<Object, Object> map, int depth)
         {
             foreach (FieldInfo f in SerializedFields(source.GetType()))
             {
-                object value = CloneValue(f.GetValue(source), map, 0);
+                object value = CloneValue(f.GetValue(source), map, depth);
                 if (value != NotSerialized)
                 {
                     f.SetValue(target, value);
@@ -187,14 +187,7 @@ namespace UnityEngine
                 object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                     ? Activator.CreateInstance(type, true)
                     : RuntimeHelpers.GetUninitializedObject(type);
-                foreach (FieldInfo f in SerializedFields(type))
-                {
-                    object fieldValue = CloneValue(f.GetValue(value), map, depth + 1);
-                    if (fieldValue != NotSerialized)
-                    {
-                        f.SetValue(copy, fieldValue);
-                    }
-                }
+                CopyFields(value, copy, map, depth + 1);
                 return copy;
             }
             // The engine does not serialize other types (dictionaries, interfaces, ...): the clone keeps what its
