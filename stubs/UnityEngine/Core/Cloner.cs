@@ -7,7 +7,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -184,9 +183,7 @@ namespace UnityEngine
             }
             if (type.IsDefined(typeof(SerializableAttribute), false))
             {
-                object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                    ? Activator.CreateInstance(type, true)
-                    : RuntimeHelpers.GetUninitializedObject(type);
+                object copy = JsonUtility.New(type);
                 CopyFields(value, copy, map, depth + 1);
                 return copy;
             }

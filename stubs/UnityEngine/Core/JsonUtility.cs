@@ -45,7 +45,8 @@ namespace UnityEngine
             }
         }
 
-        private static object New(Type type)
+        /// <summary>A new instance as the serializer makes one: by its parameterless constructor when it has one.</summary>
+        internal static object New(Type type)
         {
             return type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(type, true)
