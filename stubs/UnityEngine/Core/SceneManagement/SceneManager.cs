@@ -131,7 +131,7 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
-            _pending.Add(new PendingLoad { Name = sceneName, Mode = mode, Operation = new AsyncOperation() });
+            LoadSceneAsync(sceneName, mode);
         }
 
         public static void LoadScene(int sceneBuildIndex)
