@@ -62,24 +62,20 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>Dirty flags: nothing rebuilds a mesh here, the flags only record the request.</summary>
-        public bool verticesDirty { get; private set; }
-        public bool materialDirty { get; private set; }
-
         public virtual void SetAllDirty()
         {
             SetVerticesDirty();
             SetMaterialDirty();
         }
 
+        /// <summary>Asks for the mesh to be rebuilt; nothing rebuilds or draws one here.</summary>
         public virtual void SetVerticesDirty()
         {
-            verticesDirty = true;
         }
 
+        /// <summary>Asks for the material to be updated; nothing draws here.</summary>
         public virtual void SetMaterialDirty()
         {
-            materialDirty = true;
         }
 
         public virtual void SetNativeSize()
