@@ -513,14 +513,16 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>An engine message with one argument (OnApplicationPause(bool), ...).</summary>
-        internal static void CallMessage(MonoBehaviour mb, string name, object value)
+        /// <summary>An engine message with one argument (OnApplicationPause(bool), ...); false when mb has no such method.</summary>
+        internal static bool CallMessage(MonoBehaviour mb, string name, object value)
         {
             MethodInfo m = FindMethod(mb.GetType(), name, value, true);
-            if (m != null)
+            if (m == null)
             {
-                Call(mb, m, m.GetParameters().Length == 1 ? new[] { value } : null);
+                return false;
             }
+            Call(mb, m, m.GetParameters().Length == 1 ? new[] { value } : null);
+            return true;
         }
 
         /// <summary>Calls a method by name (Invoke, StartCoroutine(string)); logs as the engine does when it is missing.</summary>
@@ -563,11 +565,9 @@ namespace UnityEngine
                 }
                 foreach (MonoBehaviour mb in g._components.OfType<MonoBehaviour>().ToArray())
                 {
-                    MethodInfo m = FindMethod(mb.GetType(), methodName, value, true);
-                    if (m != null)
+                    if (CallMessage(mb, methodName, value))
                     {
                         received = true;
-                        Call(mb, m, m.GetParameters().Length == 1 ? new[] { value } : null);
                     }
                 }
             }
