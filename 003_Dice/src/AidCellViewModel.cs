@@ -38,6 +38,10 @@ public class AidCellViewModel : RentaFen.ViewModel
 		}
 		// Shows the default at once, so a reused row never keeps the previous friend's picture
 		// while the new one loads.
+		if (_playerProfilePicture != null && _playerProfilePicture != _defaultProfilePicture) // Default profile picture is a singleton that stays in memory.
+		{
+			CommonServiceFactory.GetService<TextureManager>().ReleaseTexture(_playerProfilePicture.texture);
+		}
 		_playerProfilePicture = _defaultProfilePicture;
 		
 		// Static, so every row shares one frame that is looked up only once.
@@ -139,8 +143,17 @@ public class AidCellViewModel : RentaFen.ViewModel
 			textureManager.ReleaseTexture(_playerProfilePicture.texture);
 		}
 		
+		BaseAidInboxEntry requestedInfo = _playerInfo;
 		StartCoroutine(textureManager.GetSprite (_playerInfo.FriendImage, true, (Sprite sprite) =>
 		                                                                                {
+			if (requestedInfo != _playerInfo)
+			{
+				if (sprite != null)
+				{
+					textureManager.ReleaseTexture(sprite.texture);
+				}
+				return;
+			}
 			_playerProfilePicture = sprite;
 			RaisePropertyChanged ("PlayerProfilePicture", PlayerProfilePicture); 
 		}));
