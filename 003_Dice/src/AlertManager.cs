@@ -43,7 +43,7 @@ public class AlertManager : PropertyNotifyingMonoBehaviour
 
     private void Start()
     {
-        // DisableBackButtonDismiss is not copied onto the view model event.
+        // DisableBackButtonDismiss is copied onto the view model event.
         DomainEvents.RegisterDomainEventHandler((AlertEvent evt) =>
         {
             var vmEvt = new AlertForVMEvent();
@@ -56,6 +56,7 @@ public class AlertManager : PropertyNotifyingMonoBehaviour
             vmEvt.OnAccept = evt.OnAccept;
             vmEvt.IsConfirmOnRight = evt.IsConfirmOnRight;
             vmEvt.UseBigDialog = evt.UseBigDialog;
+            vmEvt.DisableBackButtonDismiss = evt.DisableBackButtonDismiss;
 			vmEvt.CustomData = evt.CustomData;
 			DomainEvents.Raise(vmEvt);
         });
@@ -77,6 +78,7 @@ public class AlertManager : PropertyNotifyingMonoBehaviour
             UseBigDialog = evt.UseBigDialog,
             IsConfirm = evt.IsConfirm,
             IsConfirmOnRight = evt.IsConfirmOnRight,
+            DisableBackButtonDismiss = evt.DisableBackButtonDismiss,
 			CustomData = evt.CustomData
         });
     }
@@ -108,6 +110,7 @@ public class AlertManager : PropertyNotifyingMonoBehaviour
             vmEvt.OnAccept = evt.OnAccept;
             vmEvt.IsConfirmOnRight = evt.IsConfirmOnRight;
             vmEvt.UseBigDialog = evt.UseBigDialog;
+            vmEvt.DisableBackButtonDismiss = evt.DisableBackButtonDismiss;
 			vmEvt.CustomData = evt.CustomData;
 			DomainEvents.Raise(vmEvt);
         }
@@ -173,6 +176,7 @@ public class AlertManager : PropertyNotifyingMonoBehaviour
         internal bool IsConfirm { get; set; }
         internal bool IsConfirmOnRight { get; set; }
         internal bool UseBigDialog { get; set; }
+        internal bool DisableBackButtonDismiss { get; set; }
         internal Action OnAccept { get; set; }
         internal Action OnDismiss { get; set; }
         internal CustomAlertPayload CustomData { get; set; }
