@@ -59,6 +59,8 @@ public class AwardsCellViewModel : ViewModel
     {
         // A null from SetData reaches GetIsDummy below through the else branch.
         Achievement = (AchievementWithProgress)data;
+        _hasClaimed = false;
+        _isDummyAchievement = false;
 
         if (Achievement != null && Achievement.Metadata != null && Achievement.GetIsDummy() == false)
         {
