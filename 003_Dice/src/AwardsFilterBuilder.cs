@@ -125,10 +125,10 @@ public class AwardsFilterBuilder
         //if the scope has a value, create the second dictionary (the dictionary before the list) based on that scope
         if (_scope != null)
         {
-            // The indexer throws when the scope is not a key; a key with a null value just leaves
+            // A scope that is not a key, or a key with a null value, just leaves
             // toUse empty.
-            var scoped = responseDto.Achievements[_scope.Value];
-            if (scoped != null) {
+            Dictionary<AchievementType, List<AchievementWithProgress>> scoped;
+            if (responseDto.Achievements.TryGetValue(_scope.Value, out scoped) && scoped != null) {
                 toUse.Add(_scope.Value, scoped);
             }
         } else {
@@ -163,8 +163,12 @@ public class AwardsFilterBuilder
             //if the type value IS null, inlude all achievements of all types
             foreach (var dictionary in toUse.Values.NullSafeEnumerable())
             {
-                // A null inner dictionary would throw here, unlike the null check in the typed
+                // A null inner dictionary is skipped, as with the null check in the typed
                 // branch.
+                if (dictionary == null)
+                {
+                    continue;
+                }
                 foreach (var achievements in dictionary.Values.NullSafeEnumerable())
                 {
                     if (achievements != null)
