@@ -1388,7 +1388,7 @@ public class BaseGameBoardViewModel : ViewModel
             }
 
             var playerName = _game.CurrentPlayerId != _game.DevicePlayer.UserId ? _game.DevicePlayer.DisplayName : _game.OpponentPlayer.DisplayName;
-            var turnText = !_game.IsLocalGame() ? string.Format(LocalizationManager.GetString("LastRollString", "~, ~", "String to show for last roll"), _game.LastRoll.Points, RollCategoryLocalizedNames.GetLocalizedName((RollCategory)_game.LastRoll.CategoryOrdinal)) : _game.LastMove;
+            var turnText = !_game.IsLocalGame() ? LocalizationManager.GetString("LastRollString", "~, ~", "String to show for last roll").LeanFormat(_game.LastRoll.Points, RollCategoryLocalizedNames.GetLocalizedName((RollCategory)_game.LastRoll.CategoryOrdinal)) : _game.LastMove;
 
             return String.Format(LocalizationManager.GetString("LastTurnPlayedText", "{0} played {1}", "Shown on the gameboard banner to display the last player's move"), playerName, turnText);
         }
@@ -1453,7 +1453,7 @@ public class BaseGameBoardViewModel : ViewModel
         {
             string cost = string.Empty;
 
-            if (_game != null && !_game.IsLocalGame())
+            if (_game != null && !_game.IsLocalGame() && _game.DevicePlayer.DoOverStatus != null)
             {
                 var costStr = HasFreeTripleReplay ? LocalizationManager.GetString("FreeCaps", "FREE", "Shown as the cost on a button when the cost is free should be capitalized") : _game.DevicePlayer.DoOverStatus.Cost + CommodityStringHelper.GetSprite(_game.DevicePlayer.DoOverStatus.CostCommodityKey);
                 cost = String.Format("{0} {1}", LocalizationManager.GetString("TripleReplay", "Triple Replay", "Triple Replay Button Text"), costStr);
@@ -2022,6 +2022,7 @@ public class BaseGameBoardViewModel : ViewModel
         // CanRoll stays false until this point, so a roll cannot start before the cached state is
         // applied.
         _loadedCachedRolls = true;
+        RaisePropertyChanged("CanRoll", CanRoll);
 
         return;
     }
