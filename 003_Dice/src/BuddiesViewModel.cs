@@ -79,14 +79,25 @@ public class BuddiesViewModel : ViewModel
         // Subscribes only once suggestions are available; any change before that is not relayed.
         yield return new WaitWhile(() => !_suggestedUsersManager.AreSuggestedUsersAvailable); 
 
-        _suggestedUsersManager.OnPropertyChanged += delegate(string propertyName)
-        {
-            if (propertyName == "SuggestedUsers")
-            {
-                RaisePropertyChanged("RecommendedBuddies", RecommendedBuddies);
-            }
-        };
+        _suggestedUsersManager.OnPropertyChanged += OnSuggestedUsersPropertyChanged;
     }    
+
+    private void OnSuggestedUsersPropertyChanged(string propertyName)
+    {
+        if (propertyName == "SuggestedUsers")
+        {
+            RaisePropertyChanged("RecommendedBuddies", RecommendedBuddies);
+        }
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (_suggestedUsersManager != null)
+        {
+            _suggestedUsersManager.OnPropertyChanged -= OnSuggestedUsersPropertyChanged;
+        }
+    }
 
     /// <summary>
     /// Private on purpose: it is reached by name through SendMessageUpwards from
