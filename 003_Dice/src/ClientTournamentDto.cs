@@ -93,7 +93,7 @@ public class ClientTournamentDto : TournamentModel
 		// An unset LastUpdated always gives false.
 		if (LastUpdated != DateTime.MinValue)
 		{
-			return LastUpdated.ToUniversalTime() < dateTime.ToUniversalTime();
+			return LastUpdated.ToUniversalTime() > dateTime.ToUniversalTime();
 		}
 		return false;
 	}
