@@ -83,11 +83,11 @@ public class ColorDatabase : ScriptableObject
             ReloadDatabase();
         }
 
-        ColorDatabaseEntry lastEntry = colorLibrary.Last();
+        ColorDatabaseEntry lastEntry = colorLibrary.LastOrDefault();
         ColorDatabaseEntry newEntry = new ColorDatabaseEntry();
         // Appending "2" to the last key, e.g. "bg" becomes "bg2", keeps keys unique for the
         // dictionary rebuild that follows; an empty last key gives "new key".
-        newEntry.entryKey = !string.IsNullOrEmpty(lastEntry.entryKey) ? lastEntry.entryKey + "2" : "new key";
+        newEntry.entryKey = lastEntry != null && !string.IsNullOrEmpty(lastEntry.entryKey) ? lastEntry.entryKey + "2" : "new key";
 
         colorLibrary.Add(newEntry);
         RecreateDictionary();
