@@ -61,12 +61,18 @@ public class CommodityTextViewModel : ViewModel
         }
         else
         {
-            // The image arrives later, so PrizeImage stays null or keeps its old value until the
+            // The image arrives later, so PrizeImage stays null until the
             // callback runs.
+            _prizeImage = null;
+            CommodityText requested = _commodityText;
             CommonServiceFactory.GetService<TextureManager>().GetSpriteAsync(_commodityText.url, 
                 (Sprite texture) => 
                 {
-                    _prizeImage = texture; 
+                    if (_commodityText == requested)
+                    {
+                        _prizeImage = texture; 
+                        RaisePropertyChanged("PrizeImage", _prizeImage);
+                    }
                 });
         }
     }
