@@ -53,9 +53,8 @@ public class CommunityEventHelpScreenViewModel : RentaFen.ViewModel
 	{
 		get
 		{
-			// Indexes the content dictionary directly, so content that lacks this key throws
-			// instead of returning null.
-			return _content != null && _content.Content != null ? _content.Content[CommunityEventContentStrings.FtueImage1] : null;
+			// Returns null when the content lacks this key.
+			return _content != null && _content.Content != null && _content.Content.ContainsKey(CommunityEventContentStrings.FtueImage1) ? _content.Content[CommunityEventContentStrings.FtueImage1] : null;
 		}
 	}
 
@@ -63,7 +62,7 @@ public class CommunityEventHelpScreenViewModel : RentaFen.ViewModel
 	{
 		get
 		{
-			return _content != null && _content.Content != null ? _content.Content[CommunityEventContentStrings.FtueImage2] : null;
+			return _content != null && _content.Content != null && _content.Content.ContainsKey(CommunityEventContentStrings.FtueImage2) ? _content.Content[CommunityEventContentStrings.FtueImage2] : null;
 		}
 	}
 
@@ -71,7 +70,7 @@ public class CommunityEventHelpScreenViewModel : RentaFen.ViewModel
 	{
 		get
 		{
-			return _content != null && _content.Content != null ? _content.Content[CommunityEventContentStrings.FtueImage3] : null;
+			return _content != null && _content.Content != null && _content.Content.ContainsKey(CommunityEventContentStrings.FtueImage3) ? _content.Content[CommunityEventContentStrings.FtueImage3] : null;
 		}
 	}
 
