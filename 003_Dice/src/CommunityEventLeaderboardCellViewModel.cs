@@ -58,7 +58,7 @@ public class CommunityEventLeaderboardCellViewModel : ViewModel
 	{
 		if (_profileImage ==  null)
 		{
-			if (_leaderboardEntry != null && _leaderboardEntry.Player.UserPicture != null && !string.IsNullOrEmpty(_leaderboardEntry.Player.UserPicture.Medium))
+			if (_leaderboardEntry != null && _leaderboardEntry.Player != null && _leaderboardEntry.Player.UserPicture != null && !string.IsNullOrEmpty(_leaderboardEntry.Player.UserPicture.Medium))
 			{
 				CommonServiceFactory.GetService<TextureManager>().GetSpriteAsync(_leaderboardEntry.Player.UserPicture.Medium, delegate(Sprite texture)
 				{
@@ -74,7 +74,7 @@ public class CommunityEventLeaderboardCellViewModel : ViewModel
 				_profileImage = CommonServiceFactory.GetService<StaticImages>().GetDefaultProfilePicture(userId);
 			}
 		}
-		if (_vanityFrame == null && _leaderboardEntry != null)
+		if (_vanityFrame == null && _leaderboardEntry != null && _leaderboardEntry.Player != null)
 		{
 			string commodityKeyForVanityFrame = _leaderboardEntry.Player.EquippedVanityItems.GetCommodityKeyForVanityFrame();
 			if (commodityKeyForVanityFrame != VanityItemManager.ClassicVanityFrameCommodityKey)
@@ -94,7 +94,7 @@ public class CommunityEventLeaderboardCellViewModel : ViewModel
 		{
 			return;
 		}
-		if (_leaderboardEntry != null)
+		if (_leaderboardEntry != null && _leaderboardEntry.Player != null)
 		{
 			_levelBadge = CommonServiceFactory.GetService<StaticImages>().LevelBadgeImageSprite(_leaderboardEntry.Player.StarLevel);
 			_levelBadgeLevel = _leaderboardEntry.Player.StarLevel;
