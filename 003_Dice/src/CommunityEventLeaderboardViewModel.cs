@@ -63,6 +63,8 @@ using RentaFen;
         /// </summary>
         private bool _isLoading = false;
 
+        private IDomainEventHandler<FacebookConnectedEvent> _facebookConnectedHandler;
+
         public CommunityEventLeaderboardViewModel()
         {
         }
@@ -172,13 +174,18 @@ using RentaFen;
                 }
 
                 LoadBuddies();
-                // A new handler is registered on every enable, and nothing shown removes it, so
-                // one connect event may reload the friends list more than once.
-                DomainEvents.RegisterDomainEventHandler<FacebookConnectedEvent>(evt =>
+                // Registered on every enable and removed on disable, so one connect event reloads
+                // the friends list once.
+                _facebookConnectedHandler = DomainEvents.RegisterDomainEventHandler<FacebookConnectedEvent>(evt =>
                 {
                     LoadBuddies();
                 });
             }
+        }
+
+        private void OnDisable()
+        {
+            DomainEvents.UnregisterDomainEventHandler(_facebookConnectedHandler);
         }
 
         /// <summary>
