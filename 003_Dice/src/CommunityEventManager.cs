@@ -110,6 +110,13 @@ public class CommunityEventManager : PropertyNotifyingMonoBehaviour
 		set
 		{
 			_currentEvent = value;
+			if (value != null && state == null)
+			{
+				LocalStorage.GetObjectAsync(GetStateCacheStorageLoc(value.Key), delegate(State s)
+				{
+					SetStateCache(s);
+				});
+			}
 		}
 	}
 
@@ -336,6 +343,7 @@ public class CommunityEventManager : PropertyNotifyingMonoBehaviour
 				{
 					Debug.LogWarning("Failed to get community events for user: " + response.Error);
 				}
+				StartCoroutine(WaitForEventLoadBeforeReady());
 			}
 			else
 			{
