@@ -43,9 +43,9 @@ public class CommunityEventManagerTests: MonoBehaviour
         }
         Debug.Log(message);
 
-        // Started without waiting, so its asserts may run after Pass or never run at all. A null
+        // Waited on, so its asserts run before Pass. A null
         // result is ignored.
-        StartCoroutine(CommonServiceFactory.GetService<CommodityAssetManager>().GetCommunityImages("Clue2016",
+        yield return StartCoroutine(CommonServiceFactory.GetService<CommodityAssetManager>().GetCommunityImages("Clue2016",
             (textures) =>
             {
                 if (textures == null)
