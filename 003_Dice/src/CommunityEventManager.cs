@@ -205,6 +205,15 @@ public class CommunityEventManager : PropertyNotifyingMonoBehaviour
 		return 0;
 	}
 
+	public void SetLastSeenPersonalProgress(string eventKey, int value)
+	{
+		if (state != null)
+		{
+			state.SetLastSeenPersonalProgress(eventKey, value);
+			LocalStorage.SaveObjectAsync(GetStateCacheStorageLoc(eventKey), state);
+		}
+	}
+
 	public void SetLastSeenCommunityProgress(string eventKey, int value)
 	{
 		if (state != null)

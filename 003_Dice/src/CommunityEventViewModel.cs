@@ -195,7 +195,7 @@ public class CommunityEventViewModel : ViewModel
 
             // The new amount is stored before any early return below, so each increase is compared
             // only once.
-            CommonServiceFactory.GetService<CommunityEventManager>().SetLastSeenCommunityProgress(_event.Key, newCurrency);
+            CommonServiceFactory.GetService<CommunityEventManager>().SetLastSeenPersonalProgress(_event.Key, newCurrency);
 
             if (newCurrency > oldCurrency)
             {
