@@ -60,6 +60,10 @@ public class CompletedGameCellViewModel : ViewModel
     protected override void OnDestroy() 
     {
         base.OnDestroy();
+        if (_wageringManager != null)
+        {
+            _wageringManager.OnPropertyChanged -= HandlePvPWageringManagerPropertyChange;
+        }
         // Start may not have run before destruction, leaving no handler to unregister.
         if(_entityChangeHandler != null) 
         {
@@ -81,6 +85,10 @@ public class CompletedGameCellViewModel : ViewModel
         }
 
         // Shown until the download finishes, and kept when the game has no picture address.
+        if (_opponentPicture != null && _opponentPicture != defaultProfilePicture)
+        {
+            CommonServiceFactory.GetService<TextureManager>().ReleaseTexture(_opponentPicture.texture);
+        }
         _opponentPicture = defaultProfilePicture;
 
         if (!string.IsNullOrEmpty(_gameInfo.OpponentPictureUrlMedium))
@@ -132,8 +140,11 @@ public class CompletedGameCellViewModel : ViewModel
         get
         {
             var wageringAssetsManager = CommonServiceFactory.GetService<PvpWageringAssetsManager>();
-            // Assumes a wagering tier is present; for games without a stake this read would fail
-            // on the missing tier.
+            // Games without a stake have no tier and fall back to white.
+            if (!IsPVPWagering)
+            {
+                return Color.white;
+            }
             string key = wageringAssetsManager.GetColorKey(_gameInfo.PvPWageringTier.TierKey);
             // Tiers without a colour key fall back to white.
             return !string.IsNullOrEmpty(key) ? ColorDatabase.Asset.GetEntry(key).colorValue : Color.white;
@@ -143,6 +154,10 @@ public class CompletedGameCellViewModel : ViewModel
     public Sprite GameCellStroke {
         get {
             var wageringAssetsManager = CommonServiceFactory.GetService<PvpWageringAssetsManager>();
+            if (!IsPVPWagering)
+            {
+                return null;
+            }
             Sprite sprite = wageringAssetsManager.GetStroke(_gameInfo.PvPWageringTier.TierKey);
             return (sprite != null) ? sprite : null;
         }
@@ -225,6 +240,7 @@ public class CompletedGameCellViewModel : ViewModel
         if (player != null)
         {
             _opponentLevel = player.Level;
+            _opponentVanityFrame = null;
             if (player.EquippedVanityItems != null)
             {
                 string key = player.EquippedVanityItems.GetCommodityKeyForVanityFrame();
@@ -251,7 +267,16 @@ public class CompletedGameCellViewModel : ViewModel
         // picture.
         if (gameObject.activeInHierarchy)
         {
+            GameInfoDto requestedGame = _gameInfo;
             StartCoroutine(textureManager.GetSprite(_gameInfo.OpponentPictureUrlMedium,true, delegate(Sprite texture) {
+                if (requestedGame != _gameInfo)
+                {
+                    if (texture != null)
+                    {
+                        textureManager.ReleaseTexture(texture.texture);
+                    }
+                    return;
+                }
                 _opponentPicture = texture;
                 RaisePropertyChanged("OpponentPicture", OpponentPicture);
             }));
