@@ -265,7 +265,7 @@ namespace Cymetec
 
 		#region IAdsManager Callback Handlers
 		/// <summary>
-		/// Only this callback sets the interstitial flag; no event is raised for it.
+		/// Sets the interstitial flag before Shown; no event is raised for it.
 		/// </summary>
 		public void HandleInterstitialWillShow(string msg)
 		{
@@ -273,12 +273,12 @@ namespace Cymetec
 		}
 
 		/// <summary>
-		/// Clears the flag on Shown as well as Finished, so IsInterstitialShowing is true only
-		/// between WillShow and Shown.
+		/// Sets the flag on Shown and Finished clears it, so IsInterstitialShowing is true from
+		/// WillShow until Finished.
 		/// </summary>
 		public void HandleInterstitialShown(string msg)
 		{
-			isInterstitialShowing = false;
+			isInterstitialShowing = true;
 
 			if(OnInterstitialShown != null)
 			{
