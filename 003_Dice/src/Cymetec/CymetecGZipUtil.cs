@@ -29,9 +29,8 @@ namespace Cymetec {
 				{
 					gz.Write(data, 0, data.Length);
 					gz.Close();
-					// GetBuffer returns the whole internal buffer, which can be longer than the
-					// written data, so the result may end with trailing zero bytes.
-					return ms.GetBuffer(); // use ms.ToArray() if the called is not able to handle the extra 'null' on the end of the array
+					// ToArray returns only the written data, with no trailing zero bytes.
+					return ms.ToArray();
 				}
 			}
 		}
