@@ -1100,14 +1100,14 @@ namespace Cymetec
         }
 
         /// <summary>
-        /// Latitude and longitude go to analytics as strings with six decimals in the current
+        /// Latitude and longitude go to analytics as strings with six decimals in the invariant
         /// culture's number format, for example 12.3456789 becomes "12.345679". Altitude goes only
         /// to attribution.
         /// </summary>
         public void SetProfileLocation(double lat, double lng, double alt = 0)
         {
-            AnalyticsService.Instance.TrackLat(string.Format("{0:n6}", lat));
-            AnalyticsService.Instance.TrackLng(string.Format("{0:n6}", lng));
+            AnalyticsService.Instance.TrackLat(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F6}", lat));
+            AnalyticsService.Instance.TrackLng(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F6}", lng));
             AttributionWrapper.Instance.TrackLocation(lat, lng, alt);
         }
 
