@@ -27,6 +27,7 @@ namespace Cymetec
         private bool isStarted;
         private bool isLeanplumRunning;
         private bool hasRetrievedUserAttributes;
+        private bool isRetrievingUserAttributes;
         private bool hasPendingUserAttributes;
         private Dictionary<string, object> userAttributes = new Dictionary<string, object>();
         private static LeanplumSettings overrideLeanplumSettings;
@@ -179,9 +180,11 @@ namespace Cymetec
         {
             if (UserAttributesRetriever != null && !hasRetrievedUserAttributes)
             {
-				hasRetrievedUserAttributes = true;
+                if (isRetrievingUserAttributes) return;
+                isRetrievingUserAttributes = true;
                 UserAttributesRetriever(userAttributes, () =>
                 {
+                    hasRetrievedUserAttributes = true;
                     Begin();
                 });
                 return;
@@ -341,12 +344,11 @@ namespace Cymetec
 
         /// <summary>
         /// Purchases are dropped entirely until Begin has called Start, unlike custom events, which
-        /// queue while inactive. The success flag is not checked, so failed payments are tracked
-        /// too.
+        /// queue while inactive. Failed payments are not tracked.
         /// </summary>
         public void TrackPayment(bool success, string error, int amountLocal, int amountUsCents, string localCurrencyName, string special, string specialId, string storeSku, string gameSku, string paymentId, string context)
         {
-            if (isActive && isStarted)
+            if (isActive && isStarted && success)
             {
                 // Converts cents to dollars rounded to two places, for example 1999 cents becomes
                 // 19.99.
@@ -672,9 +674,17 @@ namespace Cymetec
             if (dictionary.All(kvp => kvp.Value.GetType() != typeof(Dictionary<string, object>)))
             {
                 var dictVar = Var.Define(variableName, dictionary);
-                // This reassigns only the local parameter. dictVal is not updated, so GetValue
-                // keeps returning the default map.
-                dictVar.ValueChanged += () => dictionary = dictVar.Value;
+                // Copies the new entries into the same map instance, so dictVal or the parent's
+                // entry sees the server value.
+                dictVar.ValueChanged += () =>
+                {
+                    var newValue = new Dictionary<string, object>(dictVar.Value);
+                    dictionary.Clear();
+                    foreach (var entry in newValue)
+                    {
+                        dictionary[entry.Key] = entry.Value;
+                    }
+                };
             }
             else
             {
