@@ -19,7 +19,7 @@ public class DMSBannerViewModel : ViewModel
 			if(propertyName == DMSSeasonManager.SeasonProperty)
 			{
 				RaisePropertyChanged("SeasonName", SeasonName);
-				RaisePropertyChanged("HasSeason", HasActiveSeason);
+				RaisePropertyChanged("HasActiveSeason", HasActiveSeason);
 			}
 		};
 	}
