@@ -99,10 +99,10 @@ public class DMSCellViewModel : ViewModel
         get
         {
             // The second number counts down within the tier. With 5 challenges and
-            // MasterChallengeIndex 1, it shows 4. This reads Status.MasterChallengeIndex and
-            // Status.TierIndex directly, not the values SetData adjusted.
+            // MasterChallengeIndex 1, it shows 4. This reads the tier and master indexes as
+            // SetData adjusted them.
             if (this._tower != null)
-                return string.Format(LocalizationManager.GetString("MasterLevel", "{0} -{1}", "Used to display Dice Master level text where 0 is the tier level and 1 is the master index"), this._tower.Tower.Tiers[this._tierIndex].Name, this._tower.Tower.Tiers[this._tierIndex].MasterChallenges.Length - this._tower.Status.MasterChallengeIndex);
+                return string.Format(LocalizationManager.GetString("MasterLevel", "{0} -{1}", "Used to display Dice Master level text where 0 is the tier level and 1 is the master index"), this._tower.Tower.Tiers[this._tierIndex].Name, this._tower.Tower.Tiers[this._tierIndex].MasterChallenges.Length - this._diceMasterIndex);
             return string.Empty;
         }
     }
@@ -431,11 +431,18 @@ public class DMSCellViewModel : ViewModel
         this._diceMasterIndex = this._tower.Status.MasterChallengeIndex;
         // When every master in the current tier is beaten, the displayed master moves to the first
         // one of the next tier. For example, with index 5 in a tier of 5, it becomes tier+1, index
-        // 0. This assumes a next tier exists.
+        // 0. On the highest tier, the last master of that tier is shown instead.
         if (this._diceMasterIndex >= this._tower.Tower.Tiers[this._tierIndex].MasterChallenges.Length)
         {
-            this._diceMasterIndex = 0;
-            ++this._tierIndex;
+            if (this._tierIndex + 1 < this._tower.Tower.Tiers.Length)
+            {
+                this._diceMasterIndex = 0;
+                ++this._tierIndex;
+            }
+            else
+            {
+                this._diceMasterIndex = this._tower.Tower.Tiers[this._tierIndex].MasterChallenges.Length - 1;
+            }
         }
         // A coroutine can only start on an active GameObject, so when inactive the game is not
         // downloaded here.
@@ -469,8 +476,8 @@ public class DMSCellViewModel : ViewModel
 
     private void DownloadImages()
     {
-        // The master images are tied to this tower before any colour or avatar is read from them.
-        this._masterSettings.Tower = this._tower;
+        // The master images are tied to the shown master before any colour or avatar is read.
+        this._masterSettings.MasterChallenge = this._tower.Tower.Tiers[this._tierIndex].MasterChallenges[this._diceMasterIndex];
         this._textSettings = TowerSkinTextSettings.Get(this._tower);
         this._menuSettings = TowerMainMenuSettings.Get(this._tower);
         // _menuSettings is assumed non-null from here on. The colour getters only fall back to
@@ -507,7 +514,7 @@ public class DMSCellViewModel : ViewModel
            if (!((UnityEngine.Object)tex != (UnityEngine.Object)null))
                return;
            this._DMSBackgroundHighlightTexture = tex;
-           this.RaisePropertyChanged("DMSButtonHighlight", (object)this.DMSButtonHighlight);
+           this.RaisePropertyChanged("DMSMainMenuBackgroundHighlight", (object)this.DMSMainMenuBackgroundHighlight);
        }));
         // The avatar is fetched only when a large avatar path exists. When the object is inactive,
         // the fetch is deferred to OnEnable.
@@ -539,7 +546,7 @@ public class DMSCellViewModel : ViewModel
            if (!((UnityEngine.Object)tex != (UnityEngine.Object)null))
                return;
            this._DMS2CellBackgroundTexture = tex;
-           this.RaisePropertyChanged("DMS2CellBackgroundTexture", (object)this.CellBackground);
+           this.RaisePropertyChanged("CellBackground", (object)this.CellBackground);
        }));
         this._menuSettings.GetDmsLobbyTitleImagePathTexture((Action<Sprite>)(tex =>
        {
@@ -568,9 +575,9 @@ public class DMSCellViewModel : ViewModel
         {
             if (this._tower == null || this._tower.Tower == null)
                 return (string)null;
-            // Unlike the displayed name, this uses the raw status indexes without the tier
-            // rollover from SetData.
-            MasterChallengeModel challenge = this._tower.Tower.Tiers[this._tower.Status.TierIndex].MasterChallenges[this._tower.Status.MasterChallengeIndex];
+            // Like the displayed name, this uses the indexes after the tier rollover from
+            // SetData.
+            MasterChallengeModel challenge = this._tower.Tower.Tiers[this._tierIndex].MasterChallenges[this._diceMasterIndex];
             if (challenge == null || challenge.Rewards.Length == 0)
                 return LocalizationManager.GetString("PlayNow", null, null);
             string[] quantities = new string[challenge.Rewards.Length];
