@@ -16,9 +16,9 @@ public class DMSElementTargetTriggerActiveBinding : RentaFen.ActiveTriggerBindin
             {
                 base.OnTriggerRaised(data);
             }
-            else
+            else if (masterCellViewModel == null)
             {
-                // This is also tried when a master cell exists but does not match, unlike the
+                // This is only tried when no master cell exists, like the
                 // animator binding.
                 DMSTierViewModel tierCellViewModel = GetComponentInParent<DMSTierViewModel>();
                 if (tierCellViewModel != null
