@@ -113,9 +113,9 @@ public class DMSMasterCellViewModel : ViewModel
     {
         get
         {
-            // Both comparisons must hold, so the check is against the current master index only,
-            // not whole earlier tiers.
-            return _tower != null && (_masterTierIndex <= _tower.Status.TierIndex && _masterIndex < _tower.Status.MasterChallengeIndex);
+            // Every master in an earlier tier is complete; in the current tier, only those below
+            // the current master index.
+            return _tower != null && (_masterTierIndex < _tower.Status.TierIndex || (_masterTierIndex == _tower.Status.TierIndex && _masterIndex < _tower.Status.MasterChallengeIndex));
         }
     }
         
