@@ -221,7 +221,7 @@ public class DMSPrePostViewModel : ViewModel
 		DeviceUserDto user = CommonServiceFactory.GetService<UserService>().User;
 		// A missing picture uses a default image chosen by the user's id, and -1 when there is no
 		// user.
-		if (user.UserPicture != null && user.UserPicture.Large != null)
+		if (user != null && user.UserPicture != null && user.UserPicture.Large != null)
 		{
 			tex.GetSpriteAsync(user.UserPicture.Large, true, tex2d =>
 			{
