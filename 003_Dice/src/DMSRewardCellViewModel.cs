@@ -27,11 +27,12 @@ public class DMSRewardCellViewModel : RentaFen.ViewModel
         // Clearing the icon makes the getter show the loading spinner until the new portrait
         // arrives, instead of the previous cell's sprite.
         _diceMasterIcon = null;
+        DefeatedMasterModel requested = _data;
         TorneVik.Common.CommonServiceFactory.GetService<TextureManager>().GetSpriteAsync(_data.Master.AvatarPath,
             delegate(Sprite tex)
             {
                 // A failed load keeps the spinner; only a real sprite replaces it.
-                if (tex)
+                if (tex && _data == requested)
                 {
                     _diceMasterIcon = tex;
                     RaisePropertyChanged("DiceMasterIcon", DiceMasterIcon);
