@@ -445,9 +445,9 @@ public class DMSTowerViewModel : ViewModel
     public override void HandleSegueComplete()
     {
         base.HandleSegueComplete();
-        // A theme that was marked dirty while the view was inactive is applied now. The outer
-        // check is repeated inside on purpose so both branches see the same condition.
-        if (_tower != null && _isThemeDirty)
+        // A theme that was marked dirty while the view was inactive is applied now. The embedded
+        // view always asks its parent for the tower, since it may not have one yet.
+        if (!_isStandardView || (_tower != null && _isThemeDirty))
         {
 			if(_isStandardView)
 			{
@@ -1328,9 +1328,12 @@ public class DMSTowerViewModel : ViewModel
                 }
             }
 
-			// The timer colour comes from the theme, so this property is meant to be read after
+			// The timer colour comes from the theme, so the text stays uncoloured until
 			// ApplyTowerTheme has set the colour settings.
-			text = CommodityStringHelper.ColorString(text, _colorSettings.TowerCellTimerColor);
+			if (_colorSettings != null)
+			{
+				text = CommodityStringHelper.ColorString(text, _colorSettings.TowerCellTimerColor);
+			}
             return text;
         }
     }
