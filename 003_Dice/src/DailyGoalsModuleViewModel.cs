@@ -25,11 +25,10 @@ public class DailyGoalsModuleViewModel : RentaFen.ViewModel
             // Gives an empty list until awards are populated, so bindings never see a half-loaded
             // list.
             if (_awardsManager == null || !_awardsManager.AwardsPopulated) return Enumerable.Empty<AchievementWithProgress>();
-            // At most two real goals are taken, whatever numDailyGoalsCardSlots is: with 5
-            // showable awards and 3 slots, the result is 2 real cards and 1 dummy.
-            List<AchievementWithProgress> DAs = _awardsManager.ShowableAwards.GetRange(0, Math.Min(2, _awardsManager.ShowableAwards.Count));
-            // With numDailyGoalsCardSlots at 2 or less, no dummies are added, and the real goals
-            // can outnumber the slots.
+            // At most numDailyGoalsCardSlots real goals are taken: with 5 showable awards and
+            // 3 slots, the result is 3 real cards and no dummy.
+            List<AchievementWithProgress> DAs = _awardsManager.ShowableAwards.GetRange(0, Math.Min(numDailyGoalsCardSlots, _awardsManager.ShowableAwards.Count));
+            // Dummies fill only the slots that real goals leave empty.
             while (DAs.Count() < numDailyGoalsCardSlots)
             {
                 AchievementWithProgress dailyAchievement = new AchievementWithProgress();
