@@ -165,7 +165,7 @@ namespace Dice.Client
         {
             SendMessage(_gameId, _recipientId, content, (err, dto) =>
             {
-                if (dto != null)
+                if (dto != null && _existingMessageIds.Add(dto.MessageId))
                 {
                     // Add message to conversation right away instead of waiting for message received
                     // notification, which doesn't work offline.
@@ -198,9 +198,13 @@ namespace Dice.Client
             NetworkService.QueueNetworkRequest( CommonServiceFactory.GetService<DiceNetworkRequestFactory>().ClearMessages(_gameId, request,
                 (response) =>
                 {
-                    // Unlike DownloadMessages, a null response is not checked before reading
+                    // As in DownloadMessages, a null response is checked before reading
                     // Error.
-                    if (response.Error != null)
+                    if (response == null)
+                    {
+                        Debug.LogError("Null response for chat ClearMessages request");
+                    }
+                    else if (response.Error != null)
                     {
                         Debug.LogWarning("Could not clear messages: " + response.Error);
                     }
