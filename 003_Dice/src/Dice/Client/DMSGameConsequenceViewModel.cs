@@ -255,6 +255,7 @@ namespace Dice.Client
             IsMakingRequest = true;
             CommonServiceFactory.GetService<TowersManager>().RequestResetDMSGame(tower, false, (success) =>
             {
+                IsMakingRequest = false;
                 
                 // The tower screen is popped only after the exit transition completes, in
                 // HandleSegueComplete.
