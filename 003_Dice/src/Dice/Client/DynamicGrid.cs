@@ -36,13 +36,13 @@ namespace Dice.Client
                 switch (_grid.constraint)
                 {
                     case GridLayoutGroup.Constraint.FixedColumnCount:
-                        // Integer division: rows equal the active child count divided by the
-                        // column count. Example: 7 children and 3 columns give 2 rows, and fewer
-                        // children than columns gives a division by zero.
-                        _grid.cellSize = new Vector2(_rectTransform.rect.width / _grid.constraintCount, _rectTransform.rect.height / (( transform.ActiveChildCount() / _grid.constraintCount)));
+                        // Rows equal the active child count divided by the column count, rounded
+                        // up. Example: 7 children and 3 columns give 3 rows, and fewer
+                        // children than columns gives 1 row.
+                        _grid.cellSize = new Vector2(_rectTransform.rect.width / _grid.constraintCount, _rectTransform.rect.height / Mathf.Max(1, Mathf.CeilToInt((float)transform.ActiveChildCount() / _grid.constraintCount)));
                         break;
                     case GridLayoutGroup.Constraint.FixedRowCount:
-                        _grid.cellSize = new Vector2(_rectTransform.rect.width / ((transform.ActiveChildCount() / _grid.constraintCount)), _rectTransform.rect.height / _grid.constraintCount);
+                        _grid.cellSize = new Vector2(_rectTransform.rect.width / Mathf.Max(1, Mathf.CeilToInt((float)transform.ActiveChildCount() / _grid.constraintCount)), _rectTransform.rect.height / _grid.constraintCount);
                         break;
                     case GridLayoutGroup.Constraint.Flexible:
                     default:                        
