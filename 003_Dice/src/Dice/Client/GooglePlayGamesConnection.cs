@@ -95,6 +95,7 @@ namespace Dice.Client
 			CommonServiceFactory.GetService<Cymetec.BackgroundWork>().ScheduleBackgroundWork(
 				() =>
 				{
+					AndroidJNI.AttachCurrentThread();
 					authCode = _authenticator.Call<string>("getAuthCode");
 				},
 				() =>
