@@ -81,8 +81,8 @@ namespace Dice.Client.Modules.DiceMasters
                     // The colour block arrives as a JSON string nested inside the skin, so it is
                     // deserialised a second time into a flat key-to-string map.
                     Dictionary<string, string> colorSettings = JsonConvert.DeserializeObject<Dictionary<string, string>>(skin["ColorSettings"].AsString());
-                    // A JSON "null" value deserialises to null here. In that case only a warning
-                    // is logged and no colours are assigned.
+                    // A JSON "null" value deserialises to null here. In that case a warning
+                    // is logged and the defaults are used.
                     if (colorSettings != null)
                     {
                         // Keys absent from the map get their own defaults inside SetTowerColors,
@@ -92,6 +92,7 @@ namespace Dice.Client.Modules.DiceMasters
                     else
                     {
                         Debug.LogWarning("Tower has no color settings");
+                        SetDefaultColors();
                     }
                 }
                 else // tower has no skin info, use defaults
