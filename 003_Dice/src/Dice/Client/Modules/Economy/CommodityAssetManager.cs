@@ -62,8 +62,7 @@ namespace Dice.Client.Modules.Economy
             else
             {
                 var item = _dlcManager.GetContentManifestItem(skin);
-                // When the manifest has no item, count stays 0 and the wait below never ends, so
-                // the handler is not called and the busy flag stays set.
+                // When the manifest has no item, the default skin sprites are handed over instead.
                 if (item != null)
                 {
                     // Each file bumps count once its sprite arrives; the loads may finish in any
@@ -164,6 +163,11 @@ namespace Dice.Client.Modules.Economy
                             count++;
                         });
                     });
+                }
+                else
+                {
+                    skins = CommonServiceFactory.GetService<StaticImages>().DefaultDiceSkinSprite;
+                    count = 12;
                 }
 
                 // Waits until all 12 callbacks have fired. A load that never calls back keeps this
