@@ -1597,7 +1597,7 @@ public class BaseGameBoardViewModel : ViewModel
     {
         _isUsingTripleReplay = false;
 
-        if (error != null)
+        if (gameResponse == null || error != null)
         {
             // After a failure, the current balance decides between prompting a purchase and
             // showing a generic error.

@@ -788,7 +788,7 @@ namespace Dice.Client.Modules.Game
                 }
                 // The callback receives the server's data and error as they are. The replay event
                 // is raised only on success.
-                callback(response.Data, response.Error);   
+                callback(response != null ? response.Data : null, response != null ? response.Error : null);
             });
 			NetworkService.QueueNetworkRequest(request);
         }
@@ -829,7 +829,7 @@ namespace Dice.Client.Modules.Game
 					{
 						DomainEvents.Raise<TripleReplayUsedEvent>(new TripleReplayUsedEvent());
 					}
-					callback(response.Data, response.Error);
+					callback(response != null ? response.Data : null, response != null ? response.Error : null);
 				});
 			NetworkService.QueueNetworkRequest(request);
         }
@@ -975,7 +975,7 @@ namespace Dice.Client.Modules.Game
         {
             // Creation always goes through the buddy-game request with the bot preference taken
             // from the app config.
-            var request = CommonServiceFactory.GetService<DiceNetworkRequestFactory>().CreatePvpBuddyGame(opponentUserId, StartContext.BitNeedsSecondTurn, AppConfig.PreferBots, 
+            var request = CommonServiceFactory.GetService<DiceNetworkRequestFactory>().CreatePvpBuddyGame(opponentUserId, startContext, AppConfig.PreferBots, 
                 gameResponse => {
             
                     if (gameResponse.Error != null)
