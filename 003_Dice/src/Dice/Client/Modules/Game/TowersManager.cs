@@ -298,7 +298,7 @@ namespace Dice.Client.Modules.Game
             {
                 indeterminateOperation.ReleaseReservation();
                 //We will still call the original game StartNewGame even if the operation failed, game will make sure to reload the game if we didn't start a new game
-                if (mutateGameResponse.Error != null)
+                if (mutateGameResponse == null || mutateGameResponse.Error != null)
                 {
                     AlertEvent alert = new AlertEvent();
                     alert.Title = LocalizationManager.GetString("DMSRewindPopupError", "Unable to Restart Game", "This message is called when an error is recieved while trying to fresh start a DMS game before a loss");
@@ -433,9 +433,12 @@ namespace Dice.Client.Modules.Game
         {
             _towers[tower.Tower.Id] = tower;
             DomainEvents.Raise(new DomainEntityReceivedEvent<TowerInfoModel> { Entity = tower });
-            foreach (var tier in tower.Tower.Tiers)
+            if (tower.Tower.Tiers != null)
             {
-                DomainEvents.Raise(new DomainEntityReceivedEvent<TierModel> { Entity = tier });
+                foreach (var tier in tower.Tower.Tiers)
+                {
+                    DomainEvents.Raise(new DomainEntityReceivedEvent<TierModel> { Entity = tier });
+                }
             }
         }
 
@@ -519,9 +522,12 @@ namespace Dice.Client.Modules.Game
 
                     foreach (var tower in response.Data.Towers)
                     {
-                        // Assumes every incoming entry has a Tower; the later loop does check
+                        // Entries without a Tower are skipped; the later loop also checks
                         // Tower and Id for null.
-                        incomingTowerIds.Add(tower.Tower.Id);
+                        if (tower.Tower != null)
+                        {
+                            incomingTowerIds.Add(tower.Tower.Id);
+                        }
                     }
 
                     var removeTowersNoLongerAvailable = new HashSet<TowerInfoModel>();
