@@ -132,7 +132,7 @@ namespace Dice.Client.Modules.Localization
 
             string specialKey = string.Format("{0}[{1}]", key, ThemesDatabase.CurrentTheme.ToString().ToUpper());
 
-            if (!_strings.TryGetValue(specialKey, out value) && !_strings.TryGetValue(key, out value) && defaultEnglish != null && context != null)
+            if (!_strings.TryGetValue(specialKey, out value) && !_strings.TryGetValue(key, out value) && defaultEnglish != null)
             {
                 _strings[key] = defaultEnglish;
                 UnityEngine.Debug.LogWarning(string.Format("Localized value for key {0} not found - this key needs to be localized for language {1}", key, _currentLanguage));

@@ -61,8 +61,7 @@ namespace Dice.Client.Modules.Localization
 
             if(_text != null)
             {
-                // The current text serves as the English fallback. A missing key with no context
-                // gives null, which blanks the text.
+                // The current text serves as the English fallback for a missing key.
                 _text.text = LocalizationManager.GetString(localizationKey, _text.text, localizationContext);
             }
         }
