@@ -17,6 +17,7 @@ namespace Dice.Client
         private LayerMask _landscapeMask;
 
         private Camera _camera;
+        private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
 
         // Set component variables.
         void Start()
@@ -25,9 +26,13 @@ namespace Dice.Client
             // Applied once at start so the correct mask shows before any layout change event
             // fires.
             UpdateMask();
-            // The handler is never unregistered, so it can still fire after this object is
-            // destroyed.
-            DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => UpdateMask());
+            // The handler is removed in OnDestroy.
+            _layoutChangedHandler = DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => UpdateMask());
+        }
+
+        private void OnDestroy()
+        {
+            DomainEvents.UnregisterDomainEventHandler(_layoutChangedHandler);
         }
 
         // Update the camera's culling mask according to the screen orientation.
