@@ -158,7 +158,7 @@ namespace Dice.Client
 			// change.
 			RaisePropertyChanged();
 
-			var useRcManager = Singleton<FeatureService>.Instance.HasFeature("RecurringChallenges");
+			var useRcManager = Singleton<FeatureService>.Instance.HasFeature("RecurringChallenges") && CommonServiceFactory.ServiceExists<RecurringChallengeGiftCompleteManager>();
 
 			if (useRcManager)
 			{
