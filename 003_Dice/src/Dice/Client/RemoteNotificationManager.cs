@@ -88,8 +88,8 @@ namespace Dice.Client {
                     }
                 }
                 if(shouldDefer) {
-                    // A null uuid would throw here, because Dictionary keys cannot be null.
-                    _pendingMessages[evt.Message.Uuid] = evt;
+                    // A null uuid is stored under the empty key, because Dictionary keys cannot be null.
+                    _pendingMessages[evt.Message.Uuid ?? string.Empty] = evt;
                 }
             }
             else {
