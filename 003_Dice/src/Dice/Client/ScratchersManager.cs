@@ -135,13 +135,17 @@ namespace Dice.Client {
 						}
 					}));
 				}
-				else {
+				else if(_scratcherRewards.ContainsKey(scratcher.Key)) {
 					var request = CommonServiceFactory.GetService<InventoryService>().AdjustInventory(scratcher.Key, -1, null, null, NetworkRequestPriority.Normal, false);
 					if(request != null) {
 						NetworkService.QueueNetworkRequest(request);
 					}
 					_scratchers.RemoveAt(0);
 					RaisePropertyChanged("NumScratchersOwned");
+				}
+				else {
+					Debug.LogWarning("Scratcher rewards are not loaded for " + scratcher.Key + "; refreshing before redeeming");
+					UpdateScratchers();
 				}
 			}
 			else {
