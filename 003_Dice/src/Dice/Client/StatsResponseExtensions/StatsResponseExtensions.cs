@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using TorneVik.Common;
 
 namespace Dice.Client.StatsResponseExtensions
@@ -24,7 +25,7 @@ namespace Dice.Client.StatsResponseExtensions
         }
 
         /// <summary>
-        /// Parsing follows the current culture, and failures give 0.
+        /// Parsing uses the invariant culture, and failures give 0.
         /// </summary>
         public static float GetFloat(this StatsResponse response, string key)
         {
@@ -34,7 +35,7 @@ namespace Dice.Client.StatsResponseExtensions
                 string storedValue;
                 if (response.StatsStrings.TryGetValue(key, out storedValue))
                 {
-                    Single.TryParse(storedValue, out output);
+                    Single.TryParse(storedValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out output);
                 }
             }
             return output;
