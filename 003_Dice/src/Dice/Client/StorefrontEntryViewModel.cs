@@ -322,12 +322,12 @@ namespace Dice.Client
 					// Scratcher packs add up every scratcher adjustment, for example 3 + 2 gives
 					// "5"; other packs use only the first quantity. The icon always follows the
 					// first key.
-					if (commodity.CategoryKey == "Scratchers")
+					if (commodity != null && commodity.CategoryKey == "Scratchers")
 					{
 						foreach(var adjustment in _listing.Credit.Adjustments)
 						{
 							commodity = CommonServiceFactory.GetService<CommodityService<DiceCommodityDto>>().CommodityManifest.GetCommodity(adjustment.CommodityKey);
-							if (commodity.CategoryKey == "Scratchers")
+							if (commodity != null && commodity.CategoryKey == "Scratchers")
 							{
 								total += adjustment.Quantity;
 							}
