@@ -4,12 +4,14 @@ using TorneVik.Common;
 namespace Dice.Client {
 
 	/// <summary>
-	/// Every access creates a new time-seeded System.Random instance.
+	/// Every access returns one shared time-seeded System.Random instance.
 	/// </summary>
 	public class UnityRandomImpl : IRandom {
+		private static readonly System.Random sharedRandom = new System.Random();
+
 		public System.Random Random {
 			get {
-				return new System.Random();
+				return sharedRandom;
 			}
 		}
 	}
