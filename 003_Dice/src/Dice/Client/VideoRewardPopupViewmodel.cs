@@ -53,9 +53,9 @@ namespace Dice.Client
             base.HandleSegueComplete();
             if (isActiveAndEnabled)
             {
-                // The default commodity "BonusRolls" differs from "BonusRoll", so the animation
-                // and the ad branches below only match when "BonusRoll" was passed explicitly.
-                if (_commodity != null && _commodity == "BonusRoll")
+                // The default commodity "BonusRolls" and "BonusRoll" both match the animation
+                // and the ad branches below.
+                if (_commodity != null && (_commodity == "BonusRoll" || _commodity == "BonusRolls"))
                 {
                     RaiseTrigger("ReceiveBonusRollAnimation", null);
                 }
@@ -83,7 +83,7 @@ namespace Dice.Client
 
             if (_commodity != null)
             {
-                if (_commodity == "BonusRoll")
+                if (_commodity == "BonusRoll" || _commodity == "BonusRolls")
                 {
                     CommonServiceFactory.GetService<AdsManager>().ShowIncentivizedAd(IncentivizedVideoContext.BonusRoll, null);
                 }
@@ -92,6 +92,10 @@ namespace Dice.Client
                     CommonServiceFactory.GetService<AdsManager>().ShowIncentivizedAd(IncentivizedVideoContext.Scratcher, null);
                 }
             }
+
+            _quantity = 1;
+            _commodity = "BonusRolls";
+            _nextVideoQuantity = 1;
         }
 
         public string RewardText
@@ -112,7 +116,7 @@ namespace Dice.Client
             {
                 if (_commodity != null)
                 {
-                    if (_commodity == "BonusRoll")
+                    if (_commodity == "BonusRoll" || _commodity == "BonusRolls")
                     {
                         return CommonServiceFactory.GetService<AdsManager>().IsIncentivizedAdAvailable(IncentivizedVideoContext.BonusRoll);
                     }
