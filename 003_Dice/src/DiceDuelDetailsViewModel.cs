@@ -130,8 +130,8 @@ public class DiceDuelDetailsViewModel  : RentaFen.ViewModel
 				});
 		}));
 		
-		// This line reads OpponentPlayer before the null check further down.
-		_opponentProfilePicture = CommonServiceFactory.GetService<StaticImages>().GetDefaultProfilePicture(_game.OpponentPlayer.UserId);
+		// With no opponent yet, the default picture for no user (-1) is shown.
+		_opponentProfilePicture = CommonServiceFactory.GetService<StaticImages>().GetDefaultProfilePicture(_game.OpponentPlayer != null ? _game.OpponentPlayer.UserId : -1);
 		RaisePropertyChanged("OpponentProfilePicture", OpponentProfilePicture);
 
 		_opponentVanityFrame = CommonServiceFactory.GetService<StaticImages>().DefaultVanityFrameSprite;
