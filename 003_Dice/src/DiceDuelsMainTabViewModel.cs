@@ -33,6 +33,7 @@ public class DiceDuelsMainTabViewModel : ViewModel
     /// its next read. Zero means no wait remains.
     /// </summary>
     int _nextFreeTimeRemaining = -1;   // seconds until next ranked game will be free
+    Coroutine _nextFreeCountdown;
     
     protected override void Start()
     {
@@ -312,15 +313,15 @@ public class DiceDuelsMainTabViewModel : ViewModel
                     text += t.Hours > 0 ? t.Hours.ToString("00") + "h " : string.Empty;
                     text += t.Minutes > 0 ? t.Minutes.ToString("00") + "m" : string.Empty;
 
-                    // Each read of this property starts another coroutine. Reading it again from
+                    // Each read of this property replaces the running countdown coroutine. Reading it again from
                     // the refresh raises a new property change, which keeps the countdown going.
-                    if(isActiveAndEnabled) { StartCoroutine(UpdateNextFreeTime(60f)); }
+                    if(isActiveAndEnabled) { if (_nextFreeCountdown != null) { StopCoroutine(_nextFreeCountdown); } _nextFreeCountdown = StartCoroutine(UpdateNextFreeTime(60f)); }
                 }
                 else
                 {
                     text += t.Minutes > 0 ? t.Minutes.ToString("00") + "m " : string.Empty;
                     text += t.Seconds > 0 ? t.Seconds.ToString("00") + "s" : string.Empty;
-                    if (isActiveAndEnabled) { StartCoroutine(UpdateNextFreeTime(1f)); }
+                    if (isActiveAndEnabled) { if (_nextFreeCountdown != null) { StopCoroutine(_nextFreeCountdown); } _nextFreeCountdown = StartCoroutine(UpdateNextFreeTime(1f)); }
                 } 
             }
 
