@@ -48,6 +48,8 @@ public class DiceDuelsRankUpViewModel : ViewModel
         get { return _rewards; }
         set {
             _rewards = value;
+            if(_playerInfoManager == null) { _playerInfoManager = CommonServiceFactory.GetService<PlayerInfoManager>(); }
+            if(_rankedPlayManager == null) { _rankedPlayManager = CommonServiceFactory.GetService<RankedPlayManager>(); }
             // Player data is captured when the rewards are set, so the dialog shows the latest
             // player data at the moment it is shown.
             _player = _playerInfoManager.LatestPlayerData;
