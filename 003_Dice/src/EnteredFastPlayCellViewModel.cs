@@ -41,8 +41,10 @@ public class EnteredFastPlayCellViewModel : ViewModel
 			if(_history == null)
 				return null;
 			
-			// Shows entries against the tier's player cap, e.g. "Players Completed: 3/8"; unlike
-			// Title, this does not check for a missing tier.
+			// Shows entries against the tier's player cap, e.g. "Players Completed: 3/8"; like
+			// Title, this returns null for a missing tier.
+			if(_history.SitAndGoTier == null)
+				return null;
 			return  string.Format(LocalizationManager.GetString("EnteredFastPlayPlayers", "Players Completed: {0}/{1}", "Shown on entered fast play cell"),_history.NumEntries,_history.SitAndGoTier.MaxPlayers);
 		}
 	}
