@@ -72,8 +72,8 @@ public class EventManager : PropertyNotifyingMonoBehaviour
 	}
 
 	/// <summary>
-	/// A missing or unreadable cache arrives as null; the network update still runs, sending the
-	/// version read from PlayerPrefs.
+	/// A missing or unreadable cache arrives as null; the network update still runs, sending no
+	/// version.
 	/// </summary>
 	private void LoadCachedRewards()
 	{
@@ -82,6 +82,10 @@ public class EventManager : PropertyNotifyingMonoBehaviour
 			if(cachedRewards != null)
 			{
 				HandleGetRewardsResponse(cachedRewards);
+			}
+			else
+			{
+				_cachedRewardsVersion = null;
 			}
 
 			UpdateRewards();
@@ -317,6 +321,10 @@ public class EventManager : PropertyNotifyingMonoBehaviour
 			if(cachedEvents != null)
 			{
 				HandleGetEventsResponse(cachedEvents);
+			}
+			else
+			{
+				_cachedEventsVersion = null;
 			}
 
 			UpdateEvents();
