@@ -19,21 +19,7 @@ public class EventsRewardsMenuCellViewModel : ViewModel
 	{
 		base.Start();
 		_eventManager = CommonServiceFactory.GetService<EventManager>();
-		_eventManager.OnPropertyChanged += (property) => {
-			if(_eventManager == null) 
-			{
-				_eventManager = CommonServiceFactory.GetService<EventManager>();
-			}
-
-			if (property == "Events")
-			{
-				HandleEventsChanged();
-			}
-			else if (property == "Rewards")
-			{
-				RefreshRewards();
-			}
-		};
+		_eventManager.OnPropertyChanged += HandleEventManagerPropertyChanged;
 		
 		// Catches up on data that loaded before this handler was attached, since those
 		// notifications were missed.
@@ -47,6 +33,32 @@ public class EventsRewardsMenuCellViewModel : ViewModel
 		}
 	}
 	
+	private void HandleEventManagerPropertyChanged(string property)
+	{
+		if(_eventManager == null) 
+		{
+			_eventManager = CommonServiceFactory.GetService<EventManager>();
+		}
+
+		if (property == "Events")
+		{
+			HandleEventsChanged();
+		}
+		else if (property == "Rewards")
+		{
+			RefreshRewards();
+		}
+	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		if (_eventManager != null)
+		{
+			_eventManager.OnPropertyChanged -= HandleEventManagerPropertyChanged;
+		}
+	}
+
 	/// <summary>
 	/// Reuses one list and keeps Events order; a null list stays null until the first call here.
 	/// </summary>
