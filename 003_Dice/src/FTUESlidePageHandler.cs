@@ -9,11 +9,17 @@ public class FTUESlidePageHandler : MonoBehaviour {
     private int pageOffset = 0;
 
     private HorizontalPageSnapScrollRect _pageSnapScrollRect;
+    private IDomainEventHandler<FTUEScrollToPageEvent> _scrollToPageHandler;
 
 	// Use this for initialization
 	void Start () {
         _pageSnapScrollRect = GetComponent<HorizontalPageSnapScrollRect>();
-        DomainEvents.RegisterDomainEventHandler<FTUEScrollToPageEvent>(ScrollToPage);
+        _scrollToPageHandler = DomainEvents.RegisterDomainEventHandler<FTUEScrollToPageEvent>(ScrollToPage);
+    }
+
+    void OnDestroy()
+    {
+        DomainEvents.UnregisterDomainEventHandler(_scrollToPageHandler);
     }
 
     /// <summary>
@@ -24,8 +30,8 @@ public class FTUESlidePageHandler : MonoBehaviour {
     {
         if (scrollPageChangeEvent != null)
         {
-             // The null check skips events raised without data; the handler stays registered after
-             // this object is destroyed.
+             // The null check skips events raised without data; the handler is removed when this
+             // object is destroyed.
              _pageSnapScrollRect.SnapToPage(-1 * (scrollPageChangeEvent.pageScrolledTo - pageOffset), true);
         }
     }
