@@ -110,7 +110,7 @@ public class FacebookAlbumCellViewModel : ViewModel
 		{
 			// The cover picture is looked up in the album's own photo list by cover id. A null
 			// list is treated as empty, and no match leaves uri null.
-			FacebookAlbumResponseDtos.FacebookPhotoDto facebookPhotoDto = (from photo in this._albumData.photos.data.NullSafeEnumerable<FacebookAlbumResponseDtos.FacebookPhotoDto>()
+			FacebookAlbumResponseDtos.FacebookPhotoDto facebookPhotoDto = (this._albumData.photos == null || this._albumData.cover_photo == null) ? null : (from photo in this._albumData.photos.data.NullSafeEnumerable<FacebookAlbumResponseDtos.FacebookPhotoDto>()
 			where photo.id == this._albumData.cover_photo.id
 			select photo).FirstOrDefault<FacebookAlbumResponseDtos.FacebookPhotoDto>();
 			if (facebookPhotoDto != null)
