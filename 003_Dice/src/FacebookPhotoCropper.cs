@@ -38,6 +38,8 @@ public class FacebookPhotoCropper : MonoBehaviour
     Vector2 _imageRawSize; // Raw pixel size of image to determine edges.
 
     RootCanvasInfoService _rootCanvasService;
+
+    IndeterminateOperationPopup _loadingPopup;
     
     protected void Start ()
     {
@@ -59,6 +61,7 @@ public class FacebookPhotoCropper : MonoBehaviour
         _imageScale = 1;
 
         var popup = new IndeterminateOperationPopup();
+        _loadingPopup = popup;
 
         StartCoroutine(CommonServiceFactory.GetService<TextureManager>().GetTexture(photo.source, (tempTexture) =>
         {
@@ -78,6 +81,10 @@ public class FacebookPhotoCropper : MonoBehaviour
             StartCoroutine(CommonServiceFactory.GetService<TextureManager>().GetTexture(photo.source, (trueTexture) =>
             {
                 popup.ReleaseReservation();
+                if (_loadingPopup == popup)
+                {
+                    _loadingPopup = null;
+                }
 
                 uncroppedImage.texture = trueTexture;
                 uncroppedImage.SetNativeSize();
@@ -220,10 +227,16 @@ public class FacebookPhotoCropper : MonoBehaviour
     }
 
     /// <summary>
-    /// Nothing shown assigns _resizeRoutine, so this only acts if it is set elsewhere.
+    /// Nothing shown assigns _resizeRoutine, so that part only acts if it is set elsewhere.
+    /// Also releases the loading popup, since disabling stops the load coroutines.
     /// </summary>
     protected void OnDisable()
     {
+        if (this._loadingPopup != null)
+        {
+            this._loadingPopup.ReleaseReservation();
+            this._loadingPopup = null;
+        }
         if (this._resizeRoutine != null)
         {
             StopCoroutine(this._resizeRoutine);
