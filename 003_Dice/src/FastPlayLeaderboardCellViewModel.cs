@@ -50,7 +50,15 @@ using RentaFen;
         /// </summary>
         public override void SetData(object data)
         {
+            LeaderboardDiceUserInfoEntry previousEntry = _leaderboardEntry;
             _leaderboardEntry = data as LeaderboardDiceUserInfoEntry;
+            _isDeviceUser = false;
+            if (previousEntry != _leaderboardEntry)
+            {
+                _profileImage = null;
+                _vanityFrame = null;
+                _levelBadge = null;
+            }
 
             _deviceUser = CommonServiceFactory.GetService<FastPlayLeaderboardViewModel>().DeviceUser;
             if (_leaderboardEntry != null && _deviceUser != null)
@@ -74,16 +82,21 @@ using RentaFen;
         }
 
         /// <summary>
-        /// Each image is loaded once per cell. Fields that are already set are kept, even if
-        /// SetData later gives the cell a different entry.
+        /// Each image is loaded once per entry. Fields that are already set are kept until
+        /// SetData gives the cell a different entry.
         /// </summary>
         private void LoadImages()
         {
+            LeaderboardDiceUserInfoEntry entry = _leaderboardEntry;
             if (_profileImage == null && _leaderboardEntry != null) {
                 if (_leaderboardEntry.Player.UserPicture != null && !string.IsNullOrEmpty(_leaderboardEntry.Player.UserPicture.Medium))
                 {
                     CommonServiceFactory.GetService<TextureManager>().GetSpriteAsync(_leaderboardEntry.Player.UserPicture.Medium, (texture) =>
                                                                                     {
+                        if (entry != _leaderboardEntry)
+                        {
+                            return;
+                        }
                         _profileImage = texture;
                         RaisePropertyChanged("UserProfilePicture", UserProfilePicture);
                     });
@@ -104,6 +117,10 @@ using RentaFen;
                     {
                         CommonServiceFactory.GetService<VanityItemManager>().LoadVanityFrameSpriteFromCommodityKey(frameKey, (texture) =>
                                                                                     {
+                            if (entry != _leaderboardEntry)
+                            {
+                                return;
+                            }
                             _vanityFrame = texture;
                             RaisePropertyChanged("UserVanityFrame", UserVanityFrame);
                         });
