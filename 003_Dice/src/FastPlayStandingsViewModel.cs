@@ -214,6 +214,8 @@ public class FastPlayStandingsViewModel : ViewModel
 		get
 		{
 			// Ranks outside 1 to 3 get no trophy sprite.
+			if (_fastPlay == null)
+				return null;
 			switch (_fastPlay.Rank)
 			{
 			case 1:
