@@ -33,7 +33,8 @@ public class FeaturedDiceCellViewModel : ViewModel
             return;
         }
 
-        // Unlock text and end timer both read this achievement; without it they return null.
+        // Unlock text and end timer both read this achievement; without it the timer returns null
+        // and the unlock text falls back.
         _relatedData = CommonServiceFactory.GetService<VanityItemManager>().GetAchievementForCommodityKey(_featuredDice.CommodityKey);
 
         CommonServiceFactory.GetService<CommodityAssetManager>().StartGetDiceThumbnailSprite(_featuredDice.CommodityKey, (texture) =>
@@ -73,12 +74,12 @@ public class FeaturedDiceCellViewModel : ViewModel
     {
         get
         {
-            if (_featuredDice == null || _relatedData == null)
+            if (_featuredDice == null)
             {
                 return null;
             }
 
-            var description = _relatedData.Description;
+            var description = _relatedData != null ? _relatedData.Description : null;
 
             var fallback = false;
             // Store dice always show the diamond purchase text instead of the achievement
