@@ -242,7 +242,7 @@ public class FtueManager : PropertyNotifyingMonoBehaviour
                 return;
             }
 
-            HandleLessonsResponse(response);
+            HandleLessonsResponse(response.Data);
 
             LocalStorage.SaveObjectAsync(CachedLessonsFilename, response.Data);
             RaisePropertyChanged("Lessons");
