@@ -92,6 +92,11 @@ public class GameCellViewModel : ViewModel
 		// set only once a load succeeds, so an unfinished load is retried on the next SetData.
 		if (_loadedOpponentPictureUserId != _gameInfo.OpponentUserId)
 		{
+			if (_opponentPicture != null && _opponentPicture != defaultProfilePicture)
+			{
+				CommonServiceFactory.GetService<TextureManager>().ReleaseTexture(_opponentPicture.texture);
+			}
+
 			// Reset back to default while we're loading a new one
 			_opponentPicture = defaultProfilePicture;
 
@@ -226,12 +231,15 @@ public class GameCellViewModel : ViewModel
 		base.OnEnable();
 
 		_rankedPlayManager = CommonServiceFactory.GetService<RankedPlayManager>();
+		_rankedPlayManager.OnPropertyChanged -= HandleRankedPlayManagerPropertyChange;
 		_rankedPlayManager.OnPropertyChanged += HandleRankedPlayManagerPropertyChange;
 
 		_tournamentManager = CommonServiceFactory.GetService<TournamentManager>();
+		_tournamentManager.OnPropertyChanged -= HandleTournamentManagerPropertyChange;
 		_tournamentManager.OnPropertyChanged += HandleTournamentManagerPropertyChange;
 
 		_fastPlayManager = CommonServiceFactory.GetService<FastPlayManager>();
+		_fastPlayManager.OnPropertyChanged -= HandleFastPlayManagerPropertyChange;
 		_fastPlayManager.OnPropertyChanged += HandleFastPlayManagerPropertyChange;
 
 		// The tree-climb manager may not exist yet, so it is subscribed to once it becomes
@@ -241,6 +249,7 @@ public class GameCellViewModel : ViewModel
 			ServiceUtility.WaitForService<TreeClimbManager>(treeClimbManager =>
 			{
 				this._treeClimbManager = treeClimbManager;
+				this._treeClimbManager.OnPropertyChanged -= this.HandleTreeClimbManagerPropertyChange;
 				this._treeClimbManager.OnPropertyChanged += this.HandleTreeClimbManagerPropertyChange;
 			});
 		}
@@ -248,6 +257,7 @@ public class GameCellViewModel : ViewModel
 		if (FeatureService.Instance.HasFeature("PvPWagering"))
 		{
 			_wageringManager = CommonServiceFactory.GetService<PVPWageringManager>();
+			_wageringManager.OnPropertyChanged -= HandlePvPWageringManagerPropertyChange;
 			_wageringManager.OnPropertyChanged += HandlePvPWageringManagerPropertyChange;
 		}
 
@@ -915,8 +925,7 @@ public class GameCellViewModel : ViewModel
 
 	private string CreateStringFromLastRoll()
 	{
-		return string.Format(
-			LocalizationManager.GetString("LastRollString", "~, ~", "String to show for last roll"),
+		return LocalizationManager.GetString("LastRollString", "~, ~", "String to show for last roll").LeanFormat(
 			_gameInfo.LastRoll.Points,
 			RollCategoryLocalizedNames.GetLocalizedName((RollCategory)_gameInfo.LastRoll.CategoryOrdinal));
 	}
@@ -1091,9 +1100,18 @@ public class GameCellViewModel : ViewModel
 
 		// StartCoroutine needs an active object, so an inactive cell keeps the default picture
 		// until SetData is called again while it is active.
+		var requestedUserId = _gameInfo.OpponentUserId;
 		if (gameObject.activeInHierarchy)
 			StartCoroutine(textureManager.GetSprite(_gameInfo.OpponentPictureUrlMedium, true, texture =>
 			{
+				if (requestedUserId != this._gameInfo.OpponentUserId)
+				{
+					if (texture != null)
+					{
+						textureManager.ReleaseTexture(texture.texture);
+					}
+					return;
+				}
 				_opponentPicture = texture;
 				// The loaded user id is recorded only on success. A new SetData for the same
 				// opponent then skips the download.
@@ -1263,17 +1281,18 @@ public class GameCellViewModel : ViewModel
 	}
 
 	/// <summary>
-	/// Timer coroutine: it waits one second, refreshes the three clock strings, then starts a fresh
-	/// copy of itself. Each copy is a separate coroutine, so stopping the handle kept in
-	/// _updateTurnClockCoroutine stops only the first copy.
+	/// Timer coroutine: it waits one second and refreshes the three clock strings, repeatedly.
+	/// Stopping the handle kept in _updateTurnClockCoroutine stops the whole timer.
 	/// </summary>
 	private IEnumerator UpdateTurnClock()
 	{
-		yield return new WaitForSeconds(1f);
-		RaisePropertyChanged("TurnClock", TurnClock);
-		RaisePropertyChanged("TimeRemaining", TimeRemaining);
-		RaisePropertyChanged("PVPWageringTimeRemaining", PVPWageringTimeRemaining);
-		StartCoroutine(UpdateTurnClock());
+		while (true)
+		{
+			yield return new WaitForSeconds(1f);
+			RaisePropertyChanged("TurnClock", TurnClock);
+			RaisePropertyChanged("TimeRemaining", TimeRemaining);
+			RaisePropertyChanged("PVPWageringTimeRemaining", PVPWageringTimeRemaining);
+		}
 	}
 
 	public string RankedPrizeText
