@@ -140,12 +140,13 @@ public class GiftDuplicateManager : PropertyNotifyingMonoBehaviour {
                 if (texture != null) {
                     _playerFrameCommodityKey = frameCommodityKey;
                     PlayerVanityFramePicture = texture;
+                    RaisePropertyChanged("PlayerVanityFramePicture");
                 }
             });
         }
 
-        // This fires before the async load completes; the loaded sprite is assigned later without
-        // another change notification.
+        // This fires before the async load completes; the loaded sprite raises its own change
+        // notification when assigned.
         RaisePropertyChanged("PlayerVanityFramePicture");
     }
 
