@@ -434,8 +434,8 @@ public class HorizontalPageSnapScrollRect : ScrollRect
         }
 
         this._isSnapping = true;
-        // activeSelf is false while disabled; the content then jumps straight to the target.
-        if (gameObject.activeSelf)
+        // A coroutine needs the object active in hierarchy; otherwise the content jumps straight to the target.
+        if (gameObject.activeInHierarchy)
         {
             this.snapRoutine = this.StartCoroutine(this.SnapPageLerp(page, fireEvent));
         }
@@ -548,7 +548,7 @@ public class HorizontalPageSnapScrollRect : ScrollRect
         else
         {
             // Steps from page -n to -(n+1), moving right through the negative numbering.
-            if (this._currentPage >= -1 * (this._previousNumChildren + 1))
+            if (this._currentPage >= -1 * (this._previousNumChildren - 1))
             {
                 this.SnapToPage(-1 * (Mathf.Abs(this._currentPage) + 1));
             }
