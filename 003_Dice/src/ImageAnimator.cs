@@ -17,6 +17,11 @@ public class ImageAnimator : MonoBehaviour
 		StartCoroutine(Run());
 	}
 
+	private void OnDisable()
+	{
+		StopAllCoroutines();
+	}
+
 	private IEnumerator Run()
 	{
 		// No frames, or a rate of zero or less, ends the coroutine at once and leaves the sprite
