@@ -525,8 +525,8 @@ public class LoginViewModel : ViewModel
            {
                IndeterminateOperationPopup popup = new IndeterminateOperationPopup();
 
-               // No access token means the Facebook step was cancelled or failed, and nothing
-               // further happens.
+               // No access token means the Facebook step was cancelled or failed, and only the
+               // busy popup is released.
                if (!String.IsNullOrEmpty(facebookMgr.AccessToken))
                {
                    userService.LoginOrCreate(SsoType.Facebook, facebookMgr.AccessToken, (err) =>
@@ -552,6 +552,10 @@ public class LoginViewModel : ViewModel
                            Dice.Client.AuthenticationManager.SetGuestLogin(false);
                        }
                    });
+               }
+               else
+               {
+                   popup.ReleaseReservation();
                }
            });
         }
@@ -1337,6 +1341,20 @@ public class LoginViewModel : ViewModel
                             Message = message
                         });
                     }
+                    else
+                    {
+                        op.CurrentStatus = Dice.Client.IndeterminateOperation.Status.Complete;
+                        Client.Services.DomainEvents.Raise(new Dice.Client.IndeterminateOperationChangedEvent(op));
+
+                        Client.Services.DomainEvents.Raise(new Dice.Client.Modules.UI.AlertEvent()
+                        {
+                            Title = Dice.Client.Modules.Localization.LocalizationManager.GetString(
+                                "LoginErrorTitle",
+                                "Oooops...", "The title of an alert dialog that shows a login error to the user"
+                            ),
+                            Message = error.Message
+                        });
+                    }
                 }
 
                 RaisePropertyChanged(null, null);
@@ -1406,6 +1424,20 @@ public class LoginViewModel : ViewModel
                         {
                             Title = title,
                             Message = message
+                        });
+                    }
+                    else
+                    {
+                        op.CurrentStatus = Dice.Client.IndeterminateOperation.Status.Complete;
+                        Client.Services.DomainEvents.Raise(new Dice.Client.IndeterminateOperationChangedEvent(op));
+
+                        Client.Services.DomainEvents.Raise(new Dice.Client.Modules.UI.AlertEvent()
+                        {
+                            Title = Dice.Client.Modules.Localization.LocalizationManager.GetString(
+                                "LoginErrorTitle",
+                                "Oooops...", "The title of an alert dialog that shows a login error to the user"
+                            ),
+                            Message = error.Message
                         });
                     }
                 }
