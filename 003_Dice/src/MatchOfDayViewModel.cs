@@ -68,6 +68,15 @@ public class MatchOfDayViewModel : ViewModel
 		}
 	}
 
+	protected override void OnDestroy()
+	{
+		if (this._suggestedUsersManager != null)
+		{
+			this._suggestedUsersManager.OnPropertyChanged -= new Action<string>(this.OnSuggestedUsersManagerPropertyChanged);
+		}
+		base.OnDestroy();
+	}
+
 	public void OnSuggestedUsersManagerPropertyChanged(string property)
 	{
 		if (property == "MatchOfTheDayUser")
@@ -256,9 +265,9 @@ public class MatchOfDayViewModel : ViewModel
 	{
 		get
 		{
-			// Incentives is not null-checked here, unlike in SuggestedMatchViewModel; only the
+			// Incentives is null-checked here, as in SuggestedMatchViewModel; only the
 			// first incentive is shown, for example "Earn 50 <coin sprite> for playing!".
-			if (this._matchOfTheDayUser != null && this._matchOfTheDayUser.Incentives.Length > 0 && this._matchOfTheDayUser.Incentives[0] != null)
+			if (this._matchOfTheDayUser != null && this._matchOfTheDayUser.Incentives != null && this._matchOfTheDayUser.Incentives.Length > 0 && this._matchOfTheDayUser.Incentives[0] != null)
 			{
 				return string.Format(LocalizationManager.GetString("MatchOfTheDayRewardLabelv2", "Earn {0} for playing!", "Displays the reward information in the Match of the Day cell"), this._matchOfTheDayUser.Incentives[0].Quantity + " " + CommodityStringHelper.GetColoredSprite(this._matchOfTheDayUser.Incentives[0].CommodityKey, ColorDatabase.Asset.GetEntry("WBThemeColorLightTextOnLightBackgroundContrast").colorValue, null));
 			}
