@@ -64,15 +64,15 @@ public class MultipleVmTests : MonoBehaviour
         IntegrationTest.Assert(_testViewModelBView2.IsTransitioning, "Second viewmodel in destination view should be aware that it's transitioning along with the first");
 
         yield return new WaitWhile(() => _testViewModelAView2.IsTransitioning || _testViewModelBView2.IsTransitioning);
-        // Transition-in counts are read from the view 1 models, so they must stay at 1 through the
-        // move.
-        IntegrationTest.Assert(_testViewModelAView1.NumTransitionsIn == 1, "First viewmodel in destination view should have been aware of transitioning in");
-        IntegrationTest.Assert(_testViewModelBView1.NumTransitionsIn == 1, "Second viewmodel in destination view should have been aware of transitioning in");
+        // Transition-in counts are read from the view 2 models, which should each count one
+        // transition in.
+        IntegrationTest.Assert(_testViewModelAView2.NumTransitionsIn == 1, "First viewmodel in destination view should have been aware of transitioning in");
+        IntegrationTest.Assert(_testViewModelBView2.NumTransitionsIn == 1, "Second viewmodel in destination view should have been aware of transitioning in");
         IntegrationTest.Assert(_testViewModelAView1.NumTransitionsOut == 1, "First viewmodel in source view should know it has transitioned out");
         IntegrationTest.Assert(_testViewModelBView1.NumTransitionsOut == 1, "Second viewmodel in source view should know it has transitioned out");
 
-        IntegrationTest.Assert(_testViewModelAView1.ActualViewValueLabel1 == "TestViewModelA Label 1", "First viewmodel in destination view should have successfully bound values");
-        IntegrationTest.Assert(_testViewModelBView1.ActualViewValueLabel2 == "TestViewModelB Label 2", "Second viewmodel in destination view should have successfully bound values");
+        IntegrationTest.Assert(_testViewModelAView2.ActualViewValueLabel1 == "TestViewModelA Label 1", "First viewmodel in destination view should have successfully bound values");
+        IntegrationTest.Assert(_testViewModelBView2.ActualViewValueLabel2 == "TestViewModelB Label 2", "Second viewmodel in destination view should have successfully bound values");
 
         IntegrationTest.Pass();
     }
