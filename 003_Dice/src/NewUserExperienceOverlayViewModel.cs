@@ -548,8 +548,8 @@ public class NewUserExperienceOverlayViewModel: ViewModel
 	}
 
 	/// <summary>
-	/// Scrolling is turned back on only while ShowNewGameDialog is still true, so this check must
-	/// run before the flag is cleared below.
+	/// Scrolling is turned back on only while ShowNewGameDialog or ShowUpperShadeDialog is still
+	/// true, so these checks must run before the flags are cleared below.
 	/// </summary>
 	[ContextMenu("HideShadesAndPopups")]
 	public void HideShadesAndPopups()
@@ -564,6 +564,14 @@ public class NewUserExperienceOverlayViewModel: ViewModel
 			if (scrollRect != null)
 			{
 				scrollRect.enabled = true;
+			}
+		}
+		if(ShowUpperShadeDialog)
+		{
+			ScrollRect challengeScrollRect = _NUXManager.GetHighlightTargetScrollRect ("DMSChallengeButton");
+			if (challengeScrollRect != null)
+			{
+				challengeScrollRect.enabled = true;
 			}
 		}
 		ClearShades();
