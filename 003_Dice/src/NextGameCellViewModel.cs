@@ -64,12 +64,23 @@ public class NextGameCellViewModel : RentaFen.ViewModel
 		}
 		else 
 		{
+			if (_opponentPicture != null && _opponentPicture != defaultProfilePicture)
+			{
+				CommonServiceFactory.GetService<TextureManager>().ReleaseTexture(_opponentPicture.texture);
+			}
 			defaultProfilePicture = CommonServiceFactory.GetService<StaticImages>().GetDefaultProfilePicture(_gameInfo.OpponentUserId);
 			_opponentPicture = defaultProfilePicture;
 		}
 
 		RaisePropertyChanged(null, null);
 		LoadVanityFrame();
+
+		if (_updateTimeCoroutine != null)
+		{
+			StopCoroutine(_updateTimeCoroutine);
+			_updateTimeCoroutine = null;
+		}
+		_hasStartedUpdateTimeCoroutine = false;
 
 		// Only start the update coroutine if you haven't...and you're a wager game
 		if (IsPvpWagering && !_hasStartedUpdateTimeCoroutine)
@@ -110,7 +121,7 @@ public class NextGameCellViewModel : RentaFen.ViewModel
 		if (_gameInfo != null && _gameInfo.Player1 != null && _gameInfo.Player2 != null) 
 		{
 			// Picks whichever player is not the opponent, which is the user's own entry.
-			PlayerInfoDto playerInfo = (_gameInfo.OpponentUserId != _gameInfo.Player1.UserId ? _gameInfo.Player2 : _gameInfo.Player1);
+			PlayerInfoDto playerInfo = (_gameInfo.OpponentUserId != _gameInfo.Player1.UserId ? _gameInfo.Player1 : _gameInfo.Player2);
 
 			if(playerInfo != null && playerInfo.EquippedVanityItems != null && !string.IsNullOrEmpty(playerInfo.EquippedVanityItems.GetCommodityKeyForVanityFrame())) 
 			{
@@ -151,6 +162,10 @@ public class NextGameCellViewModel : RentaFen.ViewModel
 					if (gameboard != null)
 					{
 						gameboard.Game = game;
+						if (gameboard != CommonServiceFactory.GetService<RootViewStack>().Current)
+						{
+							gameboard.Show(false);
+						}
 					}
 				});
 			}
@@ -400,8 +415,17 @@ public class NextGameCellViewModel : RentaFen.ViewModel
 				textureManager.ReleaseTexture(_opponentPicture.texture);
 			}
 
+			GameInfoDto requestedGame = _gameInfo;
 			StartCoroutine(textureManager.GetSprite(_gameInfo.OpponentPictureUrlMedium, true, delegate(Sprite texture) 
 			{
+				if (requestedGame != _gameInfo)
+				{
+					if (texture != null)
+					{
+						textureManager.ReleaseTexture(texture.texture);
+					}
+					return;
+				}
 				_opponentPicture = texture;
 				RaisePropertyChanged("OpponentPicture", OpponentPicture);
 			}));
