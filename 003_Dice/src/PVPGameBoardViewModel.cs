@@ -551,7 +551,7 @@ public class PVPGameBoardViewModel : BaseGameBoardViewModel
 
         // Each local turn counts toward TurnsRemaining; two turns, one per player, make one round.
         _localTurnCount++;
-        _game.LastMove = string.Format(LocalizationManager.GetString("LastRollString", "~, ~", "String to show for last roll"), 
+        _game.LastMove = LocalizationManager.GetString("LastRollString", "~, ~", "String to show for last roll").LeanFormat(
             _game.LastRoll.Points, 
             Dice.Client.Modules.Localization.RollCategoryLocalizedNames.GetLocalizedName((RollCategory)_game.LastRoll.CategoryOrdinal));
 
@@ -620,6 +620,10 @@ public class PVPGameBoardViewModel : BaseGameBoardViewModel
         Game backupGame = Game;
 
         ClientGameState clientState = _game.DevicePlayer.State;
+        var previousTurnCount = clientState.TurnCount;
+        var previousTimestamp = clientState.Timestamp;
+        int scoreIndex = (int)_scoreType;
+        var previousCellScore = clientState.GameBoard[scoreIndex];
 
         // Update the timestamp to indicate that a change has been made.
         clientState.NeedsToPlay = true;
@@ -653,9 +657,8 @@ public class PVPGameBoardViewModel : BaseGameBoardViewModel
             // to the previous total, so a rescored cell is picked up as well.
             total += cellScore + bonusScore;
         }
-        // Upper-section bonus: 35 points are added only when the upper score is strictly greater
-        // than 63, so a score of exactly 63 earns no bonus here.
-        total += clientState.GetUpperScoreForBonus() > 63 ? 35 : 0;
+        // Upper-section bonus: 35 points are added when the upper score is 63 or more.
+        total += clientState.GetUpperScoreForBonus() >= 63 ? 35 : 0;
         Game.DevicePlayer.Score = total;
 
         // Rolls are copied into new arrays so Game.DevicePlayer.Rolls does not share its inner
@@ -739,7 +742,7 @@ public class PVPGameBoardViewModel : BaseGameBoardViewModel
                 }
 
                 _localTurnCount++;
-                _game.LastMove = string.Format(LocalizationManager.GetString("LastRollString", "~, ~", "String to show for last roll"), 
+                _game.LastMove = LocalizationManager.GetString("LastRollString", "~, ~", "String to show for last roll").LeanFormat(
                                                _game.LastRoll.Points, 
                                                Dice.Client.Modules.Localization.RollCategoryLocalizedNames.GetLocalizedName((RollCategory)_game.LastRoll.CategoryOrdinal));
                 
@@ -785,6 +788,9 @@ public class PVPGameBoardViewModel : BaseGameBoardViewModel
                     // On failure the board goes back to the game held before the submit, and the
                     // pending scores are cleared so the player can try again.
                     _game = backupGame;
+                    clientState.TurnCount = previousTurnCount;
+                    clientState.Timestamp = previousTimestamp;
+                    clientState.GameBoard[scoreIndex] = previousCellScore;
                     ClearAllScores();
                     IsSubmittingTurn = false;
 
