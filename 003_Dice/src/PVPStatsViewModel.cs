@@ -152,6 +152,8 @@ public class PVPStatsViewModel : PlayerStatsViewModel
 					{
 						_opponentProfilePicture = texture;
 					}
+
+					RaisePropertyChanged("OpponentProfilePicture", OpponentProfilePicture);
 				});
 		}
 		else
