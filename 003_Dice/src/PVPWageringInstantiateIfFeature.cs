@@ -12,14 +12,15 @@ public class PVPWageringInstantiateIfFeature : InstantiateIfFeature
     private PVPWageringManager _pvpWageringManager;
     protected override void Awake()
     {
-        // If several features are enabled, the last one wins and the handler is added once for
-        // each, each with its own config request.
+        // If several features are enabled, the last one wins and the handler stays added only once,
+        // with a config request for each.
         foreach (var config in Features)
         {
             if (Singleton<TorneVik.Client.Services.FeatureService>.Instance.HasFeature(config.featureName))
             {
                 _pvpWageringManager = CommonServiceFactory.GetService<PVPWageringManager>();
                 _pvpWageringFeature = config;
+                _pvpWageringManager.OnPropertyChanged -= this.InstantiateOnPropertyChanged;
                 _pvpWageringManager.OnPropertyChanged += this.InstantiateOnPropertyChanged;
                 _pvpWageringManager.RequestConfiguration();
             }
@@ -28,6 +29,11 @@ public class PVPWageringInstantiateIfFeature : InstantiateIfFeature
 
     private void InstantiateOnPropertyChanged(string propertyName)
     {
+        if (this == null)
+        {
+            _pvpWageringManager.OnPropertyChanged -= InstantiateOnPropertyChanged;
+            return;
+        }
         // Reacts only to the first tier load; the handler is removed whether or not the prefab was
         // created, so later config updates never add it.
         if (propertyName == "WageringTiers")
