@@ -34,6 +34,7 @@ public class PVPWageringManager : PropertyNotifyingMonoBehaviour
 
     private bool _hasPlayedFreeEntry;
     private bool _isChallenger;
+    private bool _isFreeGameRequest;
 
     #region Properties
 
@@ -229,14 +230,15 @@ public class PVPWageringManager : PropertyNotifyingMonoBehaviour
     {
         var wagerCommodity = "BonusRoll";
         var currencyWager = _selectedTier.GetWager(wagerCommodity);
+        _isFreeGameRequest = CanCreateFreeGame();
         // A free game sends a wager of 0 with no commodity, and the entry is marked used before
         // the server replies.
         if (CanCreateFreeGame())
         {
             currencyWager = 0;
             wagerCommodity = null;
-            // Once this is set, CanCreateFreeGame is false for the rest of this flow, so the local
-            // deduction and the later check both treat the game as paid.
+            // Once this is set, CanCreateFreeGame is false for the rest of this flow, so the later
+            // check treats the game as paid.
             HasPlayedFreeEntry = true;
         }
 
@@ -251,12 +253,12 @@ public class PVPWageringManager : PropertyNotifyingMonoBehaviour
 
     private void HandleCreatePVPWageringGame(Response<GameGetResponse> response, Action onComplete = null)
     {
-        // A failed create shows no alert and never calls onComplete.
+        // A failed create shows an alert and never calls onComplete.
         if (response.Error == null && response.Data != null && response.Data.Game != null)
         {
             // Update XB inv locally
             CommonServiceFactory.GetService<InventoryService>()
-                .AdjustInventoryLocally("BonusRoll", -1 * _selectedTier.GetWager("BonusRoll"));
+                .AdjustInventoryLocally("BonusRoll", _isFreeGameRequest ? 0 : -1 * _selectedTier.GetWager("BonusRoll"));
 
             CommonServiceFactory.GetService<GamesManager>()
                 .DownloadGame(response.Data.Game.GameId, (error, game) =>
@@ -297,6 +299,21 @@ public class PVPWageringManager : PropertyNotifyingMonoBehaviour
                         }
                     }
                 });
+        }
+        else
+        {
+            if (_isFreeGameRequest)
+            {
+                HasPlayedFreeEntry = false;
+            }
+            if (CommonServiceFactory.GetService<Views>().WageringLobbyViewModel != null)
+            {
+                CommonServiceFactory.GetService<Views>().WageringLobbyViewModel.IsLoading = false;
+            }
+            AlertEvent alertEvent = new AlertEvent();
+            alertEvent.Title = LocalizationManager.GetString("OpenGameErrorTitle", null, null);
+            alertEvent.Message = LocalizationManager.GetString("OpenGameErrorMessage", null, null);
+            DomainEvents.Raise(alertEvent);
         }
     }
 
@@ -420,8 +437,11 @@ public class PVPWageringManager : PropertyNotifyingMonoBehaviour
         {
             // Check to make sure the player can afford to play.
             InsufficientInventoryViewModel.Show(remainingTierPrice, "BonusRoll", LocalizationManager.GetString("PlayPvpWagering", "play this High Rollers game", "Shown in the 'not enough currency' pop up if the player s trying to start a High Rollers game with not enough funds"), "BonusRollStore");
-            // Throws if the lobby view is absent, unlike the null-checked lobby calls above.
-            CommonServiceFactory.GetService<Views>().WageringLobbyViewModel.IsLoading = false;
+            // Skipped if the lobby view is absent, like the null-checked lobby calls above.
+            if (CommonServiceFactory.GetService<Views>().WageringLobbyViewModel != null)
+            {
+                CommonServiceFactory.GetService<Views>().WageringLobbyViewModel.IsLoading = false;
+            }
         }
         else
         {
