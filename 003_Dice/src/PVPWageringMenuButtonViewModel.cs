@@ -29,21 +29,32 @@ public class PVPWageringMenuButtonViewModel : RentaFen.ViewModel
 			_opponentInfo = _gameInfo.GetOpponentPlayerInfo();
 		
 		
-		// These handlers are added on every Start and never removed, so they live as long as the
-		// manager does.
-		_pvpWageringManager.OnPropertyChanged += delegate(string propertyName) {
-			if (propertyName == "GameStarted") {
-			       RaisePropertyChanged("GameStarted", GameStarted);
-				}
-		};
+		// These handlers are added on Start and removed when this view model is destroyed.
+		_pvpWageringManager.OnPropertyChanged += OnManagerGameStarted;
 		
-		_pvpWageringManager.OnPropertyChanged += delegate(string propertyName) {
-			if (propertyName == "GameCompleted") {
-			       RaisePropertyChanged("PVPWageringChallengeCompleted", PVPWageringChallengeCompleted);
-				}
-		};
+		_pvpWageringManager.OnPropertyChanged += OnManagerGameCompleted;
 		
 		Refresh();
+	}
+	
+	void OnManagerGameStarted(string propertyName) {
+		if (propertyName == "GameStarted") {
+		       RaisePropertyChanged("GameStarted", GameStarted);
+			}
+	}
+	
+	void OnManagerGameCompleted(string propertyName) {
+		if (propertyName == "GameCompleted") {
+		       _pvpWageringChallengeCompleted = true;
+		       RaisePropertyChanged("PVPWageringChallengeCompleted", PVPWageringChallengeCompleted);
+			}
+	}
+	
+	protected override void OnDestroy()
+	{
+		_pvpWageringManager.OnPropertyChanged -= OnManagerGameStarted;
+		_pvpWageringManager.OnPropertyChanged -= OnManagerGameCompleted;
+		base.OnDestroy();
 	}
 	
 	void Refresh()
@@ -207,7 +218,7 @@ public class PVPWageringMenuButtonViewModel : RentaFen.ViewModel
 			if(_selectBuddydata.buddy != null && _selectBuddydata.buddy.User != null)
 			{
 				
-				StartCoroutine(textureManager.GetSprite(_pvpWageringManager.UserService.User.UserPicture.Small,
+				StartCoroutine(textureManager.GetSprite(_selectBuddydata.buddy.User.UserPicture.Small,
 					delegate(Sprite texture) {
 						_buddyPicture = texture;
 						RaisePropertyChanged("BuddyPicture", _buddyPicture);
