@@ -245,8 +245,8 @@ public class PVPWageringTests : MonoBehaviour
     {
         bool isRequesting = true;
 
-        // With no request queued, nothing clears isRequesting, so the wait at the end of this
-        // method does not finish in that case.
+        // With no request queued, the else branch clears isRequesting so the wait at the end of
+        // this method finishes in that case.
         if(!_tiers.NullSafeEmpty())
         {
             _wageringTier = _tiers[0];
@@ -294,6 +294,7 @@ public class PVPWageringTests : MonoBehaviour
         else
         {
             Debug.Log("Missing tiers to get buddies.");
+            isRequesting = false;
         }
 
         yield return new WaitWhile(()=>isRequesting);
