@@ -235,7 +235,7 @@ public class PlayerRollsViewModel : ViewModel {
 		get
 		{
 			Sprite sprite = null;
-			if (_diceHeld != null && _dieSkin != null)
+			if (_diceHeld != null && _dieSkin != null && _rolls != null && _diceHeld.Length > 5 && _rolls.Length > 5)
 			{
 				sprite = _diceHeld[5] ? _dieSkin.GetHeldDieTexture(_rolls[5]) : _dieSkin.GetDieTexture(_rolls[5]);
 			}
