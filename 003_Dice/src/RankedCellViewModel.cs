@@ -31,17 +31,28 @@ public class RankedCellViewModel : RentaFen.ViewModel
         _rankedPlayManager = CommonServiceFactory.GetService<RankedPlayManager>();
         // Only the "SeasonsUpdated" notification refreshes the bindings and restarts the
         // countdown; other property names are ignored.
-        _rankedPlayManager.OnPropertyChanged += (propertyName) =>
-        {
-            if(propertyName == "SeasonsUpdated")
-            {
-                RaisePropertyChanged();
-                // StartOrRestartCoroutine keeps a single timer alive, so repeated updates do not
-                // stack coroutines.
-                this.StartOrRestartCoroutine(ref _updateTimerRoutine, UpdateTimer());
-            }
-        };
+        _rankedPlayManager.OnPropertyChanged += OnRankedPlayManagerPropertyChanged;
 
+    }
+
+    private void OnRankedPlayManagerPropertyChanged(string propertyName)
+    {
+        if(propertyName == "SeasonsUpdated")
+        {
+            RaisePropertyChanged();
+            // StartOrRestartCoroutine keeps a single timer alive, so repeated updates do not
+            // stack coroutines.
+            this.StartOrRestartCoroutine(ref _updateTimerRoutine, UpdateTimer());
+        }
+    }
+
+    protected override void OnDestroy()
+    {
+        if (_rankedPlayManager != null)
+        {
+            _rankedPlayManager.OnPropertyChanged -= OnRankedPlayManagerPropertyChanged;
+        }
+        base.OnDestroy();
     }
 
     protected override void OnEnable() 
