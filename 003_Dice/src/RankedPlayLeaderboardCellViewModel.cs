@@ -56,12 +56,13 @@ public class RankedPlayLeaderboardCellViewModel : ViewModel
         _deviceUser = CommonServiceFactory.GetService<CommunityEventLeaderboardViewModel>().DeviceUser;
 
         //isDeviceUser
-        if (_leaderboardEntry != null && _deviceUser != null && _leaderboardEntry.UserId == _deviceUser.UserId)
-        {
-            _isDeviceUser = true;
-            RaisePropertyChanged("IsDeviceUser", IsDeviceUser);
-        }
+        _isDeviceUser = _leaderboardEntry != null && _deviceUser != null && _leaderboardEntry.UserId == _deviceUser.UserId;
+        RaisePropertyChanged("IsDeviceUser", IsDeviceUser);
             
+        _profileImage = null;
+        _vanityFrame = null;
+        _levelBadge = null;
+        _tierImage = null;
         LoadImages();
         // Refreshes every binding after the new data is in place.
         RaisePropertyChanged(null, null);
@@ -73,11 +74,12 @@ public class RankedPlayLeaderboardCellViewModel : ViewModel
 
 
     /// <summary>
-    /// Each image loads only while its field is still null, so later SetData calls keep the images
-    /// from the first entry.
+    /// Each image loads only while its field is still null; SetData clears the fields so each entry
+    /// loads its own images.
     /// </summary>
     private void LoadImages()
     {
+        var entry = _leaderboardEntry;
         if (_profileImage == null && _leaderboardEntry != null)
         {
             // An entry with no picture URL gets a default picture chosen by the player's user id.
@@ -85,6 +87,7 @@ public class RankedPlayLeaderboardCellViewModel : ViewModel
             {
                 CommonServiceFactory.GetService<TextureManager>().GetSpriteAsync(_leaderboardEntry.Player.UserPicture.Medium, true, delegate (Sprite texture)
                 {
+                   if (entry != _leaderboardEntry) return;
                    _profileImage = texture;
                     // Raised again because the sprite arrives through a callback after SetData has
                     // already refreshed the view.
@@ -102,6 +105,7 @@ public class RankedPlayLeaderboardCellViewModel : ViewModel
         {
             CommonServiceFactory.GetService<VanityItemManager>().LoadVanityFrameSprite(_leaderboardEntry.Player.EquippedVanityItems, delegate (Sprite texture)
             {
+                if (entry != _leaderboardEntry) return;
                 _vanityFrame = texture;
                 RaisePropertyChanged("UserVanityFrame", UserVanityFrame);
             });
