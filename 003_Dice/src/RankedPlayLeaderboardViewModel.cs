@@ -330,9 +330,12 @@ public class RankedPlayLeaderboardViewModel : ViewModel
             response =>
             {
                 _isLoading = false;
-                // Unlike the other callbacks, response and Leaderboard are not checked for null
+                // As in the other callbacks, response and Leaderboard are checked for null
                 // here.
-                if (response.Error == null && response.Data != null)
+                if (response != null &&
+                    response.Error == null &&
+                    response.Data != null &&
+                    response.Data.Leaderboard != null)
                 {
                     _globalTailIndex += response.Data.Leaderboard.Count;
                     // A page shorter than 20, including an empty one, ends global paging.
