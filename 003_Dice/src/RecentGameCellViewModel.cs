@@ -53,7 +53,7 @@ public class RecentGameCellViewModel : RentaFen.ViewModel
 	/// </summary>
 	void Update()
 	{
-		if (_inProgress)
+		if (_inProgress && _gameInfo.Status != GameStatus.Searching)
 		{
 			_result = TurnClock;
 		}
@@ -75,6 +75,10 @@ public class RecentGameCellViewModel : RentaFen.ViewModel
 	protected override void OnEnable()
 	{
 		base.OnEnable();
+		if (_gameInfo != null)
+		{
+			this.StartOrRestartCoroutine(ref _setupCellCor, Setup(_gameInfo));
+		}
 		this.StartOrRestartCoroutine(ref _updateTimerRoutine, UpdateTimer());
 	}
 
