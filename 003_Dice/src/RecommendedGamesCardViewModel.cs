@@ -20,7 +20,7 @@ public class RecommendedGamesCardViewModel : ViewModel
 
 	private RecommendedGamesModuleViewModel.RecommendedGameAction _action;
 	/// <summary>
-	/// Static, so it is shared by every card; LoadImage overwrites it with a per-user default, and
+	/// Static, so it is shared by every card; it holds the generic default, and
 	/// ProfilePicture compares against it to decide which textures to release.
 	/// </summary>
 	private static Sprite _defaultProfilePicture;
@@ -32,6 +32,8 @@ public class RecommendedGamesCardViewModel : ViewModel
 	private Sprite _userVanityFrame;
 	private Sprite _userVanityDice;
 	private Sprite _profilePicture;
+	private Sprite _userDefaultProfilePicture;
+	private bool _imageLoadPending;
 
 	private bool _bottomContentTextActive;
 	private bool _vanityDiceActive;
@@ -71,14 +73,15 @@ public class RecommendedGamesCardViewModel : ViewModel
 
 		var suggestedUser = data as SuggestedUser;
 		
-		// Images are only reloaded when the user reference changes, so rebinding the same user
-		// keeps the textures already loaded.
-		if (suggestedUser != _suggestedUser)
+		// Images are only reloaded when the user reference changes or a load is still pending, so
+		// rebinding the same user keeps the textures already loaded.
+		if (suggestedUser != _suggestedUser || _imageLoadPending)
 		{
 			_suggestedUser = suggestedUser;
+			_imageLoadPending = _suggestedUser != null && !gameObject.activeInHierarchy;
 			
 			// LoadImage starts a coroutine, which Unity only allows on an active object, so an
-			// inactive card keeps the new user but loads nothing.
+			// inactive card keeps the new user and loads on a later SetData.
 			if (_suggestedUser != null && gameObject.activeInHierarchy)
 			{
 				LoadImage();
@@ -89,15 +92,26 @@ public class RecommendedGamesCardViewModel : ViewModel
 		// badge.
 		_opponentLevel = _suggestedUser != null ? _suggestedUser.StarLevel : 0;
 
-		// A handler is added on every SetData call and never removed, so a card that is rebound
-		// often re-raises its properties once per call when "VanityMaps" changes.
-		CommonServiceFactory.GetService<VanityItemManager>().OnPropertyChanged += (property) =>
+		// The handler is removed before it is added, so each card holds one subscription.
+		CommonServiceFactory.GetService<VanityItemManager>().OnPropertyChanged -= OnVanityItemPropertyChanged;
+		CommonServiceFactory.GetService<VanityItemManager>().OnPropertyChanged += OnVanityItemPropertyChanged;
+	}
+
+	private void OnVanityItemPropertyChanged(string property)
+	{
+		if (property == "VanityMaps")
 		{
-			if (property == "VanityMaps")
-			{
-				RaiseAllPropertiesChanged();
-			}
-		};
+			RaiseAllPropertiesChanged();
+		}
+	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		if (_vanityItemManager != null)
+		{
+			_vanityItemManager.OnPropertyChanged -= OnVanityItemPropertyChanged;
+		}
 	}
 
 	public enum RecommendedGamesCardType
@@ -277,10 +291,11 @@ public class RecommendedGamesCardViewModel : ViewModel
         }
         else
         {
-            // The shared static default is swapped for this user's default, so ProfilePicture will
-            // not release it when it is later replaced.
-            _defaultProfilePicture = CommonServiceFactory.GetService<StaticImages>().GetDefaultProfilePicture(_suggestedUser.Id);
-            ProfilePicture = _defaultProfilePicture;
+            // This user's default is kept per card, so ProfilePicture will not release it when it
+            // is later replaced.
+            var defaultPicture = CommonServiceFactory.GetService<StaticImages>().GetDefaultProfilePicture(_suggestedUser.Id);
+            ProfilePicture = defaultPicture;
+            _userDefaultProfilePicture = defaultPicture;
         }
 		LoadVanityFrame ();
 		LoadVanityDice ();
@@ -301,7 +316,7 @@ public class RecommendedGamesCardViewModel : ViewModel
 			RaisePropertyChanged("ProfilePicture", ProfilePicture);
 			
 			// Free old texture
-			if (oldValue != null && oldValue != _defaultProfilePicture)
+			if (oldValue != null && oldValue != _defaultProfilePicture && oldValue != _userDefaultProfilePicture)
 			{
                 _textureManager.ReleaseTexture(oldValue.texture);
 			}
@@ -381,7 +396,7 @@ public class RecommendedGamesCardViewModel : ViewModel
                 case RecommendedGamesCardType.SmartMatch:
                     return _suggestedUser.Name;
 				default:
-					return _suggestedUser.Name;
+					return _suggestedUser != null ? _suggestedUser.Name : string.Empty;
 			}
 		}
 	}
@@ -493,7 +508,7 @@ public class RecommendedGamesCardViewModel : ViewModel
 			    case RecommendedGamesCardType.PhantomGames:
 					
 			    default:
-				    return _suggestedUser.Name;				
+				    return _suggestedUser != null ? _suggestedUser.Name : string.Empty;				
 			}
 		}
 	}
