@@ -34,6 +34,7 @@ public class RecommendedGamesModuleViewModel : ViewModel
 	private IEnumerable<SuggestedUser> _currentRecommendedGames;
 	private bool _isCreatingGame;
 	private List<SuggestedUser> _queuedGames;
+	private bool _isShowingQueuedGames;
 
 	public enum RecommendedGameAction
 	{
@@ -98,6 +99,7 @@ public class RecommendedGamesModuleViewModel : ViewModel
 				// sequence.
 				_currentRecommendedGames = _queuedGames.GetRange(0, _queuedGames.Count);
 				_queuedGames.Clear();
+				_isShowingQueuedGames = true;
 			}
 			else
 			{
@@ -112,10 +114,12 @@ public class RecommendedGamesModuleViewModel : ViewModel
 				// gives 3 cards.
 				var len = ApplicableSuggestedUsers.Count - RecommendedGamesCardIndex;
 				_currentRecommendedGames = ApplicableSuggestedUsers.GetRange(RecommendedGamesCardIndex, len);
+				_isShowingQueuedGames = false;
 			}
 		else 
 		{
 			_currentRecommendedGames = Enumerable.Empty<SuggestedUser>();
+			_isShowingQueuedGames = false;
 		}
 
         RaisePropertyChanged("RecommendedGames", RecommendedGames);
@@ -155,9 +159,12 @@ public class RecommendedGamesModuleViewModel : ViewModel
 		_recommendedGamesStack.AllowLayout(true);
 		_recommendedGamesStack.Pop();
 		_recommendedGamesCount--;
-		// Index = users shown so far, for example 5 applicable with 3 left saves index 2. This
-		// assumes the stack was filled from the suggested list and not from the queue.
-		SaveRecommendedGamesCardIndex(ApplicableSuggestedUsers.Count-_recommendedGamesCount);
+		// Index = users shown so far, for example 5 applicable with 3 left saves index 2. When the
+		// stack was filled from the queue, the index stays at the end of the suggested list.
+		if (_isShowingQueuedGames)
+			SaveRecommendedGamesCardIndex(ApplicableSuggestedUsers.Count);
+		else
+			SaveRecommendedGamesCardIndex(ApplicableSuggestedUsers.Count-_recommendedGamesCount);
 
 		PostPassPlayUpdate();
 	}
