@@ -207,14 +207,14 @@ public class RecurringChallengeGiftDuplicateViewModel : ViewModel
     }
 
     /// <summary>
-    /// Does nothing if no instance has registered yet. Setting the loaded flag before the push
-    /// keeps a later friend selection from reloading the buddy list.
+    /// Does nothing if no instance has registered yet. Clearing the loaded flag before the push
+    /// lets the next friend selection load the buddy list.
     /// </summary>
     public static void Show()
     {
         RecurringChallengeGiftDuplicateViewModel challengeCompleteVM = TorneVik.Common.CommonServiceFactory.GetService<Views>().RChallengeGiftDuplicateViewModel;
         if (challengeCompleteVM == null) return;
-        challengeCompleteVM._buddiesLoadedWhileVMActive = true;
+        challengeCompleteVM._buddiesLoadedWhileVMActive = false;
         TorneVik.Common.CommonServiceFactory.GetService<RootViewStack>().Push(challengeCompleteVM, true, true);
     }
     
