@@ -68,6 +68,7 @@ public class RecurringChallengeGiftingGameChallengeRequestViewModel : ViewModel
 		else {
 
 			this._gameInfo = gameInfo;
+			this._game = null;
 
 			//Download Game to have the necessary data.
 
