@@ -68,7 +68,7 @@ public class RematchBuddyListCellViewModel : ViewModel
         // of -1 is passed when there is none.
         if (_rawInfo == null || string.IsNullOrEmpty(this.PictureUrl))
         {
-            this.PlayerProfilePicture = staticImages.GetDefaultProfilePicture(this.UserId ?? -1);
+            this.PlayerProfilePicture = staticImages.GetDefaultProfilePicture(_rawInfo == null ? -1 : (this.UserId ?? -1));
             // The default-picture flag tells the PlayerProfilePicture setter not to release this
             // sprite through TextureManager.
             _isDefaultPlayerProfilePicture = true;
@@ -109,7 +109,7 @@ public class RematchBuddyListCellViewModel : ViewModel
     protected override void OnContentHidden()
     {
         base.OnContentHidden();
-        this.PlayerProfilePicture = CommonServiceFactory.GetService<StaticImages>().GetDefaultProfilePicture(this.UserId ?? -1);
+        this.PlayerProfilePicture = CommonServiceFactory.GetService<StaticImages>().GetDefaultProfilePicture(_rawInfo == null ? -1 : (this.UserId ?? -1));
         _isDefaultPlayerProfilePicture = true;
     }
 
@@ -159,7 +159,7 @@ public class RematchBuddyListCellViewModel : ViewModel
         {
             // Incentives are converted once here, so CommodityCost does not rebuild the list on
             // every read.
-            this._cachedCommodityTexts = (IList<CommodityText>)Enumerable.ToList<CommodityText>(Enumerable.Select<IncentiveModel, CommodityText>((IEnumerable<IncentiveModel>)this._invitableFriendInfo.Incentives, (Func<IncentiveModel, CommodityText>)(incentive => new CommodityText(string.Empty, incentive.Quantity, incentive.CommodityKey, null))));
+            this._cachedCommodityTexts = (IList<CommodityText>)Enumerable.ToList<CommodityText>(Enumerable.Select<IncentiveModel, CommodityText>(((IEnumerable<IncentiveModel>)this._invitableFriendInfo.Incentives ?? Enumerable.Empty<IncentiveModel>()), (Func<IncentiveModel, CommodityText>)(incentive => new CommodityText(string.Empty, incentive.Quantity, incentive.CommodityKey, null))));
         }
         // Only buddies and friends that have equipped items load a frame. Everyone else gets the
         // default frame.
