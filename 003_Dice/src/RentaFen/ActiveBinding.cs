@@ -48,6 +48,9 @@ namespace RentaFen
         // A tri-state that is only ever false or true, not null, once it's been initially set
         protected bool? _previousValue;
 
+        // The deferred activation change still waiting on its delay, if any
+        Coroutine _pendingChange;
+
         // Methods
 
         protected override void Start()
@@ -138,20 +141,30 @@ namespace RentaFen
             // it matches the object's current activeSelf.
             var changed = !_previousValue.HasValue || (_previousValue.HasValue && _previousValue.Value != newActiveState);
             // This is stored before the delay runs, so a value that flips back during the delay is
-            // not compared against the pending change. Both coroutines then run in order.
+            // not compared against the pending change. Any pending change is stopped, so only the latest one applies.
             _previousValue = newActiveState;
             if (changed)
             {
+                if (_pendingChange != null)
+                {
+                    // After the application is destroyed, Instance is a stub that runs no coroutines.
+                    var application = MojoApplication.Instance as MonoBehaviour;
+                    if (application != null)
+                    {
+                        application.StopCoroutine(_pendingChange);
+                    }
+                    _pendingChange = null;
+                }
                 // Handle delays in either transition direction
                 if (_activateDelaySeconds > 0.0f && newActiveState != false)
                 {
                     // The coroutine runs on the application object, so it keeps running while this
                     // GameObject is inactive. A GameObject cannot run coroutines while inactive.
-                    MojoApplication.Instance.StartCoroutine(ChangeActivationDeferred(newActiveState, _activateDelaySeconds));
+                    _pendingChange = MojoApplication.Instance.StartCoroutine(ChangeActivationDeferred(newActiveState, _activateDelaySeconds));
                 }
                 else if (_deactivateDelaySeconds > 0.0f && newActiveState == false)
                 {
-                    MojoApplication.Instance.StartCoroutine(ChangeActivationDeferred(newActiveState, _deactivateDelaySeconds));
+                    _pendingChange = MojoApplication.Instance.StartCoroutine(ChangeActivationDeferred(newActiveState, _deactivateDelaySeconds));
                 }
                 else
                 {
