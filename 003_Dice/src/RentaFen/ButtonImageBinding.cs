@@ -48,16 +48,20 @@ namespace RentaFen {
                     sprite = slicedBorderSprite;
                     switch (buttonImageTarget) {
                         case ButtonImageTarget.Pressed:
-                            // Assigning a new SpriteState resets the highlighted, selected and
-                            // disabled sprites to null.
-                            _button.spriteState = new SpriteState { pressedSprite = sprite };
+                            // Only the pressed sprite is replaced; the highlighted, selected and
+                            // disabled sprites are kept.
+                            SpriteState state = _button.spriteState;
+                            state.pressedSprite = sprite;
+                            _button.spriteState = state;
                             break;
                     }
                 }
                 else {
                     switch (buttonImageTarget) {
                         case ButtonImageTarget.Pressed:
-                            _button.spriteState = new SpriteState { pressedSprite = sprite };
+                            SpriteState state = _button.spriteState;
+                            state.pressedSprite = sprite;
+                            _button.spriteState = state;
                             break;
                     }
                 }
@@ -70,7 +74,9 @@ namespace RentaFen {
                     sprite = Sprite.Create(tex, new Rect(0.0f, 0.0f, tex.width, tex.height), new Vector2(0.5f, 0.5f), 100, 0, SpriteMeshType.FullRect, slicedBorders);
                     switch (buttonImageTarget) {
                         case ButtonImageTarget.Pressed:
-                            _button.spriteState = new SpriteState { pressedSprite = sprite };
+                            SpriteState state = _button.spriteState;
+                            state.pressedSprite = sprite;
+                            _button.spriteState = state;
                             break;
                     }
                 }
