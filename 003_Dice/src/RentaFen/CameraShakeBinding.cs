@@ -24,19 +24,37 @@ namespace RentaFen
         [SerializeField]
         bool _restoreRenderMode = false;
 
+        Coroutine _shake;
+        bool _shakeRunning;
+        RenderMode _origRenderMode;
+        Vector3 _origEulers;
+
         protected override void OnTriggerRaised(object data)
         {
-            StartCoroutine(Shake());
+            if (_shake != null)
+            {
+                StopCoroutine(_shake);
+            }
+            _shake = StartCoroutine(Shake());
         }
 
         IEnumerator Shake()
         {
             var rootCanvas = CommonServiceFactory.GetService<RootCanvasInfoService>().RootCanvas;
-            var origRenderMode = rootCanvas.renderMode;
+            if (!_shakeRunning)
+            {
+                _origRenderMode = rootCanvas.renderMode;
+            }
+            var origRenderMode = _origRenderMode;
             // WorldSpace is needed so that rotating the canvas transform has a visible effect.
             rootCanvas.renderMode = RenderMode.WorldSpace;
             var canvasTransform = rootCanvas.transform;
-            var origEulers = canvasTransform.eulerAngles;
+            if (!_shakeRunning)
+            {
+                _origEulers = canvasTransform.eulerAngles;
+                _shakeRunning = true;
+            }
+            var origEulers = _origEulers;
             var currentEulers = origEulers;
 
             var startTime = Time.time;
@@ -69,6 +87,8 @@ namespace RentaFen
             // The original rotation is restored only if the coroutine reaches this point. If the
             // object is disabled mid-shake, the canvas stays tilted.
             canvasTransform.eulerAngles = origEulers;
+            _shakeRunning = false;
+            _shake = null;
             if (_restoreRenderMode)
             {
                 rootCanvas.renderMode = origRenderMode;
