@@ -100,6 +100,7 @@ namespace RentaFen
         protected IEnumerator DestroyAfterTransition(ViewModel vm)
         {
             // Ensure we wait until the next frame at least, because this coroutine is expected to be started before the segue begins
+            yield return null;
             while (vm.IsTransitioning)
             {
                 yield return null;
