@@ -26,9 +26,9 @@ namespace RentaFen {
             {
                 if (!string.IsNullOrEmpty(format))
                 {
-                    // The value is turned into a string before formatting, so a numeric format
-                    // such as "N2" has no effect on it.
-                    value = string.Format("{0:" + format + "}", val.ToString());
+                    // The value is formatted as-is, so a numeric format
+                    // such as "N2" applies to it.
+                    value = string.Format("{0:" + format + "}", val);
                 }
                 else
                 {
