@@ -92,7 +92,7 @@ namespace RentaFen
 
             if (curPage != null)
             {
-                curPage.CommitChanges();
+                StartCoroutine(curPage.CommitChanges());
                 curPage.TransitionTo(defaultSegue, to);
             }
             else
