@@ -37,12 +37,21 @@ namespace RentaFen
 		protected bool _setScrollMovementType = true;
 
 		bool _isAborted = false;
+		bool _hasChangedMovementType = false;
 		ScrollRect.MovementType _origMovementType;
 		private ScrollRect _scrollRect;
 
 		protected virtual void OnEnable()
 		{
 			StartCoroutine(Scroll());
+		}
+
+		protected virtual void OnDisable()
+		{
+			if (_hasChangedMovementType)
+			{
+				Abort();
+			}
 		}
 
 		/// <summary>
@@ -55,13 +64,11 @@ namespace RentaFen
 			{
 				_scrollRect.movementType = _origMovementType;
 			}
+			_hasChangedMovementType = false;
 		}
 
 		protected IEnumerator Scroll(bool forceTop = false)
 		{
-			// Cleared on each start, so an earlier Abort does not cancel a new scroll.
-			_isAborted = false;
-
 			//give the scroll rect's content a few frames to lay itself out
 			for (int i = 0; i < 2; ++i)
 			{
@@ -84,13 +91,19 @@ namespace RentaFen
 					otherScrollToMe.Abort();
 				}
 			}
+			// Cleared once this scroll takes over, so an earlier Abort, also one from a scroll
+			// started in the same frames that this one now aborts, does not cancel it.
+			_isAborted = false;
 
 			//unrestrict the parent scroll rect's movement until we're done
 			_origMovementType = _scrollRect.movementType;
 			// Unrestricted movement lets the content go past its elastic or clamped bounds during
 			// the scroll.
 			if(_setScrollMovementType)
+			{
 				_scrollRect.movementType = ScrollRect.MovementType.Unrestricted;
+				_hasChangedMovementType = true;
+			}
 
 			//jump to bottom
 			if (_scrollFromBottom)
@@ -160,6 +173,11 @@ namespace RentaFen
 					yield return null;
 				}
 
+				if (_isAborted)
+				{
+					yield break;
+				}
+
 				// At a limit the content stays where it stopped instead of jumping to the target.
 				if (!hasReachedLimit)
 				{
@@ -173,6 +191,7 @@ namespace RentaFen
 				//restore the parent scroll rect's movement
 				if(_setScrollMovementType)
 					_scrollRect.movementType = _origMovementType;
+				_hasChangedMovementType = false;
 			}
 
 			//send the animator trigger
