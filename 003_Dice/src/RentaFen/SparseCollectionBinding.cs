@@ -228,12 +228,13 @@ namespace RentaFen
 		{
 			// If we are bound to collection with enough data to fill two pages, 
 			//then create the items in the collection, and then lazily load up to the pageSize no of items into it
-			if(sparseItems == null && sparseCollectionViewModel.Count > 0)
+			if(sparseCollectionViewModel.Count > 0)
 			{
-				sparseItems = new List<SparseItem>(pageSize);
+				if (sparseItems == null)
+					sparseItems = new List<SparseItem>(pageSize);
 		
                 // Creates up to two pages of views, fewer when the collection is shorter.
-                for (int i = 0; i < pageSize*2 && i < sparseCollectionViewModel.Count; i++)
+                for (int i = sparseItems.Count; i < pageSize*2 && i < sparseCollectionViewModel.Count; i++)
 				{
 					var newItem = (GameObject)GameObject.Instantiate(itemPrefab);
 					newItem.name += " (" + i + ")";
@@ -255,25 +256,26 @@ namespace RentaFen
 				}
 			}
 
-			// Runs even when sparseItems was already built, reloading the first indices; if Count
-			// is 0 and no views exist, sparseItems is null here.
-			for (int i = 0; i < pageSize*2 && i < sparseCollectionViewModel.Count; i++)
+			// Runs even when sparseItems was already built, reloading the indices currently shown;
+			// if Count is 0 and no views exist, sparseItems is null here.
+			for (int i = 0; i < pageSize*2 && firstItemIndex + i < sparseCollectionViewModel.Count; i++)
 			{
-				int index = i;
+				int slot = i;
+				int index = firstItemIndex + i;
                 sparseCollectionViewModel.LoadItem(index,
 				    delegate(object data)
 				    {
 				        // Guards against callbacks for indices that have no view.
-				        if (index < sparseItems.Count && sparseItems[index].ViewModel != null)
+				        if (slot < sparseItems.Count && sparseItems[slot].ViewModel != null)
 				        {
-				            sparseItems[index].ViewModel.SetData(data);
+				            sparseItems[slot].ViewModel.SetData(data);
 				        }
 				    }
 				);
 			}
 
 			// Clamped to Count - 1 when the collection holds fewer than two pages.
-			lastItemIndex = pageSize*2 - 1;
+			lastItemIndex = firstItemIndex + pageSize*2 - 1;
 
 			if (lastItemIndex>sparseCollectionViewModel.Count-1)
 			{
