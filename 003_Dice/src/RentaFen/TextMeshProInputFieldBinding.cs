@@ -46,9 +46,9 @@ namespace RentaFen
 			{
 				if (!string.IsNullOrEmpty(format))
 				{
-					// The value is turned into a string before formatting, so numeric format
-					// specifiers have no effect here.
-					valAsString = string.Format("{0:" + format + "}", val.ToString());
+					// The value is passed to the formatter as is, so numeric format
+					// specifiers apply here.
+					valAsString = string.Format("{0:" + format + "}", val);
 				}
 				else
 				{
