@@ -363,7 +363,7 @@ namespace RentaFen
 
             // A localisation update raises a null property name, which is the same signal
             // RaiseAllPropertiesChanged sends for every property.
-            DomainEvents.RegisterDomainEventHandler<LocalizationsUpdatedEvent>(evt => { RaisePropertyChanged(null, null); });
+            _localizationsHandler = DomainEvents.RegisterDomainEventHandler<LocalizationsUpdatedEvent>(evt => { RaisePropertyChanged(null, null); });
 
             if (findCullAgainstMask)
             {
@@ -415,6 +415,12 @@ namespace RentaFen
             if (_versionChangeHandler != null)
             {
                 DomainEvents.UnregisterDomainEventHandler<VersionUpdatedEvent>(_versionChangeHandler);
+            }
+
+            if (_localizationsHandler != null)
+            {
+                DomainEvents.UnregisterDomainEventHandler<LocalizationsUpdatedEvent>(_localizationsHandler);
+                _localizationsHandler = null;
             }
 
             // Unity also calls this after Destroy or DestroyGameObject, so the activator may be
@@ -791,6 +797,7 @@ namespace RentaFen
 
         private List<ViewModel> _siblingViewModels;
         private IDomainEventHandler<VersionUpdatedEvent> _versionChangeHandler;
+        private IDomainEventHandler<LocalizationsUpdatedEvent> _localizationsHandler;
         private bool _isDestroyed;
 
         public void BringToFront()
