@@ -59,6 +59,8 @@ public class ScratchController : MonoBehaviour
 
                 }
             }
+            else
+                _isScratching = false;
         }
         else if (image != null && Input.touches.Length > 0)
         {
