@@ -502,8 +502,9 @@ public class ScratcherViewModel : ViewModel {
 		{
 			_isWinner = false;
 			_showPopUp = true;
+			_scratcherRevealed = false;
 			RefreshScratcher();
-			ScratcherRevealed();
+			RefreshPopUp();
 			RaisePropertyChanged("ShowPopUp", ShowPopUp);
 			_sketchPad.Reset();
 			return;
@@ -697,10 +698,11 @@ public class ScratcherViewModel : ViewModel {
 		// with a positive quantity.
 		for (var i = 0; i < inventoryAdjustmentDto.Adjustments.Count; i++) 
 		{
-			_commodityValue = inventoryAdjustmentDto.Adjustments[i].Quantity;
+			int quantity = inventoryAdjustmentDto.Adjustments[i].Quantity;
 
-			if (_commodityValue > 0)
+			if (quantity > 0)
 			{
+				_commodityValue = quantity;
 				_commodityKey = inventoryAdjustmentDto.Adjustments[i].CommodityKey;
 				_commodityDisplayName = GetCommodityDisplayName(_commodityKey, _commodityValue);
 			}
