@@ -15,6 +15,7 @@ public class SearchBuddyUsernameViewModel : ViewModel
 	private string _usernameToSearchFor;
 	private bool _isSearching;
 	private Dice.Client.Modules.Game.Game _createdGame;
+	private int _searchRequest;
 	
 	public SearchBuddyUsernameViewModel() : base()
 	{
@@ -59,12 +60,14 @@ public class SearchBuddyUsernameViewModel : ViewModel
 	
 	public void NavigateBack()
 	{
+		_searchRequest++;
 		IsSearching = false;
 		CommonServiceFactory.GetService<RootViewStack>().Pop(null);
 	}
 	
 	public override void OnWillTransitionOut()
 	{
+		_searchRequest++;
 		IsSearching = false;
 	}
 	
@@ -109,7 +112,13 @@ public class SearchBuddyUsernameViewModel : ViewModel
 	public void CreateGame()
 	{
 		IsSearching = true;
+		int request = ++_searchRequest;
 		CommonServiceFactory.GetService<GamesManager>().CreateGame(UsernameToSearchFor, (err, newGame) => {
+			// A reply to a search the user has already left is ignored.
+			if (request != _searchRequest)
+			{
+				return;
+			}
 			IsSearching = false;
 			
 			// On error nothing is popped; the screen stays open.
