@@ -147,9 +147,9 @@ public class SeasonsLeaderboardViewModel : ViewModel
     {
         get
         {
-            if (_seasonType == SeasonType.Tournament && _tm != null)
+            if (_seasonType == SeasonType.Tournament && _tm != null && _tm.ActiveSeason != null)
                 return _tm.ActiveSeason.Season.RankRewards.NullSafeEnumerable();
-            else if (_seasonType == SeasonType.Dms && _dmsm != null)
+            else if (_seasonType == SeasonType.Dms && _dmsm != null && _dmsm.ActiveSeason != null)
                 return _dmsm.ActiveSeason.Season.RankRewards.NullSafeEnumerable();
             else
                 return Enumerable.Empty<RankRewardModel>();
@@ -562,7 +562,7 @@ public class SeasonsLeaderboardViewModel : ViewModel
         {
             // The first page replaces the list instead of appending, so a duplicate first-page
             // response cannot double the entries.
-            _leaderboardInfo[(int)_seasonType].globalEntries = response.Data.Leaderboard;
+            _leaderboardInfo[(int)SeasonType.Dms].globalEntries = response.Data.Leaderboard;
 
             foreach (var entry in response.Data.Leaderboard)
             {
@@ -588,7 +588,7 @@ public class SeasonsLeaderboardViewModel : ViewModel
 
         if (response != null && response.Error == null && response.Data != null && response.Data.Leaderboard != null)
         {
-            _leaderboardInfo[(int)_seasonType].globalEntries = response.Data.Leaderboard;
+            _leaderboardInfo[(int)SeasonType.Tournament].globalEntries = response.Data.Leaderboard;
 
             foreach (var entry in response.Data.Leaderboard)
             {
