@@ -61,7 +61,7 @@ public class SeasonsTournamentCompletedFastPlayViewModel : ViewModel
 	{
 		get
 		{
-			if (_fastPlay != null)
+			if (_fastPlay != null && _fastPlay.SitAndGoTier != null)
 				return string.Format(LocalizationManager.GetString("CompletedFastPlayTierName", "{0} Fast Play", "Tier name shown on the completed fast play tournament cell"), _fastPlay.SitAndGoTier.TierName);
 			else
 				return LocalizationManager.GetString("CompletedFastPlayTitle", "Fast Play Tournament", "Default title shown on the completed fast play tournament cell");
