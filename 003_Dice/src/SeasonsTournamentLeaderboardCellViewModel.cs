@@ -42,14 +42,17 @@ public class SeasonsTournamentLeaderboardCellViewModel : ViewModel
 	public override void SetData(object data)
 	{
 		_leaderboardEntry = data as LeaderboardEntry<DiceUserInfo>;
-		// The entry is dereferenced before any null check, so SetData expects a
-		// LeaderboardEntry<DiceUserInfo>; any other data object throws here.
-		_isDeviceUser = _leaderboardEntry.UserId == CommonServiceFactory.GetService<UserInfo>().UserId;
+		// A null entry or another data object leaves the cell in its loading state.
+		_isDeviceUser = _leaderboardEntry != null && _leaderboardEntry.UserId == CommonServiceFactory.GetService<UserInfo>().UserId;
 		_seasonVM = CommonServiceFactory.GetService<SeasonsLeaderboardViewModel>();
 		// Ranks 1 through 5 count as top five; a null entry leaves both flags false.
 		_isTopFive = _leaderboardEntry != null && !(_leaderboardEntry.Rank > 5);
 		_isRankOne = _leaderboardEntry != null && _leaderboardEntry.Rank == 1;
 
+		_profileImage = null;
+		_vanityFrame = null;
+		_levelBadge = null;
+		_rankImage = null;
 		LoadImages();
 
 		// Enough data is loaded into the cell to display to screen
@@ -58,7 +61,7 @@ public class SeasonsTournamentLeaderboardCellViewModel : ViewModel
 
 	void LoadImages()
 	{
-		if (_profileImage == null && _leaderboardEntry != null)
+		if (_profileImage == null && _leaderboardEntry != null && _leaderboardEntry.Player != null)
 		{
 			// The device user's own row takes its picture, frame and level from the locally loaded
 			// player data rather than the leaderboard entry, so a change made since the board was
@@ -83,7 +86,7 @@ public class SeasonsTournamentLeaderboardCellViewModel : ViewModel
 			}
 		}
 
-		if (_vanityFrame == null && _leaderboardEntry != null)
+		if (_vanityFrame == null && _leaderboardEntry != null && _leaderboardEntry.Player != null)
 		{
 			if (_leaderboardEntry.Player != null && _isDeviceUser && CommonServiceFactory.GetService<PlayerInfoManager>().IsPlayerLoaded)
 			{
@@ -108,7 +111,7 @@ public class SeasonsTournamentLeaderboardCellViewModel : ViewModel
 		// there is no entry yet.
 		if (_levelBadge == null)
 		{
-			if (_leaderboardEntry != null)
+			if (_leaderboardEntry != null && _leaderboardEntry.Player != null)
 			{
 				if (_leaderboardEntry.Player != null && _isDeviceUser && CommonServiceFactory.GetService<PlayerInfoManager>().IsPlayerLoaded)
 				{
