@@ -139,12 +139,13 @@ public class SelectBuddyPVPWageringCellViewModel : SelectBuddyCellViewModel
 
 	/// <summary>
 	/// Marks the row pending when a game in Join status exists against this buddy at the currently
-	/// selected tier. It only ever sets true, and the loop stops at the first match.
+	/// selected tier. It clears the flag first, and the loop stops at the first match.
 	/// </summary>
 	private void UpdateChallengePending()
 	{
 		GamesManager service = CommonServiceFactory.GetService<GamesManager>();
 		PVPWageringManager service2 = CommonServiceFactory.GetService<PVPWageringManager>();
+		this.IsChallengePending = false;
 		foreach (GameInfoDto gameInfoDto in service.GameSummaries)
 		{
 			if (gameInfoDto.PvPWageringTier != null && gameInfoDto.Status.Equals(GameStatus.Join))
