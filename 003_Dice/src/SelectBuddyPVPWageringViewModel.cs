@@ -62,6 +62,7 @@ public class SelectBuddyPVPWageringViewModel : SelectBuddyViewModel
 	{
 		if (this._selectBuddiesChallengeManager.SuggestedUsers != null)
 		{
+			this.SelectBuddyCellChallengeData.Clear();
 			// A null or empty filter keeps every suggested user. Otherwise matching is
 			// case-insensitive on Name.
 			bool flag = string.IsNullOrEmpty(filter);
@@ -87,7 +88,7 @@ public class SelectBuddyPVPWageringViewModel : SelectBuddyViewModel
 
 	private void UpdateSearchList()
 	{
-		if (this._selectBuddiesChallengeManager.HasEnteredSearchTerm && string.IsNullOrEmpty(this._searchTerm))
+		if (this._selectBuddiesChallengeManager.HasEnteredSearchTerm && !string.IsNullOrEmpty(this._searchTerm))
 		{
 			this.SelectBuddyCellChallengeData.Clear();
 			if (this._selectBuddiesChallengeManager.SuggestedUsers != null)
