@@ -14,6 +14,11 @@ public class SimpleRotor : MonoBehaviour
 		StartCoroutine(Rotate());
 	}
 
+	void OnDisable()
+	{
+		StopAllCoroutines();
+	}
+
 	IEnumerator Rotate()
 	{
 		// A nonzero step angle switches to fixed jumps; zero means smooth rotation.
