@@ -114,10 +114,9 @@ public class SketchPad : MonoBehaviour {
                 // The line is aimed along the stroke by looking at a point far along it.
                 _strokeLineObject.transform.LookAt(_strokeLineObject.transform.position + strokeVector * 100.0f);
 
-                // The sample points are sums of the two endpoints scaled by i, not points along
-                // the segment.
+                // The sample points lie along the segment, spaced 0.1 apart from its start.
                 for (float i = 0.0f; i < strokeVector.magnitude; i += 0.1f) {
-                    CheckTargets((_strokeStartInputPos + inputSurfacePos) * i);
+                    CheckTargets(_strokeStartInputPos + strokeVector.normalized * i);
                 }
             } else {
                 _strokeLineObject.SetActive(false);
