@@ -78,8 +78,8 @@ public class StandingsViewModel : ViewModel
 		if(_tournamentDto != null && _tournamentDto.TournamentMetadata != null && _tournamentDto.TournamentMetadata.IconUrl != null)
         {
 			// The sprite arrives through a callback, so the full refresh below may run before
-			// _trophyImage is set, and no change is raised when it arrives.
-			CommonServiceFactory.GetService<TextureManager>().GetSprite(_tournamentDto.TournamentMetadata.IconUrl, (texture) => { _trophyImage = texture; });
+			// _trophyImage is set; the callback raises its own change when it arrives.
+			CommonServiceFactory.GetService<TextureManager>().GetSprite(_tournamentDto.TournamentMetadata.IconUrl, (texture) => { _trophyImage = texture; RaisePropertyChanged("TrophyImage", TrophyImage); });
         }
 
 		// Null property name asks bindings to refresh every property at once.
@@ -174,8 +174,8 @@ public class StandingsViewModel : ViewModel
 	{
 		get
 		{
-			// Only Standings is null-checked; an empty list reaches Standings[0] and throws.
-			if (_tournamentDto != null && _tournamentDto.Standings != null) 
+			// Null or empty standings fall through to null.
+			if (_tournamentDto != null && !_tournamentDto.Standings.IsNullOrEmpty()) 
 			{
 				if (TournamentAvailable)
 				{
@@ -307,7 +307,7 @@ public class StandingsViewModel : ViewModel
 						int index = 0;
 						// Reads the same standing the prize strings were built from, so the chosen
 						// template matches the filled slots.
-						if (QualifyForHonorableMentionPrize)
+						if (!QualifyForGrandPrize && QualifyForHonorableMentionPrize)
 							index = 1;
 
 						if (_tournamentDto.Standings [index].Rewards.NullSafeCount () > 2)
@@ -327,7 +327,7 @@ public class StandingsViewModel : ViewModel
 					{
 						// Results pending or results available.
 						int index = 0;
-						if (QualifyForHonorableMentionPrize)
+						if (!QualifyForGrandPrize && QualifyForHonorableMentionPrize)
 							index = 1;
 
 						if (_tournamentDto.Standings [index].Rewards.NullSafeCount () > 2)
@@ -416,9 +416,8 @@ public class StandingsViewModel : ViewModel
 					highestScore = (int)_tournamentDto.PlayerData.HighScore.GetValueOrDefault();
 				}
 
-				// Meeting the top score ties for first; Standings is assumed to have at least one
-				// entry.
-				return highestScore >= _tournamentDto.Standings[0].RankScore;
+				// Meeting the top score ties for first; false when there are no standings.
+				return _tournamentDto.Standings.NullSafeCount() > 0 && highestScore >= _tournamentDto.Standings[0].RankScore;
 			}
 			return false;
 		}
@@ -444,8 +443,8 @@ public class StandingsViewModel : ViewModel
 					highestScore = (int)_tournamentDto.PlayerData.HighScore.GetValueOrDefault();
 				}
 
-				// Needs at least two standings, or indexing throws.
-				return highestScore >= _tournamentDto.Standings[1].RankScore;
+				// False when there are fewer than two standings.
+				return _tournamentDto.Standings.NullSafeCount() > 1 && highestScore >= _tournamentDto.Standings[1].RankScore;
 			}
 			return false;
 		}
