@@ -49,15 +49,26 @@ public class StatsDMSViewModel : ViewModel
 		base.Start();
 		_dmsManager = CommonServiceFactory.GetService<DMSSeasonManager>();
 		// Only a season change refreshes the three totals; other manager properties are ignored.
-		_dmsManager.OnPropertyChanged += delegate(string propertyName)
+		_dmsManager.OnPropertyChanged += OnManagerPropertyChanged;
+	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		if (_dmsManager != null)
 		{
-			if(propertyName == DMSSeasonManager.SeasonProperty)
-			{
-				RaisePropertyChanged("Crowns", Crowns);
-				RaisePropertyChanged("AvgScore", AvgScore);
-				RaisePropertyChanged("MastersDefeated", MastersDefeated);
-			}
-		};
+			_dmsManager.OnPropertyChanged -= OnManagerPropertyChanged;
+		}
+	}
+
+	private void OnManagerPropertyChanged(string propertyName)
+	{
+		if(propertyName == DMSSeasonManager.SeasonProperty)
+		{
+			RaisePropertyChanged("Crowns", Crowns);
+			RaisePropertyChanged("AvgScore", AvgScore);
+			RaisePropertyChanged("MastersDefeated", MastersDefeated);
+		}
 	}
 
 	public string Crowns
