@@ -160,7 +160,10 @@ public class StatsLeaderboardViewModel : ViewModel
                                     // the count, so the next nearby page starts just below the
                                     // last rank shown. For example, if the last entry is rank 48,
                                     // the next page asks from rank 49.
-                                    _nearbyTailIndex += (int)_nearbyEntries[_nearbyEntries.Count - 1].Rank;
+                                    if (_nearbyEntries.Count > 0)
+                                    {
+                                        _nearbyTailIndex += (int)_nearbyEntries[_nearbyEntries.Count - 1].Rank;
+                                    }
                                     CalcEmptyCells();
                                 }
                                 else
@@ -181,10 +184,9 @@ public class StatsLeaderboardViewModel : ViewModel
                             {
                                 if (response.Error == null && response.Data != null)
                                 {
-                                    // Unlike the global and nearby callbacks, this one does not
-                                    // check Leaderboard for null, so _buddiesEntries can become
-                                    // null; CalcEmptyCells then treats it as empty.
-                                    _buddiesEntries = response.Data.Leaderboard;
+                                    // Unlike the global and nearby callbacks, this one accepts a
+                                    // null Leaderboard and stores it as an empty list.
+                                    _buddiesEntries = response.Data.Leaderboard ?? new List<LeaderboardUserInfoEntry>();
                                     CalcEmptyCells();
                                 }
                                 else
@@ -215,7 +217,7 @@ public class StatsLeaderboardViewModel : ViewModel
                 _isLoading = false;
                 if (response.Error == null && response.Data != null)
                 {
-                    _buddiesEntries = response.Data.Leaderboard;
+                    _buddiesEntries = response.Data.Leaderboard ?? new List<LeaderboardUserInfoEntry>();
                     CalcEmptyCells();
                 }
                 else
@@ -343,7 +345,7 @@ public class StatsLeaderboardViewModel : ViewModel
             _isLoading = true;
             NetworkRequest friendsEntriesRequest = CommonServiceFactory.GetService<Dice.Client.Modules.Networking.DiceNetworkRequestFactory>().GetAwardsLeaderboardEntries(LeaderboardLoadBehavior.Near, _globalTailIndex + 1, AmountToLoad, response =>
             {
-                if (response.Error == null && response.Data != null)
+                if (response.Error == null && response.Data != null && response.Data.Leaderboard != null)
                 {
                     _globalTailIndex += response.Data.Leaderboard.Count;
                     // A short page means the end of the board: the load-more row goes away and one
