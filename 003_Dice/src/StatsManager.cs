@@ -97,9 +97,9 @@ public class StatsManager : MonoBehaviour
 	{
 		GetCachedStats(userId, cachedStats =>
 		{
-			// TimeSpan.Minutes is only the minutes component (0 to 59), not the total, so a gap of
-			// exactly 2 hours counts as 0 and the cache is reused.
-			if (cachedStats == null || (NetworkService.ApproximateServerTime - _lastFetched).Minutes > FetchIntervalMinutes || force)
+			// TotalMinutes is truncated to whole minutes, so the whole elapsed time counts and the
+			// cache is reused only within the interval.
+			if (cachedStats == null || (int)(NetworkService.ApproximateServerTime - _lastFetched).TotalMinutes > FetchIntervalMinutes || force)
 			{
 				var request = CommonServiceFactory.GetService<DiceNetworkRequestFactory>().GetStatsForUser(userId, response =>
 				{
