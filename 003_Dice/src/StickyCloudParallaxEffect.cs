@@ -24,8 +24,13 @@ public class StickyCloudParallaxEffect : MonoBehaviour
         // A zero difference (min equal to max) makes the later division yield NaN or infinity.
         _normalizedSliderDifference = Mathf.Abs(_maxShowCloudsSliderPosition - _minShowCloudsSliderPosition);
         var weeklyChallengeLobbyViewModel = CommonServiceFactory.GetService<Views>().WeeklyChallengeLobbyView;
-        // The handler is added with no matching removal in this class.
+        // The handler is added here and removed in OnDestroy.
         weeklyChallengeLobbyViewModel.OnSliderValueChangedCallback += ApplyParallaxEffect;
+    }
+
+    private void OnDestroy()
+    {
+        CommonServiceFactory.GetService<Views>().WeeklyChallengeLobbyView.OnSliderValueChangedCallback -= ApplyParallaxEffect;
     }
 
     private void ApplyParallaxEffect(float normalizedVerticalPosition)
