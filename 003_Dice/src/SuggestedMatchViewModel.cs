@@ -56,6 +56,15 @@ public class SuggestedMatchViewModel : ViewModel
         }
     }
 
+    protected override void OnDestroy()
+    {
+        if (_suggestedUsersManager != null)
+        {
+            _suggestedUsersManager.OnPropertyChanged -= new Action<string>(OnSuggestedUsersManagerPropertyChanged);
+        }
+        base.OnDestroy();
+    }
+
     public void OnSuggestedUsersManagerPropertyChanged(string property)
     {
         if (property == "SuggestedUsers" && _suggestedUsersManager.AreSuggestedUsersAvailable)
