@@ -84,8 +84,8 @@ public class SuggestedUserViewModel : ViewModel
 			{
 				// The static default is replaced with a per-user default picture; ProfilePicture
 				// skips releasing whichever sprite is currently held there.
-				_defaultProfilePicture = CommonServiceFactory.GetService<StaticImages>().GetDefaultProfilePicture(_suggestedUser.Id);
-				ProfilePicture = _defaultProfilePicture;
+				ProfilePicture = CommonServiceFactory.GetService<StaticImages>().GetDefaultProfilePicture(_suggestedUser.Id);
+				_defaultProfilePicture = ProfilePicture;
 			}
 		}
 		
@@ -150,8 +150,8 @@ public class SuggestedUserViewModel : ViewModel
 		}
 		else
 		{
-			_defaultProfilePicture = CommonServiceFactory.GetService<StaticImages>().GetDefaultProfilePicture(_suggestedUser.Id);
-			ProfilePicture = _defaultProfilePicture;
+			ProfilePicture = CommonServiceFactory.GetService<StaticImages>().GetDefaultProfilePicture(_suggestedUser.Id);
+			_defaultProfilePicture = ProfilePicture;
 		}
 		
 		LoadVanityFrame();
