@@ -99,6 +99,15 @@ public class SuggestedUsersViewModel : ViewModel
         }
     }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (_suggestedUsersManager != null)
+        {
+            _suggestedUsersManager.OnPropertyChanged -= _suggestedUsersManager_PropertyChanged;
+        }
+    }
+
     /// <summary>
     /// Runs after a card has faded out: it acts on the card if it was played, then pops it and
     /// refreshes the screen.
@@ -523,6 +532,7 @@ public class SuggestedUsersViewModel : ViewModel
         // This count is the stack's starting size; PostFadeOutAnimationRoutine lowers it by one
         // per swipe.
         _promotedUsersCount = _newPromotedUsers.Count();
+        _newPromotedUsers = Enumerable.Empty<SuggestedUser>();
         RaisePropertyChanged("SuggestedUsersAvailable", SuggestedUsersAvailable);
         RaisePropertyChanged("SuggestedUserTimeAvailable", SuggestedUserTimeAvailable);
         CheckTimerCoroutine();
