@@ -38,7 +38,8 @@ public class ThemeColorDatabaseAccessor : TaskOnBuild
     /// this object.
     /// </summary>
     public override void OnBuild(){
-        Awake();
+        ForceInit();
+        ForceUpdateColor();
         DestroyImmediate(this, true);
     }
 
