@@ -365,9 +365,9 @@ namespace TorneVik.Services.Networking
             string osver = SystemInfo.operatingSystem;
 
             string[] tokens = osver.Split(new string[] { "OS" }, StringSplitOptions.RemoveEmptyEntries);
-            // Takes the second piece after splitting on "OS" and keeps its first word. With the
+            // Takes the last piece after splitting on "OS" and keeps its first word. With the
             // example above, " 10 / API-29" gives "10".
-            string[] osverTokens = tokens[1].Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+            string[] osverTokens = tokens[tokens.Length - 1].Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
             string osverShort = osverTokens[0];
 
             return escapeUrl ? WWW.EscapeURL(osverShort) : osverShort;
