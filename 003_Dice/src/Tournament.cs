@@ -197,7 +197,7 @@ public class Tournament
                     // The fee is subtracted from the local inventory only after the server has
                     // accepted the game, so a failed request leaves the shown balance unchanged.
                     // The quantity is negated because this adjustment takes a signed delta.
-                    if(entryCost != null)
+                    if(entryCost != null && !incentivizedVideoOverrideCost)
                     {
 		                CommonServiceFactory.GetService<InventoryService>().AdjustInventoryLocally(entryCost.Key, (-1 * entryCost.Quantity));
                     }
