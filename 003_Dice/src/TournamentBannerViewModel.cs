@@ -20,15 +20,26 @@ public class TournamentBannerViewModel : ViewModel
     {
         _tm = CommonServiceFactory.GetService<TournamentManager>();
 
-        // The handler captures this view model and is never removed in the shown code.
-        _tm.OnPropertyChanged += propertyName =>
+        // The handler captures this view model and is removed in OnDestroy.
+        _tm.OnPropertyChanged += HandleTournamentPropertyChanged;
+    }
+
+    private void HandleTournamentPropertyChanged(string propertyName)
+    {
+        if (propertyName == "Seasons")
         {
-            if (propertyName == "Seasons")
-            {
-                RaisePropertyChanged("SeasonName", SeasonName);
-                RaisePropertyChanged("HasSeason", HasSeason);
-            }
-        };
+            RaisePropertyChanged("SeasonName", SeasonName);
+            RaisePropertyChanged("HasSeason", HasSeason);
+        }
+    }
+
+    protected override void OnDestroy()
+    {
+        if (_tm != null)
+        {
+            _tm.OnPropertyChanged -= HandleTournamentPropertyChanged;
+        }
+        base.OnDestroy();
     }
 	
 	public string SeasonName
