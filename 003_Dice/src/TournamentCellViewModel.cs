@@ -176,7 +176,7 @@ public class TournamentCellViewModel : ViewModel
 			
 			// Two or more costs show only the first two, joined by a space; a free entry overrides
 			// any cost.
-			if (_tournament.TournamentMetadata.EntryCost.NullSafeCount() > 1)
+			if (_tournament != null && _tournament.TournamentMetadata != null && _tournament.TournamentMetadata.EntryCost.NullSafeCount() > 1)
 			{
 				return EntryCostOne + " " + EntryCostTwo;
 			}
