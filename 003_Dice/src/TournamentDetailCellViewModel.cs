@@ -84,7 +84,7 @@ public class TournamentDetailCellViewModel : ViewModel
 				{
 					if(i == 0) //1st place
 					{
-						return LocalizationManager.GetString("TournamentRankFirstPlace", "Name of the first place", "1st Place");
+						return LocalizationManager.GetString("TournamentRankFirstPlace", "1st Place", "Name of the first place");
 
 					}
 					else
