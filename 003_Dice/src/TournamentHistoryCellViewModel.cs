@@ -45,8 +45,8 @@ public class TournamentHistoryCellViewModel : ViewModel
 	{
 		get
 		{
-			// Unlike the other bindings, this reads _history without a null check.
-			return _history.EntryDate;
+			// Like the other bindings, this checks _history for null first.
+			return _history != null ? _history.EntryDate : default(DateTime);
 		}
 	}
 	
