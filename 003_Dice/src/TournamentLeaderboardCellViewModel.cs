@@ -43,6 +43,7 @@ public class TournamentLeaderboardCellViewModel : ViewModel
     public override void SetData(object data)
     {
         _leaderboardEntry = data as LeaderboardUserInfoEntry;
+        _isDeviceUser = false;
         _tournamentVM = CommonServiceFactory.GetService<TournamentLeaderboardViewModel>();
         // Reads the device user and played state from the shared tournament view model at bind
         // time; they are not updated if that view model changes later.
@@ -68,6 +69,11 @@ public class TournamentLeaderboardCellViewModel : ViewModel
             }
         }
 
+        _profileImage = null;
+        _vanityFrame = null;
+        _levelBadge = null;
+        _showRank = true;
+
         LoadImages();
 
         RaisePropertyChanged(null, null);
@@ -85,7 +91,7 @@ public class TournamentLeaderboardCellViewModel : ViewModel
                 _profileImage = CommonServiceFactory.GetService<PlayerInfoManager>().MediumProfilePicture;
                 RaisePropertyChanged("UserProfilePicture", UserProfilePicture);
             }
-            else if (!string.IsNullOrEmpty(_leaderboardEntry.Player.UserPicture.Medium))
+            else if (_leaderboardEntry.Player != null && !string.IsNullOrEmpty(_leaderboardEntry.Player.UserPicture.Medium))
             {
                 CommonServiceFactory.GetService<TextureManager>().GetSpriteAsync(_leaderboardEntry.Player.UserPicture.Medium, texture =>
                     {
@@ -95,7 +101,7 @@ public class TournamentLeaderboardCellViewModel : ViewModel
             }
             else
             {
-                _profileImage = CommonServiceFactory.GetService<StaticImages>().GetDefaultProfilePicture(_leaderboardEntry.Player.UserId);
+                _profileImage = CommonServiceFactory.GetService<StaticImages>().GetDefaultProfilePicture(_leaderboardEntry.UserId);
                 RaisePropertyChanged("UserProfilePicture", UserProfilePicture);
             }
         }
@@ -111,7 +117,7 @@ public class TournamentLeaderboardCellViewModel : ViewModel
                         RaisePropertyChanged("UserVanityFrame", UserVanityFrame);
                     });
             }
-            else
+            else if (_leaderboardEntry.Player != null)
             {
                 CommonServiceFactory.GetService<VanityItemManager>().LoadVanityFrameSprite(_leaderboardEntry.Player.EquippedVanityItems,
                     texture =>
@@ -126,7 +132,7 @@ public class TournamentLeaderboardCellViewModel : ViewModel
         // loading.
         if (_levelBadge == null)
         {
-            if (_leaderboardEntry != null)
+            if (_leaderboardEntry != null && _leaderboardEntry.Player != null)
             {
                 if (_leaderboardEntry.Player != null && _isDeviceUser && CommonServiceFactory.GetService<PlayerInfoManager>().IsPlayerLoaded)
                 {
@@ -301,7 +307,7 @@ public class TournamentLeaderboardCellViewModel : ViewModel
         {
             if (_leaderboardEntry != null)
             {
-                if (_leaderboardEntry.Rank < 100)
+                if (_leaderboardEntry.Rank < 100 || _leaderboardEntry.Player == null)
                 {
                     return _leaderboardEntry.Score.ToString("n0");
                 }
