@@ -205,7 +205,10 @@ public class TournamentLeaderboardViewModel : ViewModel
 						// Advances by the rank of the last nearby row rather than by the row
 						// count, so the next page asked for by LoadMoreNearby starts just past
 						// that rank.
-						_nearbyTailIndex += (int)_nearbyEntries[_nearbyEntries.Count - 1].Rank;
+						if (_nearbyEntries.Count > 0)
+						{
+							_nearbyTailIndex += (int)_nearbyEntries[_nearbyEntries.Count - 1].Rank;
+						}
 						CalcEmptyCells();
 					}
 					else
@@ -399,7 +402,7 @@ public class TournamentLeaderboardViewModel : ViewModel
     {
         // Without a tournament id this returns early instead of sending an enter request that
         // cannot be matched.
-        if (_tm.CurrentTournament.TournamentMetadata.Id == null)
+        if (_tm.CurrentTournament == null || _tm.CurrentTournament.TournamentMetadata.Id == null)
         {
             Debug.LogWarning("Attempt to enter tournament when the CurrentTournament has not been set. Ignoring but this should be fixed.");
             return;
@@ -502,11 +505,11 @@ public class TournamentLeaderboardViewModel : ViewModel
 
 			var request = CommonServiceFactory.GetService<DiceNetworkRequestFactory>().GetLeaderboardEntries(_tm.CurrentTournament.LeaderboardId,
 																											 LeaderboardLoadBehavior.Top,
-																											 (_nearbyTailIndex+1), (_nearbyTailIndex + AmountToLoad),
+																											 (_nearbyTailIndex+1), AmountToLoad,
 																											 response =>
 			{
 				_isLoading = false;
-				if (response.Error == null && response.Data != null)
+				if (response.Error == null && response.Data != null && response.Data.Leaderboard != null)
 				{
 					_nearbyTailIndex += response.Data.Leaderboard.Count;
 
