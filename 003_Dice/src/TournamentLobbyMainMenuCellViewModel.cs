@@ -15,15 +15,24 @@ public class TournamentLobbyMainMenuCellViewModel : ViewModel
 	protected override void Start ()
 	{
 		_tournamentManager = CommonServiceFactory.GetService<TournamentManager> ();
-		// The handler is never removed, so the manager keeps this cell referenced after it is
-		// destroyed.
-		_tournamentManager.OnPropertyChanged+= delegate(string propertyName) {
-			if(propertyName == "Seasons")
-			{
-				this.RaisePropertyChanged("SeasonsTournamentName", SeasonsTournamentName);
-				this.RaisePropertyChanged("SeasonsTournamentSubtitle", SeasonsTournamentSubtitle);
-			}
-		};
+		// The handler is removed in OnDestroy so the manager does not keep this cell referenced.
+		_tournamentManager.OnPropertyChanged+= HandleTournamentManagerPropertyChanged;
+	}
+
+	void HandleTournamentManagerPropertyChanged(string propertyName)
+	{
+		if(propertyName == "Seasons")
+		{
+			this.RaisePropertyChanged("SeasonsTournamentName", SeasonsTournamentName);
+			this.RaisePropertyChanged("SeasonsTournamentSubtitle", SeasonsTournamentSubtitle);
+		}
+	}
+
+	protected override void OnDestroy ()
+	{
+		if(_tournamentManager != null)
+			_tournamentManager.OnPropertyChanged-= HandleTournamentManagerPropertyChanged;
+		base.OnDestroy ();
 	}
 
 	//Publicly visible data
