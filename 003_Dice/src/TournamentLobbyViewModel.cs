@@ -79,7 +79,7 @@ public class TournamentLobbyViewModel : ViewModel
 			if(propName == "FastPlayTiers" || propName == "RecentEntries")
 			{
 				RaisePropertyChanged("FastPlay", FastPlay);
-				RaisePropertyChanged("CompletedTournaments", CompletedTournaments);
+				RaisePropertyChanged("CompletedFastPlays", CompletedFastPlays);
 				RaisePropertyChanged("EnteredFastPlays", EnteredFastPlays);
 			}
 		}; 
@@ -347,6 +347,7 @@ public class TournamentLobbyViewModel : ViewModel
 		{
 			if (_eventManager != null)
 			{
+				_hasRewards = false;
 				foreach (var reward in _eventManager.UnclaimedRewards)
 				{
 					// Only these tournament and fast play prize types belong in this lobby. Other
