@@ -66,7 +66,7 @@ public class TreeClimbEnterGameButtonViewModel : ViewModel {
         EnterGame ();
         if( _tcManager.FreeGameAvailable || _tcManager.CanStartPaidGame ){
             CanEnterGame = false;
-			RaisePropertyChanged("CanEnterGame", CanEnterGame);
+			RaisePropertyChanged("EnablePlayButton", EnablePlayButton);
             StartCoroutine(RefreshButton());
         }
     }
