@@ -134,6 +134,7 @@ public class TreeClimbLobbyCellViewModel : ScrollableLobbyCellViewModel
 		// Runs first because it sets _rewardType, which the check below reads.
 		LoadRewardIcon (_data.FixedReward);
 		_snowflakeText = string.Format (LocalizationManager.GetString ("TreeClimbScore", "{0}{1}", "Scores shown in tree climb to display a number for the score, and the commodity next to it"), _data.Score, CommodityStringHelper.GetSprite ("Snowflake"));
+		_rewardText = null;
 		if (_rewardType == TreeClimbRewardType.Fixed) {
 			string commodityKey = AssertedFixedRewardCommodityKey;
 			if(commodityKey != null && !StorefrontConstants.Credits.IsVanityDie(commodityKey) && !StorefrontConstants.Credits.IsVanityFrame(commodityKey))
