@@ -161,20 +161,16 @@ public class TreeClimbLobbyScroller : LobbyScroller<TreeClimbLobbyViewModel, Tre
 			if (distance > _arrivalRadius)
 				_velocity = Mathf.Clamp(_velocity + _acceleration, 0, _maxVelocity);
 			else
-				_velocity = Mathf.Clamp(distance / _arrivalSpeedModifier, 0, _maxVelocity);
+				_velocity = Mathf.Clamp(distance / _arrivalSpeedModifier, _acceleration, _maxVelocity);
 
-			_lobby.SliderValue += _velocity;
-			// The scroll rect is moved only while away from both ends, so it is not pushed past 0
-			// or 1.
-			if (!Mathf.Approximately(_lobby.Scrollrect.verticalNormalizedPosition, 0) && !Mathf.Approximately(_lobby.Scrollrect.verticalNormalizedPosition, 1))
-			{
-				_lobby.Scrollrect.verticalNormalizedPosition += _velocity * _scrollBarVelocityModifier; //normalized scrollbar is opposite.
-			}
+			_lobby.SliderValue = Mathf.Min(_lobby.SliderValue + _velocity, endPosition);
+			// The scroll rect is kept within 0 and 1, so it is not pushed past either end.
+			_lobby.Scrollrect.verticalNormalizedPosition = Mathf.Clamp01(_lobby.Scrollrect.verticalNormalizedPosition + _velocity * _scrollBarVelocityModifier); //normalized scrollbar is opposite.
 
 			// Each step waits a frame, and longer while a prize info is open.
 			yield return new WaitWhile(() => _shouldPauseClimb);
 		}
-		while (_lobby.SliderValue < endPosition);
+		while (distance > 0);
 
 		OnEndMoveGameobjectAndScrollLobby();
 	}
