@@ -351,6 +351,7 @@ public class TreeClimbLobbyViewModel : ScrollableLobbyViewModel<TreeClimbLobbyCe
             _cells[i].Score = sortedList[i].Score;
             _cells[i].Type = sortedList[i].Type;
             _cells[i].Ornament = sortedList[i].Ornament;
+            _cells[i].OrnamentHook = sortedList[i].OrnamentHook;
             _cells[i].OrnamentColor = sortedList[i].OrnamentColor;
             // Every cell goes through the reward lookup by score, including the end goal and
             // padding cells.
