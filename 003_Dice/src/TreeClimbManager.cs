@@ -863,13 +863,12 @@ public class TreeClimbManager : PropertyNotifyingMonoBehaviour
                 return true;
             }
 
-            // Returns on the first milestone in list order whose score is reached, so the result
-            // depends on the server's ordering of FixedRewards.
+            // Returns true on any milestone whose score is reached and which is not yet claimed.
             foreach (var reward in _currentTreeClimb.FixedRewards)
             {
-                if (_realTimeScore >= reward.Score)
+                if (_realTimeScore >= reward.Score && !reward.Claimed)
                 {
-                    return !reward.Claimed;
+                    return true;
                 }
             }
 
