@@ -191,7 +191,7 @@ public class TreeClimbRewardInfosViewModel : RentaFen.ViewModel
             switch (_type)
             {
                 case TreeClimbRewardType.Fixed:
-                    headerText = LocalizationManager.GetString("TreeClimbRewardInfosFixedRewardHeader", "Header for the Tree Climb Reward Infos Page when reward type is fixed", "PRIZE");
+                    headerText = LocalizationManager.GetString("TreeClimbRewardInfosFixedRewardHeader", "PRIZE", "Header for the Tree Climb Reward Infos Page when reward type is fixed");
                     break;
                 case TreeClimbRewardType.Mystery:
                     headerText = LocalizationManager.GetString("TreeClimbRewardInfosMysteryRewardHeader", "Header for the Tree Climb Reward Infos Page when reward type is mystery", "MYSTERY REWARD");
@@ -241,11 +241,11 @@ public class TreeClimbRewardInfosViewModel : RentaFen.ViewModel
                 case TreeClimbRewardType.Timed:
                     if (_isRewardGranted)
                     {
-                        unlockText = LocalizationManager.GetString("TreeClimbRewardInfosUnlockGrantedDesc", "Description shown above reward quantity if the reward has been granted", "You earned a reward");
+                        unlockText = LocalizationManager.GetString("TreeClimbRewardInfosUnlockGrantedDesc", "You earned a reward", "Description shown above reward quantity if the reward has been granted");
                     }
                     else
                     {
-                        unlockText = LocalizationManager.GetString("TreeClimbRewardInfosUnlockNotGrantedDesc", "Description shown above reward quantity if the reward has not been granted", "Reach {0} to earn:");
+                        unlockText = LocalizationManager.GetString("TreeClimbRewardInfosUnlockNotGrantedDesc", "Reach {0} to earn:", "Description shown above reward quantity if the reward has not been granted");
                         // The unlock score is followed by an inline sprite. For example, an unlock
                         // score of 50 becomes "50" followed by the Snowflake sprite, and that is
                         // inserted into "Reach {0} to earn:".
@@ -276,7 +276,7 @@ public class TreeClimbRewardInfosViewModel : RentaFen.ViewModel
                     quantityText = String.Format("{0}{1}", _reward.Quantity, CommodityStringHelper.GetSprite(_reward.CommodityKey, null, null));
                     break;
                 case TreeClimbRewardType.Mystery:
-                    if (_isRewardGranted)
+                    if (_isRewardGranted && _reward != null)
                     {
                         quantityText = String.Format("{0}{1}", _reward.Quantity, CommodityStringHelper.GetSprite(_reward.CommodityKey, null, null));
                     }
