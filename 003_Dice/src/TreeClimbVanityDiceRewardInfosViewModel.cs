@@ -123,9 +123,9 @@ public class TreeClimbVanityDiceRewardInfosViewModel : ViewModel
 			switch (_type)
 			{
 			case TreeClimbRewardType.Fixed:
-                // The default text and the description are passed in the reverse order from the
+                // The default text and the description are passed in the same order as the
                 // other calls here.
-                return LocalizationManager.GetString("TreeClimbRewardInfosFixedRewardHeader", "Header for the Tree Climb Reward Infos Page when reward type is fixed", "PRIZE");
+                return LocalizationManager.GetString("TreeClimbRewardInfosFixedRewardHeader", "PRIZE", "Header for the Tree Climb Reward Infos Page when reward type is fixed");
 			case TreeClimbRewardType.Grand:
                 return LocalizationManager.GetString("TreeClimbGrandPrizeTitle", "Grand Prize", "The title of tree climb grand prize screen");
 			case TreeClimbRewardType.Mystery:
@@ -247,8 +247,8 @@ public class TreeClimbVanityDiceRewardInfosViewModel : ViewModel
     
     private void LoadRewardDice()
     {
-        // This assumes a reward is set; when the reward list was empty, _reward is null and this
-        // line throws.
+        // When the reward list was empty, _reward is null and there are no faces to load.
+        if (_reward == null) return;
         string diceCommKey = _reward.CommodityKey;
         
 		var commodityAssetManager = CommonServiceFactory.GetService<CommodityAssetManager>();
