@@ -1285,9 +1285,11 @@ public class TutorialGameboardViewModel : DMSGameBoardViewModel
 	{
 		if (_delayedCallback != null)
 		{
-			// Runs the callback now, then stops the coroutine so it does not run a second time.
-			_delayedCallback();
+			// Stops the coroutine and drops the stored callback, then runs it, so it does not run a second time.
+			Action callback = _delayedCallback;
+			_delayedCallback = null;
 			ClearDelayedAction();
+			callback();
 		}
 	}
 
