@@ -150,7 +150,7 @@ public class TutorialRoll : MonoBehaviour
             //Lots of points needed
             int dieCount = Math.Min((whatWeNeed + 2) / 5, 6);
             int remainder = whatWeNeed - (dieCount * 3);
-            int secondDie = (remainder - 1) / 2;
+            int secondDie = Math.Max((remainder - 1) / 2, 1);
             dice = new[] { dieCount, dieCount, secondDie, remainder - secondDie, dieCount };
         }
         else
