@@ -54,28 +54,42 @@ public class VanityCollectionViewModel : ViewModel
         {
             // Only the dice view listens here, so a frames view never rebuilds its locked list
             // from the dice storefront.
-            CommonServiceFactory.GetService<StorefrontsManager>().OnPropertyChanged += (property) =>
-            {
-                if (property != StorefrontsManager.StoreFrontProperty)
-                {
-                    return;
-                }
-
-                PullLatestStoreLockedDice();
-                RaisePropertyChanged("LockedItems", LockedItems);
-            };
-            CommonServiceFactory.GetService<VanityItemManager>().OnPropertyChanged += (property) =>
-            {
-                if (property != "VanityMaps")
-                {
-                    return;
-                }
-                    
-                // Restarting instead of starting a new refresh keeps only one RefreshAllProperties
-                // running when item maps change repeatedly.
-                this.StartOrRestartCoroutine(ref RefreshCoroutine, RefreshAllProperties());
-            };
+            CommonServiceFactory.GetService<StorefrontsManager>().OnPropertyChanged += OnStorefrontPropertyChanged;
+            CommonServiceFactory.GetService<VanityItemManager>().OnPropertyChanged += OnVanityItemManagerPropertyChanged;
         }
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (_vanityItemType == VanityItem.VanityItemType.VanityDice)
+        {
+            CommonServiceFactory.GetService<StorefrontsManager>().OnPropertyChanged -= OnStorefrontPropertyChanged;
+            CommonServiceFactory.GetService<VanityItemManager>().OnPropertyChanged -= OnVanityItemManagerPropertyChanged;
+        }
+    }
+
+    private void OnStorefrontPropertyChanged(string property)
+    {
+        if (property != StorefrontsManager.StoreFrontProperty)
+        {
+            return;
+        }
+
+        PullLatestStoreLockedDice();
+        RaisePropertyChanged("LockedItems", LockedItems);
+    }
+
+    private void OnVanityItemManagerPropertyChanged(string property)
+    {
+        if (property != "VanityMaps")
+        {
+            return;
+        }
+
+        // Restarting instead of starting a new refresh keeps only one RefreshAllProperties
+        // running when item maps change repeatedly.
+        this.StartOrRestartCoroutine(ref RefreshCoroutine, RefreshAllProperties());
     }
 
     protected override void OnEnable()
