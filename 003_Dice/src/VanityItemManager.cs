@@ -1280,8 +1280,8 @@ public partial class VanityItemManager : PropertyNotifyingMonoBehaviour
     }
 
     /// <summary>
-    /// Stops at the first item whose CommodityName matches. When that item's level or FrameName
-    /// differs, it returns null instead of searching further.
+    /// Returns the first item whose CommodityName matches and whose level and FrameName match too,
+    /// or null when no item matches.
     /// </summary>
     public VanityItem GetVanityFrameWithLevel(string frameName, int level)
     {
@@ -1290,7 +1290,10 @@ public partial class VanityItemManager : PropertyNotifyingMonoBehaviour
             if(vanityItem.CommodityName == frameName)
             {
                 VanityFramesMetadata vanityFrameData = vanityItem.VanityFramesMetadata;
-                return vanityFrameData != null && level == vanityFrameData.FrameLevel && frameName == vanityFrameData.FrameName ? vanityItem : null;
+                if (vanityFrameData != null && level == vanityFrameData.FrameLevel && frameName == vanityFrameData.FrameName)
+                {
+                    return vanityItem;
+                }
             }
         }
         return null;
@@ -1478,7 +1481,7 @@ public partial class VanityItemManager : PropertyNotifyingMonoBehaviour
         }
 
         // CompareTo may return any sign magnitude, so the result is clamped to -1, 0 or 1.
-        int featuredPriorityState = ((int)rhs.FeaturePriority).CompareTo((int)lhs.FeaturePriority);
+        int featuredPriorityState = ((int)lhs.FeaturePriority).CompareTo((int)rhs.FeaturePriority);
         if (featuredPriorityState > 0)
         {
             featuredPriorityState = -1;
