@@ -35,18 +35,29 @@ public class WeeklyChallengeButtonViewModel : ViewModel
 	}
 	private void InitWCManagerPropertyChangedHandler()
 	{
-		this._weeklyChallengeManager.OnPropertyChanged += delegate (string propertyName)
+		this._weeklyChallengeManager.OnPropertyChanged += this.OnWCManagerPropertyChanged;
+	}
+
+	private void OnWCManagerPropertyChanged(string propertyName)
+	{
+		if (propertyName == "WeeklyChallengeUpdate" || propertyName == "WeeklyChallengeScoreUpdate")
 		{
-			if (propertyName == "WeeklyChallengeUpdate" || propertyName == "WeeklyChallengeScoreUpdate")
-			{
-				this.SetChallengeScore();
-			}
-			else if (propertyName == "WeeklyChallengeTimeLeftUpdate")
-			{
-				this.RaisePropertyChanged("WeeklyChallengeTimeLeft", this.WeeklyChallengeTimeLeft);
-				this.UpdateWarningDate();
-			}
-		};
+			this.SetChallengeScore();
+		}
+		else if (propertyName == "WeeklyChallengeTimeLeftUpdate")
+		{
+			this.RaisePropertyChanged("WeeklyChallengeTimeLeft", this.WeeklyChallengeTimeLeft);
+			this.UpdateWarningDate();
+		}
+	}
+
+	protected override void OnDestroy()
+	{
+		if (this._weeklyChallengeManager != null)
+		{
+			this._weeklyChallengeManager.OnPropertyChanged -= this.OnWCManagerPropertyChanged;
+		}
+		base.OnDestroy();
 	}
 
 	private void SetChallengeScore()
@@ -63,6 +74,7 @@ public class WeeklyChallengeButtonViewModel : ViewModel
 			}
 			else
 			{
+				this.RaisePropertyChanged("WeeklyChallengeCompleted", this.WeeklyChallengeCompleted);
 				this.RaisePropertyChanged("WeeklyScoreProgressFormatted", this.WeeklyScoreProgressFormatted);
 				this.RaisePropertyChanged("WeeklyScoreProgress", this.WeeklyScoreProgress);
 			}
