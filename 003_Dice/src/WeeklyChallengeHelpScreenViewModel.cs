@@ -52,8 +52,8 @@ public class WeeklyChallengeHelpScreenViewModel : HelpScreenViewModel
 
   private void SetChallengeRewardDice()
   {
-    // Assumes CurrentChallenge is already set; only the featured item is checked for null.
-    if (_weeklyChallengeManager.CurrentChallenge.FeaturedItem != null)
+    // CurrentChallenge may not be set yet; the ready handler loads the dice once it arrives.
+    if (_weeklyChallengeManager.CurrentChallenge != null && _weeklyChallengeManager.CurrentChallenge.FeaturedItem != null)
     {
       CommonServiceFactory.GetService<CommodityAssetManager>().StartGetDiceThumbnailSprite(_weeklyChallengeManager.CurrentChallenge.FeaturedItem.CommodityKey, texture =>
       {
