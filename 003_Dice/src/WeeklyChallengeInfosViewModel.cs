@@ -212,8 +212,11 @@ public class WeeklyChallengeInfosViewModel : ViewModel
             // SetUnlockText then reads both.
             SetChallengeScore();
             SetRewardDice();
-            SetDiceName();
-            SetRarity();
+            if (Challenge.FeaturedItem != null)
+            {
+                SetDiceName();
+                SetRarity();
+            }
             SetUnlockText();
         }
     }
