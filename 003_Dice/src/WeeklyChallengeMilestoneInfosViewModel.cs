@@ -74,6 +74,11 @@ public class WeeklyChallengeMilestoneInfosViewModel : ViewModel
 		// but no content it is also treated as not granted.
 		if (_milestone.PrizeBoxId != null)
 		{
+			_placeholderLayout1 = _placeholderLayout2 = _placeholderLayout3 = _placeholderLayout4 = false;
+			RaisePropertyChanged("PlaceholderLayout1", PlaceholderLayout1);
+			RaisePropertyChanged("PlaceholderLayout2", PlaceholderLayout2);
+			RaisePropertyChanged("PlaceholderLayout3", PlaceholderLayout3);
+			RaisePropertyChanged("PlaceholderLayout4", PlaceholderLayout4);
 			_prizeBox = _weeklyChallengeManager.GetMilestonePrizeBoxContent(_milestone.PrizeBoxId);
 			if (_prizeBox != null)
 			{
@@ -113,13 +118,17 @@ public class WeeklyChallengeMilestoneInfosViewModel : ViewModel
 		_placeholderLayout3 = _prizeCategory.Count == 3;
 		_placeholderLayout4 = _prizeCategory.Count == 4;
 
-		RaisePropertyChanged("PlaceHolderLayout1", PlaceholderLayout1);
-        RaisePropertyChanged("PlaceHolderLayout2", PlaceholderLayout2);
-        RaisePropertyChanged("PlaceHolderLayout3", PlaceholderLayout3);
-        RaisePropertyChanged("PlaceHolderLayout4", PlaceholderLayout4);
+		RaisePropertyChanged("PlaceholderLayout1", PlaceholderLayout1);
+        RaisePropertyChanged("PlaceholderLayout2", PlaceholderLayout2);
+        RaisePropertyChanged("PlaceholderLayout3", PlaceholderLayout3);
+        RaisePropertyChanged("PlaceholderLayout4", PlaceholderLayout4);
 
 		// Layouts are picked by count, so 1 to 4 categories map to indexes 0 to 3; any other count
 		// has no layout.
+		if (_prizeCategory.Count < 1 || _prizeCategory.Count > 4)
+		{
+			return;
+		}
 		GameObject prizeContentsLayout = PrizeBoxPlaceholderLayout[_prizeCategory.Count - 1];
 		WeeklyChallengeMilestonePrizePlaceholderViewModel[] prizeContents = prizeContentsLayout.GetComponentsInChildren<WeeklyChallengeMilestonePrizePlaceholderViewModel>();
 
