@@ -28,6 +28,9 @@ namespace TorneVik.Common
             AccumulationStats = new Dictionary<string, List<int>>();
             CountStats = new Dictionary<string, int>();
         }
+        private PlayerSingleGameStats() : this(0)
+        {
+        }
         [ProtoMember(1)]
         public int User { get; set; }
         [ProtoMember(2)]
