@@ -26,8 +26,8 @@ public class UserCreateRequest : UserLoginRequest
 
 	public override string ToString ()
 	{
-		// Note that the password and tokens are written out in full by this string.
-		return string.Format ("[UserCreateRequest Name={0} DisplayName={1} AutoGenerateName={2} Email={3} Password={4} SsoToken={5} SsoType={6} GameCenterAuthRequest={7}]", Name, DisplayName, AutoGenerateName, Email, Password, SsoToken, SsoType, GameCenterAuthRequest);
+		// Note that the password and token are masked in this string.
+		return string.Format ("[UserCreateRequest Name={0} DisplayName={1} AutoGenerateName={2} Email={3} Password={4} SsoToken={5} SsoType={6} GameCenterAuthRequest={7}]", Name, DisplayName, AutoGenerateName, Email, string.IsNullOrEmpty (Password) ? "" : "***", string.IsNullOrEmpty (SsoToken) ? "" : "***", SsoType, GameCenterAuthRequest);
 	}
 }
 
