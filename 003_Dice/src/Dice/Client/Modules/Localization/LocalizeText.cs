@@ -20,6 +20,8 @@ namespace Dice.Client.Modules.Localization
 
         private Text _text;
 
+        private IDomainEventHandler<LocalizationsUpdatedEvent> _localizationsHandler;
+
         // returns the localization key for this LocalizeText component
         public string LocalizationKey
         {
@@ -48,7 +50,12 @@ namespace Dice.Client.Modules.Localization
             UpdateText();
 
             // Reapplies the text after overrides load or the language changes.
-            DomainEvents.RegisterDomainEventHandler<LocalizationsUpdatedEvent>((evt) => { UpdateText(); });
+            _localizationsHandler = DomainEvents.RegisterDomainEventHandler<LocalizationsUpdatedEvent>((evt) => { UpdateText(); });
+        }
+
+        void OnDestroy()
+        {
+            DomainEvents.UnregisterDomainEventHandler(_localizationsHandler);
         }
 
         private void UpdateText()
