@@ -20,6 +20,8 @@ namespace Dice.Client.Modules.Localization
 
         private TextMeshProUGUI _text;
 
+        private IDomainEventHandler<LocalizationsUpdatedEvent> _localizationsHandler;
+
         public string LocalizationKey
         {
             get{
@@ -52,7 +54,12 @@ namespace Dice.Client.Modules.Localization
             _text = GetComponent<TextMeshProUGUI>();
             UpdateText();
 
-            DomainEvents.RegisterDomainEventHandler<LocalizationsUpdatedEvent>((evt) => { UpdateText(); });
+            _localizationsHandler = DomainEvents.RegisterDomainEventHandler<LocalizationsUpdatedEvent>((evt) => { UpdateText(); });
+        }
+
+        void OnDestroy()
+        {
+            DomainEvents.UnregisterDomainEventHandler(_localizationsHandler);
         }
 
         private void UpdateText()
