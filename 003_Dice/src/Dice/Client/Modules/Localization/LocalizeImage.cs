@@ -23,6 +23,8 @@ namespace Dice.Client.Modules.Localization
         [SerializeField]
         private Sprite DefaultImage;
 
+        private IDomainEventHandler<LocalizationsUpdatedEvent> _localizationsHandler;
+
         // returns the image name format
         public string ImageNameFormat
         {
@@ -37,9 +39,13 @@ namespace Dice.Client.Modules.Localization
         {
             // Applies the image once at start, then again on every LocalizationsUpdatedEvent.
             UpdateImage();
-            // The handler is never unregistered and still refers to this component after it is
-            // destroyed.
-            DomainEvents.RegisterDomainEventHandler<LocalizationsUpdatedEvent>((evt) => { UpdateImage(); });
+            // The handler is unregistered when this component is destroyed.
+            _localizationsHandler = DomainEvents.RegisterDomainEventHandler<LocalizationsUpdatedEvent>((evt) => { UpdateImage(); });
+        }
+
+        void OnDestroy()
+        {
+            DomainEvents.UnregisterDomainEventHandler(_localizationsHandler);
         }
 
         /// <summary>
