@@ -256,14 +256,14 @@ public static class NativeInfo
 	}
 	
 	/// <summary>
-	/// Takes the first space-separated token after the first "OS", e.g. "Android OS 13 / API-33"
-	/// gives "13". Throws if fewer than two parts remain after the split.
+	/// Takes the first space-separated token of the last part after splitting on "OS", e.g.
+	/// "Android OS 13 / API-33" gives "13".
 	/// </summary>
 	public static string GetOSVersionShort(bool escapeUrl = true)
 	{
 		string temp = SystemInfo.operatingSystem;
 		string[] parts = temp.Split(new string[]{"OS"}, StringSplitOptions.RemoveEmptyEntries);
-		parts = parts[1].Split(new string[]{" "}, StringSplitOptions.RemoveEmptyEntries);
+		parts = parts[parts.Length-1].Split(new string[]{" "}, StringSplitOptions.RemoveEmptyEntries);
 
 		return (escapeUrl)?WWW.EscapeURL(parts[0]):parts[0];
 	}
