@@ -1,0 +1,15 @@
+using Xunit;
+
+namespace Dice.Tests
+{
+    public class TextInputTests
+    {
+        [Fact]
+        public void EmailValidatorAcceptsTopLevelDomainsLongerThanFourLetters()
+        {
+            Assert.True(EmailValidator.IsEmailValid("player@example.com"));
+            Assert.True(EmailValidator.IsEmailValid("player@example.travel"));
+            Assert.False(EmailValidator.IsEmailValid("player@example"));
+        }
+    }
+}
