@@ -1,3 +1,4 @@
+using Dice.Client.Modules.Localization;
 using Xunit;
 
 namespace Dice.Tests
@@ -10,6 +11,12 @@ namespace Dice.Tests
             Assert.True(EmailValidator.IsEmailValid("player@example.com"));
             Assert.True(EmailValidator.IsEmailValid("player@example.travel"));
             Assert.False(EmailValidator.IsEmailValid("player@example"));
+        }
+
+        [Fact]
+        public void MissingLocalizationKeyGivesTheEnglishDefaultWithoutAContext()
+        {
+            Assert.Equal("Plain default", LocalizationManager.GetString("TextInputTestsMissingKey", "Plain default"));
         }
     }
 }
