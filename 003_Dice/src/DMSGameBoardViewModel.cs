@@ -419,6 +419,10 @@ public class DMSGameBoardViewModel : BaseGameBoardViewModel
         var backupGame = _game;
 
         var gameState = _game.DevicePlayer.State;
+        var previousTurnCount = gameState.TurnCount;
+        var previousTimestamp = gameState.Timestamp;
+        int scoreIndex = (int)_scoreType;
+        var previousCellScore = gameState.GameBoard[scoreIndex];
         gameState.NeedsToPlay = true;
         gameState.TurnOver = true;
         // The turn count is advanced locally before the request. The model's copy is only updated
@@ -502,6 +506,9 @@ public class DMSGameBoardViewModel : BaseGameBoardViewModel
                         {
                             // put the game back to the state it was before the turn happened
                             _game = backupGame;
+                            gameState.TurnCount = previousTurnCount;
+                            gameState.Timestamp = previousTimestamp;
+                            gameState.GameBoard[scoreIndex] = previousCellScore;
                             // Scores shown on the board are cleared along with restoring the
                             // backup game, so the failed turn does not stay on screen.
                             ClearAllScores();
