@@ -1,4 +1,5 @@
 using Dice.Client.Modules.DownloadableContent;
+using Dice.Client.Modules.Economy;
 using UnityEngine;
 using System.Collections;
 using TorneVik.Client.Services;
@@ -46,8 +47,13 @@ public class DLContentTests : MonoBehaviour
 			});
 		}
 
+		// A dice skin the manifest does not hold still reaches its handler.
+		Sprite[] skins = null;
+		StartCoroutine(CommonServiceFactory.GetService<CommodityAssetManager>().GetDiceSkinSprite("UnitTest-NoSuchDiceSkin", false, textures => skins = textures));
+
 		yield return new WaitForSeconds(3.0f);
 
+		IntegrationTest.Assert(skins != null, "A dice skin missing from the manifest should still call its handler");
 		IntegrationTest.Pass();
 	}
 }
