@@ -123,7 +123,7 @@ public class InviteSentViewModel : RentaFen.ViewModel
         {
             // Only the first incentive is shown. With no friend or no incentives, the text is
             // empty.
-            if (this._friend != null && this._friend.Incentives.Count > 0)
+            if (this._friend != null && this._friend.Incentives.NullSafeCount() > 0)
             {
                 return LocalizationManager.GetString("InviteSentRewardText", "If your buddy plays a turn, you get ~ ~!", "Description on invite sent popup")
                     .LeanFormat(this._friend.Incentives[0].Quantity, this._friend.Incentives[0].CommodityKey.GetSprite());
