@@ -40,7 +40,7 @@ public class EndOfTurnMatchOfTheDayViewModel : EndOfTurnBaseMatchViewModel
         {
             // Only the first incentive is shown; with none, the prize line is empty rather than
             // null.
-            if (_matchUser != null && _matchUser.Incentives.Length > 0 && _matchUser.Incentives[0] != null)
+            if (_matchUser != null && _matchUser.Incentives != null && _matchUser.Incentives.Length > 0 && _matchUser.Incentives[0] != null)
             {
                 //Add prize/reward
                 return string.Format(LocalizationManager.GetString("EndOfTurnMatchOfTheDayPrize", "Try to Earn {0}", "Displays the reward information in the Match of the Day end of turn promo"), _matchUser.Incentives[0].Quantity + " " + CommodityStringHelper.GetColoredSprite(_matchUser.Incentives[0].CommodityKey, ColorDatabase.Asset.GetEntry("WBThemeColorLightTextOnLightBackgroundContrast").colorValue));
