@@ -14,6 +14,10 @@ public class EventManagerTests : MonoBehaviour
 {
 	IEnumerator Start ()
 	{
+		// A stored version equal to the server's, with no cache file in this run's new data
+		// folder: the events must still come from the server.
+		PlayerPrefs.SetString("Events.Version", "1");
+
 		yield return null;
 
 		yield return StartCoroutine (TestAuthentication.LoginAsUnitTester ());
@@ -67,6 +71,11 @@ public class EventManagerTests : MonoBehaviour
 			output += "Got event: " + diceEvent.ToString () + "\n";
 		}
 		Debug.Log(output);
+
+		float giveUp = Time.time + 10f;
+		while (!em.HasEvents && Time.time < giveUp)
+			yield return null;
+		IntegrationTest.Assert(em.HasEvents, "No events although the server has some");
 
 		IntegrationTest.Pass ();
 	}
