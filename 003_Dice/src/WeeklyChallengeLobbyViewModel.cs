@@ -468,9 +468,8 @@ public class WeeklyChallengeLobbyViewModel : ScrollableLobbyViewModel<WeeklyChal
     {
         get
         {
-            // TimeSpan.Minutes is only the minutes part (0 to 59), not the total, so a gap of 1
-            // hour 2 minutes reads as 2.
-            var canShow = (DateTime.Now - _lastBuddyToastDateTime).Minutes >= _passedBuddyToastCooldown && PlayerHasAdvancedRank;
+            // TotalMinutes counts the whole gap, so a gap of 1 hour 2 minutes reads as 62.
+            var canShow = (int)(DateTime.Now - _lastBuddyToastDateTime).TotalMinutes >= _passedBuddyToastCooldown && PlayerHasAdvancedRank;
             // Reading this property consumes the cooldown when it returns true, so it should be
             // checked only when the toast is really going to show.
             if (canShow)
