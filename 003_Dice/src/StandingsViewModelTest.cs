@@ -48,6 +48,14 @@ public class StandingsViewModelTest : MonoBehaviour
 		IntegrationTest.Assert(neededVM.CommodityNeeded == null);
 		IntegrationTest.Assert(neededVM.GetMore == null);
 
+		// A tournament with a single standing has no honorable mention prize.
+		var tournamentManager = CommonServiceFactory.GetService<Dice.Client.TournamentManager>();
+		tournamentManager.CurrentHistory = new ClientTournamentDto { Standings = new System.Collections.Generic.List<TournamentRankStanding> { new TournamentRankStanding { RankScore = 300 } }, PlayerData = new ActiveTournamentV4PlayerModel { HighScore = 200 } };
+		tournamentManager.CurrentGame = new Dice.Client.Modules.Game.Game { Player1 = new TorneVik.Dice.Common.PlayerDto { Score = 100 } };
+		var oneStandingVM = new GameObject("StandingsViewModelOneStanding").AddComponent<StandingsViewModel>();
+		oneStandingVM.OnWillTransitionIn();
+		IntegrationTest.Assert(!oneStandingVM.QualifyForHonorableMentionPrize, "One standing should give no honorable mention prize");
+
 		IntegrationTest.Pass();
 	}
 }
