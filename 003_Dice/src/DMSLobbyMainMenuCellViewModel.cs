@@ -15,13 +15,21 @@ public class DMSLobbyMainMenuCellViewModel : ViewModel
  
     protected override void Start() {
         _tournamentManager = CommonServiceFactory.GetService<DMSSeasonManager>();
-        _tournamentManager.OnPropertyChanged += (propertyName)=>{
-            // Only the "Seasons" change refreshes the texts; other manager properties are ignored.
-            if(propertyName == "Seasons"){
-                RaisePropertyChanged("SeasonsTournamentName", SeasonsTournamentName);
-                RaisePropertyChanged("SeasonsTournamentSubtitle", SeasonsTournamentSubtitle);
-            }
-        } ;
+        _tournamentManager.OnPropertyChanged += HandleTournamentManagerPropertyChanged;
+    }
+
+    void HandleTournamentManagerPropertyChanged(string propertyName){
+        // Only the "Seasons" change refreshes the texts; other manager properties are ignored.
+        if(propertyName == "Seasons"){
+            RaisePropertyChanged("SeasonsTournamentName", SeasonsTournamentName);
+            RaisePropertyChanged("SeasonsTournamentSubtitle", SeasonsTournamentSubtitle);
+        }
+    }
+
+    protected override void OnDestroy() {
+        if(_tournamentManager != null)
+            _tournamentManager.OnPropertyChanged -= HandleTournamentManagerPropertyChanged;
+        base.OnDestroy();
     }
 
     public string SeasonsTournamentName{
