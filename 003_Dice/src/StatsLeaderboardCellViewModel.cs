@@ -55,6 +55,9 @@ public class StatsLeaderboardCellViewModel : ViewModel
 			RaisePropertyChanged("IsDeviceUser", IsDeviceUser);
 		}
 
+		_profileImage = null;
+		_vanityFrame = null;
+		_levelBadge = null;
 		LoadImages();
 
 		// Enough data is loaded into the cell to display to screen
