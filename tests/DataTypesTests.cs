@@ -1,3 +1,4 @@
+using System;
 using TorneVik.Common;
 using Xunit;
 
@@ -38,6 +39,17 @@ namespace Dice.Tests
                 CommonServiceFactory.Unregister<RegisteredService>();
             }
             Assert.Null(CommonServiceFactory.GetService<RegisteredService>());
+        }
+
+        [Fact]
+        public void TournamentDtoIsFinalizedOnlyWhenFetchedAfterItsEnd()
+        {
+            var end = new DateTime(2030, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            var dto = new ClientTournamentDto { TournamentMetadata = new TournamentMetadataModel { End = end } };
+            dto.SetLastUpdate(end.AddHours(-1));
+            Assert.False(dto.IsFinalized());
+            dto.SetLastUpdate(end.AddHours(1));
+            Assert.True(dto.IsFinalized());
         }
     }
 }
