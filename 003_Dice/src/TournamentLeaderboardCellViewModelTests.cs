@@ -16,6 +16,12 @@ public class TournamentLeaderboardCellViewModelTests : MonoBehaviour
 		var tournamentLeaderboardCellVm = go.GetComponent<TournamentLeaderboardCellViewModel>();
 		
 		CheckEmptyViewModel(tournamentLeaderboardCellVm);
+
+		// The cell has shown its loading state (RankText read with no entry); an entry ranked under
+		// 100 brings the rank column back.
+		CommonServiceFactory.Register(new GameObject("TestTournamentLeaderboard", typeof(TournamentLeaderboardViewModel)).GetComponent<TournamentLeaderboardViewModel>());
+		tournamentLeaderboardCellVm.SetData(new LeaderboardUserInfoEntry { Rank = 5, Player = new UserInfo { UserPicture = new UserPicture() } });
+		IntegrationTest.Assert(tournamentLeaderboardCellVm.ShowRank, "Leaderboard cell should show the rank of an entry ranked under 100 after loading");
 		
 		IntegrationTest.Pass();
 	}
