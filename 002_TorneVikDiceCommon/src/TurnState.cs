@@ -15,7 +15,7 @@ namespace TorneVik.Dice.Common
 		private static readonly Roll[][] EmptyRolls = new Roll[0][];
         private const int DicePerRoll = 5;
         public const int MaxRolls = 3;
-        private static readonly Roll[] FirstRoll = Enumerable.Repeat(new Roll { Die = 1, Kept = false }, 5).ToArray();
+        private static readonly Roll[] FirstRoll = Enumerable.Repeat(new Roll { Die = 1, Kept = false }, DicePerRoll).ToArray();
 
         [ProtoMember(1)]
         public string GameId { get; set; }

@@ -1806,7 +1806,7 @@ public class BaseGameBoardViewModel : ViewModel
         }
 
         if (cs.CurrentTurn == null) {
-            cs.CurrentTurn = new int[5];
+            cs.CurrentTurn = new int[NumDice];
         }
 
         if (cs.RollDice == null) {
@@ -2469,9 +2469,9 @@ public class BaseGameBoardViewModel : ViewModel
     [Opencoding.CommandHandlerSystem.CommandHandler(Name = "custom_roll", Description = "Customize the next roll to have any combination of dice you want")]
     public void CustomizeNextRoll(string diceForNextTurn)
     {
-        int[] diceInt = new int[5];
+        int[] diceInt = new int[NumDice];
         bool invalidDice = false;
-        if (diceForNextTurn.Length == 5)
+        if (diceForNextTurn.Length == NumDice)
         {
             try
             {

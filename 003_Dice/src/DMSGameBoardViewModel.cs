@@ -116,7 +116,7 @@ public class DMSGameBoardViewModel : BaseGameBoardViewModel
 
             // The pre-game screen is pushed only when the consequence flag is set and 13 turns
             // remain.
-            if (_dmsConsequenceEnabled && TurnsRemaining == 13)
+            if (_dmsConsequenceEnabled && TurnsRemaining == MaxTurns)
             { 
                 if (CommonServiceFactory.GetService<ScreenManager>().IsLandscape)
                 {

@@ -88,8 +88,8 @@ public class NoAlternateTurnsGameBoardViewModel : BaseGameBoardViewModel {
         Game.DevicePlayer.Rolls = rolls;
 
         // The last recorded roll must hold at least five dice, or the copy below throws.
-        var currentTurn = new int[5];
-        for(var i = 0; i < 5; ++i)
+        var currentTurn = new int[NumDice];
+        for(var i = 0; i < NumDice; ++i)
             currentTurn[i] = Game.DevicePlayer.State.Rolls[Game.DevicePlayer.State.Rolls.Count - 1][i].Die;
 
         Game.DevicePlayer.State.CurrentTurn = currentTurn;

@@ -322,11 +322,11 @@ public class PVPGameBoardViewModel : BaseGameBoardViewModel
             }
 			
             var lastShownDateString = PlayerPrefs.GetString(_dailiesDisplayedDatekey, string.Empty);
-            long num = 0;
+            long lastShownTicks = 0;
 			
             // Daily toasts show when no date is stored or more than one day has passed since the
             // last showing. A stored value that cannot be parsed blocks the toasts.
-            if (lastShownDateString == string.Empty || (long.TryParse(lastShownDateString, out num) && (NetworkService.ApproximateServerTime - new System.DateTime(num)).TotalDays > 1.0))
+            if (lastShownDateString == string.Empty || (long.TryParse(lastShownDateString, out lastShownTicks) && (NetworkService.ApproximateServerTime - new System.DateTime(lastShownTicks)).TotalDays > 1.0))
             {
                 var awardsManager = CommonServiceFactory.GetService<AwardsManager>();
 
@@ -526,7 +526,7 @@ public class PVPGameBoardViewModel : BaseGameBoardViewModel
         _game.LastMoveDate = NetworkService.ApproximateServerTime;
         // Same end-of-game rule as in SubmitTurn: the game is over only after both players have
         // made 13 turns.
-        if (_game.DevicePlayer.State.TurnCount == 13 && _game.OpponentPlayer.State.TurnCount == 13)
+        if (_game.DevicePlayer.State.TurnCount == MaxTurns && _game.OpponentPlayer.State.TurnCount == MaxTurns)
         {
             _game.GameOverDate = NetworkService.ApproximateServerTime;
 
@@ -672,9 +672,9 @@ public class PVPGameBoardViewModel : BaseGameBoardViewModel
 
         Game.DevicePlayer.Rolls = rollsCopy;
 
-        int[] currentTurn = new int[5];
+        int[] currentTurn = new int[NumDice];
 
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < NumDice; i++)
         {
             // Takes the five dice of the newest roll; this needs at least one roll in State.Rolls
             // with five entries.
@@ -717,7 +717,7 @@ public class PVPGameBoardViewModel : BaseGameBoardViewModel
                 _game.LastRoll = _game.DevicePlayer.LastRoll;
                 _game.LastMoveDate = NetworkService.ApproximateServerTime;
                 // A game has 13 turns per player, so it ends only once both turn counts reach 13.
-                if (_game.DevicePlayer.State.TurnCount == 13 && _game.OpponentPlayer.State.TurnCount == 13)
+                if (_game.DevicePlayer.State.TurnCount == MaxTurns && _game.OpponentPlayer.State.TurnCount == MaxTurns)
                 {
                     _game.GameOverDate = NetworkService.ApproximateServerTime;
 

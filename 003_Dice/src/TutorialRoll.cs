@@ -172,9 +172,9 @@ public class TutorialRoll : MonoBehaviour
 
     public static Game GenerateLastTurn(Game game)
     {
-        // FourOfAKind if index 7 is open, else ThreeOfAKind if 6 is open, else Ones. These dice
+        // FourOfAKind if it is open, else ThreeOfAKind if that is open, else Ones. These dice
         // score 0 in all three.
-        RollCategory category = game.Player2.State.GameBoard[7] == -1 ? RollCategory.FourOfAKind : game.Player2.State.GameBoard[6] == -1 ? RollCategory.ThreeOfAKind : RollCategory.Ones;
+        RollCategory category = game.Player2.State.GameBoard[(int)RollCategory.FourOfAKind] == -1 ? RollCategory.FourOfAKind : game.Player2.State.GameBoard[(int)RollCategory.ThreeOfAKind] == -1 ? RollCategory.ThreeOfAKind : RollCategory.Ones;
 
         int[] dice = {6, 6, 5, 2, 5};
         var lastMove = GetLastMovePlayer1(game);
@@ -218,7 +218,7 @@ public class TutorialRoll : MonoBehaviour
         RollCategory? category = null;
         // Five equal dice, so ScoreCalculator adds the 50 bonus to the caller's category. Need 50
         // gives 5 / 5 = 1, five 1s. Below 45 the face clamps to 1.
-        if (whatWeNeed >= OpponentScoreLead + 10 || game.Player2.State.GameBoard[0] != -1)
+        if (whatWeNeed >= OpponentScoreLead + 10 || game.Player2.State.GameBoard[(int)RollCategory.Ones] != -1)
         {
             whatWeNeed -= OpponentScoreLead + 10;
             int die = whatWeNeed / 5;

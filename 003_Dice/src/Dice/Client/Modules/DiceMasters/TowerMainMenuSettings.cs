@@ -24,7 +24,7 @@ namespace Dice.Client.Modules.DiceMasters
         private static Color _defaultMainMenuTitleColor = new Color32(_rHighlight, _gHighlight, _bHighlight, 255);
 		private static Color _defaultMainMenuSubtitleColor = new Color32(_rHighlight, _gHighlight, _bHighlight, _aSubtitle);
 		private static Color _defaultMainMenuBackgroundColor = new Color32(250, 235, 215, 255);
-		private static Color _defaultMainMenuBackgroundHighlightColor = new Color32(56, 112, 139, 255);
+		private static Color _defaultMainMenuBackgroundHighlightColor = new Color32(_rHighlight, _gHighlight, _bHighlight, 255);
 		
 		private string _dmsButtonPath;
 		private string _dmsButtonHighlightPath;
