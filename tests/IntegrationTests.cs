@@ -14,7 +14,7 @@ using Xunit;
 namespace Dice.Tests
 {
     /// <summary>
-    /// The first commit's integration tests (the MonoBehaviours of 003_Dice/src that report through IntegrationTest),
+    /// The game's integration tests (the MonoBehaviours of 003_Dice/src that report through IntegrationTest),
     /// each run as its scene ran: the boot objects plus the test's MonoBehaviour on the engine stand-in, in a fresh
     /// Boot process (examples/Boot, --test NAME), against the server stand-in started here on a free loopback port
     /// and reached through http_proxy. The processes run side by side (each has its own data folder) and start

@@ -5,7 +5,7 @@
 // methods, one a frame, until "quit" or the end of the input ("wait SECONDS" runs frames only).
 //
 //   Boot [--data DIR]              DIR: Application.persistentDataPath (PlayerPrefs, caches)
-//   Boot --test NAME [--data DIR]  one of the first commit's integration tests as its scene ran it: the boot
+//   Boot --test NAME [--data DIR]  one of the game's integration tests as its scene ran it: the boot
 //                                  objects plus the test's MonoBehaviour on a new GameObject, until Pass, Fail, an
 //                                  exception or 60 s; exit code 0 on Pass, else 1 (a fresh temp DIR by default).
 using System;
