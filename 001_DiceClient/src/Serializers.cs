@@ -280,14 +280,14 @@ namespace Dice.Client
       // FacebookError is written as a nested sub-item under field 100 ahead of the base Error
       // fields, so a reader meets the subtype marker before fields 1 to 4 and can switch to the
       // derived type early.
-      var __filen000000Case = instance as global::TorneVik.Common.FacebookError;
-      if(__filen000000Case != null)
+      var facebookError = instance as global::TorneVik.Common.FacebookError;
+      if(facebookError != null)
       {
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(100, global::ProtoBuf.WireType.String, writer);
         // Passing null instead of the instance skips the writer's object tracking for this nested
         // item; the same object then goes on to write its base fields at the outer level.
         var token = global::ProtoBuf.ProtoWriter.StartSubItem(null, writer);
-        Write(__filen000000Case, writer);
+        Write(facebookError, writer);
         global::ProtoBuf.ProtoWriter.EndSubItem(token, writer);
       }
       else
@@ -367,11 +367,11 @@ namespace Dice.Client
             }
             // When instance is still null this cast yields null and the nested Read creates the
             // FacebookError itself; if instance is already a FacebookError it is filled in place.
-            var __filen000000Case = (global::TorneVik.Common.FacebookError)instance;
+            var facebookError = (global::TorneVik.Common.FacebookError)instance;
             var token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
             // The nested message holds the subtype's own fields, such as 101, and may repeat base
             // fields; anything read later at the outer level still lands on the same object.
-            instance = Read(__filen000000Case, reader);
+            instance = Read(facebookError, reader);
             global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
             break;
           default:
