@@ -14,148 +14,148 @@ namespace Dice.Client
         /// Writes one box content entry as fields 1 to 3. Strings are written only when non-null;
         /// Quantity is always written, so a zero still appears on the wire.
         /// </summary>
-        private static void Write(PrizeBoxContentDto a, ProtoWriter b)
+        private static void Write(PrizeBoxContentDto instance, ProtoWriter writer)
         {
             // Only the exact type is accepted; a derived instance throws because this layout has
             // no subtype fields and would silently lose data.
-            if ((object)((object)a).GetType() != (object)typeof(PrizeBoxContentDto))
+            if ((object)((object)instance).GetType() != (object)typeof(PrizeBoxContentDto))
             {
-                TypeModel.ThrowUnexpectedSubtype(typeof(PrizeBoxContentDto), ((object)a).GetType());
+                TypeModel.ThrowUnexpectedSubtype(typeof(PrizeBoxContentDto), ((object)instance).GetType());
             }
-            string c = a.CommodityKey;
-            if (c != null)
+            string commodityKey = instance.CommodityKey;
+            if (commodityKey != null)
             {
-                ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, b);
-                ProtoWriter.WriteString(c, b);
+                ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, writer);
+                ProtoWriter.WriteString(commodityKey, writer);
             }
-            int d = a.Quantity;
-            ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, b);
-            ProtoWriter.WriteInt32(d, b);
-            string e = a.Tag;
+            int quantity = instance.Quantity;
+            ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, writer);
+            ProtoWriter.WriteInt32(quantity, writer);
+            string tag = instance.Tag;
             // A null Tag ends the message early; field 3 is last, so nothing after it is skipped.
-            if (e == null)
+            if (tag == null)
             {
                 return;
             }
-            ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, b);
-            ProtoWriter.WriteString(e, b);
+            ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, writer);
+            ProtoWriter.WriteString(tag, writer);
         }
 
         /// <summary>
         /// Reads box content fields in any order. The target is created lazily on the first field,
         /// so an empty message still yields a non-null object with default values.
         /// </summary>
-        private static PrizeBoxContentDto Read(PrizeBoxContentDto a, ProtoReader b)
+        private static PrizeBoxContentDto Read(PrizeBoxContentDto instance, ProtoReader reader)
         {
-            int c;
-            while ((c = b.ReadFieldHeader()) > 0)
+            int fieldNumber;
+            while ((fieldNumber = reader.ReadFieldHeader()) > 0)
             {
-                global::System.String d;
-                if (c != 1)
+                global::System.String text;
+                if (fieldNumber != 1)
                 {
-                    if (c != 2)
+                    if (fieldNumber != 2)
                     {
-                        if (c != 3)
+                        if (fieldNumber != 3)
                         {
                             // Unknown field numbers are skipped, which lets older clients read
                             // messages that carry fields they do not know.
-                            if ((object)a == null)
+                            if ((object)instance == null)
                             {
-                                PrizeBoxContentDto k = new PrizeBoxContentDto();
+                                PrizeBoxContentDto created = new PrizeBoxContentDto();
                                 // The new object is registered with the reader before any field is
                                 // set, keeping reference tracking consistent if the same object is
                                 // referenced later in the stream.
-                                ProtoReader.NoteObject(k, b);
-                                a = k;
+                                ProtoReader.NoteObject(created, reader);
+                                instance = created;
                             }
-                            b.SkipField();
+                            reader.SkipField();
                         }
                         else
                         {
-                            if ((object)a == null)
+                            if ((object)instance == null)
                             {
-                                PrizeBoxContentDto k = new PrizeBoxContentDto();
-                                ProtoReader.NoteObject(k, b);
-                                a = k;
+                                PrizeBoxContentDto created = new PrizeBoxContentDto();
+                                ProtoReader.NoteObject(created, reader);
+                                instance = created;
                             }
-                            d = b.ReadString();
+                            text = reader.ReadString();
                             // A null string leaves the existing Tag unchanged instead of clearing
                             // it.
-                            if (d != null)
+                            if (text != null)
                             {
-                                a.Tag = d;
+                                instance.Tag = text;
                             }
                         }
                     }
                     else
                     {
-                        if ((object)a == null)
+                        if ((object)instance == null)
                         {
-                            PrizeBoxContentDto k = new PrizeBoxContentDto();
-                            ProtoReader.NoteObject(k, b);
-                            a = k;
+                            PrizeBoxContentDto created = new PrizeBoxContentDto();
+                            ProtoReader.NoteObject(created, reader);
+                            instance = created;
                         }
-                        int e = b.ReadInt32();
-                        a.Quantity = e;
+                        int quantity = reader.ReadInt32();
+                        instance.Quantity = quantity;
                     }
                 }
                 else
                 {
-                    if ((object)a == null)
+                    if ((object)instance == null)
                     {
-                        PrizeBoxContentDto k = new PrizeBoxContentDto();
-                        ProtoReader.NoteObject(k, b);
-                        a = k;
+                        PrizeBoxContentDto created = new PrizeBoxContentDto();
+                        ProtoReader.NoteObject(created, reader);
+                        instance = created;
                     }
-                    d = b.ReadString();
-                    if (d != null)
+                    text = reader.ReadString();
+                    if (text != null)
                     {
-                        a.CommodityKey = d;
+                        instance.CommodityKey = text;
                     }
                 }
             }
             // Reached when the message had no fields at all; callers always get an instance back,
             // never null.
-            if ((object)a == null)
+            if ((object)instance == null)
             {
-                PrizeBoxContentDto k = new PrizeBoxContentDto();
-                ProtoReader.NoteObject(k, b);
-                a = k;
+                PrizeBoxContentDto created = new PrizeBoxContentDto();
+                ProtoReader.NoteObject(created, reader);
+                instance = created;
             }
-            return a;
+            return instance;
         }
 
         /// <summary>
         /// Writes a box as fields 1 to 5. Date and Claimed are always written; Contents becomes one
         /// field-5 sub-message per entry, in list order.
         /// </summary>
-        private static void Write(PrizeBoxDto a, ProtoWriter b)
+        private static void Write(PrizeBoxDto instance, ProtoWriter writer)
         {
-            if ((object)((object)a).GetType() != (object)typeof(PrizeBoxDto))
+            if ((object)((object)instance).GetType() != (object)typeof(PrizeBoxDto))
             {
-                TypeModel.ThrowUnexpectedSubtype(typeof(PrizeBoxDto), ((object)a).GetType());
+                TypeModel.ThrowUnexpectedSubtype(typeof(PrizeBoxDto), ((object)instance).GetType());
             }
-            string id = a.Id;
+            string id = instance.Id;
             if (id != null)
             {
-                ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, b);
-                ProtoWriter.WriteString(id, b);
+                ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, writer);
+                ProtoWriter.WriteString(id, writer);
             }
-            string PrizeBoxTypeId = a.PrizeBoxTypeId;
+            string PrizeBoxTypeId = instance.PrizeBoxTypeId;
             if (PrizeBoxTypeId != null)
             {
-                ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.String, b);
-                ProtoWriter.WriteString(PrizeBoxTypeId, b);
+                ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.String, writer);
+                ProtoWriter.WriteString(PrizeBoxTypeId, writer);
             }
-            DateTime date = a.Date;
+            DateTime date = instance.Date;
             // The DateTime goes out as a length-delimited sub-message through BclHelpers, which is
             // why it uses the String wire type rather than a fixed-width number.
-            ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, b);
-            BclHelpers.WriteDateTime(date, b);
-            bool claimed = a.Claimed;
-            ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.Variant, b);
-            ProtoWriter.WriteBoolean(claimed, b);
-            List<PrizeBoxContentDto> contents = a.Contents;
+            ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, writer);
+            BclHelpers.WriteDateTime(date, writer);
+            bool claimed = instance.Claimed;
+            ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.Variant, writer);
+            ProtoWriter.WriteBoolean(claimed, writer);
+            List<PrizeBoxContentDto> contents = instance.Contents;
             // A null Contents list writes nothing, and so does an empty one; both read back as an
             // absent list, leaving Contents at its default.
             if (contents == null)
@@ -165,12 +165,12 @@ namespace Dice.Client
             List<PrizeBoxContentDto> list = contents;
             foreach (PrizeBoxContentDto current in list)
             {
-                ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.String, b);
+                ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.String, writer);
                 // Each content entry is length-prefixed through the sub-item token; StartSubItem
                 // and EndSubItem must stay paired or the outer length is wrong.
-                SubItemToken token = ProtoWriter.StartSubItem(current, b);
-                Write(current, b);
-                ProtoWriter.EndSubItem(token, b);
+                SubItemToken token = ProtoWriter.StartSubItem(current, writer);
+                Write(current, writer);
+                ProtoWriter.EndSubItem(token, writer);
             }
         }
 
@@ -178,10 +178,10 @@ namespace Dice.Client
         /// Reads a box in any field order; repeated fields 1 to 4 overwrite earlier values, so the
         /// last one on the wire wins.
         /// </summary>
-        private static PrizeBoxDto Read(PrizeBoxDto a, ProtoReader b)
+        private static PrizeBoxDto Read(PrizeBoxDto instance, ProtoReader reader)
         {
             int num;
-            while ((num = b.ReadFieldHeader()) > 0)
+            while ((num = reader.ReadFieldHeader()) > 0)
             {
                 if (num != 1)
                 {
@@ -193,26 +193,26 @@ namespace Dice.Client
                             {
                                 if (num != 5)
                                 {
-                                    if ((object)a == null)
+                                    if ((object)instance == null)
                                     {
-                                        PrizeBoxDto a2 = new PrizeBoxDto();
-                                        ProtoReader.NoteObject(a2, b);
-                                        a = a2;
+                                        PrizeBoxDto created = new PrizeBoxDto();
+                                        ProtoReader.NoteObject(created, reader);
+                                        instance = created;
                                     }
-                                    b.SkipField();
+                                    reader.SkipField();
                                 }
                                 else
                                 {
-                                    if ((object)a == null)
+                                    if ((object)instance == null)
                                     {
-                                        PrizeBoxDto a3 = new PrizeBoxDto();
-                                        ProtoReader.NoteObject(a3, b);
-                                        a = a3;
+                                        PrizeBoxDto created = new PrizeBoxDto();
+                                        ProtoReader.NoteObject(created, reader);
+                                        instance = created;
                                     }
                                     // Repeated field 5 appends to any existing Contents list
                                     // rather than replacing it, so reading into a pre-filled
                                     // object adds entries after the ones already present.
-                                    List<PrizeBoxContentDto> list = a.Contents;
+                                    List<PrizeBoxContentDto> list = instance.Contents;
                                     List<PrizeBoxContentDto> original = list;
                                     if (list == null)
                                     {
@@ -222,125 +222,125 @@ namespace Dice.Client
                                     // in one pass; TryReadFieldHeader only advances when the next
                                     // header matches, so a differing field falls back to the outer
                                     // loop.
-                                    int fieldNumber = b.FieldNumber;
+                                    int fieldNumber = reader.FieldNumber;
                                     do
                                     {
                                         List<PrizeBoxContentDto> target = list;
-                                        SubItemToken token = ProtoReader.StartSubItem(b);
+                                        SubItemToken token = ProtoReader.StartSubItem(reader);
                                         // Each content entry is read into a fresh object (null
                                         // passed in), so entries never merge into one another even
                                         // when several arrive back to back.
-                                        PrizeBoxContentDto prizeBoxContentDto = Read((PrizeBoxContentDto)null, b);
-                                        ProtoReader.EndSubItem(token, b);
+                                        PrizeBoxContentDto prizeBoxContentDto = Read((PrizeBoxContentDto)null, reader);
+                                        ProtoReader.EndSubItem(token, reader);
                                         target.Add(prizeBoxContentDto);
                                     }
-                                    while (b.TryReadFieldHeader(fieldNumber));
+                                    while (reader.TryReadFieldHeader(fieldNumber));
                                     // Keeps a list only when the reader had to create it: if
                                     // Contents already held a list, items were appended to it in
                                     // place and reassigning the same reference is skipped.
                                     original = (object)original == (object)list ? null : list;
                                     if (original != null)
                                     {
-                                        a.Contents = original;
+                                        instance.Contents = original;
                                     }
                                 }
                             }
                             else
                             {
-                                if ((object)a == null)
+                                if ((object)instance == null)
                                 {
-                                    PrizeBoxDto a4 = new PrizeBoxDto();
-                                    ProtoReader.NoteObject(a4, b);
-                                    a = a4;
+                                    PrizeBoxDto created = new PrizeBoxDto();
+                                    ProtoReader.NoteObject(created, reader);
+                                    instance = created;
                                 }
-                                bool claimed = b.ReadBoolean();
-                                a.Claimed = claimed;
+                                bool claimed = reader.ReadBoolean();
+                                instance.Claimed = claimed;
                             }
                         }
                         else
                         {
-                            if ((object)a == null)
+                            if ((object)instance == null)
                             {
-                                PrizeBoxDto a5 = new PrizeBoxDto();
-                                ProtoReader.NoteObject(a5, b);
-                                a = a5;
+                                PrizeBoxDto created = new PrizeBoxDto();
+                                ProtoReader.NoteObject(created, reader);
+                                instance = created;
                             }
                             // Must read through the same BclHelpers encoding used by the writer,
                             // otherwise the sub-message bytes are misread.
-                            DateTime date = BclHelpers.ReadDateTime(b);
-                            a.Date = date;
+                            DateTime date = BclHelpers.ReadDateTime(reader);
+                            instance.Date = date;
                         }
                     }
                     else
                     {
-                        if ((object)a == null)
+                        if ((object)instance == null)
                         {
-                            PrizeBoxDto a6 = new PrizeBoxDto();
-                            ProtoReader.NoteObject(a6, b);
-                            a = a6;
+                            PrizeBoxDto created = new PrizeBoxDto();
+                            ProtoReader.NoteObject(created, reader);
+                            instance = created;
                         }
-                        string text = b.ReadString();
+                        string text = reader.ReadString();
                         if (text != null)
                         {
-                            a.PrizeBoxTypeId = text;
+                            instance.PrizeBoxTypeId = text;
                         }
                     }
                 }
                 else
                 {
-                    if ((object)a == null)
+                    if ((object)instance == null)
                     {
-                        PrizeBoxDto a7 = new PrizeBoxDto();
-                        ProtoReader.NoteObject(a7, b);
-                        a = a7;
+                        PrizeBoxDto created = new PrizeBoxDto();
+                        ProtoReader.NoteObject(created, reader);
+                        instance = created;
                     }
-                    string text = b.ReadString();
+                    string text = reader.ReadString();
                     if (text != null)
                     {
-                        a.Id = text;
+                        instance.Id = text;
                     }
                 }
             }
-            if ((object)a == null)
+            if ((object)instance == null)
             {
-                PrizeBoxDto a8 = new PrizeBoxDto();
-                ProtoReader.NoteObject(a8, b);
-                a = a8;
+                PrizeBoxDto created = new PrizeBoxDto();
+                ProtoReader.NoteObject(created, reader);
+                instance = created;
             }
-            return a;
+            return instance;
         }
 
         /// <summary>
         /// Writes a response carrying a list of boxes. Fields 1 to 3 are the shared Response
         /// header; the payload uses field 101 so it cannot collide with header fields.
         /// </summary>
-        private static void Write(TorneVik.Common.Response<List<PrizeBoxDto>> a, ProtoWriter b)
+        private static void Write(TorneVik.Common.Response<List<PrizeBoxDto>> instance, ProtoWriter writer)
         {
-            if ((object)((object)a).GetType() != (object)typeof(TorneVik.Common.Response<List<PrizeBoxDto>>))
+            if ((object)((object)instance).GetType() != (object)typeof(TorneVik.Common.Response<List<PrizeBoxDto>>))
             {
-                TypeModel.ThrowUnexpectedSubtype(typeof(TorneVik.Common.Response<List<PrizeBoxDto>>), ((object)a).GetType());
+                TypeModel.ThrowUnexpectedSubtype(typeof(TorneVik.Common.Response<List<PrizeBoxDto>>), ((object)instance).GetType());
             }
-            TorneVik.Common.Error error = ((TorneVik.Common.Response)a).Error;
+            TorneVik.Common.Error error = ((TorneVik.Common.Response)instance).Error;
             SubItemToken token;
             // Error is optional and only written when present; IsSuccess is always written, so
             // false is sent explicitly.
             if ((object)error != null)
             {
-                ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, b);
-                token = ProtoWriter.StartSubItem(error, b);
-                Write(error, b);
-                ProtoWriter.EndSubItem(token, b);
+                ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, writer);
+                token = ProtoWriter.StartSubItem(error, writer);
+                Write(error, writer);
+                ProtoWriter.EndSubItem(token, writer);
             }
-            bool isSuccess = ((TorneVik.Common.Response)a).IsSuccess;
-            ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, b);
-            ProtoWriter.WriteBoolean(isSuccess, b);
-            string trace = ((TorneVik.Common.Response)a).Trace;
+            bool isSuccess = ((TorneVik.Common.Response)instance).IsSuccess;
+            ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, writer);
+            ProtoWriter.WriteBoolean(isSuccess, writer);
+            string trace = ((TorneVik.Common.Response)instance).Trace;
             if (trace != null)
             {
-                ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, b);
-                ProtoWriter.WriteString(trace, b);
+                ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, writer);
+                ProtoWriter.WriteString(trace, writer);
             }
-            List<PrizeBoxDto> data = a.Data;
+            List<PrizeBoxDto> data = instance.Data;
             if (data == null)
             {
                 return;
@@ -351,10 +351,10 @@ namespace Dice.Client
             // same list.
             foreach (PrizeBoxDto current in list)
             {
-                ProtoWriter.WriteFieldHeader(101, global::ProtoBuf.WireType.String, b);
-                token = ProtoWriter.StartSubItem(current, b);
-                Write(current, b);
-                ProtoWriter.EndSubItem(token, b);
+                ProtoWriter.WriteFieldHeader(101, global::ProtoBuf.WireType.String, writer);
+                token = ProtoWriter.StartSubItem(current, writer);
+                Write(current, writer);
+                ProtoWriter.EndSubItem(token, writer);
             }
         }
 
@@ -362,10 +362,10 @@ namespace Dice.Client
         /// Reads a list response; header fields go through the base Response members, while field
         /// 101 fills Data.
         /// </summary>
-        private static TorneVik.Common.Response<List<PrizeBoxDto>> Read(TorneVik.Common.Response<List<PrizeBoxDto>> a, ProtoReader b)
+        private static TorneVik.Common.Response<List<PrizeBoxDto>> Read(TorneVik.Common.Response<List<PrizeBoxDto>> instance, ProtoReader reader)
         {
             int num;
-            while ((num = b.ReadFieldHeader()) > 0)
+            while ((num = reader.ReadFieldHeader()) > 0)
             {
                 if (num != 1)
                 {
@@ -375,154 +375,154 @@ namespace Dice.Client
                         {
                             if (num != 101)
                             {
-                                if ((object)a == null)
+                                if ((object)instance == null)
                                 {
-                                    TorneVik.Common.Response<List<PrizeBoxDto>> a2 = new TorneVik.Common.Response<List<PrizeBoxDto>>();
-                                    ProtoReader.NoteObject(a2, b);
-                                    a = a2;
+                                    TorneVik.Common.Response<List<PrizeBoxDto>> created = new TorneVik.Common.Response<List<PrizeBoxDto>>();
+                                    ProtoReader.NoteObject(created, reader);
+                                    instance = created;
                                 }
-                                b.SkipField();
+                                reader.SkipField();
                             }
                             else
                             {
-                                if ((object)a == null)
+                                if ((object)instance == null)
                                 {
-                                    TorneVik.Common.Response<List<PrizeBoxDto>> a3 = new TorneVik.Common.Response<List<PrizeBoxDto>>();
-                                    ProtoReader.NoteObject(a3, b);
-                                    a = a3;
+                                    TorneVik.Common.Response<List<PrizeBoxDto>> created = new TorneVik.Common.Response<List<PrizeBoxDto>>();
+                                    ProtoReader.NoteObject(created, reader);
+                                    instance = created;
                                 }
-                                List<PrizeBoxDto> data = a.Data;
+                                List<PrizeBoxDto> data = instance.Data;
                                 List<PrizeBoxDto> original = data;
                                 if (data == null)
                                 {
                                     data = new List<PrizeBoxDto>();
                                 }
-                                int fieldNumber = b.FieldNumber;
+                                int fieldNumber = reader.FieldNumber;
                                 do
                                 {
                                     List<PrizeBoxDto> target = data;
-                                    SubItemToken token = ProtoReader.StartSubItem(b);
+                                    SubItemToken token = ProtoReader.StartSubItem(reader);
                                     // Each box in the list starts from null, so two boxes on the
                                     // wire always become two separate PrizeBoxDto instances.
-                                    PrizeBoxDto prizeBoxDto = Read((PrizeBoxDto)null, b);
-                                    ProtoReader.EndSubItem(token, b);
+                                    PrizeBoxDto prizeBoxDto = Read((PrizeBoxDto)null, reader);
+                                    ProtoReader.EndSubItem(token, reader);
                                     target.Add(prizeBoxDto);
                                 }
-                                while (b.TryReadFieldHeader(fieldNumber));
+                                while (reader.TryReadFieldHeader(fieldNumber));
                                 // Same rule as for box contents: an existing Data list is extended
                                 // in place, and only a newly created list is assigned back to the
                                 // response.
                                 original = (object)original == (object)data ? null : data;
                                 if (original != null)
                                 {
-                                    a.Data = original;
+                                    instance.Data = original;
                                 }
                             }
                         }
                         else
                         {
-                            if ((object)a == null)
+                            if ((object)instance == null)
                             {
-                                TorneVik.Common.Response<List<PrizeBoxDto>> a4 = new TorneVik.Common.Response<List<PrizeBoxDto>>();
-                                ProtoReader.NoteObject(a4, b);
-                                a = a4;
+                                TorneVik.Common.Response<List<PrizeBoxDto>> created = new TorneVik.Common.Response<List<PrizeBoxDto>>();
+                                ProtoReader.NoteObject(created, reader);
+                                instance = created;
                             }
-                            string text = b.ReadString();
+                            string text = reader.ReadString();
                             if (text != null)
                             {
-                                ((TorneVik.Common.Response)a).Trace = text;
+                                ((TorneVik.Common.Response)instance).Trace = text;
                             }
                         }
                     }
                     else
                     {
-                        if ((object)a == null)
+                        if ((object)instance == null)
                         {
-                            TorneVik.Common.Response<List<PrizeBoxDto>> a5 = new TorneVik.Common.Response<List<PrizeBoxDto>>();
-                            ProtoReader.NoteObject(a5, b);
-                            a = a5;
+                            TorneVik.Common.Response<List<PrizeBoxDto>> created = new TorneVik.Common.Response<List<PrizeBoxDto>>();
+                            ProtoReader.NoteObject(created, reader);
+                            instance = created;
                         }
-                        bool isSuccess = b.ReadBoolean();
-                        ((TorneVik.Common.Response)a).IsSuccess = isSuccess;
+                        bool isSuccess = reader.ReadBoolean();
+                        ((TorneVik.Common.Response)instance).IsSuccess = isSuccess;
                     }
                 }
                 else
                 {
-                    if ((object)a == null)
+                    if ((object)instance == null)
                     {
-                        TorneVik.Common.Response<List<PrizeBoxDto>> a6 = new TorneVik.Common.Response<List<PrizeBoxDto>>();
-                        ProtoReader.NoteObject(a6, b);
-                        a = a6;
+                        TorneVik.Common.Response<List<PrizeBoxDto>> created = new TorneVik.Common.Response<List<PrizeBoxDto>>();
+                        ProtoReader.NoteObject(created, reader);
+                        instance = created;
                     }
-                    TorneVik.Common.Error error = ((TorneVik.Common.Response)a).Error;
-                    SubItemToken token = ProtoReader.StartSubItem(b);
+                    TorneVik.Common.Error error = ((TorneVik.Common.Response)instance).Error;
+                    SubItemToken token = ProtoReader.StartSubItem(reader);
                     // The existing Error is passed in, so repeated field 1 entries merge into one
                     // Error object; a null result leaves the current Error untouched.
-                    TorneVik.Common.Error error2 = Read(error, b);
-                    ProtoReader.EndSubItem(token, b);
+                    TorneVik.Common.Error error2 = Read(error, reader);
+                    ProtoReader.EndSubItem(token, reader);
                     TorneVik.Common.Error error3 = error2;
                     if ((object)error3 != null)
                     {
-                        ((TorneVik.Common.Response)a).Error = error3;
+                        ((TorneVik.Common.Response)instance).Error = error3;
                     }
                 }
             }
-            if ((object)a == null)
+            if ((object)instance == null)
             {
-                TorneVik.Common.Response<List<PrizeBoxDto>> a7 = new TorneVik.Common.Response<List<PrizeBoxDto>>();
-                ProtoReader.NoteObject(a7, b);
-                a = a7;
+                TorneVik.Common.Response<List<PrizeBoxDto>> created = new TorneVik.Common.Response<List<PrizeBoxDto>>();
+                ProtoReader.NoteObject(created, reader);
+                instance = created;
             }
-            return a;
+            return instance;
         }
 
         /// <summary>
         /// Single-box variant of the response: the same header fields 1 to 3, with Data written
         /// once under field 101 and only when not null.
         /// </summary>
-        private static void Write(TorneVik.Common.Response<PrizeBoxDto> a, ProtoWriter b)
+        private static void Write(TorneVik.Common.Response<PrizeBoxDto> instance, ProtoWriter writer)
         {
-            if ((object)((object)a).GetType() != (object)typeof(TorneVik.Common.Response<PrizeBoxDto>))
+            if ((object)((object)instance).GetType() != (object)typeof(TorneVik.Common.Response<PrizeBoxDto>))
             {
-                TypeModel.ThrowUnexpectedSubtype(typeof(TorneVik.Common.Response<PrizeBoxDto>), ((object)a).GetType());
+                TypeModel.ThrowUnexpectedSubtype(typeof(TorneVik.Common.Response<PrizeBoxDto>), ((object)instance).GetType());
             }
-            TorneVik.Common.Error error = ((TorneVik.Common.Response)a).Error;
+            TorneVik.Common.Error error = ((TorneVik.Common.Response)instance).Error;
             SubItemToken token;
             if ((object)error != null)
             {
-                ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, b);
-                token = ProtoWriter.StartSubItem(error, b);
-                Write(error, b);
-                ProtoWriter.EndSubItem(token, b);
+                ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, writer);
+                token = ProtoWriter.StartSubItem(error, writer);
+                Write(error, writer);
+                ProtoWriter.EndSubItem(token, writer);
             }
-            bool isSuccess = ((TorneVik.Common.Response)a).IsSuccess;
-            ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, b);
-            ProtoWriter.WriteBoolean(isSuccess, b);
-            string trace = ((TorneVik.Common.Response)a).Trace;
+            bool isSuccess = ((TorneVik.Common.Response)instance).IsSuccess;
+            ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, writer);
+            ProtoWriter.WriteBoolean(isSuccess, writer);
+            string trace = ((TorneVik.Common.Response)instance).Trace;
             if (trace != null)
             {
-                ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, b);
-                ProtoWriter.WriteString(trace, b);
+                ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, writer);
+                ProtoWriter.WriteString(trace, writer);
             }
-            PrizeBoxDto data = a.Data;
+            PrizeBoxDto data = instance.Data;
             if ((object)data == null)
             {
                 return;
             }
-            ProtoWriter.WriteFieldHeader(101, global::ProtoBuf.WireType.String, b);
-            token = ProtoWriter.StartSubItem(data, b);
-            Write(data, b);
-            ProtoWriter.EndSubItem(token, b);
+            ProtoWriter.WriteFieldHeader(101, global::ProtoBuf.WireType.String, writer);
+            token = ProtoWriter.StartSubItem(data, writer);
+            Write(data, writer);
+            ProtoWriter.EndSubItem(token, writer);
         }
 
         /// <summary>
         /// Reads a single-box response; an absent field 101 leaves Data at whatever the new or
         /// passed-in response already holds.
         /// </summary>
-        private static TorneVik.Common.Response<PrizeBoxDto> Read(TorneVik.Common.Response<PrizeBoxDto> a, ProtoReader b)
+        private static TorneVik.Common.Response<PrizeBoxDto> Read(TorneVik.Common.Response<PrizeBoxDto> instance, ProtoReader reader)
         {
             int num;
-            while ((num = b.ReadFieldHeader()) > 0)
+            while ((num = reader.ReadFieldHeader()) > 0)
             {
                 if (num != 1)
                 {
@@ -532,134 +532,134 @@ namespace Dice.Client
                         {
                             if (num != 101)
                             {
-                                if ((object)a == null)
+                                if ((object)instance == null)
                                 {
-                                    TorneVik.Common.Response<PrizeBoxDto> a2 = new TorneVik.Common.Response<PrizeBoxDto>();
-                                    ProtoReader.NoteObject(a2, b);
-                                    a = a2;
+                                    TorneVik.Common.Response<PrizeBoxDto> created = new TorneVik.Common.Response<PrizeBoxDto>();
+                                    ProtoReader.NoteObject(created, reader);
+                                    instance = created;
                                 }
-                                b.SkipField();
+                                reader.SkipField();
                             }
                             else
                             {
-                                if ((object)a == null)
+                                if ((object)instance == null)
                                 {
-                                    TorneVik.Common.Response<PrizeBoxDto> a3 = new TorneVik.Common.Response<PrizeBoxDto>();
-                                    ProtoReader.NoteObject(a3, b);
-                                    a = a3;
+                                    TorneVik.Common.Response<PrizeBoxDto> created = new TorneVik.Common.Response<PrizeBoxDto>();
+                                    ProtoReader.NoteObject(created, reader);
+                                    instance = created;
                                 }
-                                PrizeBoxDto data = a.Data;
-                                SubItemToken token = ProtoReader.StartSubItem(b);
+                                PrizeBoxDto data = instance.Data;
+                                SubItemToken token = ProtoReader.StartSubItem(reader);
                                 // Unlike the list response, the single-box read passes the current
                                 // Data in, so a second field 101 in one message merges into the
                                 // same box instead of replacing it.
-                                PrizeBoxDto prizeBoxDto = Read(data, b);
-                                ProtoReader.EndSubItem(token, b);
+                                PrizeBoxDto prizeBoxDto = Read(data, reader);
+                                ProtoReader.EndSubItem(token, reader);
                                 PrizeBoxDto prizeBoxDto2 = prizeBoxDto;
                                 if ((object)prizeBoxDto2 != null)
                                 {
-                                    a.Data = prizeBoxDto2;
+                                    instance.Data = prizeBoxDto2;
                                 }
                             }
                         }
                         else
                         {
-                            if ((object)a == null)
+                            if ((object)instance == null)
                             {
-                                TorneVik.Common.Response<PrizeBoxDto> a4 = new TorneVik.Common.Response<PrizeBoxDto>();
-                                ProtoReader.NoteObject(a4, b);
-                                a = a4;
+                                TorneVik.Common.Response<PrizeBoxDto> created = new TorneVik.Common.Response<PrizeBoxDto>();
+                                ProtoReader.NoteObject(created, reader);
+                                instance = created;
                             }
-                            string text = b.ReadString();
+                            string text = reader.ReadString();
                             if (text != null)
                             {
-                                ((TorneVik.Common.Response)a).Trace = text;
+                                ((TorneVik.Common.Response)instance).Trace = text;
                             }
                         }
                     }
                     else
                     {
-                        if ((object)a == null)
+                        if ((object)instance == null)
                         {
-                            TorneVik.Common.Response<PrizeBoxDto> a5 = new TorneVik.Common.Response<PrizeBoxDto>();
-                            ProtoReader.NoteObject(a5, b);
-                            a = a5;
+                            TorneVik.Common.Response<PrizeBoxDto> created = new TorneVik.Common.Response<PrizeBoxDto>();
+                            ProtoReader.NoteObject(created, reader);
+                            instance = created;
                         }
-                        bool isSuccess = b.ReadBoolean();
-                        ((TorneVik.Common.Response)a).IsSuccess = isSuccess;
+                        bool isSuccess = reader.ReadBoolean();
+                        ((TorneVik.Common.Response)instance).IsSuccess = isSuccess;
                     }
                 }
                 else
                 {
-                    if ((object)a == null)
+                    if ((object)instance == null)
                     {
-                        TorneVik.Common.Response<PrizeBoxDto> a6 = new TorneVik.Common.Response<PrizeBoxDto>();
-                        ProtoReader.NoteObject(a6, b);
-                        a = a6;
+                        TorneVik.Common.Response<PrizeBoxDto> created = new TorneVik.Common.Response<PrizeBoxDto>();
+                        ProtoReader.NoteObject(created, reader);
+                        instance = created;
                     }
-                    TorneVik.Common.Error error = ((TorneVik.Common.Response)a).Error;
-                    SubItemToken token = ProtoReader.StartSubItem(b);
-                    TorneVik.Common.Error error2 = Read(error, b);
-                    ProtoReader.EndSubItem(token, b);
+                    TorneVik.Common.Error error = ((TorneVik.Common.Response)instance).Error;
+                    SubItemToken token = ProtoReader.StartSubItem(reader);
+                    TorneVik.Common.Error error2 = Read(error, reader);
+                    ProtoReader.EndSubItem(token, reader);
                     TorneVik.Common.Error error3 = error2;
                     if ((object)error3 != null)
                     {
-                        ((TorneVik.Common.Response)a).Error = error3;
+                        ((TorneVik.Common.Response)instance).Error = error3;
                     }
                 }
             }
-            if ((object)a == null)
+            if ((object)instance == null)
             {
-                TorneVik.Common.Response<PrizeBoxDto> a7 = new TorneVik.Common.Response<PrizeBoxDto>();
-                ProtoReader.NoteObject(a7, b);
-                a = a7;
+                TorneVik.Common.Response<PrizeBoxDto> created = new TorneVik.Common.Response<PrizeBoxDto>();
+                ProtoReader.NoteObject(created, reader);
+                instance = created;
             }
-            return a;
+            return instance;
         }
 
         /// <summary>
         /// Writes one loot table entry. Min, Max and Chance are always written, so zero values are
         /// sent explicitly.
         /// </summary>
-        private static void Write(PrizeBoxLootDto a, ProtoWriter b)
+        private static void Write(PrizeBoxLootDto instance, ProtoWriter writer)
         {
-            if ((object)((object)a).GetType() != (object)typeof(PrizeBoxLootDto))
+            if ((object)((object)instance).GetType() != (object)typeof(PrizeBoxLootDto))
             {
-                TypeModel.ThrowUnexpectedSubtype(typeof(PrizeBoxLootDto), ((object)a).GetType());
+                TypeModel.ThrowUnexpectedSubtype(typeof(PrizeBoxLootDto), ((object)instance).GetType());
             }
-            string c = a.CommodityKey;
-            if (c != null)
+            string commodityKey = instance.CommodityKey;
+            if (commodityKey != null)
             {
-                ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, b);
-                ProtoWriter.WriteString(c, b);
+                ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, writer);
+                ProtoWriter.WriteString(commodityKey, writer);
             }
-            int min = a.Min;
-            ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, b);
-            ProtoWriter.WriteInt32(min, b);
-            int max = a.Max;
-            ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, b);
-            ProtoWriter.WriteInt32(max, b);
-            string overlayPath = a.OverlayPath;
+            int min = instance.Min;
+            ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, writer);
+            ProtoWriter.WriteInt32(min, writer);
+            int max = instance.Max;
+            ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, writer);
+            ProtoWriter.WriteInt32(max, writer);
+            string overlayPath = instance.OverlayPath;
             if (overlayPath != null)
             {
-                ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, b);
-                ProtoWriter.WriteString(overlayPath, b);
+                ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, writer);
+                ProtoWriter.WriteString(overlayPath, writer);
             }
-            decimal chance = a.Chance;
+            decimal chance = instance.Chance;
             // Chance is a decimal, written as a BclHelpers sub-message under the String wire type;
             // the reader must use ReadDecimal to match.
-            ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.String, b);
-            BclHelpers.WriteDecimal(chance, b);
+            ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.String, writer);
+            BclHelpers.WriteDecimal(chance, writer);
         }
 
         /// <summary>
         /// Reads a loot entry in any field order; no relation between Min and Max is checked here,
         /// so whatever values arrive are stored as given.
         /// </summary>
-        private static PrizeBoxLootDto Read(PrizeBoxLootDto a, ProtoReader b)
+        private static PrizeBoxLootDto Read(PrizeBoxLootDto instance, ProtoReader reader)
         {
             int num;
-            while ((num = b.ReadFieldHeader()) > 0)
+            while ((num = reader.ReadFieldHeader()) > 0)
             {
                 if (num != 1)
                 {
@@ -671,111 +671,111 @@ namespace Dice.Client
                             {
                                 if (num != 5)
                                 {
-                                    if ((object)a == null)
+                                    if ((object)instance == null)
                                     {
-                                        PrizeBoxLootDto a2 = new PrizeBoxLootDto();
-                                        ProtoReader.NoteObject(a2, b);
-                                        a = a2;
+                                        PrizeBoxLootDto created = new PrizeBoxLootDto();
+                                        ProtoReader.NoteObject(created, reader);
+                                        instance = created;
                                     }
-                                    b.SkipField();
+                                    reader.SkipField();
                                 }
                                 else
                                 {
-                                    if ((object)a == null)
+                                    if ((object)instance == null)
                                     {
-                                        PrizeBoxLootDto a3 = new PrizeBoxLootDto();
-                                        ProtoReader.NoteObject(a3, b);
-                                        a = a3;
+                                        PrizeBoxLootDto created = new PrizeBoxLootDto();
+                                        ProtoReader.NoteObject(created, reader);
+                                        instance = created;
                                     }
-                                    decimal chance = BclHelpers.ReadDecimal(b);
-                                    a.Chance = chance;
+                                    decimal chance = BclHelpers.ReadDecimal(reader);
+                                    instance.Chance = chance;
                                 }
                             }
                             else
                             {
-                                if ((object)a == null)
+                                if ((object)instance == null)
                                 {
-                                    PrizeBoxLootDto a4 = new PrizeBoxLootDto();
-                                    ProtoReader.NoteObject(a4, b);
-                                    a = a4;
+                                    PrizeBoxLootDto created = new PrizeBoxLootDto();
+                                    ProtoReader.NoteObject(created, reader);
+                                    instance = created;
                                 }
-                                string text = b.ReadString();
+                                string text = reader.ReadString();
                                 if (text != null)
                                 {
-                                    a.OverlayPath = text;
+                                    instance.OverlayPath = text;
                                 }
                             }
                         }
                         else
                         {
-                            if ((object)a == null)
+                            if ((object)instance == null)
                             {
-                                PrizeBoxLootDto a5 = new PrizeBoxLootDto();
-                                ProtoReader.NoteObject(a5, b);
-                                a = a5;
+                                PrizeBoxLootDto created = new PrizeBoxLootDto();
+                                ProtoReader.NoteObject(created, reader);
+                                instance = created;
                             }
-                            int max = b.ReadInt32();
-                            a.Max = max;
+                            int max = reader.ReadInt32();
+                            instance.Max = max;
                         }
                     }
                     else
                     {
-                        if ((object)a == null)
+                        if ((object)instance == null)
                         {
-                            PrizeBoxLootDto a6 = new PrizeBoxLootDto();
-                            ProtoReader.NoteObject(a6, b);
-                            a = a6;
+                            PrizeBoxLootDto created = new PrizeBoxLootDto();
+                            ProtoReader.NoteObject(created, reader);
+                            instance = created;
                         }
-                        int min = b.ReadInt32();
-                        a.Min = min;
+                        int min = reader.ReadInt32();
+                        instance.Min = min;
                     }
                 }
                 else
                 {
-                    if ((object)a == null)
+                    if ((object)instance == null)
                     {
-                        PrizeBoxLootDto a7 = new PrizeBoxLootDto();
-                        ProtoReader.NoteObject(a7, b);
-                        a = a7;
+                        PrizeBoxLootDto created = new PrizeBoxLootDto();
+                        ProtoReader.NoteObject(created, reader);
+                        instance = created;
                     }
-                    string text = b.ReadString();
+                    string text = reader.ReadString();
                     if (text != null)
                     {
-                        a.CommodityKey = text;
+                        instance.CommodityKey = text;
                     }
                 }
             }
-            if ((object)a == null)
+            if ((object)instance == null)
             {
-                PrizeBoxLootDto a8 = new PrizeBoxLootDto();
-                ProtoReader.NoteObject(a8, b);
-                a = a8;
+                PrizeBoxLootDto created = new PrizeBoxLootDto();
+                ProtoReader.NoteObject(created, reader);
+                instance = created;
             }
-            return a;
+            return instance;
         }
         /// <summary>
         /// Writes a box type: the Id and Name strings, then the loot entries repeated under field
         /// 3, then the image paths, plural name and description, each skipped when null.
         /// </summary>
-        private static void Write(PrizeBoxTypeDto a, ProtoWriter b)
+        private static void Write(PrizeBoxTypeDto instance, ProtoWriter writer)
         {
-            if ((object)((object)a).GetType() != (object)typeof(PrizeBoxTypeDto))
+            if ((object)((object)instance).GetType() != (object)typeof(PrizeBoxTypeDto))
             {
-                TypeModel.ThrowUnexpectedSubtype(typeof(PrizeBoxTypeDto), ((object)a).GetType());
+                TypeModel.ThrowUnexpectedSubtype(typeof(PrizeBoxTypeDto), ((object)instance).GetType());
             }
-            string id = a.Id;
+            string id = instance.Id;
             if (id != null)
             {
-                ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, b);
-                ProtoWriter.WriteString(id, b);
+                ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, writer);
+                ProtoWriter.WriteString(id, writer);
             }
-            string text = a.Name;
+            string text = instance.Name;
             if (text != null)
             {
-                ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.String, b);
-                ProtoWriter.WriteString(text, b);
+                ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.String, writer);
+                ProtoWriter.WriteString(text, writer);
             }
-            List<PrizeBoxLootDto> loot = a.Loot;
+            List<PrizeBoxLootDto> loot = instance.Loot;
             if (loot != null)
             {
                 List<PrizeBoxLootDto> list = loot;
@@ -783,38 +783,38 @@ namespace Dice.Client
                 // empty Loot list writes no field 3 at all.
                 foreach (PrizeBoxLootDto current in list)
                 {
-                    ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, b);
-                    SubItemToken token = ProtoWriter.StartSubItem(current, b);
-                    Write(current, b);
-                    ProtoWriter.EndSubItem(token, b);
+                    ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, writer);
+                    SubItemToken token = ProtoWriter.StartSubItem(current, writer);
+                    Write(current, writer);
+                    ProtoWriter.EndSubItem(token, writer);
                 }
             }
-            string closedImage = a.ClosedImage;
+            string closedImage = instance.ClosedImage;
             if (closedImage != null)
             {
-                ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, b);
-                ProtoWriter.WriteString(closedImage, b);
+                ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, writer);
+                ProtoWriter.WriteString(closedImage, writer);
             }
-            string openedImage = a.OpenedImage;
+            string openedImage = instance.OpenedImage;
             if (openedImage != null)
             {
-                ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.String, b);
-                ProtoWriter.WriteString(openedImage, b);
+                ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.String, writer);
+                ProtoWriter.WriteString(openedImage, writer);
             }
-            string pluralName = a.PluralName;
+            string pluralName = instance.PluralName;
             if (pluralName != null)
             {
-                ProtoWriter.WriteFieldHeader(6, global::ProtoBuf.WireType.String, b);
-                ProtoWriter.WriteString(pluralName, b);
+                ProtoWriter.WriteFieldHeader(6, global::ProtoBuf.WireType.String, writer);
+                ProtoWriter.WriteString(pluralName, writer);
             }
-            string description = a.Description;
+            string description = instance.Description;
             // Description is the final field, so returning early on null drops nothing else.
             if (description == null)
             {
                 return;
             }
-            ProtoWriter.WriteFieldHeader(7, global::ProtoBuf.WireType.String, b);
-            ProtoWriter.WriteString(description, b);
+            ProtoWriter.WriteFieldHeader(7, global::ProtoBuf.WireType.String, writer);
+            ProtoWriter.WriteString(description, writer);
         }
     }
 }
