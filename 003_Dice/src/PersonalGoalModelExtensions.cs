@@ -12,42 +12,42 @@ public static class PersonalGoalModelExtensions
 	/// </summary>
 	public static int GetBenchMarksPassed(this PersonalGoalModel goal, int currency)
 	{
-		int num = 0;
-		int num2 = 0;
+		int n = 0;
+		int passed = 0;
 		while (true)
 		{
-			int threshold = goal.GetThreshold(num);
+			int threshold = goal.GetThreshold(n);
 			if (threshold > 0)
 			{
 				if (currency >= threshold)
 				{
-					num2++;
+					passed++;
 				}
 				else
 				{
 					break;
 				}
 			}
-			else if (num > 1)
+			else if (n > 1)
 			{
 				break;
 			}
-			num++;
+			n++;
 		}
-		return num2;
+		return passed;
 	}
 
 	public static int[] GetBenchmarks(this PersonalGoalModel goal)
 	{
 		// Slot 0 holds 0 as the start of the track, followed by thresholds 1 through
 		// ThresholdCount.
-		int[] array = new int[goal.ThresholdCount + 1];
-		array[0] = 0;
-		for (int i = 1; i < array.Length; i++)
+		int[] benchmarks = new int[goal.ThresholdCount + 1];
+		benchmarks[0] = 0;
+		for (int i = 1; i < benchmarks.Length; i++)
 		{
-			array[i] = goal.GetThreshold(i);
+			benchmarks[i] = goal.GetThreshold(i);
 		}
-		return array;
+		return benchmarks;
 	}
 
 	public static int GetThresholdCurrency(this PersonalGoalModel goal)
@@ -60,15 +60,15 @@ public static class PersonalGoalModelExtensions
 	/// </summary>
 	public static int GetUntilNextReward(this PersonalGoalModel goal, int currency)
 	{
-		int num = 0;
-		int num2;
+		int n = 0;
+		int threshold;
 		do
 		{
-			num++;
-			num2 = goal.GetThreshold(num);
+			n++;
+			threshold = goal.GetThreshold(n);
 		}
-		while (currency >= num2);
-		return num2 - currency;
+		while (currency >= threshold);
+		return threshold - currency;
 	}
 
 	public static int GetThreshold(this PersonalGoalModel goal, int n)
@@ -81,11 +81,11 @@ public static class PersonalGoalModelExtensions
 	/// </summary>
 	private static int Summation(int n)
 	{
-		int num = 0;
-		for (int num2 = n; num2 >= 0; num2--)
+		int sum = 0;
+		for (int i = n; i >= 0; i--)
 		{
-			num += num2;
+			sum += i;
 		}
-		return num;
+		return sum;
 	}
 }
