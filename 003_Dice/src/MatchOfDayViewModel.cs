@@ -30,12 +30,12 @@ public class MatchOfDayViewModel : ViewModel
 		this._suggestedUsersManager.OnPropertyChanged += new Action<string>(this.OnSuggestedUsersManagerPropertyChanged);
 		// -1 stands in for "no user" when choosing the placeholder picture; the field is normally
 		// still null at this point.
-		int num = -1;
+		int userId = -1;
 		if (this._matchOfTheDayUser != null)
 		{
-			num = this._matchOfTheDayUser.Id;
+			userId = this._matchOfTheDayUser.Id;
 		}
-		this.UserProfilePicture = this._staticImages.GetDefaultProfilePicture(num);
+		this.UserProfilePicture = this._staticImages.GetDefaultProfilePicture(userId);
 		this.UserVanityFrame = this._staticImages.DefaultVanityFrameSprite;
 		this.TraitOnePicture = null;
 		this.TraitTwoPicture = null;

@@ -327,7 +327,7 @@ public class RecurringChallengeGiftDuplicateViewModel : ViewModel
             StartCoroutine(CommonServiceFactory.GetService<CommodityAssetManager>().GetDiceSkinSprite(key, false, delegate(Sprite[] textures)
             {
                 this._dieSkin = new DieSkinHolder();
-                bool flag = false;
+                bool loadFailed = false;
                 foreach (Sprite texture in textures)
                 {
                     // An 8 by 8 texture marks a failed load; the whole skin is skipped instead of
@@ -335,13 +335,13 @@ public class RecurringChallengeGiftDuplicateViewModel : ViewModel
                     if (texture.texture.height == 8 && texture.texture.width == 8)
                     {
                         Debug.LogError("Failed to load texture " + texture.texture.name + " so vanity dice won't be visible");
-                        flag = true;
+                        loadFailed = true;
                         break;
                     }
                 }
                 // The view may have been hidden before the sprites arrived; then the skin is not
                 // applied and no change is raised.
-                if (!flag && this._dieSkin != null && base.isActiveAndEnabled)
+                if (!loadFailed && this._dieSkin != null && base.isActiveAndEnabled)
                 {
                     this._dieSkin.SetSkin(textures);
                     RaisePropertyChanged("DiceTexture1", DiceTexture1);

@@ -405,21 +405,21 @@ public class RematchBuddyListCellViewModel : ViewModel
                 GamesManager service = CommonServiceFactory.GetService<GamesManager>();
                 // Counts games with this buddy that are not over. For example, 3 open games with
                 // one on your turn gives "Currently Playing 3 Games- Your Turn".
-                int num = service.GameSummaries.Where<GameInfoDto>((Func<GameInfoDto, bool>)(g =>
+                int openGameCount = service.GameSummaries.Where<GameInfoDto>((Func<GameInfoDto, bool>)(g =>
                 {
                     if (!g.IsGameOver)
                         return g.OpponentUserId == this._buddyInfo.Id;
                     return false;
                 })).Count<GameInfoDto>();
-                bool flag = service.GameSummaries.Where<GameInfoDto>((Func<GameInfoDto, bool>)(g =>
+                bool isYourTurn = service.GameSummaries.Where<GameInfoDto>((Func<GameInfoDto, bool>)(g =>
                 {
                     if (!g.IsGameOver && g.OpponentUserId == this._buddyInfo.Id)
                         return g.IsYourTurn;
                     return false;
                 })).Any<GameInfoDto>();
-                if (flag)
-                    return string.Format(LocalizationManager.GetString("BuddyRematchSubtitleYourTurn", "Currently Playing {0} Games- Your Turn", "Subtitle under a buddy in rematch view, and it's your turn."), (object)num);
-                return string.Format(LocalizationManager.GetString("StartNewGame"), (object)num);
+                if (isYourTurn)
+                    return string.Format(LocalizationManager.GetString("BuddyRematchSubtitleYourTurn", "Currently Playing {0} Games- Your Turn", "Subtitle under a buddy in rematch view, and it's your turn."), (object)openGameCount);
+                return string.Format(LocalizationManager.GetString("StartNewGame"), (object)openGameCount);
             }
             // Shows only the first incentive. With none, the subtitle is empty.
             if (this._invitableFriendInfo.Incentives.NullSafeCount<IncentiveModel>() != 0)

@@ -65,13 +65,13 @@ public class SelectBuddyPVPWageringViewModel : SelectBuddyViewModel
 			this.SelectBuddyCellChallengeData.Clear();
 			// A null or empty filter keeps every suggested user. Otherwise matching is
 			// case-insensitive on Name.
-			bool flag = string.IsNullOrEmpty(filter);
+			bool noFilter = string.IsNullOrEmpty(filter);
 			using (List<PvPWageringBuddy>.Enumerator enumerator = this._selectBuddiesChallengeManager.SuggestedUsers.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
 					PvPWageringBuddy player = enumerator.Current;
-					if (flag || player.Name.ToLower().Contains(filter.ToLower()))
+					if (noFilter || player.Name.ToLower().Contains(filter.ToLower()))
 					{
 						this._cells.Add(new SelectBuddyCellPVPWageringModel(player));
 					}

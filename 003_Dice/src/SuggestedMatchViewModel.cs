@@ -25,12 +25,12 @@ public class SuggestedMatchViewModel : ViewModel
         _textureManager = CommonServiceFactory.GetService<TextureManager>();
         _suggestedUsersManager = CommonServiceFactory.GetService<SuggestedUsersManager>();
         _suggestedUsersManager.OnPropertyChanged += new Action<string>(OnSuggestedUsersManagerPropertyChanged);
-        int num = -1;
+        int userId = -1;
         if (_suggestedMatch != null)
         {
-            num = _suggestedMatch.Id;
+            userId = _suggestedMatch.Id;
         }
-        UserProfilePicture = _staticImages.GetDefaultProfilePicture(num);
+        UserProfilePicture = _staticImages.GetDefaultProfilePicture(userId);
         UserVanityFrame = _staticImages.DefaultVanityFrameSprite;
         // GetSuggestedUser is called only while the manager reports users available.
         if (_suggestedUsersManager.AreSuggestedUsersAvailable)

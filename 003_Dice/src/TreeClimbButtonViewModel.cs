@@ -54,12 +54,12 @@ public class TreeClimbButtonViewModel : ViewModel
 
     private void UpdateSubtitle()
     {
-        bool flag = this._treeClimbManager.IsInGracePeriod();
+        bool inGracePeriod = this._treeClimbManager.IsInGracePeriod();
         // The subtitle changes only when the grace-period state flips, not on every time tick.
-        if (this.IsInGracePeriod != flag)
+        if (this.IsInGracePeriod != inGracePeriod)
         {
-            this.IsInGracePeriod = flag;
-            if (flag)
+            this.IsInGracePeriod = inGracePeriod;
+            if (inGracePeriod)
             {
                 this._subtitle = LocalizationManager.GetString("TreeClimbHurryUp", null, null);
             }

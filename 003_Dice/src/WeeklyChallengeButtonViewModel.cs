@@ -170,17 +170,17 @@ public class WeeklyChallengeButtonViewModel : ViewModel
 			if (this.Challenge != null)
 			{
 				System.Collections.Generic.List<RecurringChallengeMilestoneDto> milestones = this.Challenge.Milestones;
-				bool flag = false;
-				// The flag becomes true if any milestone score is still above the real-time score,
+				bool milestoneAhead = false;
+				// milestoneAhead becomes true if any milestone score is still above the real-time score,
 				// which picks the prize message over "keep rolling".
 				foreach (RecurringChallengeMilestoneDto recurringChallengeMilestoneDto in milestones)
 				{
 					if (recurringChallengeMilestoneDto.Score > this._weeklyChallengeManager.RealTimeScore)
 					{
-						flag = true;
+						milestoneAhead = true;
 					}
 				}
-				string result = (!flag) ? LocalizationManager.GetString("WeeklyChallengeKeepRolling", null, null) : LocalizationManager.GetString("WeeklyChallengeKeepPlayingPrize", null, null);
+				string result = (!milestoneAhead) ? LocalizationManager.GetString("WeeklyChallengeKeepRolling", null, null) : LocalizationManager.GetString("WeeklyChallengeKeepPlayingPrize", null, null);
 				return result;
 			}
 			return string.Empty;
