@@ -37,23 +37,23 @@ namespace Dice.Client.Modules.DiceMasters
 
             yield return StartCoroutine(TestAuthentication.LoginAsUnitTester());
 
-            var q = false;
+            var towersReceived = false;
 
-            var gigi =  CommonServiceFactory.GetService<TowersManager>();
+            var towersManager =  CommonServiceFactory.GetService<TowersManager>();
             // The handler is attached before UpdateTowers so a change raised during that call is
             // not missed.
-            gigi.OnPropertyChanged += (name) =>
+            towersManager.OnPropertyChanged += (name) =>
             {
                 if ("Towers" == name)
-                    q = true;
+                    towersReceived = true;
             };
-            gigi.UpdateTowers(null);
+            towersManager.UpdateTowers(null);
             // Spins one frame at a time until a "Towers" change arrives; if it never comes, this
             // loops forever.
-            while (!q)
+            while (!towersReceived)
                 yield return null;
             var msg=string.Empty;
-            foreach (var tt in gigi.Towers)
+            foreach (var tt in towersManager.Towers)
                 msg += "Got tower: " + tt + "\n";
             Debug.Log(msg);
           
