@@ -13,8 +13,7 @@ namespace Dice.Client
         {
             get
             {
-                bool isNintendo = false;
-                return isNintendo;
+                return false;
             }
         }
 	}
