@@ -368,16 +368,16 @@ public class DMSCellViewModel : ViewModel
     protected override void Start()
     {
         base.Start();
-        this._towerReceivedHandler = DomainEvents.RegisterDomainEventHandler<DomainEntityReceivedEvent<TowerInfoModel>>((Action<DomainEntityReceivedEvent<TowerInfoModel>>)(evt =>
+        this._towerReceivedHandler = DomainEvents.RegisterDomainEventHandler<DomainEntityReceivedEvent<TowerInfoModel>>(evt =>
        {
            // Events for other towers are ignored. Nothing is ignored-or-applied before SetData has
            // run once, because _tower is still null then.
            if (this._tower == null || evt.Entity.Tower.Id != this._tower.Tower.Id)
                return;
-           this.SetData((object)evt.Entity);
+           this.SetData(evt.Entity);
            // A null property name tells bindings that every property may have changed.
-           this.RaisePropertyChanged((string)null, (object)null);
-       }));
+           this.RaisePropertyChanged(null, null);
+       });
     }
 
     protected override void OnEnable()
@@ -411,11 +411,11 @@ public class DMSCellViewModel : ViewModel
     {
         while (true)
         {
-            yield return (object)new WaitForSeconds(1f);
+            yield return new WaitForSeconds(1f);
             string newGameInfo = this.GameInfo;
             if (newGameInfo != this._previousGameInfo)
             {
-                this.RaisePropertyChanged("GameInfo", (object)newGameInfo);
+                this.RaisePropertyChanged("GameInfo", newGameInfo);
                 this._previousGameInfo = newGameInfo;
             }
         }
@@ -449,7 +449,7 @@ public class DMSCellViewModel : ViewModel
         if (this.gameObject.activeInHierarchy && this._tower.IsActive())
             this.StartCoroutine(this.DownloadGame());
         this._dmsName = this._tower.Tower.Tiers[this._tierIndex].MasterChallenges[this._diceMasterIndex].Master.Name;
-        this.RaisePropertyChanged((string)null, (object)null);
+        this.RaisePropertyChanged(null, null);
         this.DownloadImages();
     }
 
@@ -458,7 +458,7 @@ public class DMSCellViewModel : ViewModel
         if (this._tower.Tower != null && Time.frameCount > this._previousDownloadGameRequestFrame)
         {
             this._previousDownloadGameRequestFrame = Time.frameCount;
-            CommonServiceFactory.GetService<Dice.Client.Modules.Game.TowersManager>().DownloadTowerGame(this._tower, (Action<Error, GameModel>)((error, game) =>
+            CommonServiceFactory.GetService<Dice.Client.Modules.Game.TowersManager>().DownloadTowerGame(this._tower, (error, game) =>
            {
                if (error != null || game == null)
                {
@@ -468,10 +468,10 @@ public class DMSCellViewModel : ViewModel
                    DomainEvents.Raise<Dice.Client.Modules.UI.AlertEvent>(alertEvent);
                }
                else
-                   this.RaisePropertyChanged("GameInfo", (object)this.GameInfo);
-           }));
+                   this.RaisePropertyChanged("GameInfo", this.GameInfo);
+           });
         }
-        yield return (object)null;
+        yield return null;
     }
 
     private void DownloadImages()
@@ -482,40 +482,40 @@ public class DMSCellViewModel : ViewModel
         this._menuSettings = TowerMainMenuSettings.Get(this._tower);
         // _menuSettings is assumed non-null from here on. The colour getters only fall back to
         // gray before this method has run.
-        this.RaisePropertyChanged("MainMenuTitleColor", (object)this._menuSettings.MainMenuTitleColor);
-        this.RaisePropertyChanged("MainMenuSubtitleColor", (object)this._menuSettings.MainMenuSubtitleColor);
-        this.RaisePropertyChanged("MainMenuBackgroundColor", (object)this._menuSettings.MainMenuBackgroundColor);
-        this.RaisePropertyChanged("MainMenuBackgroundHighlightColor", (object)this._menuSettings.MainMenuBackgroundHighlightColor);
-        this.RaisePropertyChanged("DMS2Overlay", (object)this.DMS2Overlay);
-        this._menuSettings.GetDmsBackgroundTexture((Action<Sprite>)(tex =>
+        this.RaisePropertyChanged("MainMenuTitleColor", this._menuSettings.MainMenuTitleColor);
+        this.RaisePropertyChanged("MainMenuSubtitleColor", this._menuSettings.MainMenuSubtitleColor);
+        this.RaisePropertyChanged("MainMenuBackgroundColor", this._menuSettings.MainMenuBackgroundColor);
+        this.RaisePropertyChanged("MainMenuBackgroundHighlightColor", this._menuSettings.MainMenuBackgroundHighlightColor);
+        this.RaisePropertyChanged("DMS2Overlay", this.DMS2Overlay);
+        this._menuSettings.GetDmsBackgroundTexture(tex =>
        {
            // A null sprite leaves the previous texture in place rather than clearing it.
-           if (!((UnityEngine.Object)tex != (UnityEngine.Object)null))
+           if (!(tex != null))
                return;
            this._DMSBackgroundTexture = tex;
-           this.RaisePropertyChanged("DMSMainMenuBackground", (object)this.DMSMainMenuBackground);
-       }));
-        this._menuSettings.GetDmsButtonHighlightTexture((Action<Sprite>)(tex =>
+           this.RaisePropertyChanged("DMSMainMenuBackground", this.DMSMainMenuBackground);
+       });
+        this._menuSettings.GetDmsButtonHighlightTexture(tex =>
        {
-           if (!((UnityEngine.Object)tex != (UnityEngine.Object)null))
+           if (!(tex != null))
                return;
            this._DMSButtonHighlightTexture = tex;
-           this.RaisePropertyChanged("DMSButtonHighlight", (object)this.DMSButtonHighlight);
-       }));
-        this._menuSettings.GetDmsButtonTexture((Action<Sprite>)(tex =>
+           this.RaisePropertyChanged("DMSButtonHighlight", this.DMSButtonHighlight);
+       });
+        this._menuSettings.GetDmsButtonTexture(tex =>
        {
-           if (!((UnityEngine.Object)tex != (UnityEngine.Object)null))
+           if (!(tex != null))
                return;
            this._DMSButtonTexture = tex;
-           this.RaisePropertyChanged("DMSButton", (object)this.DMSButton);
-       }));
-        this._menuSettings.GetDmsBackgroundHighlightTexture((Action<Sprite>)(tex =>
+           this.RaisePropertyChanged("DMSButton", this.DMSButton);
+       });
+        this._menuSettings.GetDmsBackgroundHighlightTexture(tex =>
        {
-           if (!((UnityEngine.Object)tex != (UnityEngine.Object)null))
+           if (!(tex != null))
                return;
            this._DMSBackgroundHighlightTexture = tex;
-           this.RaisePropertyChanged("DMSMainMenuBackgroundHighlight", (object)this.DMSMainMenuBackgroundHighlight);
-       }));
+           this.RaisePropertyChanged("DMSMainMenuBackgroundHighlight", this.DMSMainMenuBackgroundHighlight);
+       });
         // The avatar is fetched only when a large avatar path exists. When the object is inactive,
         // the fetch is deferred to OnEnable.
         if (this._tower.Tower.Tiers[this._tierIndex].MasterChallenges[this._diceMasterIndex].Master.AvatarPathLarge != null)
@@ -525,48 +525,48 @@ public class DMSCellViewModel : ViewModel
             else
                 this._isMasterAvatarStale = true;
         }
-        this._menuSettings.GetDmsLobbyBackgroundImagePathTexture((Action<Sprite>)(tex =>
+        this._menuSettings.GetDmsLobbyBackgroundImagePathTexture(tex =>
        {
-           if (!((UnityEngine.Object)tex != (UnityEngine.Object)null))
+           if (!(tex != null))
                return;
            this._DMS2BackgroundTexture = tex;
-           this.RaisePropertyChanged("DMS2Overlay", (object)this.DMS2Overlay);
-           this.RaisePropertyChanged("DMS2ElementsAvailable", (object)this.DMS2ElementsAvailable);
-       }));
-        this._menuSettings.GetDmsLobbyBackgroundImageHighlightPath((Action<Sprite>)(tex =>
+           this.RaisePropertyChanged("DMS2Overlay", this.DMS2Overlay);
+           this.RaisePropertyChanged("DMS2ElementsAvailable", this.DMS2ElementsAvailable);
+       });
+        this._menuSettings.GetDmsLobbyBackgroundImageHighlightPath(tex =>
        {
-           if (!((UnityEngine.Object)tex != (UnityEngine.Object)null))
+           if (!(tex != null))
                return;
            this._DMS2BackgroundHighlightTexture = tex;
-           this.RaisePropertyChanged("DMS2OverlayHighlighted", (object)this.DMS2OverlayHighlighted);
-       }));
+           this.RaisePropertyChanged("DMS2OverlayHighlighted", this.DMS2OverlayHighlighted);
+       });
         // The same background texture request also fills the lobby-style cell background.
-        this._menuSettings.GetDmsBackgroundTexture((Action<Sprite>)(tex =>
+        this._menuSettings.GetDmsBackgroundTexture(tex =>
        {
-           if (!((UnityEngine.Object)tex != (UnityEngine.Object)null))
+           if (!(tex != null))
                return;
            this._DMS2CellBackgroundTexture = tex;
-           this.RaisePropertyChanged("CellBackground", (object)this.CellBackground);
-       }));
-        this._menuSettings.GetDmsLobbyTitleImagePathTexture((Action<Sprite>)(tex =>
+           this.RaisePropertyChanged("CellBackground", this.CellBackground);
+       });
+        this._menuSettings.GetDmsLobbyTitleImagePathTexture(tex =>
        {
-           if (!((UnityEngine.Object)tex != (UnityEngine.Object)null))
+           if (!(tex != null))
                return;
            this._DMS2BackgroundTitleTexture = tex;
-           this.RaisePropertyChanged("DMS2OverlayTitle", (object)this.DMS2OverlayTitle);
-           this.RaisePropertyChanged("DMS2ElementsAvailable", (object)this.DMS2ElementsAvailable);
-       }));
+           this.RaisePropertyChanged("DMS2OverlayTitle", this.DMS2OverlayTitle);
+           this.RaisePropertyChanged("DMS2ElementsAvailable", this.DMS2ElementsAvailable);
+       });
     }
 
     private void DownloadMasterAvatar()
     {
-        this.StartCoroutine(CommonServiceFactory.GetService<TextureManager>().GetSprite(this._tower.Tower.Tiers[this._tierIndex].MasterChallenges[this._diceMasterIndex].Master.AvatarPathLarge, (Action<Sprite>)(texture =>
+        this.StartCoroutine(CommonServiceFactory.GetService<TextureManager>().GetSprite(this._tower.Tower.Tiers[this._tierIndex].MasterChallenges[this._diceMasterIndex].Master.AvatarPathLarge, texture =>
        {
-           if (!((UnityEngine.Object)texture != (UnityEngine.Object)null))
+           if (!(texture != null))
                return;
            this._masterSettings.MasterAvatar = texture;
-           this.RaisePropertyChanged("DMSAvatar", (object)texture);
-       })));
+           this.RaisePropertyChanged("DMSAvatar", texture);
+       }));
     }
 
     public string MasterPrizes
@@ -574,7 +574,7 @@ public class DMSCellViewModel : ViewModel
         get
         {
             if (this._tower == null || this._tower.Tower == null)
-                return (string)null;
+                return null;
             // Like the displayed name, this uses the indexes after the tier rollover from
             // SetData.
             MasterChallengeModel challenge = this._tower.Tower.Tiers[this._tierIndex].MasterChallenges[this._diceMasterIndex];
@@ -599,7 +599,7 @@ public class DMSCellViewModel : ViewModel
     {
         get
         {
-            return this._DMS2BackgroundTexture != (UnityEngine.Object)null;
+            return this._DMS2BackgroundTexture != null;
         }
     }
 
@@ -655,7 +655,7 @@ public class DMSCellViewModel : ViewModel
     {
         get
         {
-            string str = (string)null;
+            string str = null;
             // GetCurrentMaster rewards are wrapped so that a null reward list is treated as empty,
             // and the result is tinted with the subtitle colour.
             if (this._tower != null)
@@ -669,10 +669,10 @@ public class DMSCellViewModel : ViewModel
         // Without status data, the tower screen is not opened.
         if (this._tower == null || this._tower.Status == null)
             return;
-        this.RaiseTrigger("OpenTower", (object)null);
+        this.RaiseTrigger("OpenTower", null);
         DMSTowerViewModel dmsTowerViewModel = CommonServiceFactory.GetService<Views>().DMSTowerView;
         // The shared tower view is given this tower before it is pushed onto the view stack.
         dmsTowerViewModel.Tower = this._tower;
-        CommonServiceFactory.GetService<RootViewStack>().Push((ViewModel)dmsTowerViewModel, false, true);
+        CommonServiceFactory.GetService<RootViewStack>().Push(dmsTowerViewModel, false, true);
     }
 }
