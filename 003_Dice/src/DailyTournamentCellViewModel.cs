@@ -21,15 +21,15 @@ public class DailyTournamentCellViewModel : ViewModel
         get
         {
             if (this._freeDaily == null)
-                return (string)null;
+                return null;
             DateTime? end = this._freeDaily.TournamentMetadata.End;
             if (!end.HasValue)
-                return (string)null;
+                return null;
             TimeSpan timeSpan = this._freeDaily.TournamentMetadata.End.Value - NetworkService.ApproximateServerTime;
             // Hours is only the hours component of the span. For example, 1 day 3 hours left shows
             // 3, and anything under an hour uses the short text.
             if (timeSpan.Hours >= 1)
-                return LocalizationManager.GetString("DailyDiceCellTimer", "~ hours left to enter for free!", "Timer shown on daily dice main menu cell").LeanFormat((object)timeSpan.Hours);
+                return LocalizationManager.GetString("DailyDiceCellTimer", "~ hours left to enter for free!", "Timer shown on daily dice main menu cell").LeanFormat(timeSpan.Hours);
             return LocalizationManager.GetString("DailyDiceCellTimerShort", "Less than an hour to enter for free!", "Timer shown on daily dice main menu cell has less than an hour left");
         }
     }
@@ -39,7 +39,7 @@ public class DailyTournamentCellViewModel : ViewModel
         get
         {
             if (this._freeDaily == null || this._freeDaily.TournamentMetadata == null)
-                return (string)null;
+                return null;
             return this._freeDaily.TournamentMetadata.Name;
         }
     }
@@ -58,22 +58,22 @@ public class DailyTournamentCellViewModel : ViewModel
             this._tournamentManager = CommonServiceFactory.GetService<TournamentManager>();
             this._freeDaily = this._tournamentManager.GetFreeDaily();
             if (this._freeDaily != null)
-                this.RaisePropertyChanged((string)null, (object)null);
+                this.RaisePropertyChanged(null, null);
             // A new handler is added on every later enable and is never removed.
-            this._tournamentManager.OnPropertyChanged += (Action<string>)(propertyName =>
+            this._tournamentManager.OnPropertyChanged += propertyName =>
            {
                if (!(propertyName == "Tournaments"))
                    return;
                this._freeDaily = this._tournamentManager.GetFreeDaily();
-               this.RaisePropertyChanged((string)null, (object)null);
-           });
+               this.RaisePropertyChanged(null, null);
+           };
         }
     }
 
     public void EnterDailyDiceTournament()
     {
         // This is a Unity object comparison, so a destroyed manager also counts as missing.
-        if (!((UnityEngine.Object)this._tournamentManager != (UnityEngine.Object)null))
+        if (!(this._tournamentManager != null))
             return;
         // If the cached daily is missing, it is looked up once more before giving up.
         if (this._freeDaily == null)
