@@ -75,9 +75,9 @@ public class RematchBuddyListCellViewModel : ViewModel
         }
         else
         {
-            this.StartCoroutine(CommonServiceFactory.GetService<TextureManager>().GetSprite(this.PictureUrl, true, (Action<Sprite>)(sprite =>
+            this.StartCoroutine(CommonServiceFactory.GetService<TextureManager>().GetSprite(this.PictureUrl, true, sprite =>
             {
-                if ((UnityEngine.Object)sprite == (UnityEngine.Object)null)
+                if (sprite == null)
                 {
                     this.PlayerProfilePicture = staticImages.GetDefaultProfilePicture(this.UserId ?? -1);
                     _isDefaultPlayerProfilePicture = true;
@@ -87,7 +87,7 @@ public class RematchBuddyListCellViewModel : ViewModel
                     this.PlayerProfilePicture = sprite;
                     _isDefaultPlayerProfilePicture = false;
                 }
-            })));
+            }));
         }
     }
 
@@ -153,7 +153,7 @@ public class RematchBuddyListCellViewModel : ViewModel
                 // Null data returns without raising property changes, and the old _cellType stays.
                 return;
             }
-            Debug.LogError((object)("This cell has been sent an illegal type: " + data.GetType().ToString()));
+            Debug.LogError("This cell has been sent an illegal type: " + data.GetType().ToString());
         }
         if (this._cellType == RematchBuddyListCellViewModel.CellType.InvitableFriend)
         {
@@ -355,7 +355,7 @@ public class RematchBuddyListCellViewModel : ViewModel
             if (this._cellType == RematchBuddyListCellViewModel.CellType.InvitableFriend)
                 return this._invitableFriendInfo.PictureUrl;
             // A cell that never received data has no picture URL.
-            return (string)null;
+            return null;
         }
     }
 
@@ -405,28 +405,28 @@ public class RematchBuddyListCellViewModel : ViewModel
                 GamesManager service = CommonServiceFactory.GetService<GamesManager>();
                 // Counts games with this buddy that are not over. For example, 3 open games with
                 // one on your turn gives "Currently Playing 3 Games- Your Turn".
-                int openGameCount = service.GameSummaries.Where<GameInfoDto>((Func<GameInfoDto, bool>)(g =>
+                int openGameCount = service.GameSummaries.Where<GameInfoDto>(g =>
                 {
                     if (!g.IsGameOver)
                         return g.OpponentUserId == this._buddyInfo.Id;
                     return false;
-                })).Count<GameInfoDto>();
-                bool isYourTurn = service.GameSummaries.Where<GameInfoDto>((Func<GameInfoDto, bool>)(g =>
+                }).Count<GameInfoDto>();
+                bool isYourTurn = service.GameSummaries.Where<GameInfoDto>(g =>
                 {
                     if (!g.IsGameOver && g.OpponentUserId == this._buddyInfo.Id)
                         return g.IsYourTurn;
                     return false;
-                })).Any<GameInfoDto>();
+                }).Any<GameInfoDto>();
                 if (isYourTurn)
-                    return string.Format(LocalizationManager.GetString("BuddyRematchSubtitleYourTurn", "Currently Playing {0} Games- Your Turn", "Subtitle under a buddy in rematch view, and it's your turn."), (object)openGameCount);
-                return string.Format(LocalizationManager.GetString("StartNewGame"), (object)openGameCount);
+                    return string.Format(LocalizationManager.GetString("BuddyRematchSubtitleYourTurn", "Currently Playing {0} Games- Your Turn", "Subtitle under a buddy in rematch view, and it's your turn."), openGameCount);
+                return string.Format(LocalizationManager.GetString("StartNewGame"), openGameCount);
             }
             // Shows only the first incentive. With none, the subtitle is empty.
             if (this._invitableFriendInfo.Incentives.NullSafeCount<IncentiveModel>() != 0)
                 return LocalizationManager.GetString("FBInviteRematchSubtitle", "Earn: ~~", "Subtitle under a name to Invite FB User").LeanFormat(new object[2]
                 {
-          (object) this._invitableFriendInfo.Incentives[0].Quantity,
-          (object) CommodityStringHelper.GetSprite(this._invitableFriendInfo.Incentives[0].CommodityKey, null, new int?())
+          this._invitableFriendInfo.Incentives[0].Quantity,
+          CommodityStringHelper.GetSprite(this._invitableFriendInfo.Incentives[0].CommodityKey, null, new int?())
                 });
             return string.Empty;
         }
@@ -439,7 +439,7 @@ public class RematchBuddyListCellViewModel : ViewModel
         get
         {
             if (this._cellType != RematchBuddyListCellViewModel.CellType.InvitableFriend)
-                return (IEnumerable<CommodityText>)Enumerable.Empty<CommodityText>();
+                return Enumerable.Empty<CommodityText>();
             // Non-invite cells return an empty list, so _cachedCommodityTexts never needs to be
             // set for them.
             return this._cachedCommodityTexts.AsEnumerable<CommodityText>();
