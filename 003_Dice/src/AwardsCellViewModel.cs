@@ -85,7 +85,7 @@ public class AwardsCellViewModel : ViewModel
         }
 
         // A null name raises a change for every bound property at once.
-        RaisePropertyChanged((string)null, null);
+        RaisePropertyChanged(null, null);
     }
 
     public bool IsDummyAchievement { get { return _isDummyAchievement; } }

@@ -81,7 +81,7 @@ public class AwardsHeaderViewModel : ViewModel
         }
 
         // Refreshes every binding once the progress data exists.
-        RaisePropertyChanged((string)null, null);
+        RaisePropertyChanged(null, null);
 
         // The equipped frame can only be looked up after the equipped items are set.
         while ( !vanItemManager.HasSetEquippedVanityItems )

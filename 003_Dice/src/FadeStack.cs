@@ -129,7 +129,7 @@ public class FadeStack : PropertyBinding {
 		
 		_allowInternalLayout = false;
 		
-		RectTransform dragMe = transform.GetChild(transform.childCount - 1).GetComponent<RectTransform>() as RectTransform;
+		RectTransform dragMe = transform.GetChild(transform.childCount - 1).GetComponent<RectTransform>();
 		
 		Vector2 start = _latestDragPos;
 		// The tween aims at a point below the base offset, one _elementOffset per child, but after
@@ -235,7 +235,7 @@ public class FadeStack : PropertyBinding {
 			
 			g.transform.SetParent(transform, false);
 			
-			rt = g.GetComponent<RectTransform>() as RectTransform;
+			rt = g.GetComponent<RectTransform>();
 			
 			rt.anchoredPosition = _newElementPositionOffset;
 			

@@ -21,7 +21,7 @@ public class LocalStorageTests : MonoBehaviour
         var isWorking = true;
         // The completion callback clears the flag; the loop below yields a frame at a time until
         // then, so the read never runs ahead of the write.
-        TorneVik.Client.Services.LocalStorage.SaveObjectAsync("Eraseme.dat", (object)testAchievement, () => isWorking = false);
+        TorneVik.Client.Services.LocalStorage.SaveObjectAsync("Eraseme.dat", testAchievement, () => isWorking = false);
         while (isWorking)
         {
             yield return null;
@@ -38,7 +38,7 @@ public class LocalStorageTests : MonoBehaviour
         var testObject = new Response<UserLoginResponse>();
         testObject.Data = new UserLoginResponse() { Email = "unit.tester@mail.example", ShowAds = true, SecretKey = "shhh" };
         isWorking = true;
-        TorneVik.Client.Services.LocalStorage.SaveObjectAsync("Eraseme.dat", (object)testObject, () => isWorking = false);
+        TorneVik.Client.Services.LocalStorage.SaveObjectAsync("Eraseme.dat", testObject, () => isWorking = false);
 
         while (isWorking)
         {
@@ -58,7 +58,7 @@ public class LocalStorageTests : MonoBehaviour
         // argument of the read, not the first type written.
         var testDto = new TestDto() { Name = "Flibber", Size = 12 };
         isWorking = true;
-        TorneVik.Client.Services.LocalStorage.SaveObjectAsync("Eraseme.dat", (object)testDto, () => isWorking = false);
+        TorneVik.Client.Services.LocalStorage.SaveObjectAsync("Eraseme.dat", testDto, () => isWorking = false);
         while (isWorking)
         {
             yield return null;

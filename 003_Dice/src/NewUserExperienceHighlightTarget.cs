@@ -34,7 +34,7 @@ public class NewUserExperienceHighlightTarget : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        _NUXManager = CommonServiceFactory.GetService<NewUserExperienceManager>() as NewUserExperienceManager;
+        _NUXManager = CommonServiceFactory.GetService<NewUserExperienceManager>();
         if (_NUXManager != null && gameObject.activeInHierarchy && !_registeredWithManager)
         {
             _NUXManager.AddHighlightTargetTransform(_highlightTarget, _rectTransform);
