@@ -63,14 +63,12 @@ public class CommunityEventManager : PropertyNotifyingMonoBehaviour
 			string text = "{Community:";
 			foreach (KeyValuePair<string, int> item in lastSeenCommunityProgress)
 			{
-				string text2 = text;
-				text = text2 + "[" + item.Key + ":" + item.Value + "]";
+				text += "[" + item.Key + ":" + item.Value + "]";
 			}
 			text += "Personal:";
 			foreach (KeyValuePair<string, int> item2 in lastSeenPersonalProgress)
 			{
-				string text2 = text;
-				text = text2 + "[" + item2.Key + ":" + item2.Value + "]";
+				text += "[" + item2.Key + ":" + item2.Value + "]";
 			}
 			text += "}";
 			return text;

@@ -284,8 +284,7 @@ public class TreeClimbLobbyCellViewModel : ScrollableLobbyCellViewModel
 
     private TreeClimbFixedRewardDto AssertedFixedReward{
         get {
-            TreeClimbFixedRewardDto reward = _data.FixedReward;
-            return reward;
+            return _data.FixedReward;
         }
     }
 
@@ -293,15 +292,13 @@ public class TreeClimbLobbyCellViewModel : ScrollableLobbyCellViewModel
         get {
             List<LineItemAdjustmentDto> rewards = AssertedFixedReward.Rewards;
             // Only the first reward entry is used; an empty list throws here.
-            LineItemAdjustmentDto lineItemAdjustmentDto = rewards[0];
-            return lineItemAdjustmentDto;
+            return rewards[0];
         }
     }
 
     private string AssertedFixedRewardCommodityKey{
         get {
-            string commodityKey = AssertedFixedRewardLineItemAdjustment.CommodityKey;
-            return commodityKey;
+            return AssertedFixedRewardLineItemAdjustment.CommodityKey;
         }
     }
     #endregion //Bindable Properties

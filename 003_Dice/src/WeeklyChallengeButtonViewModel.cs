@@ -180,8 +180,7 @@ public class WeeklyChallengeButtonViewModel : ViewModel
 						milestoneAhead = true;
 					}
 				}
-				string result = (!milestoneAhead) ? LocalizationManager.GetString("WeeklyChallengeKeepRolling", null, null) : LocalizationManager.GetString("WeeklyChallengeKeepPlayingPrize", null, null);
-				return result;
+				return (!milestoneAhead) ? LocalizationManager.GetString("WeeklyChallengeKeepRolling", null, null) : LocalizationManager.GetString("WeeklyChallengeKeepPlayingPrize", null, null);
 			}
 			return string.Empty;
 		}
