@@ -185,6 +185,10 @@ public class TournamentGameBoardViewModel : NoAlternateTurnsGameBoardViewModel
 
     public override void SubmitTurn()
     {
+        var state = Game.DevicePlayer.State;
+        var previousTurnCount = state.TurnCount;
+        var previousTimestamp = state.Timestamp;
+        var previousBoard = (int[])state.GameBoard.Clone();
         base.SubmitTurn();
         
         //send off message to backend to take a turn
@@ -198,6 +202,9 @@ public class TournamentGameBoardViewModel : NoAlternateTurnsGameBoardViewModel
                 {
                     // On failure the tentative scores are cleared so the board matches the
                     // unchanged server state.
+                    state.TurnCount = previousTurnCount;
+                    state.Timestamp = previousTimestamp;
+                    state.GameBoard = previousBoard;
                     ClearAllScores();
                     IsSubmittingTurn = false;
 
