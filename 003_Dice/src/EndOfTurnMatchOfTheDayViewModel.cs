@@ -16,13 +16,24 @@ public class EndOfTurnMatchOfTheDayViewModel : EndOfTurnBaseMatchViewModel
     protected override void Start()
     {
         base.Start();
-        _suggestedUsersManager.OnPropertyChanged += (propertyName) =>
+        _suggestedUsersManager.OnPropertyChanged += OnSuggestedUsersPropertyChanged;
+    }
+
+    private void OnSuggestedUsersPropertyChanged(string propertyName)
+    {
+        if (propertyName == "MatchOfTheDayUser")
         {
-            if (propertyName == "MatchOfTheDayUser")
-            {
-                GetMatchUser();
-            }
-        };
+            GetMatchUser();
+        }
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (_suggestedUsersManager != null)
+        {
+            _suggestedUsersManager.OnPropertyChanged -= OnSuggestedUsersPropertyChanged;
+        }
     }
 
     protected override void GetMatchUser()
