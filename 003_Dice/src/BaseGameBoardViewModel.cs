@@ -133,18 +133,7 @@ public class BaseGameBoardViewModel : ViewModel
         _views = CommonServiceFactory.GetService<Views>();
 		_adsManager = CommonServiceFactory.GetService<AdsManager>();
         _suggestedUsersManager = CommonServiceFactory.GetService<SuggestedUsersManager>();
-        _suggestedUsersManager.OnPropertyChanged += (propertyName) =>
-            {
-                if (propertyName == "MatchOfTheDayUser" && isActiveAndEnabled && IsVisible)
-                {
-                    RaisePropertyChanged("ShowMatchOfTheDayPromo", ShowMatchOfTheDayPromo);
-                }
-
-                if (propertyName == "SuggestedUsers")
-                {
-                    RaisePropertyChanged("ShowRematchPromo", ShowRematchPromo);
-                }
-            };
+        _suggestedUsersManager.OnPropertyChanged += HandleSuggestedUsersPropertyChanged;
         _tournamentManager = CommonServiceFactory.GetService<TournamentManager>();
         _tournamentManager.OnPropertyChanged += (propertyName) =>
         {
@@ -515,6 +504,28 @@ public class BaseGameBoardViewModel : ViewModel
 		if (propertyName == null)
 		{
 			RefreshAllProperties();
+		}
+	}
+
+	private void HandleSuggestedUsersPropertyChanged(string propertyName)
+	{
+		if (propertyName == "MatchOfTheDayUser" && isActiveAndEnabled && IsVisible)
+		{
+			RaisePropertyChanged("ShowMatchOfTheDayPromo", ShowMatchOfTheDayPromo);
+		}
+
+		if (propertyName == "SuggestedUsers")
+		{
+			RaisePropertyChanged("ShowRematchPromo", ShowRematchPromo);
+		}
+	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		if (_suggestedUsersManager != null)
+		{
+			_suggestedUsersManager.OnPropertyChanged -= HandleSuggestedUsersPropertyChanged;
 		}
 	}
 
