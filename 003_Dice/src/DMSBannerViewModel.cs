@@ -14,14 +14,25 @@ public class DMSBannerViewModel : ViewModel
 	void Awake()
 	{
 		_tm = CommonServiceFactory.GetService<DMSSeasonManager>();
-		_tm.OnPropertyChanged += (propertyName) =>
+		_tm.OnPropertyChanged += HandleSeasonPropertyChanged;
+	}
+
+	private void HandleSeasonPropertyChanged(string propertyName)
+	{
+		if(propertyName == DMSSeasonManager.SeasonProperty)
 		{
-			if(propertyName == DMSSeasonManager.SeasonProperty)
-			{
-				RaisePropertyChanged("SeasonName", SeasonName);
-				RaisePropertyChanged("HasActiveSeason", HasActiveSeason);
-			}
-		};
+			RaisePropertyChanged("SeasonName", SeasonName);
+			RaisePropertyChanged("HasActiveSeason", HasActiveSeason);
+		}
+	}
+
+	protected override void OnDestroy()
+	{
+		if(_tm != null)
+		{
+			_tm.OnPropertyChanged -= HandleSeasonPropertyChanged;
+		}
+		base.OnDestroy();
 	}
 	
 	public string SeasonName
