@@ -26,6 +26,7 @@ namespace Dice.Client
         /// scene parent; only landscape or a later change reparents it.
         /// </summary>
         private bool _isLandscape;
+        private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
 
         private void Start()
         {
@@ -33,7 +34,12 @@ namespace Dice.Client
             // Dock runs once here because the layout event fires only on later changes, not for
             // the orientation at startup.
             Dock();
-            DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => Dock());
+            _layoutChangedHandler = DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => Dock());
+        }
+
+        private void OnDestroy()
+        {
+            DomainEvents.UnregisterDomainEventHandler(_layoutChangedHandler);
         }
 
         private void Dock()
