@@ -30,12 +30,19 @@ namespace Dice.Client
         /// </summary>
         [SerializeField] private Vector2 _offsetMaxLandscape;
 
+        private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
+
         #region Mono Lifecycle
 
         private void Start()
         {
             UpdateSizeDelta();
-            DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => UpdateSizeDelta());
+            _layoutChangedHandler = DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => UpdateSizeDelta());
+        }
+
+        private void OnDestroy()
+        {
+            DomainEvents.UnregisterDomainEventHandler(_layoutChangedHandler);
         }
 
         #endregion // Mono Lifecycle
