@@ -29,6 +29,7 @@ namespace Dice.Client
         /// Starts false because the anchors at Start are taken as the portrait layout.
         /// </summary>
         private bool _isLandscape = false;
+        private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
         
         #endregion Private Members
 
@@ -40,10 +41,14 @@ namespace Dice.Client
             _anchorMinPortrait = _rectTransform.anchorMin;
             _anchorMaxPortrait = _rectTransform.anchorMax;
 
-            // Nothing here removes this handler, so it keeps the reference after this object is
-            // destroyed.
-            DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(
+            // The handler is removed in OnDestroy.
+            _layoutChangedHandler = DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(
                 (ScreenLayoutChangedEvent evt) => this.Layout(evt.IsLandscape));
+        }
+
+        private void OnDestroy()
+        {
+            DomainEvents.UnregisterDomainEventHandler(_layoutChangedHandler);
         }
 
         #endregion MonoBehaviour
