@@ -12,11 +12,17 @@ namespace Dice.Client
         /// Null until the first call, so the first layout is always applied.
         /// </summary>
         private bool? _isLandscape;
+        private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
 
         void Start()
         {
             this.ChangeActivation(CommonServiceFactory.GetService<ScreenManager>().IsLandscape);
-            TorneVik.Client.Services.DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => this.ChangeActivation(evt.IsLandscape));
+            _layoutChangedHandler = TorneVik.Client.Services.DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => this.ChangeActivation(evt.IsLandscape));
+        }
+
+        void OnDestroy()
+        {
+            TorneVik.Client.Services.DomainEvents.UnregisterDomainEventHandler(_layoutChangedHandler);
         }
 
         private void ChangeActivation(bool isLandscape)
