@@ -15,6 +15,7 @@ namespace Dice.Client
         private float _origHeight;
         private bool _isLandscape;
         private LayoutElement _layoutElement;
+        private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
 
         void Start()
         {
@@ -24,7 +25,12 @@ namespace Dice.Client
             var screenManager = CommonServiceFactory.GetService<ScreenManager>();
             this.ChangeHeight(screenManager.IsLandscape);
 
-            TorneVik.Client.Services.DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => this.ChangeHeight(evt.IsLandscape));
+            this._layoutChangedHandler = TorneVik.Client.Services.DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => this.ChangeHeight(evt.IsLandscape));
+        }
+
+        void OnDestroy()
+        {
+            TorneVik.Client.Services.DomainEvents.UnregisterDomainEventHandler(this._layoutChangedHandler);
         }
 
         private void ChangeHeight(bool isLandscape)
