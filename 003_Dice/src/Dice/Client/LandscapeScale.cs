@@ -12,6 +12,7 @@ namespace Dice.Client
         /// Starts as portrait, so a portrait start leaves the scale untouched.
         /// </summary>
         private bool _isLandscape;
+        private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
 
         void Start()
         {
@@ -20,7 +21,12 @@ namespace Dice.Client
             var screenManager = CommonServiceFactory.GetService<ScreenManager>();
             this.ChangeScale(screenManager.IsLandscape);
 
-            TorneVik.Client.Services.DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => this.ChangeScale(evt.IsLandscape));
+            this._layoutChangedHandler = TorneVik.Client.Services.DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => this.ChangeScale(evt.IsLandscape));
+        }
+
+        void OnDestroy()
+        {
+            TorneVik.Client.Services.DomainEvents.UnregisterDomainEventHandler(this._layoutChangedHandler);
         }
 
         private void ChangeScale(bool isLandscape)
