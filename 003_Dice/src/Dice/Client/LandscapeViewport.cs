@@ -14,6 +14,7 @@ namespace Dice.Client
         private Rect _origRect;
         private Camera _camera;
         private bool _isLandscape;
+        private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
 
         void Start()
         {
@@ -23,7 +24,12 @@ namespace Dice.Client
             var screenManager = CommonServiceFactory.GetService<ScreenManager>();
             this.Layout(screenManager.IsLandscape);
 
-            TorneVik.Client.Services.DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => this.Layout(evt.IsLandscape));
+            this._layoutChangedHandler = TorneVik.Client.Services.DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => this.Layout(evt.IsLandscape));
+        }
+
+        void OnDestroy()
+        {
+            TorneVik.Client.Services.DomainEvents.UnregisterDomainEventHandler(this._layoutChangedHandler);
         }
 
         private void Layout(bool isLandscape)
