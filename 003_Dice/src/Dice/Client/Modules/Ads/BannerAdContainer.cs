@@ -12,9 +12,10 @@ namespace Dice.Client.Modules.Ads
     public class BannerAdContainer : MonoBehaviour
     {
         bool _wasShowingBanners = false;
+        IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
         private void Start()
         {
-            DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>((evt) =>
+            _layoutChangedHandler = DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>((evt) =>
             {
                 if (gameObject.activeInHierarchy)
                 {
@@ -22,6 +23,11 @@ namespace Dice.Client.Modules.Ads
                     StartCoroutine(Layout());
                 }
             });
+        }
+
+        private void OnDestroy()
+        {
+            DomainEvents.UnregisterDomainEventHandler(_layoutChangedHandler);
         }
 
         void OnEnable()
