@@ -28,6 +28,7 @@ namespace Dice.Client.Modules.Game
         private GamesManager _gamesManager;
         private TowersManager _towersManager;
         private bool _isRefreshing;
+        private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
 
         private void Start()
         {
@@ -41,10 +42,15 @@ namespace Dice.Client.Modules.Game
 
             StartCoroutine(InitAfterLayout());
 
-            DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>((evt) =>
+            _layoutChangedHandler = DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>((evt) =>
             {
                 StartCoroutine(InitAfterLayout());
             });
+        }
+
+        private void OnDestroy()
+        {
+            DomainEvents.UnregisterDomainEventHandler(_layoutChangedHandler);
         }
 
         /// <summary>
