@@ -14,6 +14,7 @@ public class RootCanvasInfoService : MonoBehaviour {
     private float _worldYPerPixel;
 
     private RootCanvasLayoutChangedEvent _layoutChangedEvent = new RootCanvasLayoutChangedEvent();
+    private IDomainEventHandler<ScreenLayoutChangedEvent> _screenLayoutChangedHandler;
 
 	void Awake ()
 	{
@@ -29,7 +30,11 @@ public class RootCanvasInfoService : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         StartCoroutine(Compute());
-	    DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => { StartCoroutine(Compute()); });
+	    _screenLayoutChangedHandler = DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt => { StartCoroutine(Compute()); });
+	}
+	void OnDestroy ()
+	{
+	    DomainEvents.UnregisterDomainEventHandler(_screenLayoutChangedHandler);
 	}
     public float WorldYPerPixel
     {
