@@ -39,6 +39,7 @@ public class VanityOverlayViewModel : ViewModel
     private CanvasGroup _scrollRectCanvasGroup;
     [SerializeField]
     private VanityCollectionCellViewModel _startingCell;
+    private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
 
     public VanityOverlayViewModel()
     {
@@ -48,7 +49,7 @@ public class VanityOverlayViewModel : ViewModel
     {
         CommonServiceFactory.Register(this);
         _scrollRectCanvasGroup = _scrollRect.GetComponent<CanvasGroup>();
-        DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>((ScreenLayoutChangedEvent evt) => 
+        _layoutChangedHandler = DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>((ScreenLayoutChangedEvent evt) => 
         {
             // After a layout change, turning the overlay off and on again rebuilds its layout, but
             // only when it is visible and on top.
@@ -57,6 +58,12 @@ public class VanityOverlayViewModel : ViewModel
                 MojoApplication.StartApplicationCoroutine(Blink());
             }
         });
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        DomainEvents.UnregisterDomainEventHandler(_layoutChangedHandler);
     }
 
     private IEnumerator Blink()
