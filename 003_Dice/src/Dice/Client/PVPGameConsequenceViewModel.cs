@@ -24,6 +24,8 @@ namespace Dice.Client
 		// 챌린지 보상 완료 화면이 표시중인지 여부
 		private bool _rcGiftCompleteShowing;
 
+		private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
+
 		protected override void Start()
 		{
 			base.Start();
@@ -81,7 +83,7 @@ namespace Dice.Client
 			});
 			
 			// 디바이스 사이의, 줌 혹은 축소 같은 기능을 감지합니다.
-			DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt =>
+			_layoutChangedHandler = DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt =>
 			{
 				if(isActiveAndEnabled) { Dismiss(); }
 			});
@@ -94,6 +96,12 @@ namespace Dice.Client
 
             // 처음에는 오브젝트를 비활성화 합니다.
 			gameObject.SetActive(false);
+		}
+
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			DomainEvents.UnregisterDomainEventHandler(_layoutChangedHandler);
 		}
 
 
