@@ -30,6 +30,7 @@ namespace Dice.Client
 		protected bool _lost;
 		protected bool _declined;
 		protected bool _tied;
+		private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
 
 
 		protected override void Start()
@@ -49,6 +50,12 @@ namespace Dice.Client
 		{
 			base.OnEnable();
 			if (_pvpWageringManager != null) { Refresh(); }
+		}
+
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			DomainEvents.UnregisterDomainEventHandler(_layoutChangedHandler);
 		}
 
 		private void OnLoaded()
@@ -71,7 +78,7 @@ namespace Dice.Client
 
 			
 			// 디바이스 사이의, 줌 혹은 축소 같은 기능을 감지합니다.
-			DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt =>
+			_layoutChangedHandler = DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt =>
 			{
 				if (isActiveAndEnabled) { OnCancel(); }
 			});
