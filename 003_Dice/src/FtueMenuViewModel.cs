@@ -22,6 +22,7 @@ public class FtueMenuViewModel : ViewModel
 	private bool _segueInProgress = false;
 	private bool _displayOverlayBackground = false;
 	private bool _isActive = false;
+	private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
 	
 	public FtueMenuViewModel ()
 	{
@@ -31,7 +32,7 @@ public class FtueMenuViewModel : ViewModel
     {
         base.Start();
 
-        DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt =>
+        _layoutChangedHandler = DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(evt =>
         {
             if(_isActive && isActiveAndEnabled)
             {
@@ -85,6 +86,12 @@ public class FtueMenuViewModel : ViewModel
     {
         // Clearing the guard lets a lesson shown again be closed again.
         _isClosing = false;
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        DomainEvents.UnregisterDomainEventHandler(_layoutChangedHandler);
     }
 
     public bool DisplayOverlayBackground
