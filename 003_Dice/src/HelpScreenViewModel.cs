@@ -14,6 +14,7 @@ public class HelpScreenViewModel : ViewModel
 {
 	[SerializeField]
 	protected HorizontalPageSnapScrollRect _scrollRect;
+	private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
 
 	protected override void Start()
 	{
@@ -21,13 +22,19 @@ public class HelpScreenViewModel : ViewModel
 		MojoApplication.StartApplicationCoroutine(Blink());
 		// A layout change can leave the pages misaligned, so the content is reset again, but only
 		// while this screen is active.
-		DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(delegate
+		_layoutChangedHandler = DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(delegate
 		{
 			if (base.isActiveAndEnabled)
 			{
 				MojoApplication.StartApplicationCoroutine(Blink());
 			}
 		});
+	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		DomainEvents.UnregisterDomainEventHandler(_layoutChangedHandler);
 	}
 
 	/// <summary>
