@@ -88,6 +88,7 @@ public class TutorialGameboardViewModel : DMSGameBoardViewModel
 	private float _beforeRollMsgDuration = 2f;
 	private Action _rollReset;
 	private Coroutine _rollResetDelay;
+	private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
 
 	public TutorialGameboardViewModel()
 	{
@@ -98,7 +99,7 @@ public class TutorialGameboardViewModel : DMSGameBoardViewModel
 		base.Start();
 
         // Re-applies the score scroll after a layout change so the focused cell stays in view.
-        DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(delegate(ScreenLayoutChangedEvent evt)
+        _layoutChangedHandler = DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>(delegate(ScreenLayoutChangedEvent evt)
 		{
 			OrientationChange();
 		});
@@ -720,6 +721,12 @@ public class TutorialGameboardViewModel : DMSGameBoardViewModel
 	{
 		base.OnDisable();
 		NewUserExperienceManager.IsTutorial = false;
+	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		DomainEvents.UnregisterDomainEventHandler(_layoutChangedHandler);
 	}
 
 	private void ResetProperties()
