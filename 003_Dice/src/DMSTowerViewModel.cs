@@ -128,6 +128,7 @@ public class DMSTowerViewModel : ViewModel
     /// Track if we are animating.
     /// </summary>
     private bool _isCoreographing;
+    private IDomainEventHandler<ScreenLayoutChangedEvent> _layoutChangedHandler;
     private bool _hasFinishedScrollToMe;
     private TowerSkinTextSettings _textSettings;
     private bool _onEnableFromBlink;
@@ -222,7 +223,7 @@ public class DMSTowerViewModel : ViewModel
 					RebuildTower();
 				});
 
-			DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>((evt) => 
+			_layoutChangedHandler = DomainEvents.RegisterDomainEventHandler<ScreenLayoutChangedEvent>((evt) => 
 				{
 					if(isActiveAndEnabled)
 					{
@@ -437,6 +438,12 @@ public class DMSTowerViewModel : ViewModel
     void OnDisable()
     {
         _isCoreographing = false;
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        DomainEvents.UnregisterDomainEventHandler(_layoutChangedHandler);
     }
     
 	/// <summary>
