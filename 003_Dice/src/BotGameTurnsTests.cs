@@ -40,6 +40,22 @@ public class BotGameTurnsTests : MonoBehaviour
 			IntegrationTest.Assert(vm.Game.OpponentPlayer.State.TurnCount == turn && vm.IsPlayerTurn, "The server should take turn " + turn + " and the bot play back");
 		}
 
+		// A submit the server refuses (a stale state version) leaves the turn as it was, so the retry is taken once.
+		int retried = vm.Game.DevicePlayer.State.TurnCount + 1;
+		yield return new WaitUntil(() => vm.CanRoll);
+		vm.Roll();
+		vm.PlayDice(RollCategory.Twos);
+		var stateVersion = vm.Game.DevicePlayer.StateVersion;
+		vm.Game.DevicePlayer.StateVersion = stateVersion + 1000;
+		vm.SubmitTurn();
+		yield return new WaitWhile(() => vm.IsSubmittingTurn);
+		IntegrationTest.Assert(vm.Game.DevicePlayer.State.TurnCount == retried - 1 && vm.Game.DevicePlayer.State.GameBoard[(int)RollCategory.Twos] < 0, "A refused submit should leave turn " + retried + " unplayed");
+		vm.Game.DevicePlayer.StateVersion = stateVersion;
+		vm.PlayDice(RollCategory.Twos);
+		vm.SubmitTurn();
+		yield return new WaitWhile(() => vm.IsSubmittingTurn);
+		IntegrationTest.Assert(vm.Game.DevicePlayer.State.TurnCount == retried && vm.Game.OpponentPlayer.State.TurnCount == retried, "The retried turn " + retried + " should be taken once");
+
 		IntegrationTest.Pass();
 	}
 }
