@@ -48,6 +48,22 @@ public class NoAlternateTurnsGameBoardViewModel : BaseGameBoardViewModel {
         }
     }
 
+    /// <summary>
+    /// Saves the device player's turn count, timestamp and board as they are before a submit; the returned action
+    /// puts them back when the server refuses the turn.
+    /// </summary>
+    protected Action SaveTurnState() {
+        var state = Game.DevicePlayer.State;
+        var turnCount = state.TurnCount;
+        var timestamp = state.Timestamp;
+        var board = (int[])state.GameBoard.Clone();
+        return () => {
+            state.TurnCount = turnCount;
+            state.Timestamp = timestamp;
+            state.GameBoard = board;
+        };
+    }
+
     public override void SubmitTurn() {
         base.SubmitTurn();
         // The base submit can decline to start, and in that case no state is touched.

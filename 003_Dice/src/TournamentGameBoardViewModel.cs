@@ -185,10 +185,7 @@ public class TournamentGameBoardViewModel : NoAlternateTurnsGameBoardViewModel
 
     public override void SubmitTurn()
     {
-        var state = Game.DevicePlayer.State;
-        var previousTurnCount = state.TurnCount;
-        var previousTimestamp = state.Timestamp;
-        var previousBoard = (int[])state.GameBoard.Clone();
+        var restoreTurnState = SaveTurnState();
         base.SubmitTurn();
         
         //send off message to backend to take a turn
@@ -202,9 +199,7 @@ public class TournamentGameBoardViewModel : NoAlternateTurnsGameBoardViewModel
                 {
                     // On failure the tentative scores are cleared so the board matches the
                     // unchanged server state.
-                    state.TurnCount = previousTurnCount;
-                    state.Timestamp = previousTimestamp;
-                    state.GameBoard = previousBoard;
+                    restoreTurnState();
                     ClearAllScores();
                     IsSubmittingTurn = false;
 

@@ -20,10 +20,7 @@ public class TreeClimbGameBoardViewModel : NoAlternateTurnsGameBoardViewModel
 
     public override void SubmitTurn()
     {
-        var state = Game.DevicePlayer.State;
-        var previousTurnCount = state.TurnCount;
-        var previousTimestamp = state.Timestamp;
-        var previousBoard = (int[])state.GameBoard.Clone();
+        var restoreTurnState = SaveTurnState();
         base.SubmitTurn();
 
         //send off message to backend to take a turn
@@ -36,9 +33,7 @@ public class TreeClimbGameBoardViewModel : NoAlternateTurnsGameBoardViewModel
                 {
                     // On failure the tentative scores are cleared and a generic retry alert is
                     // shown.
-                    state.TurnCount = previousTurnCount;
-                    state.Timestamp = previousTimestamp;
-                    state.GameBoard = previousBoard;
+                    restoreTurnState();
                     ClearAllScores();
                     IsSubmittingTurn = false;
 
