@@ -427,23 +427,9 @@ public class DMSCellViewModel : ViewModel
         this._tower = (TowerInfoModel)data;
         // SetData requires Status to be non-null, although GameInfo and OpenTower allow a null
         // Status.
-        this._tierIndex = this._tower.Status.TierIndex;
-        this._diceMasterIndex = this._tower.Status.MasterChallengeIndex;
         // When every master in the current tier is beaten, the displayed master moves to the first
-        // one of the next tier. For example, with index 5 in a tier of 5, it becomes tier+1, index
-        // 0. On the highest tier, the last master of that tier is shown instead.
-        if (this._diceMasterIndex >= this._tower.Tower.Tiers[this._tierIndex].MasterChallenges.Length)
-        {
-            if (this._tierIndex + 1 < this._tower.Tower.Tiers.Length)
-            {
-                this._diceMasterIndex = 0;
-                ++this._tierIndex;
-            }
-            else
-            {
-                this._diceMasterIndex = this._tower.Tower.Tiers[this._tierIndex].MasterChallenges.Length - 1;
-            }
-        }
+        // one of the next tier (the last one on the highest tier).
+        this._tower.GetNextMasterIndexes(out this._tierIndex, out this._diceMasterIndex);
         // A coroutine can only start on an active GameObject, so when inactive the game is not
         // downloaded here.
         if (this.gameObject.activeInHierarchy && this._tower.IsActive())

@@ -76,23 +76,7 @@ public class EndOfTurnDMSViewModel : ViewModel
             }
             if (_tower != null)
             {
-                _tierIndex = _tower.Status.TierIndex;
-                _diceMasterIndex = _tower.Status.MasterChallengeIndex;
-                // When the status index is past the tier's last master, the next master is the
-                // first of the next tier, e.g. index 3 of 3 challenges becomes tier+1, index 0.
-                // On the highest tier, the last master of that tier is shown instead.
-                if (_diceMasterIndex >= _tower.Tower.Tiers[_tierIndex].MasterChallenges.Length)
-                {
-                    if (_tierIndex + 1 < _tower.Tower.Tiers.Length)
-                    {
-                        _diceMasterIndex = 0;
-                        _tierIndex++;
-                    }
-                    else
-                    {
-                        _diceMasterIndex = _tower.Tower.Tiers[_tierIndex].MasterChallenges.Length - 1;
-                    }
-                }
+                _tower.GetNextMasterIndexes(out _tierIndex, out _diceMasterIndex);
 
                 _masterSettings.MasterChallenge = _tower.Tower.Tiers[_tierIndex].MasterChallenges[_diceMasterIndex];
                 _dmsName = _tower.Tower.Tiers[_tierIndex].MasterChallenges[_diceMasterIndex].Master.Name;

@@ -182,5 +182,28 @@ namespace Dice.Client.DiceMasters
 			MasterChallengeModel master = model.Tower.Tiers[t].MasterChallenges[im];
 			return master;
 		}
+
+		/// <summary>
+		/// The tier and master to show next. When every master in the status tier is beaten, that is the first
+		/// master of the next tier, e.g. index 3 of 3 challenges becomes tier+1, index 0; on the highest tier it
+		/// is the last master of that tier. Status must not be null.
+		/// </summary>
+		public static void GetNextMasterIndexes(this TowerInfoModel model, out int tierIndex, out int masterIndex)
+		{
+			tierIndex = model.Status.TierIndex;
+			masterIndex = model.Status.MasterChallengeIndex;
+			if (masterIndex >= model.Tower.Tiers[tierIndex].MasterChallenges.Length)
+			{
+				if (tierIndex + 1 < model.Tower.Tiers.Length)
+				{
+					masterIndex = 0;
+					tierIndex++;
+				}
+				else
+				{
+					masterIndex = model.Tower.Tiers[tierIndex].MasterChallenges.Length - 1;
+				}
+			}
+		}
 	}
 }
