@@ -1,12 +1,14 @@
 using System;
 using Dice.Client;
+using Dice.Client.Modules.UI;
+using RentaFen;
 using TorneVik.Client.Services;
 using UnityEngine;
 using Xunit;
 
 namespace Dice.Tests
 {
-    /// <summary>Components that follow the screen layout, destroyed before a layout change, on the engine stand-in.</summary>
+    /// <summary>Components that follow the screen layout or the root view, destroyed before a change, on the engine stand-in.</summary>
     [Collection("Engine")]
     public class LayoutChangeTests : IDisposable
     {
@@ -30,6 +32,23 @@ namespace Dice.Tests
             DomainEvents.Raise(new ScreenLayoutChangedEvent { IsLandscape = true });
 
             Assert.Equal(new Vector2(0.5f, 0.5f), rect.anchorMin);
+        }
+
+        [Fact]
+        public void DestroyedRootViewStackVisibilityIgnoresALaterRootViewChange()
+        {
+            EngineLoop.Reset();
+            var go = new GameObject("Visibility");
+            var renderer = new GameObject("Mesh").AddComponent<MeshRenderer>();
+            renderer.transform.SetParent(go.transform);
+            go.AddComponent<RootViewStackVisibility>();
+            EngineLoop.RunFrame();
+            UnityEngine.Object.Destroy(go);
+            EngineLoop.RunFrame();
+
+            DomainEvents.Raise(new RootViewChangedEvent { NewView = new GameObject("Top").AddComponent<ViewModel>() });
+
+            Assert.True(renderer.enabled);
         }
     }
 }

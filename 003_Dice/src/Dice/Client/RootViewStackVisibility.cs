@@ -15,13 +15,13 @@ namespace Dice.Client
 	{
 		private ViewModel _attachedViewModel;
 		private Renderer[] _renderers;
+		private IDomainEventHandler<RootViewChangedEvent> _rootViewChangedHandler;
 		
 		private void Start()
 		{
 			_renderers = GetComponentsInChildren<Renderer>();
-			// The handler is registered once and never unregistered, so it keeps running on every
-			// stack change for as long as the event system holds it.
-			DomainEvents.RegisterDomainEventHandler<RootViewChangedEvent>( evt =>	
+			// The handler is removed in OnDestroy.
+			_rootViewChangedHandler = DomainEvents.RegisterDomainEventHandler<RootViewChangedEvent>( evt =>	
 			{
 				if (_attachedViewModel == null)
 				{
@@ -37,6 +37,11 @@ namespace Dice.Client
 					_renderers[i].enabled = evt.NewView == _attachedViewModel;
 				}
 			});
+		}
+
+		private void OnDestroy()
+		{
+			DomainEvents.UnregisterDomainEventHandler(_rootViewChangedHandler);
 		}
 	}
 	
