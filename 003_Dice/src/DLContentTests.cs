@@ -9,6 +9,10 @@ public class DLContentTests : MonoBehaviour
 {
 	private IEnumerator Start()
 	{
+		// A stored version equal to the server's, with no cached manifest file in this run's new
+		// data folder: the manifest must still come from the server.
+		PlayerPrefs.SetString("DownloadableContentManager.ContentVersion", "1");
+
 		// Need to let RentaFen take care of destroying its views and view models (Should they be instanced) from previous tests.
 		yield return null;
 
@@ -16,6 +20,12 @@ public class DLContentTests : MonoBehaviour
 		yield return StartCoroutine(TestAuthentication.LoginAsUnitTester());
 
 		var dlcManager = CommonServiceFactory.GetService<DownloadableContentManager>();
+		while (!dlcManager.IsContentReady)
+		{
+			yield return null;
+		}
+		IntegrationTest.Assert(dlcManager.HasContentManifestItem("Permanent-UnitTest-Bundle"), "A stored version without its cached manifest should still load the manifest from the server");
+
 		// Reset before UpdateContent, so IsContentReady reflects a fresh fetch rather than an
 		// earlier test's state.
 		dlcManager.Reset();

@@ -325,6 +325,8 @@ namespace Dice.Client.Modules.DownloadableContent
             {
                 if (cachedContent != null)
                     HandleGetContentResponse(cachedContent);
+                else
+                    _cachedContentManifestVersion = null;
 
                 // always update content, even if we have a cached version, in case the manifest has changed.
                 UpdateContent();
