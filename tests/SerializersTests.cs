@@ -83,5 +83,20 @@ namespace Dice.Tests
             }
             Assert.Null(game.Data);
         }
+
+        /// <summary>
+        /// A protobuf-net model built from the contract attributes puts Data where the shipped model does, field 101.
+        /// </summary>
+        [Fact]
+        public void ReplyFromAttributeModelReadsBackItsData()
+        {
+            var stream = new MemoryStream();
+            ProtoBuf.Meta.RuntimeTypeModel.Create().Serialize(stream, Response.Success(new GameGetResponse { BonusRollCount = 2 }));
+            stream.Position = 0;
+
+            var reply = (Response<GameGetResponse>)_model.Deserialize(stream, null, typeof(Response<GameGetResponse>));
+
+            Assert.Equal(2, reply.Data.BonusRollCount);
+        }
     }
 }

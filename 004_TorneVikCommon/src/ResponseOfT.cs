@@ -3,7 +3,7 @@ using ProtoBuf;
 namespace TorneVik.Common
 {
 	/// <summary>
-	/// Data uses tag 1 here, which the base Response also uses for Error.
+	/// Data uses tag 101, clear of the base Response's tags 1 to 3, as the shipped serializers write it.
 	/// </summary>
 	[ProtoContract]
 	public class Response<T> : Response
@@ -16,7 +16,7 @@ namespace TorneVik.Common
 		/// Gets or sets the data.
 		/// </summary>
 		/// <value>The data.</value>
-		[ProtoMember(1)]
+		[ProtoMember(101)]
 		public T Data
 		{
 			get;
