@@ -8,8 +8,8 @@ namespace Dice.Client
   public static class JsonUtilities
   {
     /// <summary>
-    /// Replaces JSON token values with plain objects in place; nested containers become string
-    /// dictionaries.
+    /// Replaces JSON token values with plain objects in place; nested objects become string
+    /// dictionaries (see CoerceMap), nested arrays their JSON.
     /// </summary>
     public static void FlattenJValues(Dictionary<string, object> container)
     {
@@ -26,7 +26,7 @@ namespace Dice.Client
                     JContainer jContainer = keyValue.Value as JContainer;
                     if (jContainer != null)
                     {                        
-                        container[keyValue.Key] = jContainer.ToObject<Dictionary<string, string>>();
+                        container[keyValue.Key] = CoerceMap(jContainer) ?? (object)jContainer.ToString(Formatting.None);
                         goAgain = true;
                         break;
                     }
