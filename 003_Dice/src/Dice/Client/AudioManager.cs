@@ -4,7 +4,8 @@ using TorneVik.Common;
 namespace Dice.Client
 {
     /// <summary>
-    /// Shows registered sound names through the Android native player.
+    /// Plays registered sound names through the Android native player on Android, else through the
+    /// serialized clips on the required AudioSource.
     /// </summary>
     [RequireComponent(typeof(AudioSource))]
     public class AudioManager : MonoBehaviour
@@ -15,9 +16,12 @@ namespace Dice.Client
 
         private void Awake()
         {
-            // The native player is created in Awake, so it exists before other objects use this
-            // manager through the service factory.
-            _player = new AndroidAudioPlayer();
+            // The player is created in Awake, so it exists before other objects use this manager
+            // through the service factory: the native player on Android, else the clip player.
+            if (Application.platform == RuntimePlatform.Android)
+                _player = new AndroidAudioPlayer();
+            else
+                _player = new AudioPlayer(GetComponent<AudioSource>(), _clips);
         }
 
         void Start()
