@@ -27,7 +27,9 @@ public class MainMenuViewModelTests : MonoBehaviour
 		// The "dummy data" for this test
 		private IList<GameInfoDto> _dummyData = new List<GameInfoDto>(200);
 
-		public DummyGamesManager()
+		// Awake, not a constructor: the engine forbids UnityEngine.Random in a MonoBehaviour
+		// constructor. The test registers this manager itself, in place of GamesManager's Awake.
+		private void Awake()
 		{
 			Debug.Log("Dummy GamesManager has been activated");
 
