@@ -94,8 +94,8 @@ public class AwardsCellViewModel : ViewModel
 
     public bool Claimable
     {
-        // NotStarted counts as claimable, as well as Ready.
-        get { return Achievement != null && (Achievement.Status == AchievementStatus.ReadyForCompletion || Achievement.Status == AchievementStatus.Incomplete) && !_hasClaimed; }
+        // Only an award ready for completion can be claimed.
+        get { return Achievement != null && Achievement.Status == AchievementStatus.ReadyForCompletion && !_hasClaimed; }
     }
 
     public Sprite AchievementImage

@@ -102,6 +102,10 @@ public class AwardsTests : MonoBehaviour
         IntegrationTest.Assert(awardsCell.AchievementDescription == "A fake achievement being made for tests");
         IntegrationTest.Assert(awardsCell.Status == AchievementStatus.Complete);
 
+        // An award not yet completed has nothing to claim.
+        awardsCell.Achievement = new AchievementWithProgress { Status = AchievementStatus.Incomplete };
+        IntegrationTest.Assert(!awardsCell.Claimable, "An Incomplete award is claimable");
+
         yield return null;
     }
 
