@@ -417,7 +417,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
     {
         get
         {
-            return _cache == null || _cache.Achievements.Count > 0;
+            return _cache == null || _cache.Achievements.Count == 0;
         }
     }
 

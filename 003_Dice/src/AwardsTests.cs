@@ -131,6 +131,8 @@ public class AwardsTests : MonoBehaviour
         // The minimum counts depend on the award data on the test server.
         IntegrationTest.Assert(achievementsManager.AllAwards.Count >= 11);
         IntegrationTest.Assert(achievementsManager.MetaAwards.Count >= 4);
+        // Loaded awards make the cache not empty, so UserAwards is the loaded user progress.
+        IntegrationTest.Assert(!achievementsManager.IsEmpty, "IsEmpty is true with awards loaded");
         // The test account is expected to have no completed awards waiting to be claimed.
         IntegrationTest.Assert(achievementsManager.CountReadyForCompletion() <= 0);
 
