@@ -14,6 +14,7 @@ public class VanityFrameCollectionViewModel : VanityCollectionViewModel
     protected Sprite _equippedVanityFrame;
     protected TextureManager _textureManager;
     private UserService _userService;
+    private IDomainEventHandler<VanityDetailsItemEquipChangeEvent> _equipChangeHandler;
 
     public VanityFrameCollectionViewModel()
     {
@@ -35,10 +36,16 @@ public class VanityFrameCollectionViewModel : VanityCollectionViewModel
         _vanityItemManager = CommonServiceFactory.GetService<VanityItemManager>();
         RefreshImages();
         
-        DomainEvents.RegisterDomainEventHandler<VanityDetailsItemEquipChangeEvent>((VanityDetailsItemEquipChangeEvent evt) => 
+        _equipChangeHandler = DomainEvents.RegisterDomainEventHandler<VanityDetailsItemEquipChangeEvent>((VanityDetailsItemEquipChangeEvent evt) => 
         {
             RefreshImages();
         });
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        DomainEvents.UnregisterDomainEventHandler(_equipChangeHandler);
     }
 
     protected override void OnEnable()

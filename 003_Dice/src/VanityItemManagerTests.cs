@@ -185,6 +185,26 @@ public class VanityItemManagerTests : MonoBehaviour {
 			passed = false;
 		}
 
+		// A destroyed frame collection no longer follows equip changes: its handler would start a
+		// coroutine on the destroyed view, which logs an error naming it.
+		var frameView = new GameObject("VanityFrameCollection").AddComponent<VanityFrameCollectionViewModel>();
+		yield return null;
+		frameView.Destroy();
+		yield return null;
+		bool frameViewReacted = false;
+		Application.LogCallback onLog = (condition, stackTrace, type) => {
+			if (condition.Contains("VanityFrameCollection")) {
+				frameViewReacted = true;
+			}
+		};
+		Application.logMessageReceived += onLog;
+		DomainEvents.Raise(new VanityDetailsItemEquipChangeEvent { itemEquipped = VanityItemManager.ClassicFrame, domain = VanityItemManager.VanityFrameDomain });
+		Application.logMessageReceived -= onLog;
+		if (frameViewReacted) {
+			IntegrationTest.Fail("A destroyed VanityFrameCollectionViewModel still handled an equip change");
+			passed = false;
+		}
+
 		// Individual failures were already reported above, and this adds a summary failure.
 		if (passed) {
 			IntegrationTest.Pass();
