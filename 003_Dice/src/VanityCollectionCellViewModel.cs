@@ -24,6 +24,9 @@ public class VanityCollectionCellViewModel : RentaFen.ViewModel
     private Color _mainTextColor;
     private Color _highlightTextColor;
 
+    private IDomainEventHandler<VanityDetailsItemEquipChangeEvent> _equipChangeHandler;
+    private IDomainEventHandler<VanityItemNewEvent> _itemNewHandler;
+
     public VanityCollectionCellViewModel() {
         
     }
@@ -51,9 +54,8 @@ public class VanityCollectionCellViewModel : RentaFen.ViewModel
 
         StartCoroutine(CheckEquipped());
 
-        // These handlers are registered on every Start and are never unregistered here, so each
-        // lambda keeps this cell reachable.
-        DomainEvents.RegisterDomainEventHandler<VanityDetailsItemEquipChangeEvent>(evt => {
+        // These handlers are unregistered in OnDestroy, so a destroyed cell no longer reacts.
+        _equipChangeHandler = DomainEvents.RegisterDomainEventHandler<VanityDetailsItemEquipChangeEvent>(evt => {
 
             // Unbought store items ignore equip changes so they keep showing as not equipped.
             if (IsStoreItemAndNotPurchased) {
@@ -75,13 +77,19 @@ public class VanityCollectionCellViewModel : RentaFen.ViewModel
             }
         });
 
-        DomainEvents.RegisterDomainEventHandler<VanityItemNewEvent>(evt =>
+        _itemNewHandler = DomainEvents.RegisterDomainEventHandler<VanityItemNewEvent>(evt =>
         {
             if(RawItemData != null && evt.CommodityKey == RawItemData.CommodityKey)
             {
                 IsNewItem = evt.IsNew;
             }
         });
+    }
+
+    protected override void OnDestroy() {
+        base.OnDestroy();
+        DomainEvents.UnregisterDomainEventHandler(_equipChangeHandler);
+        DomainEvents.UnregisterDomainEventHandler(_itemNewHandler);
     }
 
     protected override void OnEnable() {

@@ -185,6 +185,19 @@ public class VanityItemManagerTests : MonoBehaviour {
 			passed = false;
 		}
 
+		// A destroyed collection cell no longer follows equip changes: a cell with no item stands
+		// for the classic frame, and another frame equipped later must not unequip it.
+		var cell = new GameObject("VanityCell").AddComponent<VanityCollectionCellViewModel>();
+		cell.IsEquipped = true;
+		yield return null;
+		Destroy(cell.gameObject);
+		yield return null;
+		DomainEvents.Raise(new VanityDetailsItemEquipChangeEvent { itemEquipped = testItem1, domain = VanityItemManager.VanityFrameDomain });
+		if (!cell.IsEquipped) {
+			IntegrationTest.Fail("A destroyed VanityCollectionCellViewModel still handled an equip change");
+			passed = false;
+		}
+
 		// A destroyed frame collection no longer follows equip changes: its handler would start a
 		// coroutine on the destroyed view, which logs an error naming it.
 		var frameView = new GameObject("VanityFrameCollection").AddComponent<VanityFrameCollectionViewModel>();
