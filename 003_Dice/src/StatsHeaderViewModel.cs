@@ -164,7 +164,7 @@ public class StatsHeaderViewModel : ViewModel
             _wageringBuddy = null;
             CommonServiceFactory.GetService<SelectBuddiesChallengeManager>().UpdateSuggestedUsers(CommonServiceFactory.GetService<PVPWageringManager>().Tiers[0].TierKey, () =>
                 {
-                    foreach (var wagerBud in CommonServiceFactory.GetService<SelectBuddiesChallengeManager>().SuggestedUsers)
+                    foreach (var wagerBud in CommonServiceFactory.GetService<SelectBuddiesChallengeManager>().SuggestedUsers.NullSafeEnumerable())
                     {
                         // Buddies are matched by display name, not by user id. The first match
                         // wins.
