@@ -4,6 +4,7 @@ using TorneVik.Common;
 using Dice.Client.Modules.Networking;
 using TorneVik.Dice.Common;
 using System.Collections.Generic;
+using System.Reflection;
 using TorneVik.Client.Services;
 using Dice.Client.Modules.Economy;
 using Dice.Client;
@@ -68,7 +69,8 @@ public class PVPWageringTests : MonoBehaviour
         // Wait for other tests to complete
         yield return null;
 
-        // When the feature flag is off, every step is skipped and the test still passes.
+        // When the feature flag is off, the steps of the wagering flow are skipped and the test still
+        // passes; the stats header case below turns the feature on itself.
         if (Singleton<FeatureService>.Instance.HasFeature("PvPWagering"))
         {
             // The steps must run in this order: buddies need the tiers from the config call, and
@@ -86,7 +88,46 @@ public class PVPWageringTests : MonoBehaviour
             Debug.Log("Skipping PvP Wagering integration tests because the feature is disabled.");
         }
 
+        yield return StartCoroutine(StatsHeaderWithoutOpponent());
+
         IntegrationTest.Pass();
+    }
+
+    /// <summary>
+    /// With wagering on, the stats header given no opponent, with no last opponent recorded, still
+    /// raises its wagering properties once the buddies arrive: first with no buddies, then with one.
+    /// </summary>
+    IEnumerator StatsHeaderWithoutOpponent()
+    {
+        yield return StartCoroutine(TestAuthentication.LoginAsUnitTester());
+        // The boot made its managers before the features were known: the wagering one is left out
+        // and the buddies one unregistered, so both are set up here with the server's tiers.
+        Singleton<FeatureService>.Instance.SetFeature("PvPWagering");
+        yield return StartCoroutine(GetWageringConfigs());
+        CommonServiceFactory.Register(FindObjectOfType<SelectBuddiesChallengeManager>());
+        var wageringManager = new GameObject("PVPWageringManager").AddComponent<PVPWageringManager>();
+        typeof(PVPWageringManager).GetField("_tiers", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(wageringManager, _tiers);
+
+        yield return StartCoroutine(StatsHeaderRaisesWageringProperties("no buddies"));
+
+        // A game with the seed player 7of9 makes that player a wagering buddy.
+        bool isRequesting = true;
+        NetworkService.QueueNetworkRequest(CommonServiceFactory.GetService<DiceNetworkRequestFactory>().CreatePvpBuddyGame("7of9", StartContext.Standard, false, response => isRequesting = false));
+        yield return new WaitWhile(() => isRequesting);
+
+        yield return StartCoroutine(StatsHeaderRaisesWageringProperties("a buddy"));
+    }
+
+    IEnumerator StatsHeaderRaisesWageringProperties(string buddies)
+    {
+        CommonServiceFactory.GetService<PlayerInfoManager>().LastOpponentAdded = null;
+        var header = new GameObject("StatsHeader").AddComponent<StatsHeaderViewModel>();
+        header.SetStatsSettings(true);
+        bool raised = false;
+        header.AddOnPropertyChangedListener((propertyName, value) => raised |= propertyName == "WageringEnterLobbyText");
+        float giveUpAt = Time.realtimeSinceStartup + 10;
+        yield return new WaitWhile(() => !raised && Time.realtimeSinceStartup < giveUpAt);
+        IntegrationTest.Assert(raised, "With " + buddies + ", the stats header with no opponent never raised its wagering properties");
     }
 
     /// <summary>

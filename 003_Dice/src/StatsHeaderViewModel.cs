@@ -167,8 +167,8 @@ public class StatsHeaderViewModel : ViewModel
                     foreach (var wagerBud in CommonServiceFactory.GetService<SelectBuddiesChallengeManager>().SuggestedUsers.NullSafeEnumerable())
                     {
                         // Buddies are matched by display name, not by user id. The first match
-                        // wins.
-                        if (Equals(wagerBud.DisplayName, _opponentInfo.DisplayName))
+                        // wins; with no opponent no buddy matches.
+                        if (_opponentInfo != null && Equals(wagerBud.DisplayName, _opponentInfo.DisplayName))
                         {
                             _wageringBuddy = wagerBud;
                             break;
