@@ -450,9 +450,18 @@ public class PlayerStatsViewModel : ViewModel
     {
         get
         {
-            if (PlayerXPData != null)
+            if (PlayerXPData != null && _awardsManager != null)
             {
-                return PlayerXPData.XpCount;
+                int xpForCurrentLevel, xpForNextLevel;
+                GetLevelXpThresholds(PlayerXPData.XpCount, out xpForCurrentLevel, out xpForNextLevel);
+                // Past the highest level the bar is full.
+                if (xpForNextLevel == 0)
+                {
+                    return 1f;
+                }
+
+                // For example, 4,500 XP between levels reached at 4,000 and 5,000 XP gives 0.5.
+                return (float)(PlayerXPData.XpCount - xpForCurrentLevel) / (xpForNextLevel - xpForCurrentLevel);
             }
             else if (_awardsManager != null && _userService != null && _userId == _userService.User.Id)
             {
@@ -475,9 +484,11 @@ public class PlayerStatsViewModel : ViewModel
     {
         get
         {
-            if (PlayerXPData != null)
+            if (PlayerXPData != null && _awardsManager != null)
             {
-                return PlayerXPData.XpCount;
+                int xpForCurrentLevel, xpForNextLevel;
+                GetLevelXpThresholds(PlayerXPData.XpCount, out xpForCurrentLevel, out xpForNextLevel);
+                return xpForNextLevel == 0 ? 0 : xpForNextLevel - PlayerXPData.XpCount;
             }
             else if (_awardsManager != null && _userService != null && _userId == _userService.User.Id)
             {
@@ -485,6 +496,28 @@ public class PlayerStatsViewModel : ViewModel
             }
 
             return 0;
+        }
+    }
+
+    /// <summary>
+    /// XpCount is the player's total XP, and each level award's MetricQuantity is the total XP that
+    /// reaches that level, the same for every player. Gives the threshold of the highest level xp
+    /// has reached (0 below the first) and of the next one (0 past the highest).
+    /// </summary>
+    private void GetLevelXpThresholds(int xp, out int xpForCurrentLevel, out int xpForNextLevel)
+    {
+        xpForCurrentLevel = 0;
+        xpForNextLevel = 0;
+        foreach (AchievementWithProgress level in _awardsManager.LevelAwards)
+        {
+            if (level.MetricQuantity <= xp)
+            {
+                xpForCurrentLevel = level.MetricQuantity;
+            }
+            else if (xpForNextLevel == 0)
+            {
+                xpForNextLevel = level.MetricQuantity;
+            }
         }
     }
         
