@@ -213,11 +213,6 @@ namespace Dice.Client
 		{
 			get
 			{
-				if (DynamicImages.PlayerTempProfileSprite != null)
-				{
-					return DynamicImages.PlayerTempProfileSprite;
-				}
-
 				return _opponentPicture ?? _staticImages.DefaultProfilePictureSprite;
 			}
 		}
