@@ -21,6 +21,24 @@ namespace Dice.Tests
         }
 
         [Fact]
+        public void ScratchersGoToTheOpponentOnlyWhenTheOpponentWon()
+        {
+            EngineLoop.Reset();
+            var game = new Game { Player1 = new PlayerDto { UserId = 1 }, Player2 = new PlayerDto { UserId = 2 }, Status = GameStatus.Complete, WinningPlayerId = 1 };
+            game.DevicePlayer = game.Player1;
+            typeof(Game).GetField("_endGameRewardContext", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, new EndGameRewardContext
+            {
+                Scratchers = new InventoryAdjustmentDto { Adjustments = new List<LineItemAdjustmentDto> { new LineItemAdjustmentDto { Quantity = 2 } } }
+            });
+            var screen = new GameObject("Consequence").AddComponent<PVPGameConsequenceViewModel>();
+            typeof(PVPGameCompletedViewModel).GetField("_game", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, game);
+
+            Assert.False(screen.OpponentWonScratchers);
+            game.WinningPlayerId = 2;
+            Assert.True(screen.OpponentWonScratchers);
+        }
+
+        [Fact]
         public void WageringOpponentImageIsNotThePlayersTemporaryPicture()
         {
             EngineLoop.Reset();

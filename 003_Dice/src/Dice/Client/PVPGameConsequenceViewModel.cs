@@ -353,7 +353,7 @@ namespace Dice.Client
 
 		public bool OpponentWonScratchers
 		{
-			get { return DevicePlayerWonGame && ScratchersRewardAmount > 0; }
+			get { return !DevicePlayerWonGame && ScratchersRewardAmount > 0; }
 		}
 
 	    public bool RcGiftCompleteShowed
