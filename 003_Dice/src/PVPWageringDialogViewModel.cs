@@ -44,9 +44,9 @@ public class PVPWageringDialogViewModel : RentaFen.ViewModel
 	public Sprite OpponentLevelImage {
 		get
 		{
-			// With no opponent the badge falls back to level 1. With an opponent it is chosen by
-			// games played, not by the Level shown in OpponentLevel.
-			return (_opponentInfo == null) ? CommonServiceFactory.GetService<StaticImages>().LevelBadgeImageSprite(1) : CommonServiceFactory.GetService<StaticImages>().LevelBadgeImageSprite(_opponentInfo.PvPWageringGamesPlayed);
+			// With no opponent the badge falls back to level 1. With an opponent it follows the
+			// Level shown in OpponentLevel.
+			return (_opponentInfo == null) ? CommonServiceFactory.GetService<StaticImages>().LevelBadgeImageSprite(1) : CommonServiceFactory.GetService<StaticImages>().LevelBadgeImageSprite(_opponentInfo.Level);
 		}
 	}
 		
