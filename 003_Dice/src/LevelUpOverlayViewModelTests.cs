@@ -21,6 +21,15 @@ public class LevelUpOverlayViewModelTests : MonoBehaviour
 		var levelUpVM = go.GetComponent<LevelUpOverlayViewModel>();
 
 		CheckEmptyViewModel(levelUpVM);
+
+		// A player whose levels are reached but not yet recorded (the seed player 7of9, 4,200 XP)
+		// gets them recorded as the awards load.
+		yield return StartCoroutine(new TestAuthentication().LoginAsUnitTester("7of9@example.com", "unimatrix01"));
+		var awardsManager = CommonServiceFactory.GetService<AwardsManager>();
+		awardsManager.UpdateAwards(true);
+		float giveUpAt = Time.realtimeSinceStartup + 20;
+		yield return new WaitWhile(() => (awardsManager.CurrentLevel == null || awardsManager.CurrentLevel.Status != AchievementStatus.ClientMarkedReadyForCompletion) && Time.realtimeSinceStartup < giveUpAt);
+		IntegrationTest.Assert(awardsManager.Level == 5 && awardsManager.CurrentLevel.Status == AchievementStatus.ClientMarkedReadyForCompletion, "The levels reached were not recorded");
 	
 		IntegrationTest.Pass();
 	}

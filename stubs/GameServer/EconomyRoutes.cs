@@ -205,12 +205,17 @@ namespace GameServer
             return s.CatList<RewardInboxEntryModel>("rewardInbox").Where(e => !u.ClaimedRewards.Contains(e.RewardId)).ToList();
         }
 
-        /// <summary>Awards with progress computed from the user's finished games, xp and inventory.</summary>
+        /// <summary>Awards with progress computed from the user's finished games, xp and inventory; the user's stars:
+        /// those earned by the completed awards, and those in the inventory.</summary>
         internal static AchievementGetResponse Awards(State s, User u)
         {
+            var list = AwardList(s, u);
+            int earned = list.Where(a => u.CompletedAwards.Contains(a.Id)).SelectMany(a => a.AchievementRewards ?? new List<AchievementReward>())
+                .Where(r => r.CommodityKey == "Stars").Sum(r => r.Quantity ?? 0);
             return new AchievementGetResponse
             {
-                Achievements = AwardList(s, u).GroupBy(a => a.Scope).ToDictionary(g => g.Key, g => g.GroupBy(a => a.Type).ToDictionary(t => t.Key, t => t.ToList()))
+                Achievements = list.GroupBy(a => a.Scope).ToDictionary(g => g.Key, g => g.GroupBy(a => a.Type).ToDictionary(t => t.Key, t => t.ToList())),
+                UserAchievements = new UserAchievementsV4Dto { Stars = earned, StarsInInventory = u.Count("Stars"), TotalStarsEarned = earned }
             };
         }
 
