@@ -24,7 +24,12 @@ public class TournamentManagerTests : UnityEngine.MonoBehaviour
         {
             yield return null;
         }
-        
+
+        // A non-forced update within thirty minutes of the last one keeps the tournaments ready.
+        yield return new UnityEngine.WaitWhile(() => !tm.TournamentsReady || tm.isUpdating);
+        tm.UpdateTournaments(false);
+        IntegrationTest.Assert(tm.TournamentsReady, "A non-forced update within thirty minutes should leave the tournaments ready");
+
         IntegrationTest.Pass();
         yield return null;
     }

@@ -256,21 +256,21 @@ namespace Dice.Client
         /// </summary>
         public void UpdateTournaments(bool force)
 		{
-			// Cleared before any early return, so TournamentsReady is false from here until
-			// OnTournamentsReceived runs; screens that check it, and pending push invites, wait on
-			// that callback.
-			_tournamentsReady = false;
 			if (ActiveTournaments != null && !force)
 			{
 				// A non-forced call within 30 minutes of the last update, or while a request is in
-				// flight, returns here, yet _tournamentsReady has already been cleared above and
-				// stays false until a later response arrives.
+				// flight, returns here and leaves TournamentsReady as it is; the request in flight
+				// sets it when its response arrives.
 				TimeSpan ts = NetworkService.ApproximateServerTime - _lastUpdated;
 				if (ts.TotalMinutes <= TournamentManager.UpdateTimer || _isUpdating)
                 {
                     return;
                 }
             }
+			// Cleared only when a request is sent, so TournamentsReady is false from here until
+			// OnTournamentsReceived runs; screens that check it, and pending push invites, wait on
+			// that callback.
+			_tournamentsReady = false;
             // The timestamp is taken when the request is sent, not when it returns, so a slow or
             // failed response still counts toward the 30-minute window.
             _lastUpdated = NetworkService.ApproximateServerTime;
