@@ -1,5 +1,7 @@
+using System;
 using System.Collections;
 using TorneVik.Common;
+using TorneVik.Client.Services;
 using Dice.Client;
 
 /// <summary>
@@ -29,6 +31,15 @@ public class TournamentManagerTests : UnityEngine.MonoBehaviour
         yield return new UnityEngine.WaitWhile(() => !tm.TournamentsReady || tm.isUpdating);
         tm.UpdateTournaments(false);
         IntegrationTest.Assert(tm.TournamentsReady, "A non-forced update within thirty minutes should leave the tournaments ready");
+
+        // A deep link to the free daily while none is listed (the server's only tournament is not a
+        // daily) enters nothing and does not throw.
+        bool deepLinkFailed = false;
+        UnityEngine.Application.LogCallback onLog = (condition, stackTrace, type) => deepLinkFailed |= condition.Contains("DeepLinkRequestedEvent failed");
+        UnityEngine.Application.logMessageReceived += onLog;
+        DomainEvents.Raise(new DeepLinkRequestedEvent { Uri = new Uri("dice://game/tournament/enter?tournamenttype=1") });
+        UnityEngine.Application.logMessageReceived -= onLog;
+        IntegrationTest.Assert(tm.GetFreeDaily() == null && !deepLinkFailed, "A free daily deep link with no free daily listed should not throw");
 
         IntegrationTest.Pass();
         yield return null;

@@ -168,11 +168,14 @@ namespace Dice.Client
 					else if (evt.QueryParameters.TryGetValue("tournamenttype", out tournamentType))
 					{
 						// Only type "1" is handled. GetFreeDaily returns null when no free daily
-						// is listed, and dto is dereferenced without a check.
+						// is listed, and then nothing is entered.
 						if (tournamentType == "1")
 						{
 							var dto = GetFreeDaily();
-							EnterTournament(dto.TournamentMetadata.Id, StartContext.TournamentDeepLink);
+							if (dto != null)
+							{
+								EnterTournament(dto.TournamentMetadata.Id, StartContext.TournamentDeepLink);
+							}
 						}
 					}
 				}
