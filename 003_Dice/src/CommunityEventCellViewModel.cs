@@ -31,17 +31,29 @@ public class CommunityEventCellViewModel : RentaFen.ViewModel
 
 		cManager = CommonServiceFactory.GetService<CommunityEventManager>();
 
-		// Every SetData call adds another handler to the manager, and the handlers are never
-		// removed, so each call adds one more refresh per content change.
-		cManager.OnPropertyChanged += delegate( string propertyName )
-		{
-			if ( propertyName == "CommunityEvents" )
-			{
-				UpdateImage();
-			}
-		};
+		// The handler is removed before it is added, so a reused cell holds one subscription;
+		// OnDestroy removes it.
+		cManager.OnPropertyChanged -= HandleManagerPropertyChanged;
+		cManager.OnPropertyChanged += HandleManagerPropertyChanged;
 
 		UpdateImage();
+	}
+
+	private void HandleManagerPropertyChanged( string propertyName )
+	{
+		if ( propertyName == "CommunityEvents" )
+		{
+			UpdateImage();
+		}
+	}
+
+	protected override void OnDestroy()
+	{
+		if (cManager != null)
+		{
+			cManager.OnPropertyChanged -= HandleManagerPropertyChanged;
+		}
+		base.OnDestroy();
 	}
 
 	/// <summary>

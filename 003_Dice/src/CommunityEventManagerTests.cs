@@ -36,6 +36,26 @@ public class CommunityEventManagerTests: MonoBehaviour
             yield return null;
         }
 
+        // A cell given data twice, as a reused list cell is, refreshes once per change of the
+        // events, and not at all once destroyed.
+        var cell = new GameObject().AddComponent<CommunityEventCellViewModel>();
+        cell.SetData(ceManager.GetEvent("Clue2016"));
+        cell.SetData(ceManager.GetEvent("Clue2016"));
+        int changes = 0, refreshes = 0;
+        ceManager.OnPropertyChanged += (name) => { if (name == "CommunityEvents") changes++; };
+        cell.AddOnPropertyChangedListener((name, value) => { if (name == "Image") refreshes++; });
+        updated = false;
+        ceManager.UpdateCommunityEvents();
+        yield return new WaitUntil(() => updated);
+        IntegrationTest.Assert(changes > 0 && refreshes == changes, "The cell should refresh once per change but refreshed " + refreshes + " times for " + changes);
+        Destroy(cell.gameObject);
+        yield return null;
+        refreshes = 0;
+        updated = false;
+        ceManager.UpdateCommunityEvents();
+        yield return new WaitUntil(() => updated);
+        IntegrationTest.Assert(refreshes == 0, "A destroyed cell should not refresh but refreshed " + refreshes + " times");
+
         string message = string.Empty;
         foreach (var commEvent in ceManager.CommunityEvents)
         {
