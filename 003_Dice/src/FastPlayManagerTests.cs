@@ -49,6 +49,15 @@ public class FastPlayManagerTests : MonoBehaviour
         em.GetLobbyEntryTier();
         Debug.Log(output);
 
+        // A pending fast play cell whose tier names an icon tells its view when the icon has loaded
+        // (a path, not a URL, loads from Resources).
+        var pendingCell = new GameObject().AddComponent<SeasonsTournamentPendingFastPlayCellViewModel>();
+        bool iconRaised = false;
+        pendingCell.AddOnPropertyChangedListener((name, value) => iconRaised |= name == "FastPlayIcon" && value != null);
+        pendingCell.SetData(new SitAndGoPlayerModel { SitAndGoTier = new SitAndGoTierMetadataModel { TierIconUrl = "FastPlayTierIcon" } });
+        yield return null;
+        IntegrationTest.Assert(iconRaised, "The pending fast play cell should raise FastPlayIcon once the tier icon has loaded");
+
         IntegrationTest.Pass ();
 	}
 }

@@ -38,9 +38,9 @@ public class SeasonsTournamentPendingFastPlayCellViewModel : ViewModel
 			TextureManager tm = CommonServiceFactory.GetService<TextureManager>();
 			tm.GetSpriteAsync(_fastPlay.SitAndGoTier.TierIconUrl, texture => 
 			{
-				// No property change is raised here, so the loaded icon shows only when the
-				// binding next reads FastPlayIcon.
+				// Raised so the bound view shows the loaded icon.
 				_fastPlayIcon = texture;
+				RaisePropertyChanged("FastPlayIcon", FastPlayIcon);
 			});
 		}
 	}
