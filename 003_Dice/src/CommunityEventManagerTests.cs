@@ -16,7 +16,23 @@ public class CommunityEventManagerTests: MonoBehaviour
 	{
         yield return null;
 
+        // Listeners of the weekly challenge's first ready notice find the challenge already set
+        // (the manager is made here: the boot's app version predates its feature).
+        bool wcReady = false, wcChallengeSet = false;
+        var wc = new GameObject().AddComponent<WeeklyChallengeManager>();
+        wc.OnPropertyChanged += (name) =>
+        {
+            if (name == "WeeklyChallengeReady" && !wcReady)
+            {
+                wcReady = true;
+                wcChallengeSet = wc.CurrentChallenge != null;
+            }
+        };
+
         yield return StartCoroutine(TestAuthentication.LoginAsUnitTester());
+
+        yield return new WaitUntil(() => wcReady);
+        IntegrationTest.Assert(wcChallengeSet, "The weekly challenge should be set when its ready notice is raised");
 
         bool updated = false;
 		var ceManager = CommonServiceFactory.GetService<CommunityEventManager>();

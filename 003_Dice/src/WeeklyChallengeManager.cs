@@ -74,7 +74,6 @@ public class WeeklyChallengeManager : PropertyNotifyingMonoBehaviour
                     {
                         if (response.Data.Challenges.NullSafeCount() > 0)
                         {
-                            RaisePropertyChanged("WeeklyChallengeReady");
                             _currentChallenge = response.Data.Challenges[0];
                             StartCoroutine(UpdateChallengeRemainingTime());
                             SetCurrentChallengeBuddies();
@@ -88,6 +87,9 @@ public class WeeklyChallengeManager : PropertyNotifyingMonoBehaviour
                                 // is reset to -1.
                                 PlayerPrefs.SetInt("_previousWcPlayerIndex", -1);
                             }
+                            // Raised once the challenge, tiers and score are set, so listeners
+                            // read them.
+                            RaisePropertyChanged("WeeklyChallengeReady");
                         }
                         else
                         {
