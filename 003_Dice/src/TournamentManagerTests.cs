@@ -16,8 +16,29 @@ public class TournamentManagerTests : UnityEngine.MonoBehaviour
     private IEnumerator Start()
     {
         yield return null;
+
+        // The store's first listing request carries the mapping name the experiment variables
+        // give (StorefrontTests needs a scene view, so the store is checked here).
+        Cymetec.CymetecPlatform.Instance.AddExperimentVariable("StorefrontMapping", "TestMapping");
+        string storeMapName = null;
+        bool storeRequested = false;
+        Action<NetworkRequestStartedEventArgs> onRequest = args =>
+        {
+            if (args.Request.MethodName == "GET store" && !storeRequested)
+            {
+                storeRequested = true;
+                args.Request.QueryStringParams.TryGetValue("StoreMapName", out storeMapName);
+            }
+        };
+        NetworkService.NetworkRequestStarted += onRequest;
+
         // The manager needs a logged-in session, so login finishes before the service is fetched.
         yield return StartCoroutine(TestAuthentication.LoginAsUnitTester());
+
+        yield return new UnityEngine.WaitUntil(() => storeRequested);
+        NetworkService.NetworkRequestStarted -= onRequest;
+        IntegrationTest.Assert(storeMapName == "TestMapping", "The first store request should carry the mapping name but carried " + (storeMapName ?? "none"));
+
         TournamentManager tm = CommonServiceFactory.GetService<TournamentManager>();
         
         // Polls once per frame until the manager's update ends, so a stuck update shows up as a

@@ -96,16 +96,16 @@ namespace Dice.Client
         }
         
         /// <summary>
-        /// The first call only sets the flags; the mapping and schedule are read and a fetch
-        /// started only on later calls, once _hasLoaded is already true.
+        /// Every call reads the mapping and schedule; the first only sets the flags, and later
+        /// calls, once _hasLoaded is already true, also start a fetch.
         /// </summary>
         private void HandleVariables()
         {
+            this._storefrontMappingName = CymetecPlatform.Instance.experimentsService.GetVariableValue<string>("StorefrontMapping");
+            this._scheduledStoreFronts = CymetecPlatform.Instance.experimentsService.GetVariableValue<string>("ScheduledStoreFronts");
+
             if (this._hasLoaded)
             {
-                this._storefrontMappingName = CymetecPlatform.Instance.experimentsService.GetVariableValue<string>("StorefrontMapping");
-                this._scheduledStoreFronts = CymetecPlatform.Instance.experimentsService.GetVariableValue<string>("ScheduledStoreFronts");
-            
                 this.StartCoroutine(UpdateStoreListings());
             }
 
