@@ -31,6 +31,9 @@ public class TournamentManagerTests : UnityEngine.MonoBehaviour
             }
         };
         NetworkService.NetworkRequestStarted += onRequest;
+        // Views that show the listings hear when the fetched listings are in.
+        bool storefrontsRaised = false;
+        ServiceUtility.WaitForService<StorefrontsManager>(sm => sm.OnPropertyChanged += name => storefrontsRaised |= name == StorefrontsManager.StoreFrontProperty);
 
         // The manager needs a logged-in session, so login finishes before the service is fetched.
         yield return StartCoroutine(TestAuthentication.LoginAsUnitTester());
@@ -38,6 +41,8 @@ public class TournamentManagerTests : UnityEngine.MonoBehaviour
         yield return new UnityEngine.WaitUntil(() => storeRequested);
         NetworkService.NetworkRequestStarted -= onRequest;
         IntegrationTest.Assert(storeMapName == "TestMapping", "The first store request should carry the mapping name but carried " + (storeMapName ?? "none"));
+        yield return new UnityEngine.WaitWhile(() => CommonServiceFactory.GetService<StorefrontsManager>().IsUpdatingStoreListings);
+        IntegrationTest.Assert(storefrontsRaised, "The store should raise Storefronts once the fetched listings are in");
 
         TournamentManager tm = CommonServiceFactory.GetService<TournamentManager>();
         

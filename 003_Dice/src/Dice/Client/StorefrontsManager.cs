@@ -291,6 +291,8 @@ namespace Dice.Client
 
             //Send the purchasable SKUS to the purchase manager
             CommonServiceFactory.GetService<InAppPurchaseManager>().Initialize(allListings);
+
+            this.RaisePropertyChanged(StoreFrontProperty);
         }
 
         public StoreListingSkuDto GetListing(string name)
