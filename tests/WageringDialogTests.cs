@@ -15,6 +15,7 @@ namespace Dice.Tests
         {
             CommonServiceFactory.Unregister<StaticImages>();
             CommonServiceFactory.Unregister<Views>();
+            CommonServiceFactory.Unregister<PVPWageringManager>();
             EngineLoop.Reset();
         }
 
@@ -35,6 +36,26 @@ namespace Dice.Tests
                 .SetValue(dialog, new PvPWageringBuddy { Level = 25, PvPWageringGamesPlayed = 3 });
 
             Assert.Same(badges[2], dialog.OpponentLevelImage);
+        }
+
+        [Fact]
+        public void ReceivedChallengeTextIsNotTheStartGameText()
+        {
+            EngineLoop.Reset();
+            new GameObject("Views").AddComponent<Views>();
+            var dialog = new GameObject("Dialog").AddComponent<PVPWageringDialogViewModel>();
+            var manager = new GameObject("PVPWageringManager").AddComponent<PVPWageringManager>();
+            manager.SelectedTier = new PvPWageringTierDto { TierName = "Gold" };
+            typeof(PVPWageringDialogViewModel).GetField("_pvpWageringManager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dialog, manager);
+            typeof(PVPWageringDialogViewModel).GetField("_opponentInfo", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(dialog, new PvPWageringBuddy { DisplayName = "Robin" });
+            typeof(PVPWageringDialogViewModel).GetField("_gameStart", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dialog, true);
+            Assert.StartsWith("Do you want to start a Game with Robin", dialog.ChallengeDetails);
+
+            typeof(PVPWageringDialogViewModel).GetField("_gameStart", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dialog, false);
+            typeof(PVPWageringDialogViewModel).GetField("_acceptChallenge", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dialog, true);
+
+            Assert.StartsWith("Robin wants to challenge you", dialog.ChallengeDetails);
         }
     }
 }

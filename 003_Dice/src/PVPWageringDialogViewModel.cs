@@ -228,7 +228,7 @@ public class PVPWageringDialogViewModel : RentaFen.ViewModel
 			else if(_challengeDeclined)
 				return LocalizationManager.GetString("LuckyMatchConfirmation", "We will find an opponent for you.", "Text for confirmation dialog from a declined wagering game.");
 			else if(_acceptChallenge && _opponentInfo != null)
-				return LocalizationManager.GetString("WageringChallengeConfirmation", "~ wants to challenge you to a ~ Wagering Game!", "Confirmation text when challenged to a new High Roller game.").LeanFormat(_opponentInfo.DisplayName, LocalizationManager.GetString("Tier_" + _pvpWageringManager.SelectedTier.TierName, "Tier_Bronze", null));
+				return LocalizationManager.GetString("WageringChallengeAcceptConfirmation", "~ wants to challenge you to a ~ Wagering Game!", "Confirmation text when challenged to a new High Roller game.").LeanFormat(_opponentInfo.DisplayName, LocalizationManager.GetString("Tier_" + _pvpWageringManager.SelectedTier.TierName, "Tier_Bronze", null));
 			else if (_pvpWageringManager.SelectedOpponent == null)
 				return LocalizationManager.GetString("RandomOpponent", "Challenging: ???", "This text appears when the user selects 'Im feeling lucky' in the High Rollers lobby opponent selection screen");
 			else
