@@ -13,6 +13,7 @@ public class EnteredFastPlayCellViewModel : ViewModel
 	public override void SetData (object data)
 	{
 		_history = data as SitAndGoPlayerModel;
+		RaisePropertyChanged();
 	}
 	
 	public string Title

@@ -18,6 +18,7 @@ public class FastPlayHistoryCellViewModel : ViewModel
     public override void SetData(object data)
     {
         _history = data as SitAndGoPlayerModel;
+        RaisePropertyChanged();
     }
 
     public string Title

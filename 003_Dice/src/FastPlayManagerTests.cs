@@ -58,6 +58,13 @@ public class FastPlayManagerTests : MonoBehaviour
         yield return null;
         IntegrationTest.Assert(iconRaised, "The pending fast play cell should raise FastPlayIcon once the tier icon has loaded");
 
+        // A history cell given a new entry tells its view the new rank.
+        var historyCell = new GameObject().AddComponent<FastPlayHistoryCellViewModel>();
+        object shownRank = null;
+        historyCell.AddOnPropertyChangedListener((name, value) => shownRank = name == null ? historyCell.Rank : name == "Rank" ? value : shownRank);
+        historyCell.SetData(new SitAndGoPlayerModel { Rank = 3, SitAndGoTier = new SitAndGoTierMetadataModel { MaxPlayers = 8 } });
+        IntegrationTest.Assert((string)shownRank == "3/8", "A fast play history cell given an entry should show its rank 3/8, showed " + shownRank);
+
         IntegrationTest.Pass ();
 	}
 }

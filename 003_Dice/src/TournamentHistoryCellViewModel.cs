@@ -18,6 +18,7 @@ public class TournamentHistoryCellViewModel : ViewModel
 	public override void SetData(object data)
 	{
 		_history = data as SitAndGoPlayerModel;
+		RaisePropertyChanged();
 	}
 	
 	public string Title
