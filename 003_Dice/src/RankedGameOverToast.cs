@@ -40,8 +40,10 @@ public class RankedGameOverToast : Toast
             // The same score line is built in both branches; only Name differs between a tie and a
             // win.
             Name = LocalizationManager.GetString("NonTieGameOverToast", "Duel",
-                         "Title of game over toast show after a game is finished") + ": " + dto.OpponentName +
-                         " wins!";
+                         "Title of game over toast show after a game is finished") + ": " +
+                         (dto.WinningPlayerId == CommonServiceFactory.GetService<TorneVik.Client.Services.UserService>().User.Id ?
+                         LocalizationManager.GetString("WonGameOverToast", "You win!",
+                         "Shown after the title of game over toast when the local player won") : dto.OpponentName + " wins!");
 			Description = score1 + "-" + score2;
         }
     }

@@ -94,6 +94,12 @@ public class ToasterTests : MonoBehaviour
         // The unlocked toast is queued through the Enqueue callback passed in, not returned.
         new VanityItemUnlockedToast(ach3, "VanityDice", CommonServiceFactory.GetService<ToasterManager>().Enqueue);
         
+        //RankedGameOver Toast: a game the local player won must not name the opponent as winner; a lost one must.
+        var won = new RankedGameOverToast(new GameInfoDto { Status = GameStatus.Complete, WinningPlayerId = userService.User.Id, OpponentName = "Rival", Player1 = new PlayerInfoDto(), Player2 = new PlayerInfoDto() });
+        var lost = new RankedGameOverToast(new GameInfoDto { Status = GameStatus.Complete, WinningPlayerId = -1, OpponentName = "Rival", Player1 = new PlayerInfoDto(), Player2 = new PlayerInfoDto() });
+        IntegrationTest.Assert(!won.Name.Contains("Rival wins"), "Won ranked game toast names the opponent as winner: " + won.Name);
+        IntegrationTest.Assert(lost.Name.Contains("Rival wins"), "Lost ranked game toast does not name the opponent as winner: " + lost.Name);
+
         //Pass Test
         
         IntegrationTest.Pass();
