@@ -99,16 +99,15 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
 
     public bool HasSeenDailyAchievements()
     {
-        // Do we have a cached value That is NOT today...
+        // Do we have a cached value That is today...
         var cached = LocalStorage.GetObject<DateTime>(DailyAchievementCacheFileName);
-        if (cached != DateTime.MinValue && cached.Date != NetworkService.ApproximateServerTime)
+        if (cached.Date == NetworkService.ApproximateServerTime.Date)
         {
-            // Cache current time for next time
-            CacheDailyAchievementSeen(NetworkService.ApproximateServerTime);
             // The user has seen them.  
             return true;
         }
-        // DailyAchievements not seen. 
+        // DailyAchievements not seen today. Cache current time for next time
+        CacheDailyAchievementSeen(NetworkService.ApproximateServerTime);
         return false;
     }
 
@@ -427,7 +426,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
         {
             // Keyed by metric without prefix, so at most one goal per metric is shown.
             Dictionary<string, AchievementWithProgress> goalTable = new Dictionary<string, AchievementWithProgress>();
-            AwardsFilterBuilder goalExistence = new AwardsFilterBuilder().SetType(AchievementType.Goal).SetAchievement(new AchievementWithProgress());
+            AwardsFilterBuilder goalExistence = new AwardsFilterBuilder().SetType(AchievementType.Goal);
 
             //If there are no goals, return an empty list
             if (goalExistence.Filter(_cache).Count == 0)
@@ -442,7 +441,7 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
             //Check if any Daily Goals are active.
             foreach (AchievementWithProgress goal in goals)
             {
-                if (goal.Status == AchievementStatus.Incomplete && (!goal.ValidTo.HasValue || goal.ValidTo < TorneVik.Client.Services.NetworkService.ApproximateServerTime))
+                if (goal.Status == AchievementStatus.Incomplete && (!goal.ValidTo.HasValue || goal.ValidTo > TorneVik.Client.Services.NetworkService.ApproximateServerTime))
                 {
                     goalTable.Add(GetMetricWithoutPrefix(goal.Metric), goal);
                 }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 
 using TorneVik.Client.Services;
 using TorneVik.Common;
@@ -144,5 +145,18 @@ public class AwardsTests : MonoBehaviour
                 IntegrationTest.Assert(meta.Type == AchievementType.MetaAchievement);
             }
         }
+
+        // A daily goal valid until tomorrow is among the active goals; one that ended yesterday is not.
+        var cache = (AchievementGetResponse)typeof(AwardsManager).GetField("_cache", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(achievementsManager);
+        var current = new AchievementWithProgress { Id = 901, Type = AchievementType.Goal, Scope = AchievementScope.Daily, Status = AchievementStatus.Incomplete, Metric = "daily.games", MetricQuantity = 3, ValidTo = NetworkService.ApproximateServerTime.AddDays(1) };
+        var ended = new AchievementWithProgress { Id = 902, Type = AchievementType.Goal, Scope = AchievementScope.Daily, Status = AchievementStatus.Incomplete, Metric = "daily.wins", MetricQuantity = 3, ValidTo = NetworkService.ApproximateServerTime.AddDays(-1) };
+        cache.Achievements[AchievementScope.Daily] = new Dictionary<AchievementType, List<AchievementWithProgress>> { { AchievementType.Goal, new List<AchievementWithProgress> { current, ended } } };
+        yield return StartCoroutine((IEnumerator)typeof(AwardsManager).GetMethod("SetShowableAwards", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(achievementsManager, new object[] { null }));
+        IntegrationTest.Assert(achievementsManager.ShowableAwards.Contains(current), "A daily goal valid until tomorrow is not among the active goals");
+        IntegrationTest.Assert(!achievementsManager.ShowableAwards.Contains(ended), "A daily goal that ended yesterday is among the active goals");
+
+        // The first check of the day is false and records the day; the next check the same day is true.
+        IntegrationTest.Assert(!achievementsManager.HasSeenDailyAchievements(), "Daily achievements count as seen before the first check");
+        IntegrationTest.Assert(achievementsManager.HasSeenDailyAchievements(), "Daily achievements not seen after the day's first check");
     }
 }
