@@ -99,16 +99,17 @@ public class AwardsManager : PropertyNotifyingMonoBehaviour
 
     public bool HasSeenDailyAchievements()
     {
-        // Do we have a cached value That is today...
+        // Do we have no cached value, or one That is NOT today...
         var cached = LocalStorage.GetObject<DateTime>(DailyAchievementCacheFileName);
-        if (cached.Date == NetworkService.ApproximateServerTime.Date)
+        if (cached.Date != NetworkService.ApproximateServerTime.Date)
         {
-            // The user has seen them.  
-            return true;
+            // Cache current time for next time
+            CacheDailyAchievementSeen(NetworkService.ApproximateServerTime);
+            // DailyAchievements not seen today.
+            return false;
         }
-        // DailyAchievements not seen today. Cache current time for next time
-        CacheDailyAchievementSeen(NetworkService.ApproximateServerTime);
-        return false;
+        // The user has seen them.  
+        return true;
     }
 
     private void CacheDailyAchievementSeen(DateTime time)
