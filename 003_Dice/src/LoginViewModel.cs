@@ -32,8 +32,7 @@ public class LoginViewModel : ViewModel
 
     public static readonly String forgotPasswordURL = "http://www.playpals.example/forgotpassword";
 
-    private string _guestEmail;
-    private string _guestUsername;
+    private DeviceUserDto _guestUser;
     private bool _didRevertToGuest;
     private bool _allowEmailAccountCreate = false;
     private bool _isInteractable;
@@ -738,12 +737,11 @@ public class LoginViewModel : ViewModel
                     };
                     Client.Services.DomainEvents.Raise(new Dice.Client.IndeterminateOperationChangedEvent(op));
 
-                    // A guest must be logged out before the email login, so the guest's email and
-                    // name are saved first for restoring if the login fails.
+                    // A guest must be logged out before the email login, so the guest's user is
+                    // kept first for restoring if the login fails.
                     if (Client.Services.UserService.Instance.IsLoggedIn && Dice.Client.AuthenticationManager.IsLoggedInAsGuest)
                     {
-                        _guestEmail = Client.Services.UserService.Instance.User.Email;
-                        _guestUsername = Client.Services.UserService.Instance.User.Name;
+                        _guestUser = Client.Services.UserService.Instance.User;
 
                         Client.Services.UserService.Instance.Logout();
 
@@ -751,17 +749,16 @@ public class LoginViewModel : ViewModel
                         {
                             if (error != null)
                             {
-                                // Set before the guest re-login, because that re-login raises
+                                // Set before the guest is restored, because the restore raises
                                 // UserLoggedInEvent; the handler in OnLoaded consumes this flag
                                 // and ignores exactly one event, so the restored guest is not sent
                                 // to the username dialog or the main menu.
                                 _didRevertToGuest = true;
-                                // Restores the guest session from the email and name saved before
-                                // Logout, since the failed email login left no one signed in.
-                                Client.Services.UserService.Instance.Login(_guestEmail, _guestUsername, (relogError) =>
-                                {
-                                    Dice.Client.AuthenticationManager.SetGuestLogin(true);
-                                });
+                                // Restores the guest user kept before Logout, since the failed
+                                // email login left no one signed in; a guest has no email or
+                                // password to log in with again, but its secret key still holds.
+                                Client.Services.UserService.Instance.Restore(_guestUser);
+                                Dice.Client.AuthenticationManager.SetGuestLogin(true);
 
                                 // EmailInUse means the address has an account, so it is retried as
                                 // a plain login through SubmitPassword, which also completes the

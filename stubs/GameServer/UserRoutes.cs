@@ -19,8 +19,7 @@ namespace GameServer
             {
                 var req = c.Read<UserLoginRequest>() ?? new UserLoginRequest();
                 var user = s.UserByEmail(req.Email);
-                // A guest has no password: it logs in by its own email with its name (LoginViewModel restores a guest so).
-                if (user == null || (user.IsGuest ? user.Name : user.Password) != req.Password) throw new Fail(Errors.Sessions.InvalidLogin);
+                if (user == null || user.Password != req.Password) throw new Fail(Errors.Sessions.InvalidLogin);
                 return Response.Success(Login(s, user, false));
             });
             r.Add("POST", "sessions/sso", c =>
@@ -133,8 +132,7 @@ namespace GameServer
                 CheckName(req.Name);
                 if (s.UserByName(req.Name) != null) throw new Fail(Errors.Users.UsernameInUse);
             }
-            bool guest = string.IsNullOrEmpty(req.Email) && !sso;
-            var user = s.NewUser(req.Name, guest ? Guid.NewGuid().ToString("N") + "@guest.example" : req.Email, req.Password, guest);
+            var user = s.NewUser(req.Name, req.Email, req.Password, string.IsNullOrEmpty(req.Email) && !sso);
             if (!string.IsNullOrEmpty(req.DisplayName)) user.DisplayName = req.DisplayName;
             user.SsoToken = sso ? req.SsoToken : null;
             return Login(s, user, true);

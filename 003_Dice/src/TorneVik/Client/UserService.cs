@@ -120,6 +120,17 @@ namespace TorneVik.Client.Services
             callback(null);
         }
 
+        /// <summary>
+        /// Makes a user taken from User before a Logout the session's user again, stores it and raises
+        /// UserLoggedInEvent; no request is sent, as Logout ends no session on the server.
+        /// </summary>
+        public void Restore(DeviceUserDto user)
+        {
+            SetUser(user);
+            PersistUserInfo();
+            DomainEvents.Raise(new UserLoggedInEvent());
+        }
+
         public void Open(string pushToken, string facebookToken, Action<OpenResponse, Error> callback)
         {
             var query = new Dictionary<string, string>();
